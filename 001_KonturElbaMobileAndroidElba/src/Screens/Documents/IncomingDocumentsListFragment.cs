@@ -1,0 +1,23 @@
+using Android.Support.V7.App;
+using Kontur.Elba.Mobile.Core.Business.Documents;
+using Kontur.Elba.Mobile.Core.ModelBinding.Controllers;
+using Kontur.Elba.Mobile.Core.ModelBinding.Telemetry;
+using Kontur.Elba.Mobile.Core.ModelBinding.View;
+using SimpleContainerPortable;
+
+namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
+{
+    /// <summary>
+    /// Список входящих документов
+    /// </summary>
+    public class IncomingDocumentsListFragment : DocumentsListFragment<IncomingDocumentsListViewModel>
+    {
+        /// <summary>
+        /// Конструктор
+        /// </summary>
+        public IncomingDocumentsListFragment(ViewContext viewContext, AppCompatActivity supportActivity)
+            : base(viewContext, supportActivity)
+        {
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using Android.App;
+using Android.Content.PM;
+using Android.Views;
+using Android.Widget;
+using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters;
+using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
+using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
+using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
+
+namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
+{
+    /// <summary>
+    /// Full-screen pick list of contribution payment subtypes, shown without search.
+    /// </summary>
+    [InnerPageStyle]
+    [Activity(WindowSoftInputMode = SoftInput.StateAlwaysVisible,
+        ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    public class ContributionPaymentSubtypeForComboboxActivity : BaseFullscreenComboboxActivity<ContributionPaymentSubtypeItemForCombobox>
+    {
+        protected override bool showSearch => false;
+
+        protected override BaseFullscreenComboboxListAdapter<ContributionPaymentSubtypeItemForCombobox> GetAdapter()
+        {
+            return new ContributionPaymentSubtypeFullscreenAdapter(LayoutInflater,
+                Model.Items);
+        }
+    }
+
+    /// <summary>
+    /// Each row is a single text line taken from the item's Caption.
+    /// </summary>
+    public class ContributionPaymentSubtypeFullscreenAdapter : SimpleFullscreenComboboxListAdapter<ContributionPaymentSubtypeItemForCombobox>
+    {
+        public ContributionPaymentSubtypeFullscreenAdapter(LayoutInflater layoutInflater, ComboboxDataWrap<ContributionPaymentSubtypeItemForCombobox>[] items)
+            : base(layoutInflater, items)
+        {
+        }
+
+        /// <summary>
+        /// Returns every item unchanged, because the activity shows no search field.
+        /// </summary>
+        protected override ComboboxDataWrap<ContributionPaymentSubtypeItemForCombobox>[] FilterItems(string text, ComboboxDataWrap<ContributionPaymentSubtypeItemForCombobox>[] originalItems)
+        {
+            return originalItems;
+        }
+
+        protected override String GetText(ComboboxDataWrap<ContributionPaymentSubtypeItemForCombobox> data)
+        {
+            return data.Data.Caption;
+        }
+    }
+}

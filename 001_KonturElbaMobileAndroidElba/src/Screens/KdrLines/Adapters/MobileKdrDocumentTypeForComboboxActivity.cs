@@ -1,0 +1,55 @@
+using System;
+using Android.App;
+using Android.Content.PM;
+using Android.Views;
+using Android.Widget;
+using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters;
+using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
+using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
+using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
+using Kontur.Elba.Mobile.Core.Extensions;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
+
+namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
+{
+    /// <summary>
+    /// Full-screen pick list of document types, shown without search.
+    /// </summary>
+    [InnerPageStyle]
+    [Activity(WindowSoftInputMode = SoftInput.StateAlwaysVisible,
+        ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    public class MobileKdrDocumentTypeForComboboxActivity : BaseFullscreenComboboxActivity<MobileKdrDocumentType>
+    {
+        protected override bool showSearch => false;
+
+        protected override BaseFullscreenComboboxListAdapter<MobileKdrDocumentType> GetAdapter()
+        {
+            return new MobileKdrDocumentTypeFullscreenAdapter(LayoutInflater,
+                Model.Items);
+        }
+    }
+
+    /// <summary>
+    /// Each row is a single text line taken from the item's Caption.
+    /// </summary>
+    public class MobileKdrDocumentTypeFullscreenAdapter : SimpleFullscreenComboboxListAdapter<MobileKdrDocumentType>
+    {
+        public MobileKdrDocumentTypeFullscreenAdapter(LayoutInflater layoutInflater, ComboboxDataWrap<MobileKdrDocumentType>[] items)
+            : base(layoutInflater, items)
+        {
+        }
+
+        /// <summary>
+        /// Returns every item unchanged, because the activity shows no search field.
+        /// </summary>
+        protected override ComboboxDataWrap<MobileKdrDocumentType>[] FilterItems(string text, ComboboxDataWrap<MobileKdrDocumentType>[] originalItems)
+        {
+            return originalItems;
+        }
+
+        protected override String GetText(ComboboxDataWrap<MobileKdrDocumentType> data)
+        {
+            return data.Data.Caption;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace Kontur.Elba.Mobile.Core.Chat.ChatData.Net
+{
+	public class ChatIssuesRequest
+	{
+		[JsonProperty("sourceUrl")]
+		public string SourceUrl { get; set; }
+	}
+}

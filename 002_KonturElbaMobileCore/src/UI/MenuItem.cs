@@ -1,0 +1,65 @@
+using System;
+using System.Threading.Tasks;
+using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
+using Kontur.Elba.Mobile.Core.UI.ActionResults;
+
+namespace Kontur.Elba.Mobile.Core.UI
+{
+    /// <summary>
+    /// Exactly one of Click and ClickAsync is set, depending on the constructor; the other stays
+    /// null.
+    /// </summary>
+    public class MenuItem
+    {
+        public bool IsDestructive { get; private set; }
+
+        public bool Selected { get; set; }
+
+        public string Name { get; private set; }
+
+        public Func<Task<IActionResult>> ClickAsync { get; private set; }
+
+        public Func<IActionResult> Click { get; private set; }
+
+        public MenuItem(string name, Func<Task> clickAsync, bool isDestructive = false)
+        {
+            Name = name;
+            // The wrapped task is not awaited: the result completes at once and exceptions from
+            // clickAsync are not observed here.
+            ClickAsync = () =>
+            {
+                clickAsync();
+                return Task.FromResult((IActionResult)new NoActionResult());
+            };
+            IsDestructive = isDestructive;
+        }
+
+        /// <summary>
+        /// Void handlers are wrapped to return NoActionResult.
+        /// </summary>
+        public MenuItem(string name, Action click, bool isDestructive = false)
+        {
+            Name = name;
+            Click = () =>
+            {
+                click();
+                return new NoActionResult();
+            };
+            IsDestructive = isDestructive;
+        }
+
+        public MenuItem(string name, Func<Task<IActionResult>> clickAsync, bool isDestructive = false)
+        {
+            Name = name;
+            ClickAsync = clickAsync;
+            IsDestructive = isDestructive;
+        }
+
+        public MenuItem(string name, Func<IActionResult> click, bool isDestructive = false)
+        {
+            Name = name;
+            Click = click;
+            IsDestructive = isDestructive;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Documents
+{
+    public enum BankAccountDeleteResult
+    {
+        Success,
+        CantDelete,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api
+{
+    public enum MobileBonusActivationResult
+    {
+        IpFirstYearPremium,
+        Trial,
+        Fail,
+    }
+}

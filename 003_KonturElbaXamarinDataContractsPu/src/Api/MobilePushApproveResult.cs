@@ -1,0 +1,8 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api
+{
+    public enum MobilePushApproveResult
+    {
+        Success,
+        Timeout,
+    }
+}

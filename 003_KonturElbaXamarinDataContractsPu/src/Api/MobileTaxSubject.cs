@@ -1,0 +1,12 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api
+{
+    /// <summary>
+    /// Флаг "Расчет за себя"
+    /// </summary>
+    public enum MobileTaxSubject
+    {
+        Staff = 0,
+        Self = 1
+    }
+
+}

@@ -1,0 +1,9 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SelfInsurance
+{
+    public enum MobileBankPayResultStatus
+    {
+        InProcess,
+        Success,
+        Failed,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync
+{
+    public enum MobileBalanceCurrency
+    {
+        Ruble,
+        Dollar,
+        Euro
+    }
+}

@@ -1,0 +1,10 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync
+{
+    public enum MobileDocumentRecognitionResultState
+    {
+        Success,
+        WithInternalWarning,
+        WithExternalWarning,
+        Error,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors
+{
+    // Перенесено из реквизитов, но используется только контрагентами
+    public enum StateComment
+    {
+        OLD, NEW, DELETE
+    }
+}

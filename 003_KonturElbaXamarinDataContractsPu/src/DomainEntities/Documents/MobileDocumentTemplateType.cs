@@ -1,0 +1,15 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents
+{
+    public enum MobileDocumentTemplateType
+    {
+        /// <summary>
+        /// Предопределенный шаблон
+        /// </summary>
+        Predefined,
+
+        /// <summary>
+        /// Пользовательский шаблон
+        /// </summary>
+        User
+    }
+}

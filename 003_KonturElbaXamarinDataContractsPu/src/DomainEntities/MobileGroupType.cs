@@ -1,0 +1,9 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities
+{
+    public enum MobileGroupType
+    {
+        Product = 0,
+
+        Contractor = 1
+    }
+}

@@ -1,0 +1,18 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities
+{
+    public enum MobileUserType
+    {
+        /// <summary>
+        /// Основной пользователь
+        /// </summary>
+        Main = 0,
+        /// <summary>
+        /// Менеджер
+        /// </summary>
+        Manager = 1,
+        /// <summary>
+        /// Владелец, если пользователей несколько
+        /// </summary>
+        Owner = 2
+    }
+}
