@@ -38,11 +38,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Login
 
 			ipButton.FindViewById<TextView>(Resource.Id.LegalFormSelection_Button_Msg).Text = "ИП";
 			ulButton.FindViewById<TextView>(Resource.Id.LegalFormSelection_Button_Msg).Text = "ООО";
-			Toolbar.SetBackgroundColor(this.GetColorObjectCrossplatform(Resource.Color.custom
+			Toolbar.SetBackgroundColor(this.GetColorObjectCrossplatform(Resource.Color
 #if CASH_ACCOUNTING
-																	.cash_accounting
+																	.custom_cash_accounting
 #else
-																	.regular
+																	.custom_regular
 #endif
 															));
 		}
