@@ -50,5 +50,7 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile
         /// Sits far above the real versions, so it compares greater than any of them.
         /// </summary>
         TheEndOfTime = 9999,
+
+        Current = TheEndOfTime,
     }
 }

@@ -5,5 +5,11 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api
         IpFirstYearPremium,
         Trial,
         Fail,
+
+        Activated = IpFirstYearPremium,
+        CreateIpFirstYearPremium = IpFirstYearPremium,
+        Repeated = Trial,
+        ActivateTrial = Trial,
+        Failed = Fail,
     }
 }

@@ -28,5 +28,23 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api
         RecoverPassword = 0x0400,
         ChatNotification = 0x0800,
         DocumentRecognized = 0x1000,
+
+        Promo = 0x8000,
+        InviteUserToOrganization = 0x10000,
+        UserLoginToOrganization = 0x20000,
+        IncomingDocument = 0x40000,
+        PushAuthRequest = 0x80000,
+        PushAuthError = 0x100000,
+        ReadReceiptsToSupport = 0x200000,
+
+        Nothing = None,
+        NewReports = Task,
+        ReportStatus = ReportStatusChanged,
+        KdrLine = PaymentImported,
+        Reminder = Reminders,
+        SpecialOffer = SpecialOffers,
+        LetterFromGM = LetterReceived,
+        UserResetOrganizationPassword = RecoverPassword,
+        ChatMessage = ChatNotification,
     }
 }

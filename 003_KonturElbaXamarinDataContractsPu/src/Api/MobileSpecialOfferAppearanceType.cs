@@ -18,5 +18,12 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api
         /// </summary>
         EnvdCancellationOffer = 7,
         TestSpecialOffer = 100,
+
+        Promocode = 8,
+        BonusMonth = 9,
+        SelfSignUp = 10,
+        NewDesign = 11,
+
+        BlackFridayPromocode = BlackFriday,
     }
 }

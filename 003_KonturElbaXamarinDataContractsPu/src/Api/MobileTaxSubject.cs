@@ -6,7 +6,10 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api
     public enum MobileTaxSubject
     {
         Staff = 0,
-        Self = 1
+        Self = 1,
+
+        Org = 2,
+        BoilerOrGarage = 3,
     }
 
 }

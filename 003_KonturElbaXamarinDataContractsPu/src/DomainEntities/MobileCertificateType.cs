@@ -10,7 +10,9 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         /// <summary>
         /// Leaves 5 to 9 unused.
         /// </summary>
-        NoCertificate = 10
+        NoCertificate = 10,
+
+        Russian = 11,
     }
 
 }

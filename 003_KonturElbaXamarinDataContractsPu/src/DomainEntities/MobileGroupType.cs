@@ -4,6 +4,10 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
     {
         Product = 0,
 
-        Contractor = 1
+        Contractor = 1,
+
+        Contractors = Contractor,
+        ContractorGroup = Contractor,
+        ContractorOrGeneral = Contractor,
     }
 }

@@ -34,5 +34,10 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         /// Премиум+
         /// </summary>
         SuperPremium = 7,
+
+        Protect = 8,
+        Single = 9,
+        Profi = 10,
+        Unknown = 11,
     }
 }

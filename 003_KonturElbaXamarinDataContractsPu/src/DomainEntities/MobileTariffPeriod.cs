@@ -13,6 +13,12 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         Year = 12,
         YearAndMonth = 13,
         YearPlus = 15,
-        TwoYears = 24
+        TwoYears = 24,
+
+        YearAndTwoMonths = 14,
+
+        NotSpecified = Custom,
+        FourMonths = QuarterAndMonth,
+        ThirteenMonths = YearAndMonth,
     }
 }

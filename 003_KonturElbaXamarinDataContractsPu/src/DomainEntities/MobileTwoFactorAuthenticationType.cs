@@ -10,6 +10,10 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         /// </summary>
         None = 0,
         SMS = 1,
-        Push = 2
+        Push = 2,
+
+        NoDoubleAuthentication = None,
+        SmsAndPassword = SMS,
+        PushAndPassword = Push,
     }
 }

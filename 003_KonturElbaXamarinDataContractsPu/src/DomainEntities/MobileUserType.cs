@@ -13,6 +13,11 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         /// <summary>
         /// Владелец, если пользователей несколько
         /// </summary>
-        Owner = 2
+        Owner = 2,
+
+        Standard = 3,
+        Organization = 4,
+
+        Administrator = Manager,
     }
 }

@@ -25,5 +25,8 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.DSS
         /// </summary>
         Submission = 12,
         PfrAncillary = 13,
+
+        PFR = PfrReport,
+        Szvm = PfrReport,
     }
 }

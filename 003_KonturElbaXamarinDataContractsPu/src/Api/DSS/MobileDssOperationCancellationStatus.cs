@@ -4,5 +4,8 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.DSS
     {
         CanceledSuccessfully = 1,
         CannotBeCanceled = 2,
+
+        Cancelled = CanceledSuccessfully,
+        NotCancelled = CannotBeCanceled,
     }
 }

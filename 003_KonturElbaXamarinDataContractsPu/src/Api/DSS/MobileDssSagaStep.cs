@@ -12,5 +12,16 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.DSS
         RequireAdditionalDecryption = 8,
         HardwareCertificateError = 9,
         CloudCertificateError = 10,
+
+        DocumentSigning = Initiation,
+        InputNeeded = Initiation,
+        DocumentSigningConfirmation = InProgress,
+        CreateCancelRequestInternalId = Completed,
+        Success = Completed,
+        CancelDocumentSignedByDss = Canceled,
+        CancelDocumentSignedByDssButNotConfirmed = UnconfirmedOperationInQueue,
+        SessionExpired = TimedOut,
+        CloudCertificateNotFoundError = HardwareCertificateError,
+        CloudCertificateOutdatedError = CloudCertificateError,
     }
 }

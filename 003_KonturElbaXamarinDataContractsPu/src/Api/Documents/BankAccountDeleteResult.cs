@@ -4,5 +4,7 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Documents
     {
         Success,
         CantDelete,
+
+        Ok = Success,
     }
 }

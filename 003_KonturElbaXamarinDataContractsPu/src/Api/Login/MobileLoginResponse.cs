@@ -20,7 +20,17 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Login
             // api/login/withpush
             Push = 5,
             // api/login/withsms/confirm or api/login/withpush/confirm
-            Timeout = 6
+            Timeout = 6,
+
+            TrustedPushNotAcceptedError = 7,
+            NoAccess = 8,
+
+            Ok = Success,
+            Failure = InvalidPassword,
+            Error = Fail,
+            NeedCodeSms = SMS,
+            NeedToWaitPushAnswer = Push,
+            TimeoutError = Timeout,
         }
 
         /// <summary>

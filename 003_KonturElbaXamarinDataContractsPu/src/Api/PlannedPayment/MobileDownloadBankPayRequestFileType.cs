@@ -4,5 +4,8 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.PlannedPa
     {
         PDF = 0,
         TEXT = 1,
+
+        Pdf = PDF,
+        OneCtoKl = TEXT,
     }
 }

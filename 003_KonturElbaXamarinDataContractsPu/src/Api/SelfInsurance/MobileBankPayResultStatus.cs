@@ -5,5 +5,8 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SelfInsur
         InProcess,
         Success,
         Failed,
+
+        InProgress = InProcess,
+        Fail = Failed,
     }
 }

@@ -68,6 +68,13 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SelfInsur
             MissingRequisites = 3,
             Covid = 4,
             MissingPatentsTaxBases = 5,
+
+            FAILED = Error,
+            HAS_PROMISES = PromisedContributions,
+            NORMAL = Pay,
+            MISSING_SERVER_REQUISITES = MissingRequisites,
+            COVID = Covid,
+            PATENTS = MissingPatentsTaxBases,
         }
     }
 }

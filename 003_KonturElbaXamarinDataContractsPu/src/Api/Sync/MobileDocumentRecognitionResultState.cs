@@ -6,5 +6,16 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync
         WithInternalWarning,
         WithExternalWarning,
         Error,
+
+        NotAllFieldsMatched,
+        WrongFormat,
+        PartialError,
+        Cancel,
+
+        Ok = Success,
+        NoError = Success,
+        Failed = Error,
+        Fail = Error,
+        FatalError = Error,
     }
 }

@@ -5,5 +5,14 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync
         Recognizing,
         Success,
         Warning,
+
+        QueueChecker,
+        CompleteRecognition,
+        Error,
+
+        Recognition = Recognizing,
+        InProgress = Recognizing,
+        Recognized = Success,
+        Done = Success,
     }
 }

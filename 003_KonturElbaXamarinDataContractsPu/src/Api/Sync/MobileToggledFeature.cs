@@ -7,6 +7,11 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync
         /// </summary>
         FeatureForTest = 100500,
         Szvm = 1,
-        SelfInsurance = 2
+        SelfInsurance = 2,
+
+        BuhReports = 3,
+        Payments = 4,
+
+        OnlineSelfInsurance = SelfInsurance,
     }
 }

@@ -21,7 +21,10 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Szvm
             /// <summary>
             /// Кошерные не смогли отправить отчет в нужном формате
             /// </summary>
-            EvrikaIsUnavailable = 3
+            EvrikaIsUnavailable = 3,
+
+            SzvmError = 4,
+            TaskRejectedOrNotExists = 5,
         }
 
         public BeginSendStatus Status { get; set; }

@@ -14,7 +14,11 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Szvm
             /// has to be requested first.
             /// </summary>
             WrongCode = 3,
-            NeedNewCode = 4
+            NeedNewCode = 4,
+
+            SzvmExceptionBeforeSmsSent = 5,
+
+            SmsExpired = NeedNewCode,
         }
 
         public ResultType Result { get; set; }

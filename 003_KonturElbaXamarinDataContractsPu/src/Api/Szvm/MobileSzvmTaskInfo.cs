@@ -21,7 +21,12 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Szvm
             /// <summary>
             /// У нас какие-то проблемы (ничего сеерьезного)
             /// </summary>
-            CommonError = 100
+            CommonError = 100,
+
+            TaskHasNoEmployees = 101,
+
+            ReadyToSend = Success,
+            SzvmProcessError = CommonError,
         }
 
         public class Employee

@@ -28,7 +28,13 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Szvm
 			/// <summary>
 			/// RequisitesWarning has no description; treat it as a distinct status from Warning.
 			/// </summary>
-			RequisitesWarning = 4
+			RequisitesWarning = 4,
+
+			Waiting = 5,
+
+			Done = Success,
+			Ok = Success,
+			RequisitesError = RequisitesWarning,
         }
 
         public class Employee

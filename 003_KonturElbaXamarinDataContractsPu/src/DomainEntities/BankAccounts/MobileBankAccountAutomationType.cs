@@ -23,5 +23,14 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         /// Set far above the real banks and the test banks from 100 up.
         /// </summary>
         Other = 99999,
+
+        SvyaznoyBank = 14,
+        Osmp = 15,
+        OpenBank = 16,
+        UniCreditBank = 17,
+        Embedded = 18,
+
+        SberBank = Sberbank,
+        OtkritieBank = Otkritie,
     }
 }

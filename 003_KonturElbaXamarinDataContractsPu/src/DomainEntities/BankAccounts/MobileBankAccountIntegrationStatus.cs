@@ -21,6 +21,15 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         /// Для данной компании не могут быть получены вытяжки и отправленны платежные поручения в интегрированный банк 
         /// (например: об автоматизации банка и его подключении к Эльбе стало известно, после регистрации данной компании в этом банке) 
         /// </summary>
-        Impossible = 3
+        Impossible = 3,
+
+        SoonCanBeIntegrated = 4,
+        NotConnected = 5,
+        OldBank = 6,
+        Application = 7,
+        Statement = 8,
+
+        Integrated = Completed,
+        CanBeIntegrated = Possible,
     }
 }

@@ -13,6 +13,20 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         /// <summary>
         /// Не используется с версии V1
         /// </summary>
-        Transit
+        Transit,
+
+        General,
+        Secondary,
+        Deposited,
+        Personal,
+
+        Rub = Ruble,
+        RUB = Ruble,
+        RuAccount = Ruble,
+        AccountRuble = Ruble,
+        CurrentAccount = Ruble,
+        Workday = Ruble,
+        TransitAccount = Transit,
+        Special = Transit,
     }
 }

@@ -3,6 +3,9 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
     // Перенесено из реквизитов, но используется только контрагентами
     public enum StateComment
     {
-        OLD, NEW, DELETE
+        OLD, NEW, DELETE,
+
+        Active = NEW,
+        Deleted = DELETE,
     }
 }

@@ -10,6 +10,13 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         /// <summary>
         /// Пользовательский шаблон
         /// </summary>
-        User
+        User,
+
+        Elba = Predefined,
+        Fixed = Predefined,
+        Common = Predefined,
+        Extern = User,
+        Standard = User,
+        Organization = User,
     }
 }

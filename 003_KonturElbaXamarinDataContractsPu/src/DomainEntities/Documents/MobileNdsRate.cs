@@ -11,5 +11,25 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         Nds10 = 2,
         Nds18 = 3,
         Nds20 = 4,
+
+        _1_more = 5,
+
+        Without = WithoutNds,
+        HasNoNds = WithoutNds,
+        NoNds = WithoutNds,
+        NdsNone = WithoutNds,
+        FreeNDS = WithoutNds,
+        Zero = Nds0,
+        Rate0 = Nds0,
+        NDS0 = Nds0,
+        Ndsp10 = Nds10,
+        Rate10 = Nds10,
+        NDS10 = Nds10,
+        Ndsp18 = Nds18,
+        Rate18 = Nds18,
+        NDS18 = Nds18,
+        Ndsp20 = Nds20,
+        Rate20 = Nds20,
+        NDS20 = Nds20,
     }
 }

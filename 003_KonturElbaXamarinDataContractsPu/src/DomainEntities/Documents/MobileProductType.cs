@@ -7,6 +7,8 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         [EnumMemberDesc("Товар")]
         Product = 0,
         [EnumMemberDesc("Услуга")]
-        Service = 1
+        Service = 1,
+
+        Material = 2,
     }
 }

@@ -7,6 +7,9 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         [EnumMemberDesc("1 — со счётом-фактурой, есть НДС")]
         Status1,
         [EnumMemberDesc("2 — без счёта-фактуры")]
-        Status2
+        Status2,
+
+        ForPleasureClient = Status1,
+        WithoutNds = Status2,
     }
 }

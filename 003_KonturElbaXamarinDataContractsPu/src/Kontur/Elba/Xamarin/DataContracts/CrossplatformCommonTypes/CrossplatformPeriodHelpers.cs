@@ -9,7 +9,7 @@ namespace Kontur.Elba.Xamarin.DataContracts.CrossplatformCommonTypes
         /// <summary>
         /// Возвращает список дней, входящих в период
         /// </summary>
-        public static IEnumerable<DateTime> Days(CrossplatformPeriod period)
+        public static IEnumerable<DateTime> Days(this CrossplatformPeriod period)
         {
             // Expands the period month by month, so the days come out in calendar order. A period
             // whose end precedes its start yields no days.

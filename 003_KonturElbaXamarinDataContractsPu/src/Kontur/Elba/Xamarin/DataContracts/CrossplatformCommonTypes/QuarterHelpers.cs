@@ -33,7 +33,7 @@ namespace Kontur.Elba.Xamarin.DataContracts.CrossplatformCommonTypes
         /// <summary>
         /// Maps a date to its calendar quarter, January to March being the first.
         /// </summary>
-        public static CrossplatformQuarter QuarterByDate(DateTime dateTime)
+        public static CrossplatformQuarter QuarterByDate(this DateTime dateTime)
         {
             return QuarterByMonth(dateTime.Month);
         }

@@ -9,5 +9,19 @@ namespace Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums
         BankOperations,
         Other,
         WithoutGroup,
+
+        Payment = Business,
+        Taxes = TaxesAndContributions,
+        TaxesAndFunds = TaxesAndContributions,
+        SalaryAndReports = Employers,
+        Employees = Employers,
+        HumanResourseManagement = Employers,
+        MoneyOnAccounts = BankOperations,
+        OtherExpenses = Other,
+        OtherTypes = Other,
+        None = WithoutGroup,
+        Empty = WithoutGroup,
+        UserDefined = WithoutGroup,
+        Default = WithoutGroup,
     }
 }

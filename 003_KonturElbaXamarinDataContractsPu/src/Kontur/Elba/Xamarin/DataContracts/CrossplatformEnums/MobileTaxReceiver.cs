@@ -17,5 +17,15 @@ namespace Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums
         /// </summary>
         PfrInsuranceFloat = 10,
         TradingFee,
+
+        SelfInsurance = 12,
+        IndividualBusinessman = 13,
+
+        Fss = PfrInsuranceFixed,
+        Pfr = PfrInsuranceFixed,
+        PensionContributions = PfrInsuranceFixed,
+        PensionFundFromProfit = PfrInsuranceFloat,
+        MedicalInsurance = Ffoms,
+        MedicalContributions = Ffoms,
     }
 }

@@ -37,6 +37,8 @@ namespace Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums
         [EnumMemberDesc(NdsOperationTypeCaptions.DeliveryByStateContract)]
         [UiSerialNumber(7)]
         DeliveryByStateContract,
+
+        OperationWithPrincipalAccounting = 9,
     }
 
     /// <summary>

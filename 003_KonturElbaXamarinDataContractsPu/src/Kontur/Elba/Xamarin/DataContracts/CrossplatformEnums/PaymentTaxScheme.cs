@@ -10,6 +10,11 @@ namespace Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums
         [EnumMemberDesc("Unknown")] Unknown,
         [EnumMemberDesc("УСН")] Usn,
         [EnumMemberDesc("Патент")] Patent,
+
+        None = Unknown,
+        Undefined = Unknown,
+        UsnOnly = Usn,
+        Bzo = Usn,
     }
 
 }

@@ -1,0 +1,8 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments
+{
+    public enum MobilePenaltyType
+    {
+        UntimelyPaid = 0,
+        UntimelyPaidFixedPayment = 1,
+    }
+}

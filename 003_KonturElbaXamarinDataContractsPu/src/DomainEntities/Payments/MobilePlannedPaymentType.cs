@@ -1,0 +1,7 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments
+{
+    public enum MobilePlannedPaymentType
+    {
+        Data = 0,
+    }
+}

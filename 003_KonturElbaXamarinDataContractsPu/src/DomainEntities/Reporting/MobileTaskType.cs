@@ -1,0 +1,6 @@
+namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Reporting
+{
+    public enum MobileTaskType
+    {
+    }
+}
