@@ -14,10 +14,6 @@ using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 #endregion
 
 namespace Kontur.Elba.Mobile.Core.Api {
-    public interface IPushNotificationsApi {
-        Task UpdateSettings(string registrationId, PushNotificationType[] typesToSend);
-    }
-
     /// <summary>
     /// Device identity is read once in the constructor and reused for every request, so a changed
     /// device name is only picked up by a new instance.

@@ -9,23 +9,6 @@ using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 #endregion
 
 namespace Kontur.Elba.Mobile.Core.Api {
-    public interface ISendUtmMetricsApi {
-        /// <summary>
-        /// Запись первого запуска мобильного приложения
-        /// </summary>
-        Task<MobileUtmSourceInfoResponse> SendAppFirstOpen(string utmSource);
-
-        /// <summary>
-        /// Запись факта логина в мобильном приложении после установки мобильного приложения
-        /// </summary>
-        Task SendUserLoginedAfterInstall(Guid metricId, Guid userId);
-
-        /// <summary>
-        /// Запись факта регистрации в мобильном приложении после установки мобильного приложения
-        /// </summary>
-        Task SendUserRegisteredAfterInstall(Guid metricId, Guid userId);
-    }
-
     /// <summary>
     /// Each call posts its arguments as query strings with no body.
     /// </summary>

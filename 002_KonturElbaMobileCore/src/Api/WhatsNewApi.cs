@@ -6,14 +6,6 @@ using Kontur.Elba.Mobile.Core.DomainModel.ElbaContent;
 using Kontur.Elba.Mobile.Core.Network;
 
 namespace Kontur.Elba.Mobile.Core.Api {
-    public interface IWhatsNewApi {
-        /// <summary>
-        /// Cохранить состояния релизов
-        /// </summary>
-        /// <param name="whatsNewItemStates">Состояния</param>
-        Task SaveItemStates(WhatsNewItemState[] whatsNewItemStates);
-    }
-
     /// <summary>
     /// Posts the states as the whole JSON body, converted item by item.
     /// </summary>

@@ -8,7 +8,7 @@ namespace Kontur.Elba.Mobile.Core.ApplicationState
     /// Keeps the authentication context in the call context under one key, so the user,
     /// organization and abonent ids all come from the same object.
     /// </summary>
-    public class AmbientAuthenticationContext : IAbonentContext, IOrganizationContext, IApiContext, IUserContext
+    public class AmbientAuthenticationContext : IAbonentContext, IOrganizationContext, IApiContext, IUserContext, IAmbientContext
     {
         const string contextKey = "AmbientAuthenticationContext";
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Kontur.Elba.Mobile.Core.Business.Modals.Autocomplete;
-using Kontur.Elba.Mobile.Core.ImageLoaders;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.Helpers;

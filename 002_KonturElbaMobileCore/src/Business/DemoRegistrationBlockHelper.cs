@@ -1,7 +1,6 @@
 using System;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.Business.Login;
-using Kontur.Elba.Mobile.Core.DomainModel.Organization;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;

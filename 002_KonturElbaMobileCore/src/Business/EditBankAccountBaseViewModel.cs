@@ -4,7 +4,6 @@ using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
-using Kontur.Elba.Mobile.Core.NullObjects;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Validators;

@@ -5,14 +5,11 @@ using Kontur.Elba.Mobile.Core.Api.Documents;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.Business.Modals.Autocomplete;
-using Kontur.Elba.Mobile.Core.DomainModel.Organization;
-using Kontur.Elba.Mobile.Core.DomainModel.Operations;
 using Kontur.Elba.Mobile.Core.DomainModel.Contractors;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Logging;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
-using Kontur.Elba.Mobile.Core.Services.Documents;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 

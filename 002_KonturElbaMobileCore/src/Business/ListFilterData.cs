@@ -1,6 +1,5 @@
 using System;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
-using Kontur.Elba.Mobile.Core.DomainModel.Organization;
 using Kontur.Elba.Mobile.Core.DomainModel.Contractors;
 
 namespace Kontur.Elba.Mobile.Core.Business

@@ -258,11 +258,11 @@ namespace Kontur.Elba.Mobile.Core.Business
                 return;
 
             var todayBanner = whatsNewBannerService.GetTodayBannerData(WhatsNewBannerTopic);
-            if (whatsNewCurrentBannerId != todayBanner.bannerId)
+            if (whatsNewCurrentBannerId != todayBanner.BannerId)
             {
-                whatsNewCurrentBannerId = todayBanner.bannerId;
+                whatsNewCurrentBannerId = todayBanner.BannerId;
                 WhatsNewBannerText = todayBanner.Item2;
-                WhatsNewBannerImage = todayBanner.imageUrl;
+                WhatsNewBannerImage = todayBanner.BannerImage;
                 ReloadView?.Invoke();
             }
         }

@@ -72,7 +72,7 @@ namespace Kontur.Elba.Mobile.Core.Business
         /// Extracts the VAT already included in a gross sum: 120 at 20% gives 120 - 120/1.2 = 20. A
         /// null sum gives 0.
         /// </summary>
-        public static decimal GetNdsPart(decimal? sum, MobileNdsRate mobileNdsRate)
+        public static decimal GetNdsPart(this decimal? sum, MobileNdsRate mobileNdsRate)
         {
             return sum.HasValue
                 ? (sum.Value - (sum.Value/(1 + NdsRate[mobileNdsRate]))).RoundWithCopeks()

@@ -9,11 +9,9 @@ using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.Chat.ChatData;
 using Kontur.Elba.Mobile.Core.Chat.ChatData.MessageContent;
 using Kontur.Elba.Mobile.Core.Chat.ChatData.Net;
-using Kontur.Elba.Mobile.Core.Constants;
 using Kontur.Elba.Mobile.Core.Exceptions;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Logging;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Newtonsoft.Json;
 

@@ -27,7 +27,7 @@ namespace Kontur.Elba.Mobile.Core.Chat
             return false;
         }
 
-        public static IEnumerable<string> ExtractTexts(ChatMessageView[] messages)
+        public static IEnumerable<string> ExtractTexts(this ChatMessageView[] messages)
         {
             // Lazy iterator: only technician text and technician file messages yield anything, all
             // other types are skipped, and a null array throws only when enumeration starts.

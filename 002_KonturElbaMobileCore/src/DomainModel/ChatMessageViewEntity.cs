@@ -11,7 +11,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// </summary>
         public long InsertTimestamp { get; set; }
 
-        public ChatData.ChatMessageViewType Type { get; set; }
+        public Chat.ChatData.ChatMessageViewType Type { get; set; }
 
         public bool MessageIsRead { get; set; }
 

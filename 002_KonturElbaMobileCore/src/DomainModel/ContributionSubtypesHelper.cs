@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
 
 namespace Kontur.Elba.Mobile.Core.DomainModel
@@ -7,6 +9,14 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
 	/// </summary>
 	public static class ContributionSubtypesHelper
 	{
+		/// <summary>
+		/// Null, for no subtype, followed by every subtype in the order of their values.
+		/// </summary>
+		public static MobileContributionPaymentSubtype?[] GetAllContributionSubtypes { get; } =
+			new MobileContributionPaymentSubtype?[] { null }
+				.Concat(Enum.GetValues(typeof(MobileContributionPaymentSubtype)).Cast<MobileContributionPaymentSubtype?>().Distinct())
+				.ToArray();
+
 		/// <summary>
 		/// Возвращает наименование взноса
 		/// </summary>

@@ -142,7 +142,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// lists are null makes this call throw ArgumentNullException. ToLocal always fills both
         /// lists with at least an empty array.
         /// </summary>
-        public static MobileContractor ToMobile(Contractor contractor)
+        public static MobileContractor ToMobile(this Contractor contractor)
         {
             return new MobileContractor
             {
@@ -190,7 +190,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// Converts a local document for sending to the server. Comment is sent as null unless
         /// IsFilled accepts it, so an unfilled local comment never goes out as an empty value.
         /// </summary>
-        public static MobileDocument ToMobile(Document document)
+        public static MobileDocument ToMobile(this Document document)
         {
             return new MobileDocument
             {
@@ -280,7 +280,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// server expects. A new MobileBankInfo is always created, so BankInfo is never null on the
         /// way out.
         /// </summary>
-        public static MobileBankAccount ToMobile(BankAccount account)
+        public static MobileBankAccount ToMobile(this BankAccount account)
         {
             return new MobileBankAccount
             {
@@ -311,7 +311,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// Packs the contractor account back into the nested server shape. BankInfo is always
         /// created here, so it is never null in the outgoing object.
         /// </summary>
-        public static MobileContractorBankAccount ToMobile(ContractorBankAccount account)
+        public static MobileContractorBankAccount ToMobile(this ContractorBankAccount account)
         {
             return new MobileContractorBankAccount
             {
@@ -346,7 +346,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
             }.MobileOrganizationEntityToLocal(reminder);
         }
 
-        public static MobileOrganization ToMobile(Organization organization)
+        public static MobileOrganization ToMobile(this Organization organization)
         {
             return new MobileOrganization
             {
@@ -421,7 +421,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// Builds the local contractor. Null comment and contact lists from the server become empty
         /// arrays.
         /// </summary>
-        public static Contractor ToLocal(MobileContractor contractor)
+        public static Contractor ToLocal(this MobileContractor contractor)
         {
             var result = new Contractor
             {
@@ -472,7 +472,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// rebuilt from the server starts with no local-edit mark. RemoteUpdated takes the server's
         /// Updated value.
         /// </summary>
-        public static Document ToLocal(MobileDocument document)
+        public static Document ToLocal(this MobileDocument document)
         {
             return new Document
             {
@@ -525,7 +525,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// name in invariant lower case, and an empty string when the name is null. For example,
         /// "ШТ" gives "шт". Lookups compare against it in lower case.
         /// </summary>
-        public static DocumentItem ToLocal(MobileDocumentItem document)
+        public static DocumentItem ToLocal(this MobileDocumentItem document)
         {
             return new DocumentItem
             {
@@ -740,7 +740,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// Ids. Anything that matches stored tasks to incoming ones has to use Identity or other
         /// content fields, not Id.
         /// </summary>
-        public static ReportingTask ToLocal(MobileTask document)
+        public static ReportingTask ToLocal(this MobileTask document)
         {
             return new ReportingTask
             {
@@ -879,7 +879,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
             return local.EntityToLocal(data);
         }
 
-        public static MobilePlannedPayment ToMobile(PlannedPayment data)
+        public static MobilePlannedPayment ToMobile(this PlannedPayment data)
         {
             return new MobilePlannedPayment
             {
@@ -1008,7 +1008,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
             }.EntityToLocal(mobileWhatsNewItemState);
         }
 
-        public static MobileWhatsNewItemState ToMobile(WhatsNewItemState whatsNewItemState)
+        public static MobileWhatsNewItemState ToMobile(this WhatsNewItemState whatsNewItemState)
         {
             return new MobileWhatsNewItemState
             {

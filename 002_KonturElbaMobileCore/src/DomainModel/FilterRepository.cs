@@ -5,7 +5,6 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
     using Kontur.Elba.Mobile.Core.Business.KdrLines;
     using Kontur.Elba.Mobile.Core.Logging;
     using Kontur.Elba.Mobile.Core.Storage;
-    using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Organization;
     using System;
     using System.Collections.Generic;
     using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;

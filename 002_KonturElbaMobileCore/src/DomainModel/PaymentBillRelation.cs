@@ -1,6 +1,6 @@
 using System;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Storage.IndexFactory;
+using static Kontur.Elba.Mobile.Core.Storage.IndexFactory;
 
 namespace Kontur.Elba.Mobile.Core.DomainModel
 {

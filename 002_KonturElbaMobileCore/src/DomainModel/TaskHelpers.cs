@@ -13,7 +13,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// Returns the text after the first '?', or null when the url is empty or has no '?'.
         /// Example: "a/b?x=1" gives "x=1".
         /// </summary>
-        public static string GetQueryString(string url)
+        public static string GetQueryString(this string url)
         {
             if (url.IsNotFilled())
             {
@@ -95,7 +95,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// Available means not completed, not future, and either no report sent or the report
         /// accepted.
         /// </summary>
-        public static bool TaskIsAvailable(ReportingTask reportingTask)
+        public static bool TaskIsAvailable(this ReportingTask reportingTask)
         {
             return reportingTask.Completed == false && 
                    reportingTask.Future == false &&

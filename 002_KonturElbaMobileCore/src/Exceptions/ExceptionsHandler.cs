@@ -4,6 +4,7 @@ using Kontur.Elba.Mobile.Core.Business;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
+using Kontur.Elba.Mobile.Core.UI.ActionResults;
 
 using StringHelpers = Kontur.Elba.Mobile.Core.Helpers.StringHelpers;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;

@@ -24,5 +24,10 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         {
             return !getter(parent);
         }
+
+        public static bool IsFalse(this bool value)
+        {
+            return !value;
+        }
     }
 }

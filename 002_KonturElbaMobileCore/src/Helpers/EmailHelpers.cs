@@ -39,7 +39,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// Splits on comma, semicolon and space. Entries that fail IsValidEmail are dropped without
         /// notice. Null input gives an empty sequence.
         /// </summary>
-        public static IEnumerable<string> GetEmails(string emails)
+        public static IEnumerable<string> GetEmails(this string emails)
         {
             return
                 emails
@@ -53,7 +53,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// Null input returns null, not an empty sequence. The result is an array, so the splitting
         /// runs only once.
         /// </summary>
-        public static IEnumerable<string> GetEmails(IEnumerable<string> emails)
+        public static IEnumerable<string> GetEmails(this IEnumerable<string> emails)
         {
             if (emails != null)
                 return emails.SelectMany(GetEmails).ToArray();

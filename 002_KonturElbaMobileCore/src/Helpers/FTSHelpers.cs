@@ -11,7 +11,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// Replacing ё with е lets either spelling match. For example, ["  Ёлка ", "", "Дом"] gives
         /// "елка дом ".
         /// </summary>
-        public static string GetValidSearchStringFromArray(IEnumerable<string> strings)
+        public static string GetValidSearchStringFromArray(params string[] strings)
         {
             var stringBuilder = new StringBuilder();
 

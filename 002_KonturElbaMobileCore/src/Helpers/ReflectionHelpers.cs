@@ -37,7 +37,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
             return Split<TRoot>(x).OfType<TRoot>().Single();
         }
 
-        public static IEnumerable<Expression> Split<TRoot>(Expression x) where TRoot : Expression
+        public static IEnumerable<Expression> Split<TRoot>(this Expression x) where TRoot : Expression
         {
             var xLambda = x as LambdaExpression;
             if (xLambda == null)

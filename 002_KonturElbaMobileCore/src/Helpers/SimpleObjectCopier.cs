@@ -3,7 +3,7 @@ using Kontur.Elba.Mobile.Core.Serialization;
 
 namespace Kontur.Elba.Mobile.Core.Helpers
 {
-	public class SimpleObjectCopier
+	public static class SimpleObjectCopier
 	{
 		public static object Clone(object data)
 		{
@@ -15,7 +15,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
 		    return JsonSerializer.Deserialize(type, jsonString);
 		}
 	    
-		public static T Clone<T>(T data)
+		public static T Clone<T>(this T data)
 		{
 			// Uses the static type T; members only on a derived runtime type may be lost.
 			return JsonSerializer.Deserialize<T>(JsonSerializer.SerializeToString(data));

@@ -169,9 +169,14 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         private static readonly Regex AHyperlinkRegex = new Regex(@"(?i)<a([^>]+)>(.+?)</a>", RegexOptions.IgnoreCase);
         private static readonly Regex AHrefHyperlinkRegex = new Regex(@"href\s*=\s*(?:[""']([^""']*)[""']|(\S+))", RegexOptions.IgnoreCase);
 
-        public static string Plural(decimal number, string form1, string form2_and_5)
+        public static string Plural(this decimal number, string form1, string form2_and_5)
         {
             return Plural(number, form1, form2_and_5, form2_and_5);
+        }
+
+        public static string Plural(this int number, string form1, string form2, string form5)
+        {
+            return Plural((decimal)number, form1, form2, form5);
         }
 
         public static string TrimTextField(this string originalValue)
@@ -202,7 +207,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// Each quote becomes a space rather than being removed, so the text keeps its length.
         /// </summary>
         [CanBeNull]
-        public static string RemoveQuotes(string text)
+        public static string RemoveQuotes(this string text)
         {
             if (text.IsNotFilled())
             {
@@ -217,7 +222,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// take form2; 5–20, 11–14 and 25 take form5. The sign is ignored. A fractional number such
         /// as 1.5 takes form5.
         /// </summary>
-        public static string Plural(decimal number, string form1, string form2, string form5)
+        public static string Plural(this decimal number, string form1, string form2, string form5)
         {
             number = Math.Abs(number);
             if (number % 10 == 1 && number % 100 != 11)
@@ -393,7 +398,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// Appends to the search text a copy of it that keeps only digits, spaces and commas.
         /// For example for text "№ 25, 124" search text will be "№ 25, 124  25, 124"
         /// </summary>
-        public static string GetFormattedSearchText(string text)
+        public static string GetFormattedSearchText(this string text)
         {
             return text + " " + OnlyNumbersAndSpacesRegex.Replace(text, string.Empty);
         }
@@ -435,7 +440,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// <param name="s">строка, должна содержать числовой тип</param>
         /// <param name="defaultInt">Значение по умолчанию</param>
         /// <returns>numeric</returns>
-        public static int CastToIntOrDefault(string s, int defaultInt = 0)
+        public static int CastToIntOrDefault(this string s, int defaultInt = 0)
         {
             // int.TryParse uses the current culture. Values out of the int range also give
             // defaultInt.

@@ -17,7 +17,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// </summary>
         /// <param name="url">URL.</param>
         /// <returns>Результат проверки.</returns>
-        public static bool IsValidUrl(string url)
+        public static bool IsValidUrl(this string url)
         {
             return !String.IsNullOrEmpty(url) && urlValidationRegex.IsMatch(url);
         }
@@ -52,14 +52,14 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// Если схема в URL отсутствует, добавляет http://
         /// </summary>  
         [NotNull]
-        public static string AddUrlSchemeIfNeed(string text)
+        public static string AddUrlSchemeIfNeed(this string text)
         {
             if (!IsBrowsableUrlScheme(text))
                 return "http://" + text;
             return text;
         }
 
-        public static bool IsBrowsableUrlScheme(string url)
+        public static bool IsBrowsableUrlScheme(this string url)
         {
             return url.IsFilled()
                    && (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase)

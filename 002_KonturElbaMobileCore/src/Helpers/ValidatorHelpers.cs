@@ -6,7 +6,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
 {
     public static class ValidatorHelpers
     {    
-        public static bool IsOnlyDigits(string value, int limit)
+        public static bool IsOnlyDigits(this string value, int limit)
         {
             // The value is trimmed first, so " 1234 " passes with limit 4. char.IsDigit also
             // accepts non-Latin Unicode decimal digits.

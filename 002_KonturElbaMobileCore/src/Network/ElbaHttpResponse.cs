@@ -32,7 +32,7 @@ namespace Kontur.Elba.Mobile.Core.Network
             {
                 Content = new StreamContent(webResponse.GetResponseStream()),
                 RequestMessage = new HttpRequestMessage(
-                    webResponse.Method == "GET" ? HttpMethod.Get : HttpMethod.Post,
+                    webResponse.Method == "GET" ? System.Net.Http.HttpMethod.Get : System.Net.Http.HttpMethod.Post,
                     webResponse.ResponseUri)
             };
             foreach (var key in webResponse.Headers.AllKeys)

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Net;
 using Kontur.Elba.Mobile.Core.Exceptions;
 using Kontur.Elba.Mobile.Core.Helpers;
-using Kontur.Elba.Mobile.Core.Network.Content;
 using Kontur.Elba.Mobile.Core.Serialization;
 
 namespace Kontur.Elba.Mobile.Core.Network

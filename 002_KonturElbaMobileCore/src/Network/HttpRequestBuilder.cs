@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.Helpers;
-using Kontur.Elba.Mobile.Core.Network.Content;
 using Kontur.Elba.Mobile.Core.Serialization;
 
 namespace Kontur.Elba.Mobile.Core.Network

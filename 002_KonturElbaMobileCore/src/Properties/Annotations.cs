@@ -219,6 +219,41 @@ namespace Kontur.Elba.Mobile.Core.Properties
   public sealed class RazorSectionAttribute : Attribute
   {
   }
+
+  /// <summary>
+  /// Marks a symbol that is used only implicitly, for example through reflection.
+  /// </summary>
+  [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+  public sealed class UsedImplicitlyAttribute : Attribute
+  {
+    public UsedImplicitlyAttribute(ImplicitUseTargetFlags targetFlags)
+    {
+      TargetFlags = targetFlags;
+    }
+
+    public ImplicitUseTargetFlags TargetFlags { get; private set; }
+  }
+
+  /// <summary>
+  /// What an implicit use covers: the symbol itself, its members, or both.
+  /// </summary>
+  [Flags]
+  public enum ImplicitUseTargetFlags
+  {
+    Itself = 1,
+    Members = 2,
+    WithMembers = Itself | Members
+  }
+
+  /// <summary>
+  /// Marks a parameter that holds a path to a file or folder; the ASP.NET MVC view attributes
+  /// derive from it.
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Parameter)]
+  public class PathReferenceAttribute : Attribute
+  {
+  }
+
   // ReSharper restore UnusedParameter.Local
   // ReSharper restore UnusedMember.Global
 }

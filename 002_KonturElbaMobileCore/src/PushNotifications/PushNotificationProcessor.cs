@@ -9,7 +9,6 @@ using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.Business.Letters;
 using Kontur.Elba.Mobile.Core.Business.Login;
 using Kontur.Elba.Mobile.Core.Business.MainScreen;
-using Kontur.Elba.Mobile.Core.Business.Reporting;
 using Kontur.Elba.Mobile.Core.Business.Requisites;
 using Kontur.Elba.Mobile.Core.Business.Szvm;
 using Kontur.Elba.Mobile.Core.Business.Tasks;
@@ -279,7 +278,7 @@ namespace Kontur.Elba.Mobile.Core.PushNotifications
             var newTaskCount = JToken.Parse(dataString).Value<int>("NewTaskCount");
             if (newTaskCount > 0)
                 badgeCounterRepository.Save(BadgeCounterType.ReportsBadgeCounter, newTaskCount);
-            taskListUpdateMarker.SetNeedUpdate();
+            taskListUpdateMarker.SetNeedUpdate(true);
         }
 
         public void SendAnalitics(string action)

@@ -37,7 +37,7 @@ namespace Kontur.Elba.Mobile.Core.Serialization
             }
         }
 
-        public static T Deserialize<T>(string source)
+        public static T Deserialize<T>(this string source)
         {
             return (T)Deserialize(typeof(T), source);
         }
@@ -47,7 +47,7 @@ namespace Kontur.Elba.Mobile.Core.Serialization
             return (T)Deserialize(typeof(T), source);
         }
 
-        public static string SerializeToString(object value)
+        public static string SerializeToString(this object value)
         {
             var bytes = Serialize(value);
             // Decodes the bytes the writer produced; any BOM the writer emitted would end up in

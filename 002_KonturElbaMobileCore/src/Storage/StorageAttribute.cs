@@ -21,11 +21,11 @@ namespace Kontur.Elba.Mobile.Core.Storage
     }
 
     [AttributeUsage(AttributeTargets.Property)]
-    public class IndexedAttribute : Attribute
+    public class IndexedAttribute : global::SQLite.IndexedAttribute
     {
         public string Name { get; set; }
         public int Order { get; set; }
-        public virtual bool Unique { get; set; }
+        public override bool Unique { get; set; }
 
         public IndexedAttribute()
         {
@@ -42,7 +42,7 @@ namespace Kontur.Elba.Mobile.Core.Storage
     }
 
     [AttributeUsage(AttributeTargets.Property)]
-    public class IgnoreAttribute : Attribute
+    public class IgnoreAttribute : global::SQLite.IgnoreAttribute
     {
     }
 
@@ -50,11 +50,11 @@ namespace Kontur.Elba.Mobile.Core.Storage
     /// Overrides the table name; a null or empty name falls back to the class name.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class)]
-    public class TableAttribute : Attribute
+    public class TableAttribute : global::SQLite.TableAttribute
     {
         public string Name { get; set; }
 
-        public TableAttribute(string name)
+        public TableAttribute(string name) : base(name)
         {
             Name = name;
         }

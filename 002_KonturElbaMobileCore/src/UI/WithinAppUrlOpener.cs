@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 
 using Kontur.Elba.Mobile.Core.Business;
 using Kontur.Elba.Mobile.Core.ApplicationState;
-using Kontur.Elba.Mobile.Core.Auth;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Infrastructure;
 using Kontur.Elba.Mobile.Core.Network;
@@ -36,8 +35,8 @@ namespace Kontur.Elba.Mobile.Core.UI
             if (ShouldOpenWithinApp(url))
             {
                 screenNavigator.GoTo(typeof(BrowserViewModel),
-                    history: skipCurrentScreen ? ScreenHistory.SkipCurrentScreen : ScreenHistory.Default,
-                    dataSource: new BrowserViewModel.InitData(url, getUrlDelegate));
+                    screenHistory: skipCurrentScreen ? ScreenHistory.SkipCurrentScreen : ScreenHistory.Default,
+                    nextData: new BrowserViewModel.InitData(url, getUrlDelegate));
                 return true;
             }
             return false;

@@ -4,13 +4,13 @@ using System.Linq;
 using System.Linq.Expressions;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
-using Kontur.Elba.Mobile.Core.Business.Helpers.SpecMethods;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.Contractors;
 using Kontur.Elba.Mobile.Core.DomainModel.Groups;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.Helpers;
+using GroupType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileGroupType;
 
 namespace Kontur.Elba.Mobile.Core.Business.Contractors
 {

@@ -20,6 +20,7 @@ using Kontur.Elba.Mobile.Core.Synchronization;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.Business.ElbaContent;
 using Kontur.Elba.Mobile.Core.DomainModel.Groups;
+using GroupType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileGroupType;
 
 namespace Kontur.Elba.Mobile.Core.Business.Contractors
 {

@@ -1,5 +1,4 @@
 using Kontur.Elba.Mobile.Core.Analytics;
-using Kontur.Elba.Mobile.Core.DomainModel.Common;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;

@@ -27,11 +27,13 @@ using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Co
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using System.Threading.Tasks;
 using System.Threading;
-using Kontur.Elba.Mobile.Core.Storage.Query.ApplyExtensions;
 using Kontur.Elba.Mobile.Core.Analytics;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.DomainModel.Groups;
 using GroupRepository = Kontur.Elba.Mobile.Core.Business.Groups.GroupRepository;
+using GroupType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileGroupType;
+using GroupMappingType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileGroupType;
+using TariffLevel = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileTariffLevel;
 
 namespace Kontur.Elba.Mobile.Core.Business.Contractors
 {
@@ -651,7 +653,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Contractors
             var sumKdrLinesWithoutCurrency = organizationScope.Sum<KdrLine>(
                 x => x.BankAccountId == null && x.IsCredit == isOutcoming
                      && x.ContractorId ==
-                     this.Contractor.Id);
+                     this.Contractor.Id, nameof(KdrLine.Sum));
 
             var sumListByCurrencyCharCode = new Dictionary<string, decimal>();
 
@@ -665,7 +667,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Contractors
                 var currencyCharCode = bankAccount.CurrencyCharCode;
                 var sum = organizationScope.Sum<KdrLine>(x => x.BankAccountId == bankAccount.Id
                                                               && x.IsCredit == isOutcoming
-                                                              && x.ContractorId == this.Contractor.Id);
+                                                              && x.ContractorId == this.Contractor.Id, nameof(KdrLine.Sum));
                 if (sum > 0)
                 {
                     // Several bank accounts can share a currency, so their totals are merged into

@@ -8,11 +8,8 @@ using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
-using Kontur.Elba.Mobile.Core.UI.Animations;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Kontur.Elba.Mobile.Core.UI.Validators;
-using Kontur.Elba.Mobile.Core.UI.Views;
-using Kontur.Elba.Mobile.Core.UI.Views.Animations;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 

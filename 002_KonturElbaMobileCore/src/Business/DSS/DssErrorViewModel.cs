@@ -2,7 +2,6 @@ using Kontur.Elba.Mobile.Core.ModelBinding;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
-using Kontur.Elba.Mobile.Core.UI.ViewModels;
 
 namespace Kontur.Elba.Mobile.Core.Business.DSS
 {
@@ -18,7 +17,7 @@ namespace Kontur.Elba.Mobile.Core.Business.DSS
         /// <summary>
         /// An empty title keeps the navigation bar blank on error screens.
         /// </summary>
-        public override string Title { get; } = "";
+        public override string Title => "";
 
         public abstract string CloseButtonText { get; }
 

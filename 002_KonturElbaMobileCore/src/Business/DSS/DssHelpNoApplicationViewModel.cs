@@ -14,7 +14,7 @@ namespace Kontur.Elba.Mobile.Core.Business.DSS
     public class DssHelpNoApplicationViewModel : ElbaViewModel
     {
         private readonly DssHelper dssHelper;
-        public override string Title { get; } = "";
+        public override string Title => "";
 
         public string DownloadApplicationText => dssHelper.DownloadApplicationText();
 

@@ -2,7 +2,6 @@ using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
-using Kontur.Elba.Mobile.Core.UI.ModalScreens;
 using SimpleContainer.Interface;
 
 namespace Kontur.Elba.Mobile.Core.Business.DSS

@@ -4,6 +4,7 @@ using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Kontur.Elba.Mobile.Core.Api.Documents;
 using Kontur.Elba.Mobile.Core.Business.Modals.Autocomplete;
 using Kontur.Elba.Mobile.Core.DomainModel.Contractors;

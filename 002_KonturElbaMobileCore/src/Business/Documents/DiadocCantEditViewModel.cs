@@ -1,5 +1,4 @@
 using System;
-using Kontur.Elba.Mobile.Core.Business.Responses;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;

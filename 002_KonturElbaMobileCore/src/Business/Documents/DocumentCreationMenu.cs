@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.Analytics;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
+using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 
 namespace Kontur.Elba.Mobile.Core.Business.Documents

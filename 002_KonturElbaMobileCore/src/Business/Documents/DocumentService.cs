@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Tariffs;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Mobile.Core.Analytics;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.DomainModel;
@@ -12,6 +12,7 @@ using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.Synchronization;
 using Kontur.Elba.Mobile.Core.Synchronization.Commands;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
+using Kontur.Elba.Mobile.Core.Business.Repositories;
 
 namespace Kontur.Elba.Mobile.Core.Business.Documents
 {

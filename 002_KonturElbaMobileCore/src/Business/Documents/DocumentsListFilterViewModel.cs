@@ -22,7 +22,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
         /// </summary>
         private DocumentListFilterData documentListFilterData
         {
-            get => filterData;
+            get => (DocumentListFilterData) filterData;
             set => filterData = value;
         }
 

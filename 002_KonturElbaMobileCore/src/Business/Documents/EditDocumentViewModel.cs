@@ -5,30 +5,15 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.ApplicationState;
-using Kontur.Elba.Mobile.Core.Business.BankAccounts.ChangeBankAccount;
-using Kontur.Elba.Mobile.Core.Business.BankAccounts.SwitchBankAccount.Helpers;
-using Kontur.Elba.Mobile.Core.Business.Contractors.EditContractor;
-using Kontur.Elba.Mobile.Core.Business.Documents.DetailDocument;
-using Kontur.Elba.Mobile.Core.Business.Documents.DocumentsSearch;
-using Kontur.Elba.Mobile.Core.Business.Ex;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
-using Kontur.Elba.Mobile.Core.Business.Helpers.UrlHelpers;
 using Kontur.Elba.Mobile.Core.Business.KdrLines.PaymentBillRelations;
 using Kontur.Elba.Mobile.Core.Business.MainScreen;
-using Kontur.Elba.Mobile.Core.Business.Modals.MultiLines;
-using Kontur.Elba.Mobile.Core.Business.PaymentBillRelations.Helpers;
 using Kontur.Elba.Mobile.Core.Business.PlannedPayments;
 using Kontur.Elba.Mobile.Core.Business.Requisites;
 using Kontur.Elba.Mobile.Core.Common;
-using Kontur.Elba.Mobile.Core.Drudge;
-using Kontur.Elba.Mobile.Core.Drudge.Server;
 using Kontur.Elba.Mobile.Core.Exceptions;
-using Kontur.Elba.Mobile.Core.Exceptions.Messages;
-using Kontur.Elba.Mobile.Core.Exceptions.MobileUserFriendly;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Helpers.Reflection;
-using Kontur.Elba.Mobile.Core.Helpers.Result;
-using Kontur.Elba.Mobile.Core.Helpers.UI;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
@@ -36,52 +21,33 @@ using Kontur.Elba.Mobile.Core.Network;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
-using Kontur.Elba.Mobile.Core.UI.Dialogs.Filesystem;
 using Kontur.Elba.Mobile.Core.UI.Validators;
-using Kontur.Elba.Mobile.Core.Business.Documents.DetailDocument.PreviewUris;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
+using Kontur.Elba.Mobile.Core.Business.Contractors;
+using Kontur.Elba.Mobile.Core.Synchronization.Commands;
 
 namespace Kontur.Elba.Mobile.Core.Business.Documents
 {
-	using Kontur.Elba.Mobile.Core.Business.Helpers.UrlHelpers.UrlGetters;
 	using Kontur.Elba.Mobile.Core.Business.Modals.Autocomplete;
 	using Kontur.Elba.Mobile.Core.PlatformDetecting;
 	using Kontur.Elba.Mobile.Core.Logging;
 	using Kontur.Elba.Mobile.Core.Api;
-	using Kontur.Elba.Mobile.Core.Common.FileExchange;
 	using Kontur.Elba.Mobile.Core.DomainModel.BankAccounts;
 	using Kontur.Elba.Mobile.Core.Synchronization;
 	using Kontur.Elba.Mobile.Core.DomainModel;
 	using System.IO;
-	using Kontur.Elba.Mobile.Core.DomainModel.Multiline;
 	using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
 	using Kontur.Elba.Mobile.Core.DomainModel.PaymentRepository;
-	using Kontur.Elba.Mobile.Core.DomainModel.PaymentBillRelation;
 	using Kontur.Elba.Mobile.Core.Analytics;
-	using Kontur.Elba.Mobile.Core.UI.Dialogs.LoadFile;
 	using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 	using Kontur.Elba.Mobile.Core.DomainModel.Documents;
-	using Kontur.Elba.Mobile.Core.Business.Helpers.Screens;
-	using Kontur.Elba.Mobile.Core.Business.Modals.Common;
 	using Kontur.Elba.Mobile.Core.DomainModel.Contractors;
 	using Business.Helpers;
 	using Kontur.Elba.Mobile.Core.DomainModel.Groups;
-	using Kontur.Elba.Mobile.Core.Common.Providers;
-	using Kontur.Elba.Mobile.Core.ApplicationState.Db.IDocuments;
 	using Kontur.Elba.Mobile.Core.Storage;
-	using DomainModel.Reminders;
-	using Business.PlannedPayments.BaseCreatingMode;
-	using Kontur.Elba.Mobile.Core.Business.Helpers.Clients;
-	using Kontur.Elba.Mobile.Core.Business.Helpers.Clients.KonturVsElbaWeb;
-	using Features.Analytics;
-	using Kontur.Elba.Mobile.Core.DomainModel.ModelProtobuf;
-	using Kontur.Elba.Mobile.Core.Helpers.Common;
-	using DomainModel.UserSettings;
-	using Business.Helpers.BankAccounts;
-	using ApplicationState.Db;
 	using Storage;
 
 	[ViewModelApiRestrictions(RestrictionType.Documents)]
@@ -1899,14 +1865,14 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 			}
 			return GoToModal<EditDocumentItemViewModel, EditDocumentItemViewModelInputData>(
 				new EditDocumentItemViewModelInputData(
-					documentItem: documentItem,
-					documentIsPriceWithNds: Document.IsPriceWithNds,
-					documentWithNds: Document.WithNds,
-					documentIsIncoming: IsIncoming,
-					documentLastNdsRate: Items.LastOrDefault()?.NdsRate,
-					recognitionInfo: documentItemRecognitionInfo,
+					item: documentItem,
+					isPriceWithNds: Document.IsPriceWithNds,
+					isDocumentWithNds: Document.WithNds,
+					isIncoming: IsIncoming,
+					ndsRate: Items.LastOrDefault()?.NdsRate,
+					controversialValues: documentItemRecognitionInfo,
 					documentDate: Document.Date,
-					withNumberOrder: Document.Type == MobileDocumentType.InvoiceForPayment || Document.Type == MobileDocumentType.Supplemental,
+					showProductType: Document.Type == MobileDocumentType.InvoiceForPayment || Document.Type == MobileDocumentType.Supplemental,
 					withRnpt: Document.WithRnpt && ShowWithRnpt),
 				(data) => { AddOrUpdateItem((EditDocumentItemViewModel)data); });
 		}

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.Api.Documents;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.Business.Modals.Autocomplete;
+using Kontur.Elba.Mobile.Core.Business.Repositories;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.Documents;
 using Kontur.Elba.Mobile.Core.Network;

@@ -19,11 +19,11 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
         };
 
         /// <summary>
-        /// Throws KeyNotFoundException for a filter type that is missing from the map.
+        /// A filter type missing from the map stands for the one document type of the same value.
         /// </summary>
         public static MobileDocumentType[] MapToTypes(this FilterDocumentType filterType)
         {
-            return map[filterType];
+            return map.TryGetValue(filterType, out var types) ? types : new[] { (MobileDocumentType)filterType };
         }
     }
 }

@@ -1,12 +1,10 @@
 using System;
 using Kontur.Elba.Mobile.Core.Analytics;
 using Kontur.Elba.Mobile.Core.ApplicationState;
-using Kontur.Elba.Mobile.Core.Business.Documents.Streaming;
 using Kontur.Elba.Mobile.Core.Business.ElbaContent;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.Business.OrganizationSelection;
 using Kontur.Elba.Mobile.Core.Business.Reconciliation;
-using Kontur.Elba.Mobile.Core.CommandLine;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.Documents;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;

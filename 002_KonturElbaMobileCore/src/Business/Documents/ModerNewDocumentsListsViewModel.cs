@@ -1,5 +1,4 @@
 using System;
-using Kontur.Elba.Mobile.Core.Business.Documents.Streaming;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Mobile.Core.DomainModel.Documents;
 using Kontur.Elba.Mobile.Core.Exceptions;
@@ -9,9 +8,7 @@ using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Kontur.Elba.Mobile.Core.Business.Reconciliation;
 using Kontur.Elba.Mobile.Core.DomainModel;
-using Kontur.Elba.Mobile.Core.Business.Documents.Expiring;
 using Kontur.Elba.Mobile.Core.Analytics;
-using Kontur.Elba.Mobile.Core.Business.Modals.Documents.ModerRelationship;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 using Kontur.Elba.Mobile.Core.Business.ElbaContent;
 

@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Kontur.Elba.Mobile.Core.Api.Documents;
 using Kontur.Elba.Mobile.Core.Api.Exceptions;
 using Kontur.Elba.Mobile.Core.Business.Helpers;

@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
 using Kontur.Elba.Mobile.Core.Api.Requisites;
-using Kontur.Elba.Mobile.Core.Base.Resources;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.Business.Requisites;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;

@@ -18,7 +18,6 @@ using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
-using Kontur.Elba.Mobile.Core.UI.Loader;
 using ServerFileStream = Kontur.Elba.Mobile.Core.Storage.ServerFileStream;
 
 namespace Kontur.Elba.Mobile.Core.Business.DocumentsRecognition
@@ -194,8 +193,8 @@ namespace Kontur.Elba.Mobile.Core.Business.DocumentsRecognition
                 .SetTitle(platform == MobilePlatform.Android ? "Удалить сканы?" : null)
                 .SetMainButton(
                     new ButtonForAlert("Удалить", () => CancelOrDeleteRecognition()),
-                    asHideButton: platform == MobilePlatform.Ios)
-                .SetHideButton(new ButtonForAlert("Отменить"), asMainButton: false)
+                    isDestructive: platform == MobilePlatform.Ios)
+                .SetHideButton(new ButtonForAlert("Отменить"), isDestructive: false)
                 .AsMenuWhenIos(true, true)
                 .ShowAsync();
         }

@@ -51,7 +51,7 @@ namespace Kontur.Elba.Mobile.Core.Business.ElbaContent
             this.analyticsSender = analyticsSender;
         }
 
-        public (Guid? id, string title, string bannerImage) GetTodayBannerData(WhatsNewTopic topic = WhatsNewTopic.Undefined)
+        public (Guid? BannerId, string BannerText, string BannerImage) GetTodayBannerData(WhatsNewTopic topic = WhatsNewTopic.Undefined)
         {
             var whatsNewItem = whatsNewRepository.GetTodayUnreadWhatsNewItemOrDefault(topic);
 

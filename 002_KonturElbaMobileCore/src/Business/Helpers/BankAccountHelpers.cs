@@ -6,6 +6,7 @@ using Kontur.Elba.Mobile.Core.DomainModel.BankAccounts;
 using Kontur.Elba.Mobile.Core.DomainModel.Contractors;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Storage;
+using BankAccountType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankAccountType;
 
 namespace Kontur.Elba.Mobile.Core.Business.Helpers
 {
@@ -162,7 +163,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
                 : Regex.Replace(accountNumber.Replace(" ", ""), "(.{4})", "$1 ").TrimSafe();
         }
 
-        public static string GetTransitAccountNumber(IEnumerable<BankAccount> bankAccounts,
+        public static string GetTransitAccountNumber(this IEnumerable<BankAccount> bankAccounts,
             BankAccount currencyAccount)
         {
             if (currencyAccount.TransitAccountId == null)

@@ -16,7 +16,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
 		/// Null or any value outside the three known filters throws ArgumentOutOfRangeException,
 		/// because control falls out of the switch.
 		/// </summary>
-		public static string GetKdrLineIncomingFilterTypeName(KdrLineIncomingFilterType? data)
+		public static string GetKdrLineIncomingFilterTypeName(this KdrLineIncomingFilterType? data)
 		{
 			if (data != null)
 			{

@@ -4,13 +4,11 @@ using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Mobile.Core.Exceptions;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
-using Kontur.Elba.Mobile.Core.ModelBinding.Containers;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
-using Kontur.Elba.Mobile.Core.Rights;
-using Kontur.Elba.Mobile.Core.Rights.Rules;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.Analytics;
 using Kontur.Elba.Mobile.Core.ModelBinding;
+using MobileOrganizationTariffLevel = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileTariffLevel;
 
 namespace Kontur.Elba.Mobile.Core.Business.KdrLines
 {

@@ -7,6 +7,7 @@ using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
+using BankAccountType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankAccountType;
 
 namespace Kontur.Elba.Mobile.Core.Business.KdrLines
 {
@@ -18,7 +19,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
     {
         private readonly OrganizationScope organizationScope;
 
-        public override string Title { get; } =
+        public override string Title =>
             "Расчётный счёт";
 
         public BankAccount BankAccount { get; private set; }

@@ -14,6 +14,7 @@ using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Reporting;
+using Kontur.Elba.Mobile.Core.Business.BankAccounts;
 
 namespace Kontur.Elba.Mobile.Core.Business.KdrLines
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.BankAccounts;
@@ -175,7 +176,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
                             // in IpContributionsOperationTypes, so only actual payments are
                             // counted and summed.
                             query = query.Where(x => x.CurrencyCharCode == "RUB" &&
-                                                     x.ContributionSubtype == (int)contributionSubtype &&
+                                                     x.ContributionSubtype == contributionSubtype &&
                                                      IpContributionsOperationTypes.Contains(x.OperationTypeCode) &&
                                                      x.ContributionYear == (int?)filter.Year &&
                                                      x.OperationTypeCode != "б_возвратПереплатыСтрахВзносЗаИП");

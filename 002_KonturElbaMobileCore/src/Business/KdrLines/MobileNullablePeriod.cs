@@ -12,7 +12,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
         {
         }
 
-        public MobileNullablePeriod(DateTime? startDate, DateTime? endDate)
+        public MobileNullablePeriod(DateTime? startDate, DateTime? endDate = null)
         {
             StartDate = startDate;
             EndDate = endDate;

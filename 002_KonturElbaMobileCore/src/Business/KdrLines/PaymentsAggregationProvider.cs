@@ -11,6 +11,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
     using Kontur.Elba.Mobile.Core.Helpers;
     using Kontur.Elba.Mobile.Core.Storage;
     using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
+    using FormOfMoney = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments.MobileFormOfMoney;
 
     /// <summary>
     /// Computes cash balances, bank balances and turnovers per currency by building SQL over

@@ -21,7 +21,6 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
     using Kontur.Elba.Mobile.Core.UI;
     using Kontur.Elba.Mobile.Core.UI.ActionResults;
     using Kontur.Elba.Mobile.Core.UI.Dialogs;
-    using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Types;
 
     /// <summary>
     /// Money screen showing the payment list for a filter passed in through Init; the filter cannot

@@ -7,7 +7,6 @@ using Kontur.Elba.Mobile.Core.Chat;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Infrastructure;
 using Kontur.Elba.Mobile.Core.Logging;
-using Kontur.Elba.Mobile.Core.Logic;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.Network;
@@ -197,7 +196,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Letters
         {
             StopPolling();
             await server.Pull();
-            screenNavigator.GoTo(typeof(LetterDetailViewModel), ScreenHistory.SkipMyself, currentLetterId, forBackPressed: true);
+            screenNavigator.GoTo(typeof(LetterDetailViewModel), ScreenHistory.SkipMyself, currentLetterId);
         }
 
         protected override async Task<MobileBeginDssOperationResult> RetryDssOperation()

@@ -4,6 +4,7 @@ using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
+using Kontur.Elba.Mobile.Core.UI.ActionResults;
 
 namespace Kontur.Elba.Mobile.Core.Business.Letters
 {

@@ -10,7 +10,6 @@ using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.Business.OrganizationSelection;
 using Kontur.Elba.Mobile.Core.Chat;
-using Kontur.Elba.Mobile.Core.Data;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.ElbaContent;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;

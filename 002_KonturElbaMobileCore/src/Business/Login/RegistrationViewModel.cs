@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.UI.Validators;
-using Kontur.Elba.Mobile.Core.Useless;
 using Kontur.Elba.Mobile.Core.Business;
 using Kontur.Elba.Mobile.Core.Common;
 using Kontur.Elba.Mobile.Core.Api.Authentication;
@@ -15,9 +14,7 @@ using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.Logging;
-using static Kontur.Elba.Mobile.Core.Processes.LoginAndRegisterProcesses.LoginAndRegister;
 using System.Linq.Expressions;
-using Kontur.Elba.Mobile.Core.Processes.LoginAndRegisterProcesses;
 
 namespace Kontur.Elba.Mobile.Core.Business.Login
 {

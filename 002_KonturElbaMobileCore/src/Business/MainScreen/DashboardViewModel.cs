@@ -538,8 +538,8 @@ namespace Kontur.Elba.Mobile.Core.Business.MainScreen
             if (this.whatsNewCurrentBannerId != currentBanner.BannerId)
             {
                 this.whatsNewCurrentBannerId = currentBanner.BannerId;
-                this.WhatsNewBannerText = currentBanner.Title;
-                this.WhatsNewBannerImage = currentBanner.Image;
+                this.WhatsNewBannerText = currentBanner.BannerText;
+                this.WhatsNewBannerImage = currentBanner.BannerImage;
                 ReloadView?.Invoke();
             }
         }

@@ -21,11 +21,9 @@ using System.Linq;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using Kontur.Elba.Mobile.Core.Synchronization.Commands;
-using Elba.CommonLogic.Tels;
-using Kontur.Elba.Mobile.Core.DomainModel.ElbaContent.Oboard;
 using Kontur.Elba.Mobile.Core.Business.Tasks;
 using Kontur.Elba.Mobile.Core.Business.Contractors;
-using Kontur.Elba.Mobile.Core.Business.ElbaContent.Onboard;
+using PlannedPaymentStatusCodes = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments.MobilePlannedPaymentStatus;
 
 namespace Kontur.Elba.Mobile.Core.Business.MainScreen
 {

@@ -1,5 +1,4 @@
 using System;
-using Elba.CommonLogic.Tels;
 using Kontur.Elba.Mobile.Core.Analytics;
 using Kontur.Elba.Mobile.Core.Api;
 using Kontur.Elba.Mobile.Core.ApplicationState;

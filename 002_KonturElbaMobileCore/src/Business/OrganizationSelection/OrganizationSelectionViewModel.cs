@@ -11,7 +11,6 @@ using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
-using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel.Menu;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.Storage.DatabaseUpgrade;

@@ -6,15 +6,13 @@ using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Infrastructure;
 using Kontur.Elba.Mobile.Core.Infrastructure.PinCode;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
-using Kontur.Elba.Mobile.Core.ModelBinding.ParametersBinding;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.PushNotifications;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
-using Kontur.Elba.Mobile.Core.UI.Views;
 
 
-namespace Kontur.Elba.Mobile.Core.Business.PinCode
+namespace Kontur.Elba.Mobile.Core.Business.Requisites
 {
 	/// <summary>
 	/// Shown over other screens to ask for the PIN. After five wrong entries in a row it logs the

@@ -14,7 +14,7 @@ using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.Business.Welcome;
 
 
-namespace Kontur.Elba.Mobile.Core.Business.PinCode
+namespace Kontur.Elba.Mobile.Core.Business.Requisites
 {
 	/// <summary>
 	/// Sets the PIN right after a first login or a recovery. The initial pull starts in the

@@ -14,7 +14,7 @@ using Kontur.Elba.Mobile.Core.UI.Validators;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Login;
 
 
-namespace Kontur.Elba.Mobile.Core.Business.PinCode
+namespace Kontur.Elba.Mobile.Core.Business.Requisites
 {
     /// <summary>
     /// Resets a forgotten PIN. The user must sign in again with the account last used on this

@@ -5,7 +5,7 @@ using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 
 
-namespace Kontur.Elba.Mobile.Core.Business.PinCode
+namespace Kontur.Elba.Mobile.Core.Business.Requisites
 {
     public class PinCodeSetViewModel : BasePinCodeSetViewModel, IInitableModel<PinCodeSetPageMode>
     {

@@ -10,7 +10,7 @@ using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 
 
-namespace Kontur.Elba.Mobile.Core.Business.PinCode
+namespace Kontur.Elba.Mobile.Core.Business.Requisites
 {
 	public class PinSettingsViewModel : ElbaViewModel
 	{

@@ -7,29 +7,20 @@ using Kontur.Elba.Mobile.Core.Api;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.Business.Contractors;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
-using Kontur.Elba.Mobile.Core.ClientAppToServer;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.Contractors;
 using Kontur.Elba.Mobile.Core.DomainModel.Documents;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
-using Kontur.Elba.Mobile.Core.Email;
-using Kontur.Elba.Mobile.Core.Extensions;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Logging;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Tasks;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
-using Kontur.Elba.Mobile.Core.UI.Infrastructure;
-using Kontur.Elba.Xamarin.DataContracts.Enums.Nomenclatures;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.AccountingReporting;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SelfInsurance;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SentEmailRequest;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.ServerTask;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Shared;
+using Tariff = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileTariffLevel;
 
 namespace Kontur.Elba.Mobile.Core.Business.PlannedPayments
 {

@@ -8,9 +8,6 @@ using Kontur.Elba.Mobile.Core.Business.ElbaContent;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.Business.OrganizationSelection;
 using Kontur.Elba.Mobile.Core.Business.PlannedPayments;
-using Kontur.Elba.Mobile.Core.Business.Search;
-using Kontur.Elba.Mobile.Core.Constants;
-using Kontur.Elba.Mobile.Core.Controls.ViewAdapters;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.ElbaContent;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
@@ -26,6 +23,7 @@ using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Kontur.Elba.Mobile.Core.Business.PlannedPayments
 {
@@ -119,7 +117,7 @@ namespace Kontur.Elba.Mobile.Core.Business.PlannedPayments
         public void ClearBadgeCounter()
         {
             badgeCounterRepository.Save(BadgeCounterType.PlannedPaymentsBadgeCounter, 0,
-                App.Container.Get<OrganizationRepository>().GetActiveOrDefaultOrganization()?.Id);
+                organizationRepository.Get()?.Id);
         }
 
         #endregion

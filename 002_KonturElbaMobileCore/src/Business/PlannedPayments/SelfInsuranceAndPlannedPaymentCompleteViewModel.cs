@@ -6,13 +6,13 @@ namespace Kontur.Elba.Mobile.Core.Business.PlannedPayments
     using System.Threading;
     using System.Threading.Tasks;
     using Business.MainScreen;
-    using DataTypes.Interfaces;
     using Helpers;
     using ModelBinding.ActionResults;
     using ModelBinding.ViewModel;
     using Synchronization;
     using UI.ActionResults;
     using UI.Dialogs;
+    using Kontur.Elba.Mobile.Core.Helpers;
 
     /// <summary>
     /// Result screen after paying self-insurance contributions or planned payments. All visible

@@ -6,7 +6,6 @@ using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
-using Kontur.Elba.Mobile.Core.UI.Data;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using System.Threading.Tasks;
@@ -96,7 +95,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Push
 		private Task<IActionResult> DisableTwoFactorAuthentication()
 		{
 			return this.dialogs.NewWaitWindow().SetWaitText("Включение входа по паролю")
-				.SetAction<IActionResult>(async () =>
+				.SetAction(async () =>
 				{
 					try
 					{

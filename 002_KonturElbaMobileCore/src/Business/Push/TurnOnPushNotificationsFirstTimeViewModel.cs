@@ -1,4 +1,3 @@
-using Kontur.Elba.Mobile.Core.AnalyticsServices;
 using Kontur.Elba.Mobile.Core.Logging;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
@@ -7,7 +6,6 @@ using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Kontur.Elba.Mobile.Core.Exceptions;
-using Kontur.Elba.Mobile.Core.Security;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.Synchronization;
 

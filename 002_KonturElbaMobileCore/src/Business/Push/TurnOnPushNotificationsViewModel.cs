@@ -1,4 +1,3 @@
-using Kontur.Elba.Mobile.Core.AnalyticsServices;
 using Kontur.Elba.Mobile.Core.Logging;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;

@@ -6,21 +6,20 @@ using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.Business.Modals.Autocomplete;
 using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
-using Kontur.Elba.Mobile.Core.DomainModel.DocumentsLists;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
-using Kontur.Elba.Mobile.Core.UI.Forms.Biding.PreferencesProperty;
-using Kontur.Elba.Mobile.Core.Views.AutocompleteScreen;
 using Kontur.Elba.Mobile.Core.Common;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.Business.Modals;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Reporting;
+using DocumentType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents.MobileDocumentType;
+using FormsOfMoney = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments.MobileFormOfMoney;
 
 namespace Kontur.Elba.Mobile.Core.Business.Reconciliation
 {
@@ -232,7 +231,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Reconciliation
             var comboboxData = new ComboboxViewModelInputData<ReconciliationDateForCombobox>()
             {
                 Title = "Период сверки",
-                Items = this.GetDatesList(contractorId).WrapToComboboxDataWrapDictionary(),
+                Items = this.GetDatesList(contractorId).WrapToComboboxDataWrapDictionary(null),
                 SpecialReactionOnSelect = data =>
                 {
                     return this.CreatingReactionOnSelect(contractorId, data, fromDocumentsList);
@@ -425,7 +424,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Reconciliation
             }
 
             // выбрать период вручную
-            times.Add(new ReconciliationDateForCombobox($"Указать период"));
+            times.Add(new ReconciliationDateForCombobox($"Указать период", null));
 
             return times.ToArray();
         }

@@ -11,7 +11,6 @@ using Kontur.Elba.Mobile.Core.Synchronization;
 using Kontur.Elba.Mobile.Core.Synchronization.Commands;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
-using Kontur.Elba.Mobile.Core.UI.Data;
 using System;
 using System.IO;
 using System.Linq;

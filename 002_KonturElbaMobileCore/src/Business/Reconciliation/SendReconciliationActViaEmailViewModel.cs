@@ -1,8 +1,8 @@
 using System;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
+using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using System.Threading;
 using System.Threading.Tasks;
-using Kontur.Elba.Mobile.Core.AnalyticsServices;
 using Kontur.Elba.Mobile.Core.Api.Documents;
 using Kontur.Elba.Mobile.Core.Api.Exceptions;
 using Kontur.Elba.Mobile.Core.Business.Documents;
@@ -15,7 +15,6 @@ using Kontur.Elba.Mobile.Core.Synchronization;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using System.Linq;
-using Kontur.Elba.Mobile.Core.UI.Data;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Kontur.Elba.Mobile.Core.DomainModel.ReconciliationAct;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Kontur.Elba.Mobile.Core.Business.ConfigurationProviders.Handling;
 using Kontur.Elba.Mobile.Core.DomainModel.BankAccounts;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Mobile.Core.Helpers;

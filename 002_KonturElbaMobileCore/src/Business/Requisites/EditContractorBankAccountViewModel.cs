@@ -41,7 +41,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
             public Guid? BankAccountId { get; }
             public Guid ContractorId { get; }
 
-            public InputData(Contractor contractor, Guid? bankAccountId)
+            public InputData(Contractor contractor, Guid? bankAccountId = null)
             {
                 BankAccountId = bankAccountId;
                 ContractorId = contractor.Id;

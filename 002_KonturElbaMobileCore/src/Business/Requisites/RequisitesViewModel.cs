@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
-using Kontur.Elba.Mobile.Core.Api.Dtos.MyDiag;
 using Kontur.Elba.Mobile.Core.Api.Focus;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.Business.Documents;

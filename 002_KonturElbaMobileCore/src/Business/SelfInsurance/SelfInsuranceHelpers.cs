@@ -10,7 +10,7 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
         /// Positive means paid above the maximum, e.g. payments 40 000 and maximum 35 000 give 5
         /// 000; paying less gives a negative result.
         /// </summary>
-        public static decimal CalculatePaymentOverpayment(MobileSelfInsuranceTaskInfo information, MobileTaxReceiver type)
+        public static decimal CalculatePaymentOverpayment(this MobileSelfInsuranceTaskInfo information, MobileTaxReceiver type)
         {
             var paymentsSum = information.Payments
                 .Where(x => x.Type == type)

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.Api.Reports;
-using Kontur.Elba.Mobile.Core.ContentProvider.Assets;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
@@ -10,7 +9,6 @@ using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SelfInsurance;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Reporting;
-using Kontur.WebBackendClient.SimpleContainer;
 
 namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
 {

@@ -502,5 +502,20 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
             Update,
             Delete
         }
+
+        /// <summary>
+        /// Which fields of the patent can be edited. The platform screen names the same values by
+        /// its layouts: Edit (tax period in months, before 2020), Add (name and dates, from 2020)
+        /// and Delete (name and dates read-only, only the tax base).
+        /// </summary>
+        public enum PatentEditingMode
+        {
+            TaxPeriodBefore2020,
+            Edit = TaxPeriodBefore2020,
+            TaxPeriodAfter2020,
+            Add = TaxPeriodAfter2020,
+            OnlyTaxBase,
+            Delete = OnlyTaxBase
+        }
     }
 }

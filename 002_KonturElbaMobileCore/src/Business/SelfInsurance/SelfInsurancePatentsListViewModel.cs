@@ -192,7 +192,7 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
             {
                 // UseCards decides whether cards or entity patents are listed. Fill-missing mode
                 // below always reads Cards, whatever this flag says.
-                var patents = (this.data.Information.MobilePatents.UseCards ? this.data.Information.MobilePatents.Cards : this.data.Information.MobilePatents.Patents).EmptyIfNull().ToArray();
+                var patents = (this.data.Information.MobilePatents.UseCards ? (IMobilePatent[])this.data.Information.MobilePatents.Cards : this.data.Information.MobilePatents.Patents).EmptyIfNull().ToArray();
                 var moreThanOne = patents.Length > 1;
                 var viewItems = (this.data.TaxBaseFillMissing
                         ? data.Information.MobilePatents.Cards.Select(PatentView.CreateTaxBaseFillMissing)

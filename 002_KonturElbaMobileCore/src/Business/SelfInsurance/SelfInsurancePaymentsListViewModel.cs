@@ -67,7 +67,7 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
         /// The amount is formatted with spaces and a rouble sign, so this text reads right only
         /// while ShowOverpayments is true.
         /// </summary>
-        public string OverpaymentsTitle => "У вас переплата за этот год " + MoneyHelpers.FormatMoneyWithCopecksAndSpaces(Overpayments, roubleSign: true) + " ₽.";
+        public string OverpaymentsTitle => "У вас переплата за этот год " + MoneyHelpers.FormatMoneyWithCopecksAndSpaces(Overpayments) + " ₽.";
 
         /// <summary>
         /// Paid minus required for the chosen receiver only, e.g. 50 000 paid against 45 842
@@ -159,8 +159,8 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
             // receiver and year.
             var addResult =
                 kdrLineCreateService.GoToCreateKdrLine(
-                    isSelfInsurancePayment: true,
-                    kdrLineFilterData: KdrLineViewBuilder.FilterData
+                    isCredit: true,
+                    filterData: KdrLineViewBuilder.FilterData
                 );
             return Task.FromResult(addResult);
         }
@@ -211,7 +211,7 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
         {
             if (item.KdrLine != null)
             {
-                return goToMoneyHelpers.GoToDetail(item.KdrLine, KdrLineViewBuilder.FilterData, rvoPlanInfo: null);
+                return goToMoneyHelpers.GoToDetail(item.KdrLine, KdrLineViewBuilder.FilterData);
             }
             return Task.FromResult((IActionResult) new NoActionResult());
         }
@@ -295,8 +295,8 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
 
                             return ShareResult.ShareFile(
                                 filesService.GetFullName(savedFileNameWithFolder, FileStorageMode.AppPrivate),
-                                title: "Шаблон заявления о переплате");
-                        }, message: "Скачиваем...");
+                                subject: "Шаблон заявления о переплате");
+                        }, title: "Скачиваем...");
 
 
                     }

@@ -17,7 +17,6 @@ using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.Synchronization;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Event;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.PlannedPayment;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SelfInsurance;

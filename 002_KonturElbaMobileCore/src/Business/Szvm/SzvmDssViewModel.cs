@@ -21,7 +21,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Szvm
 {
     public class SzvmDssViewModel : DssViewModel, IInitableModel<SzvmDssViewModel.InitData>
     {
-		private readonly ApplicationStorage.AbonentState abonentState;
+		private readonly AbonentState abonentState;
 		private readonly IDssSendReportApi dssSendReportApi;
 		private readonly TaskNavigator taskNavigator;
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Szvm
             SynchronizationTimestamp synchronizationTimestamp, 
             DssHelper dssHelper,
 			TaskNavigator taskNavigator, 
-            ApplicationStorage.AbonentState abonentState, 
+            AbonentState abonentState, 
             IDssSendReportApi dssSendReportApi,
 			ChatScreenNavigationHelper chatScreenNavigationHelper) 
             : base(dialogs, waitWindowHelper, networkAvailability, sentryAppender, applicationsDetector, synchronizationTimestamp, dssHelper, chatScreenNavigationHelper)

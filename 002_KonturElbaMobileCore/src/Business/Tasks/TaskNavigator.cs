@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.Business.DSS;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
-using Kontur.Elba.Mobile.Core.Business.Menu;
 using Kontur.Elba.Mobile.Core.Business.Requisites;
 using Kontur.Elba.Mobile.Core.Business.SelfInsurance;
 using Kontur.Elba.Mobile.Core.Business.Szvm;
@@ -126,7 +125,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
 					// saga lookup nor the employee list is reached.
 					if (dssTaskInfoResult.Status != MobileSzvmTaskInfoDss.TaskStatus.Ok)
 					{
-						return ViewModelsGotoHelpes.GoToFullscreen(new SzvmDssErrorViewModel.InitData
+						return ViewModelsGotoHelpes.GoToFullscreen<SzvmDssErrorViewModel, SzvmDssErrorViewModel.InitData>(new SzvmDssErrorViewModel.InitData
 						{
 							State = DssHelper.ConvertSzvmErrorStateToDSS(dssTaskInfoResult.Status),
 							Title = dssTaskInfoResult.Error.Title,
@@ -142,10 +141,10 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
 					// started over from the employee list.
 					if (startedSaga != null)
 					{
-						return ViewModelsGotoHelpes.GoToFullscreen(new SzvmDssViewModel.InitData(startedSaga, reportingTask.Task, MobileDCType.Szvm), ScreenHistory.Push);
+						return ViewModelsGotoHelpes.GoToFullscreen<SzvmDssViewModel, SzvmDssViewModel.InitData>(new SzvmDssViewModel.InitData(startedSaga, reportingTask.Task, MobileDCType.Szvm), ScreenHistory.Push);
 					}
 
-					return ViewModelsGotoHelpes.GoToFullscreen(new SzvmListViewModel.InitData(reportingTask.Task,
+					return ViewModelsGotoHelpes.GoToFullscreen<SzvmListViewModel, SzvmListViewModel.InitData>(new SzvmListViewModel.InitData(reportingTask.Task,
 							dssTaskInfoResult.Employees.Select(x => new SzvmListViewModel.InitData.Employee
 							{
 								Name = x.Fio,
@@ -294,7 +293,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
 						Title = "Страховые взносы"
 					}, screenHistory);
 				case MobileSelfInsuranceTaskInfo.TaskStatus.PATENTS:
-					return ViewModelsGotoHelpes.GoToFullscreen(new SelfInsurancePatentsListViewModel.InitData(result, reportingTask, true), screenHistory);
+					return ViewModelsGotoHelpes.GoToFullscreen<SelfInsurancePatentsListViewModel, SelfInsurancePatentsListViewModel.InitData>(new SelfInsurancePatentsListViewModel.InitData(result, reportingTask, true), screenHistory);
 				default:
 					return new AlertActionResult("Неизвестная ошибка");
 			}

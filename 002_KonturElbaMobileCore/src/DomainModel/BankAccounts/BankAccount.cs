@@ -1,7 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Storage.IndexFactory;
+using static Kontur.Elba.Mobile.Core.Storage.IndexFactory;
 using Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Serialization;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Storage.IndexFactory;
+using static Kontur.Elba.Mobile.Core.Storage.IndexFactory;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 
 namespace Kontur.Elba.Mobile.Core.DomainModel.Contractors

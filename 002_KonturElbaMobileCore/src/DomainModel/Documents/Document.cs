@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Kontur.Elba.Mobile.Core.Serialization;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Storage.IndexFactory;
+using static Kontur.Elba.Mobile.Core.Storage.IndexFactory;
 using Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums;
 using Kontur.Elba.Xamarin.DataContracts.CrossplatformTools;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Serialization;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Storage.IndexFactory;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 
 namespace Kontur.Elba.Mobile.Core.DomainModel.Documents

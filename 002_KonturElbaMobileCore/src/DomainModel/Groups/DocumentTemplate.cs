@@ -1,7 +1,7 @@
 using System;
 using Kontur.Elba.Mobile.Core.Serialization;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Storage.IndexFactory;
+using static Kontur.Elba.Mobile.Core.Storage.IndexFactory;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 

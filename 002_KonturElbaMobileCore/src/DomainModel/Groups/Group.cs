@@ -1,6 +1,6 @@
 using System;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Storage.IndexFactory;
+using static Kontur.Elba.Mobile.Core.Storage.IndexFactory;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 
 namespace Kontur.Elba.Mobile.Core.DomainModel.Groups

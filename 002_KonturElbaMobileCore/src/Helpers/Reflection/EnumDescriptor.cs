@@ -9,13 +9,13 @@ namespace Kontur.Elba.Mobile.Core.Helpers.Reflection
     {
         private static readonly EnumMemberDescAttributesCache attributesCache = new EnumMemberDescAttributesCache();
 
-        public static string GetDescription<TVal>(TVal enumItem)
+        public static string GetDescription<TVal>(this TVal enumItem)
             where TVal : struct
         {
             return attributesCache.GetAttribute(enumItem).Text;
         }
 
-        public static string GetDescriptionGenitive<TVal>(TVal enumItem)
+        public static string GetDescriptionGenitive<TVal>(this TVal enumItem)
             where TVal : struct
         {
             EnumMemberDescAttribute attribute = attributesCache.GetAttribute(enumItem);
@@ -24,28 +24,28 @@ namespace Kontur.Elba.Mobile.Core.Helpers.Reflection
             return attribute.TextGenitive ?? attribute.Text;
         }
 
-        public static string GetDescriptionInstrumental<TVal>(TVal enumItem)
+        public static string GetDescriptionInstrumental<TVal>(this TVal enumItem)
             where TVal : struct
         {
             EnumMemberDescAttribute attribute = attributesCache.GetAttribute(enumItem);
             return attribute.TextInstrumental ?? attribute.Text;
         }
 
-        public static string GetDescriptionGenetiveMultiple<TVal>(TVal enumItem)
+        public static string GetDescriptionGenetiveMultiple<TVal>(this TVal enumItem)
             where TVal : struct
         {
             EnumMemberDescAttribute attribute = attributesCache.GetAttribute(enumItem);
             return attribute.TextGenetiveMultiple ?? attribute.Text;
         }
 
-        public static string GetDescriptionAccusative<TVal>(TVal enumItem)
+        public static string GetDescriptionAccusative<TVal>(this TVal enumItem)
             where TVal : struct
         {
             EnumMemberDescAttribute attribute = attributesCache.GetAttribute(enumItem);
             return attribute.TextAccusative ?? attribute.Text;
         }
 
-        public static string GetDescriptionPrepositional<TVal>(TVal enumItem)
+        public static string GetDescriptionPrepositional<TVal>(this TVal enumItem)
             where TVal : struct
         {
             EnumMemberDescAttribute attribute = attributesCache.GetAttribute(enumItem);

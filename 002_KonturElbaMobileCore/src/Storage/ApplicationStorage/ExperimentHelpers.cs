@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.DomainModel.Groups;
-using Kontur.Elba.Mobile.Core.Services;
 
 namespace Kontur.Elba.Mobile.Core.Storage.ApplicationStorage
 {

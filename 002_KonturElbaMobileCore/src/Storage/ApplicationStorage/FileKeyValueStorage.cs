@@ -11,7 +11,7 @@ namespace Kontur.Elba.Mobile.Core.Storage.ApplicationStorage
 	{
 		private readonly IFilesService filesService;
 
-		public FileKeyValueStorage([NotNull] IFilesService filesService)
+		public FileKeyValueStorage([Properties.NotNull] IFilesService filesService)
 		{
 			this.filesService = filesService;
 		}

@@ -126,7 +126,7 @@ namespace Kontur.Elba.Mobile.Core.Storage.ApplicationStorage
 	
 	public static class OrganizationKeyValueStorageExtenstions
 	{
-		[NotNull]
+		[Properties.NotNull]
 		public static string Get(this IOrganizationKeyValueStorage storage, string key, Guid? customOrganization = null)
 		{
 			// Throws when the key is absent; an empty stored string is still returned as-is.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Kontur.Elba.Mobile.Core.Storage.ApplicationStorage;
 using Kontur.Elba.Mobile.Core.Helpers;
 

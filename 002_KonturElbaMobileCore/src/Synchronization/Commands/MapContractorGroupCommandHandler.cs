@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.Api.Groups;
 using Kontur.Elba.Mobile.Core.DomainModel.Groups;
 using Kontur.Elba.Mobile.Core.Storage;
+using EntityType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileGroupType;
 
 namespace Kontur.Elba.Mobile.Core.Synchronization.Commands
 {

@@ -11,7 +11,6 @@ using Kontur.Elba.Mobile.Core.DomainModel.Letters;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Mobile.Core.DomainModel.ReconciliationAct;
 using Kontur.Elba.Mobile.Core.Helpers;
-using Kontur.Elba.Xamarin.DataContracts.BusinessProcessInterface.Mobile.Api.Sync;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;

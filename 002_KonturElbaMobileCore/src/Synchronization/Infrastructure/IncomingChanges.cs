@@ -23,6 +23,7 @@ using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.Storage.ApplicationStorage;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
+using PlannedPaymentStatus = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments.MobilePlannedPaymentStatus;
 
 namespace Kontur.Elba.Mobile.Core.Synchronization.Infrastructure
 {

@@ -228,7 +228,7 @@ namespace Kontur.Elba.Mobile.Core.Synchronization.Infrastructure
     }
 
     [Table("SynchronizationTasks")]
-    public class SynchronizationTaskEntity : OrganizationEntity, IDefineIndexes<SynchronizationTaskEntity>, ApplicationStorage.IUpdateTableSchemeWithoutRecreate
+    public class SynchronizationTaskEntity : OrganizationEntity, IDefineIndexes<SynchronizationTaskEntity>, Storage.ApplicationStorage.IUpdateTableSchemeWithoutRecreate
     {
         public string Key { get; set; }
 

@@ -71,7 +71,7 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
             return this;
         }
 
-        public AlertBuilder AsMenuWhenIos(bool value, bool removeTitleIfIos = false)
+        public AlertBuilder AsMenuWhenIos(bool value = true, bool removeTitleIfIos = false)
         {
             this.asMenuWhenIos = value;
             this.removeTitleIfIos = removeTitleIfIos;

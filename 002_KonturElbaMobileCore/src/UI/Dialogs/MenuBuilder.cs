@@ -40,7 +40,7 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
             return this;
         }
 
-        public MenuBuilder SetCancelable(bool cancelable)
+        public MenuBuilder SetCancelable(bool cancelable = true)
         {
             addCancelButton = cancelable;
 
@@ -70,6 +70,11 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
             buttons.AddRange(items);
 
             return this;
+        }
+
+        public MenuBuilder AddButtons(params MenuItem[] items)
+        {
+            return AddButtons((IEnumerable<MenuItem>)items);
         }
 
         public void Show()

@@ -1,6 +1,5 @@
 using System.Linq;
 
-using Kontur.Elba.Mobile.Core.Autocomplete;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
 

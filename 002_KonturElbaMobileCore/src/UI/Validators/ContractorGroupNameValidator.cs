@@ -4,6 +4,7 @@ using Kontur.Elba.Mobile.Core.DomainModel.Groups;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.Helpers;
+using GroupType = Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.MobileGroupType;
 
 namespace Kontur.Elba.Mobile.Core.UI.Validators
 {

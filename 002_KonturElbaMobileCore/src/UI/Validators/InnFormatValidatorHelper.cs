@@ -7,7 +7,7 @@ namespace Kontur.Elba.Mobile.Core.UI.Validators
 {
     public static class InnFormatValidatorHelper
     {
-        public static bool IsValidIpInn(string value)
+        public static bool IsValidIpInn(this string value)
         {
             // All zeros would pass the checksum, so that value is rejected explicitly.
             if (value == "000000000000")
@@ -24,7 +24,7 @@ namespace Kontur.Elba.Mobile.Core.UI.Validators
                    (ScalarProduct(digits, wIp2) % 11 % 10 == value[11] - 48);
         }
 
-        public static bool IsValidUlInn(string value)
+        public static bool IsValidUlInn(this string value)
         {
             if (value == "0000000000")
                 return false;

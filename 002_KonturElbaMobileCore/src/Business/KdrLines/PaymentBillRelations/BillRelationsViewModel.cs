@@ -12,8 +12,6 @@ using Kontur.Elba.Mobile.Core.DomainModel.PaymentRepository;
 using Kontur.Elba.Mobile.Core.Exceptions;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
-using Kontur.Elba.Mobile.Core.ModelBinding.Commands;
-using Kontur.Elba.Mobile.Core.ModelBinding.Navigation;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.Profiler;
@@ -203,13 +201,13 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines.PaymentBillRelations
             var relatedMoney = Sum - RelatedMoney > 0 ? Sum - RelatedMoney : 0;
 
             var filter = new KdrLineListFilterData(
-                contractor,
-                extraFilter: isIncoming ? KdrLineIncomingFilterType.Incoming : KdrLineIncomingFilterType.Outgoing);
+                contractor, null, null,
+                isIncoming ? KdrLineIncomingFilterType.Incoming : KdrLineIncomingFilterType.Outgoing, null, null);
 
             var data = new EditKdrLineViewModelInputData(
                 isIncoming,
                 filter,
-                relatedMoney: relatedMoney.GetValueOrDefault());
+                withSum: relatedMoney.GetValueOrDefault());
             // UpdateData runs when the modal page closes and receives the edit view model.
             return new GoToModalFullScreenActionResult(typeof(EditKdrLineViewModel), data, UpdateData);
         }

@@ -1,0 +1,7 @@
+namespace Kontur.Elba.Mobile.Core.ApplicationState
+{
+    public interface IAmbientContext
+    {
+        void Use(AuthenticationContext context);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Kontur.Elba.Mobile.Core.ApplicationState
+{
+    /// <summary>
+    /// The id of the current user.
+    /// </summary>
+    public interface IUserContext : IGenericContext<IUserContext>
+    {
+    }
+}

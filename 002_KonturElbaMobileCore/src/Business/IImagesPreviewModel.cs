@@ -1,0 +1,11 @@
+namespace Kontur.Elba.Mobile.Core.Business
+{
+    /// <summary>
+    /// A screen model that pages through images; the paging screen titles each page with the text
+    /// it gives.
+    /// </summary>
+    public interface IImagesPreviewModel
+    {
+        string GetPaginatorText(int currentPage);
+    }
+}

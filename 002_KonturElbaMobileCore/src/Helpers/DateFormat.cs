@@ -1,0 +1,13 @@
+namespace Kontur.Elba.Mobile.Core.Helpers
+{
+	/// <summary>
+	/// How DateTimeHelpers.FormatDateTime writes a date; any other value gives dd.MM.yyyy.
+	/// </summary>
+	public enum DateFormat
+	{
+		Actual,
+		ActualTime,
+		Long,
+		DateMonthYear,
+	}
+}

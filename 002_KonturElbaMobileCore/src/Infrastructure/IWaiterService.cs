@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Kontur.Elba.Mobile.Core.Infrastructure
+{
+    public interface IWaiterService
+    {
+        Task WaitSeconds(int seconds);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Kontur.Elba.Mobile.Core.ModelBinding.ActionResults
+{
+    public interface IActionResultExecutor<T>
+    {
+        void Execute(T actionResult);
+    }
+}

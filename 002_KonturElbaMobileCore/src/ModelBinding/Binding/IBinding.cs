@@ -1,0 +1,7 @@
+namespace Kontur.Elba.Mobile.Core.ModelBinding.Binding
+{
+    public interface IBinding
+    {
+        void TransferValueFromModel();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Kontur.Elba.Mobile.Core.ModelBinding.View
+{
+    public interface IObserveViewWillAppear
+    {
+        void OnViewWillAppear(ViewContext context);
+    }
+}

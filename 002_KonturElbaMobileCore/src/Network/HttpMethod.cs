@@ -1,0 +1,11 @@
+namespace Kontur.Elba.Mobile.Core.Network
+{
+    public enum HttpMethod
+    {
+        GET,
+        POST,
+
+        Get = GET,
+        Post = POST
+    }
+}

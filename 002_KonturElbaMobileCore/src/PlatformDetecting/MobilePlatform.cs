@@ -1,0 +1,10 @@
+namespace Kontur.Elba.Mobile.Core.PlatformDetecting
+{
+    public enum MobilePlatform
+    {
+        Android,
+        Ios,
+
+        AndroidPlatform = Android
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Kontur.Elba.Mobile.Core.PushNotifications
+{
+    public interface IFirebasePushNotifications
+    {
+        event Action TokenRefreshed;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Kontur.Elba.Mobile.Core.Storage
+{
+    public interface IDatabasePurger
+    {
+        void Purge();
+        void PurgeType<TTable>() where TTable : Entity;
+    }
+}

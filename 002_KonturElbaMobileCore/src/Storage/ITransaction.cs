@@ -1,0 +1,9 @@
+using System;
+
+namespace Kontur.Elba.Mobile.Core.Storage
+{
+    public interface ITransaction
+    {
+        void RunInTransaction(Action action);
+    }
+}

@@ -1,0 +1,17 @@
+namespace Kontur.Elba.Mobile.Core.UI.CalendarPeriod
+{
+    /// <summary>
+    /// Where a day stands relative to the selected period.
+    /// </summary>
+    public enum DayPosition
+    {
+        NONE,
+        SINGLE,
+        START,
+        Start = START,
+        BETWEEN,
+        END,
+        End = END,
+        EMPTY,
+    }
+}
