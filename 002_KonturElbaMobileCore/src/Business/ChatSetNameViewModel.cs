@@ -19,7 +19,9 @@ namespace Kontur.Elba.Mobile.Core.Business
         {
             ChangeName,
 
-            SetName
+            SetName,
+            Default = ChangeName,
+            Popup = SetName,
         }
 
         public override string Title

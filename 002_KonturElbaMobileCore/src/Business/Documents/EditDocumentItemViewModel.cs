@@ -35,7 +35,9 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
         public enum FieldType
         {
             Name,
-            Unit
+            Unit,
+            FactureName = Name,
+            FactureUnits = Unit,
         }
 
 

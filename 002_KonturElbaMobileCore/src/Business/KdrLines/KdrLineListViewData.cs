@@ -19,7 +19,10 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
         {
             Payment,
             Date,
-            Sum
+            Sum,
+            Normal = Payment,
+            DateEquality = Date,
+            SumOfKdrsForGivenDate = Sum,
         }
 
         public long ConnectedDocumentsCount { get; set; }

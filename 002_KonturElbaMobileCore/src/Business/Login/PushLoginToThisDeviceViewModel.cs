@@ -46,7 +46,9 @@ namespace Kontur.Elba.Mobile.Core.Business.Login
             None,
             Process,
             Success,
-            Timeout
+            Timeout,
+            NoPush,
+            JustAsk = Process,
         }
 
         public AuthenticationResult SuccessResult { get; private set; }

@@ -42,7 +42,13 @@ namespace Kontur.Elba.Mobile.Core.Business.Login
             Complete,
             Error,
             Decline,
-            Timeout
+            Timeout,
+            CodeShows = Start,
+            CodeFollow = InProgress,
+            CodeCorrect = Complete,
+            CodeWrong = Error,
+            Cancelled = Decline,
+            PushTimeout = Timeout,
         }
         /// <summary>
         /// Starts as InProgress until LoadDataAsync moves to Start; ShowDialogBackground is false

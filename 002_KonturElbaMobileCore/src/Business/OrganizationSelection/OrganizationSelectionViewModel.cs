@@ -206,7 +206,8 @@ namespace Kontur.Elba.Mobile.Core.Business.OrganizationSelection
 		public enum InputMode
 		{
 			Change,
-			FirstLogin
+			FirstLogin,
+			ForAuthorization = FirstLogin,
 		}
 	}
 }

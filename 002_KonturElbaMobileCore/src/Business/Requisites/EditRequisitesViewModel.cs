@@ -672,7 +672,9 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
         public enum InputMode
         {
             Normal,
-            Taxes
+            Taxes,
+            Default = Normal,
+            SetUsn = Taxes,
         }
 
         public enum EditingMode

@@ -33,7 +33,8 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
         public enum PatentViewMode
         {
             Patent,
-            AddButton
+            AddButton,
+            Value = Patent,
         }
 
         public class PatentView

@@ -116,7 +116,8 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
         public enum ItemViewType
         {
             Item,
-            Text
+            Text,
+            UMoneyItem = Item,
         }
     }
 }
