@@ -1,0 +1,359 @@
+// Stand-in for Android.Animation (Mono.Android): animators that keep their settings, run on the UI thread's queue and jump to their end values when their time is up.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.Animation
+{
+	public interface ITimeInterpolator : IJavaObject
+	{
+		float GetInterpolation(float input);
+	}
+
+	public abstract class Animator : Java.Lang.Object
+	{
+		readonly List<IAnimatorListener> listeners = new List<IAnimatorListener>();
+		Action pendingEnd;
+		Handler handler;
+
+		protected Animator()
+		{
+		}
+
+		public abstract long Duration { get; }
+
+		public abstract Animator SetDuration(long duration);
+
+		public virtual long StartDelay { get; set; }
+
+		public virtual ITimeInterpolator Interpolator { get; private set; }
+
+		public virtual void SetInterpolator(ITimeInterpolator value)
+		{
+			Interpolator = value;
+		}
+
+		public virtual bool IsRunning { get; private set; }
+
+		public virtual bool IsStarted { get; private set; }
+
+		public virtual Java.Lang.Object Target { get; set; }
+
+		public IList<IAnimatorListener> Listeners
+		{
+			get { return listeners.ToList(); }
+		}
+
+		public event EventHandler AnimationStart;
+
+		public event EventHandler AnimationEnd;
+
+		public event EventHandler AnimationCancel;
+
+		// Starts now; the end comes after the delay and duration, through the UI thread's queue.
+		public virtual void Start()
+		{
+			if (IsStarted)
+				Cancel();
+			IsStarted = true;
+			IsRunning = true;
+			foreach (var listener in listeners.ToArray())
+				listener.OnAnimationStart(this);
+			AnimationStart?.Invoke(this, EventArgs.Empty);
+			OnStarted();
+			handler = new Handler(Looper.MainLooper);
+			pendingEnd = Finish;
+			handler.PostDelayed(pendingEnd, StartDelay + TotalDuration);
+		}
+
+		internal virtual long TotalDuration
+		{
+			get { return Math.Max(0, Duration); }
+		}
+
+		internal virtual void OnStarted()
+		{
+		}
+
+		internal virtual void ApplyEnd()
+		{
+		}
+
+		void Finish()
+		{
+			if (!IsStarted)
+				return;
+			pendingEnd = null;
+			ApplyEnd();
+			IsRunning = false;
+			IsStarted = false;
+			foreach (var listener in listeners.ToArray())
+				listener.OnAnimationEnd(this);
+			AnimationEnd?.Invoke(this, EventArgs.Empty);
+		}
+
+		public virtual void Cancel()
+		{
+			if (!IsStarted)
+				return;
+			if (pendingEnd != null)
+				handler.RemoveCallbacks(pendingEnd);
+			pendingEnd = null;
+			foreach (var listener in listeners.ToArray())
+				listener.OnAnimationCancel(this);
+			AnimationCancel?.Invoke(this, EventArgs.Empty);
+			IsRunning = false;
+			IsStarted = false;
+			foreach (var listener in listeners.ToArray())
+				listener.OnAnimationEnd(this);
+			AnimationEnd?.Invoke(this, EventArgs.Empty);
+		}
+
+		public virtual void End()
+		{
+			if (!IsStarted)
+				Start();
+			if (pendingEnd != null)
+				handler.RemoveCallbacks(pendingEnd);
+			Finish();
+		}
+
+		public interface IAnimatorListener : IJavaObject
+		{
+			void OnAnimationCancel(Animator animation);
+
+			void OnAnimationEnd(Animator animation);
+
+			void OnAnimationRepeat(Animator animation);
+
+			void OnAnimationStart(Animator animation);
+		}
+	}
+
+	public abstract class AnimatorListenerAdapter : Java.Lang.Object, Animator.IAnimatorListener
+	{
+		public virtual void OnAnimationCancel(Animator animation)
+		{
+		}
+
+		public virtual void OnAnimationEnd(Animator animation)
+		{
+		}
+
+		public virtual void OnAnimationRepeat(Animator animation)
+		{
+		}
+
+		public virtual void OnAnimationStart(Animator animation)
+		{
+		}
+	}
+
+	public class ValueAnimator : Animator
+	{
+		long duration = 300;
+		float[] floatValues;
+		int[] intValues;
+
+		public ValueAnimator()
+		{
+		}
+
+		public static ValueAnimator OfFloat(params float[] values)
+		{
+			return new ValueAnimator { floatValues = values };
+		}
+
+		public static ValueAnimator OfInt(params int[] values)
+		{
+			return new ValueAnimator { intValues = values };
+		}
+
+		public void SetFloatValues(params float[] values)
+		{
+			floatValues = values;
+			intValues = null;
+		}
+
+		public void SetIntValues(params int[] values)
+		{
+			intValues = values;
+			floatValues = null;
+		}
+
+		internal float[] FloatValues
+		{
+			get { return floatValues; }
+		}
+
+		internal int[] IntValues
+		{
+			get { return intValues; }
+		}
+
+		public override long Duration
+		{
+			get { return duration; }
+		}
+
+		public override Animator SetDuration(long duration)
+		{
+			this.duration = duration;
+			return this;
+		}
+
+		public float AnimatedFraction { get; private set; }
+
+		public event EventHandler<AnimatorUpdateEventArgs> Update;
+
+		readonly List<IAnimatorUpdateListener> updateListeners = new List<IAnimatorUpdateListener>();
+
+		internal override void ApplyEnd()
+		{
+			AnimatedFraction = 1;
+			foreach (var listener in updateListeners.ToArray())
+				listener.OnAnimationUpdate(this);
+			Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
+		}
+
+		public interface IAnimatorUpdateListener : IJavaObject
+		{
+			void OnAnimationUpdate(ValueAnimator animation);
+		}
+
+		public class AnimatorUpdateEventArgs : EventArgs
+		{
+			public AnimatorUpdateEventArgs(ValueAnimator animation)
+			{
+				Animation = animation;
+			}
+
+			public ValueAnimator Animation { get; }
+		}
+	}
+
+	public sealed class ObjectAnimator : ValueAnimator
+	{
+		public string PropertyName { get; set; }
+
+		public static ObjectAnimator OfFloat(Java.Lang.Object target, string propertyName, params float[] values)
+		{
+			var animator = new ObjectAnimator { PropertyName = propertyName };
+			animator.Target = target;
+			animator.SetFloatValues(values);
+			return animator;
+		}
+
+		public static ObjectAnimator OfInt(Java.Lang.Object target, string propertyName, params int[] values)
+		{
+			var animator = new ObjectAnimator { PropertyName = propertyName };
+			animator.Target = target;
+			animator.SetIntValues(values);
+			return animator;
+		}
+
+		public new ObjectAnimator SetDuration(long duration)
+		{
+			base.SetDuration(duration);
+			return this;
+		}
+
+		// The target's property ("scaleX" is ScaleX) takes the last value.
+		internal override void ApplyEnd()
+		{
+			base.ApplyEnd();
+			if (Target == null || string.IsNullOrEmpty(PropertyName))
+				return;
+			string name = char.ToUpperInvariant(PropertyName[0]) + PropertyName.Substring(1);
+			var property = Target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+			if (property != null && property.CanWrite)
+			{
+				if (FloatValues != null && FloatValues.Length > 0 && property.PropertyType == typeof(float))
+					property.SetValue(Target, FloatValues[FloatValues.Length - 1]);
+				else if (IntValues != null && IntValues.Length > 0 && property.PropertyType == typeof(int))
+					property.SetValue(Target, IntValues[IntValues.Length - 1]);
+				return;
+			}
+			var setter = Target.GetType().GetMethod("Set" + name, BindingFlags.Public | BindingFlags.Instance, null, new[] { FloatValues != null ? typeof(float) : typeof(int) }, null);
+			if (setter != null)
+				setter.Invoke(Target, new object[] { FloatValues != null ? (object)FloatValues[FloatValues.Length - 1] : IntValues[IntValues.Length - 1] });
+		}
+	}
+
+	public sealed class AnimatorSet : Animator
+	{
+		readonly List<List<Animator>> sequence = new List<List<Animator>>();
+		long duration = -1;
+
+		public AnimatorSet()
+		{
+		}
+
+		public IList<Animator> ChildAnimations
+		{
+			get { return sequence.SelectMany(s => s).ToList(); }
+		}
+
+		public override long Duration
+		{
+			get { return duration >= 0 ? duration : sequence.Sum(step => step.Count == 0 ? 0 : step.Max(a => a.StartDelay + a.Duration)); }
+		}
+
+		public override Animator SetDuration(long duration)
+		{
+			this.duration = duration;
+			foreach (var animator in ChildAnimations)
+				animator.SetDuration(duration);
+			return this;
+		}
+
+		public Builder Play(Animator anim)
+		{
+			var step = new List<Animator> { anim };
+			sequence.Add(step);
+			return new Builder(this, step);
+		}
+
+		internal override void ApplyEnd()
+		{
+			foreach (var animator in ChildAnimations)
+				animator.End();
+		}
+
+		public sealed class Builder : Java.Lang.Object
+		{
+			readonly AnimatorSet set;
+			readonly List<Animator> step;
+
+			internal Builder(AnimatorSet set, List<Animator> step)
+			{
+				this.set = set;
+				this.step = step;
+			}
+
+			public Builder With(Animator anim)
+			{
+				step.Add(anim);
+				return this;
+			}
+
+			public Builder Before(Animator anim)
+			{
+				int index = set.sequence.IndexOf(step);
+				set.sequence.Insert(index + 1, new List<Animator> { anim });
+				return this;
+			}
+
+			public Builder After(Animator anim)
+			{
+				int index = set.sequence.IndexOf(step);
+				set.sequence.Insert(index, new List<Animator> { anim });
+				return this;
+			}
+		}
+	}
+}

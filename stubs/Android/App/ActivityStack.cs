@@ -1,0 +1,285 @@
+// Stand-in for the platform's activity manager (the activity task of the app process): starts, finishes and orders activities.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+	internal static class ActivityStack
+	{
+		static readonly object sync = new object();
+		static readonly List<Activity> stack = new List<Activity>();
+
+		/// <summary>The activities of the task, bottom first (finished ones removed).</summary>
+		public static IReadOnlyList<Activity> Activities
+		{
+			get
+			{
+				lock (sync)
+					return stack.ToArray();
+			}
+		}
+
+		/// <summary>The top activity that is not finishing, or null.</summary>
+		public static Activity Top
+		{
+			get
+			{
+				lock (sync)
+					return stack.LastOrDefault(a => !a.IsFinishing);
+			}
+		}
+
+		static void Post(Action action)
+		{
+			new Handler(Looper.MainLooper).Post(action);
+		}
+
+		/// <summary>Starts the activity an intent names (on the UI queue, as Android does); an intent no activity of the app handles goes outside the app.</summary>
+		public static void Start(Context from, Intent intent, int requestCode, Activity caller)
+		{
+			if (intent == null)
+				throw new ArgumentNullException(nameof(intent));
+			var type = Components.ResolveActivity(intent);
+			if (type == null)
+			{
+				Platform.RecordExternalIntent(intent, requestCode, requestCode >= 0 ? caller : null);
+				return;
+			}
+			Post(() => Launch(type, intent, requestCode >= 0 ? caller : null, requestCode));
+		}
+
+		static void Launch(Type type, Intent intent, Activity caller, int requestCode)
+		{
+			var flags = intent.Flags;
+			var previous = Top;
+			List<Activity> cleared = new List<Activity>();
+
+			if ((flags & ActivityFlags.ClearTask) != 0 && (flags & ActivityFlags.NewTask) != 0)
+			{
+				lock (sync)
+				{
+					foreach (var a in stack)
+					{
+						a.IsFinishing = true;
+						cleared.Add(a);
+					}
+				}
+			}
+			else
+			{
+				Activity existing;
+				lock (sync)
+					existing = stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
+				if (existing != null && (flags & ActivityFlags.ReorderToFront) != 0 && (flags & ActivityFlags.ClearTop) == 0)
+				{
+					if (existing == previous)
+					{
+						existing.DispatchNewIntent(intent);
+						return;
+					}
+					PauseIfResumed(previous);
+					lock (sync)
+					{
+						stack.Remove(existing);
+						stack.Add(existing);
+					}
+					existing.DispatchNewIntent(intent);
+					BringUp(existing);
+					StopIfNotFinishing(previous);
+					return;
+				}
+				if (existing != null && (flags & ActivityFlags.ClearTop) != 0)
+				{
+					lock (sync)
+					{
+						int index = stack.IndexOf(existing);
+						for (int i = stack.Count - 1; i > index; i--)
+						{
+							stack[i].IsFinishing = true;
+							cleared.Add(stack[i]);
+						}
+					}
+					if ((flags & ActivityFlags.SingleTop) != 0)
+					{
+						PauseIfResumed(previous);
+						existing.DispatchNewIntent(intent);
+						BringUp(existing);
+						DestroyAll(cleared);
+						return;
+					}
+					existing.IsFinishing = true;
+					cleared.Add(existing);
+				}
+				else if (previous != null && previous.GetType() == type && (flags & ActivityFlags.SingleTop) != 0)
+				{
+					previous.DispatchNewIntent(intent);
+					return;
+				}
+			}
+
+			var activity = (Activity)Activator.CreateInstance(type);
+			activity.Intent = intent;
+			activity.ResultTo = caller;
+			activity.RequestCode = requestCode;
+
+			PauseIfResumed(previous);
+			lock (sync)
+				stack.Add(activity);
+			activity.PerformCreate(null);
+			if (!activity.IsFinishing)
+				BringUp(activity);
+			StopIfNotFinishing(previous);
+			DestroyAll(cleared);
+			if (activity.IsFinishing && activity.LifecycleState != Activity.State.Destroyed)
+				FinishNow(activity);
+		}
+
+		static void PauseIfResumed(Activity activity)
+		{
+			if (activity != null && activity.LifecycleState == Activity.State.Resumed)
+				activity.PerformPause();
+		}
+
+		static void StopIfNotFinishing(Activity activity)
+		{
+			if (activity != null && !activity.IsFinishing && activity != Top && activity.LifecycleState == Activity.State.Paused)
+				activity.PerformStop();
+		}
+
+		static void BringUp(Activity activity)
+		{
+			if (activity.LifecycleState != Activity.State.Started && activity.LifecycleState != Activity.State.Resumed && activity.LifecycleState != Activity.State.Paused)
+				activity.PerformStart();
+			DeliverResults(activity);
+			if (activity.LifecycleState != Activity.State.Resumed && !activity.IsFinishing)
+				activity.PerformResume();
+		}
+
+		static readonly Dictionary<Activity, List<Tuple<int, Result, Intent>>> pendingResults = new Dictionary<Activity, List<Tuple<int, Result, Intent>>>();
+
+		static void DeliverResults(Activity activity)
+		{
+			List<Tuple<int, Result, Intent>> results;
+			lock (sync)
+			{
+				if (!pendingResults.TryGetValue(activity, out results))
+					return;
+				pendingResults.Remove(activity);
+			}
+			foreach (var result in results)
+				activity.DispatchActivityResult(result.Item1, result.Item2, result.Item3);
+		}
+
+		/// <summary>Hands an activity result to the activity that asked for it (now if it is on top and resumed, else when it resumes).</summary>
+		public static void SendResult(Activity target, int requestCode, Result resultCode, Intent data)
+		{
+			if (target == null || target.LifecycleState == Activity.State.Destroyed)
+				return;
+			if (target == Top && target.LifecycleState == Activity.State.Resumed)
+			{
+				target.DispatchActivityResult(requestCode, resultCode, data);
+				return;
+			}
+			lock (sync)
+			{
+				List<Tuple<int, Result, Intent>> results;
+				if (!pendingResults.TryGetValue(target, out results))
+					pendingResults[target] = results = new List<Tuple<int, Result, Intent>>();
+				results.Add(Tuple.Create(requestCode, resultCode, data));
+			}
+		}
+
+		static void DestroyAll(List<Activity> activities)
+		{
+			for (int i = activities.Count - 1; i >= 0; i--)
+				Destroy(activities[i]);
+		}
+
+		static void Destroy(Activity activity)
+		{
+			if (activity.LifecycleState == Activity.State.Destroyed)
+				return;
+			lock (sync)
+				stack.Remove(activity);
+			PauseIfResumed(activity);
+			if (activity.LifecycleState == Activity.State.Started || activity.LifecycleState == Activity.State.Paused)
+				activity.PerformStop();
+			if (activity.ResultTo != null && activity.RequestCode >= 0)
+				SendResult(activity.ResultTo, activity.RequestCode, activity.ResultCode, activity.ResultData);
+			activity.PerformDestroy();
+			lock (sync)
+				pendingResults.Remove(activity);
+		}
+
+		/// <summary>Marks the activity finishing at once and takes it down on the UI queue; the one below comes back.</summary>
+		public static void Finish(Activity activity)
+		{
+			if (activity.IsFinishing || activity.LifecycleState == Activity.State.Destroyed)
+				return;
+			activity.IsFinishing = true;
+			Post(() => FinishNow(activity));
+		}
+
+		static void FinishNow(Activity activity)
+		{
+			if (activity.LifecycleState == Activity.State.Destroyed || activity.LifecycleState == Activity.State.New)
+				return;
+			bool wasTop;
+			lock (sync)
+			{
+				if (!stack.Contains(activity))
+					return;
+				wasTop = stack.LastOrDefault() == activity;
+			}
+			PauseIfResumed(activity);
+			lock (sync)
+				stack.Remove(activity);
+			if (activity.ResultTo != null && activity.RequestCode >= 0)
+			{
+				SendResult(activity.ResultTo, activity.RequestCode, activity.ResultCode, activity.ResultData);
+				activity.RequestCode = -1;
+			}
+			if (wasTop)
+			{
+				var next = Top;
+				if (next != null)
+				{
+					lock (sync)
+					{
+						stack.Remove(next);
+						stack.Add(next);
+					}
+					BringUp(next);
+				}
+			}
+			Destroy(activity);
+		}
+
+		/// <summary>Finishes the activity and every activity below it in the task.</summary>
+		public static void FinishAffinity(Activity activity)
+		{
+			List<Activity> below;
+			lock (sync)
+			{
+				int index = stack.IndexOf(activity);
+				below = index < 0 ? new List<Activity> { activity } : stack.Take(index + 1).Reverse().ToList();
+			}
+			foreach (var a in below)
+				Finish(a);
+		}
+
+		/// <summary>Tells every live activity that the configuration changed (they all declare their ConfigurationChanges).</summary>
+		public static void ConfigurationChanged(Android.Content.Res.Configuration configuration)
+		{
+			foreach (var activity in Activities)
+			{
+				if (activity.LifecycleState != Activity.State.Destroyed)
+					activity.PerformConfigurationChanged(configuration);
+			}
+		}
+	}
+}

@@ -1,0 +1,82 @@
+// Stand-in for Android.App.AlarmManager and AlarmType (Mono.Android): alarms the app sets are kept; they do not fire by themselves.
+using System.Collections.Generic;
+using Android.Content;
+
+namespace Android.App
+{
+	public class AlarmManager : Java.Lang.Object
+	{
+		static readonly List<Alarm> alarms = new List<Alarm>();
+
+		internal AlarmManager()
+		{
+		}
+
+		/// <summary>One alarm: when (milliseconds, by type's clock), how often (0 for once) and what it sends.</summary>
+		public sealed class Alarm
+		{
+			internal Alarm(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation)
+			{
+				Type = type;
+				TriggerAtMillis = triggerAtMillis;
+				IntervalMillis = intervalMillis;
+				Operation = operation;
+			}
+
+			public AlarmType Type { get; }
+
+			public long TriggerAtMillis { get; }
+
+			public long IntervalMillis { get; }
+
+			public PendingIntent Operation { get; }
+		}
+
+		internal static IReadOnlyList<Alarm> Scheduled
+		{
+			get
+			{
+				lock (alarms)
+					return alarms.ToArray();
+			}
+		}
+
+		public static AlarmManager FromContext(Context context)
+		{
+			return (AlarmManager)context.GetSystemService(Context.AlarmService);
+		}
+
+		public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)
+		{
+			Add(new Alarm(type, triggerAtMillis, 0, operation));
+		}
+
+		public void SetRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation)
+		{
+			Add(new Alarm(type, triggerAtMillis, intervalMillis, operation));
+		}
+
+		static void Add(Alarm alarm)
+		{
+			lock (alarms)
+			{
+				alarms.RemoveAll(a => a.Operation == alarm.Operation);
+				alarms.Add(alarm);
+			}
+		}
+
+		public void Cancel(PendingIntent operation)
+		{
+			lock (alarms)
+				alarms.RemoveAll(a => a.Operation == operation);
+		}
+	}
+
+	public enum AlarmType
+	{
+		RtcWakeup = 0,
+		Rtc = 1,
+		ElapsedRealtimeWakeup = 2,
+		ElapsedRealtime = 3,
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for Android.App.DatePickerDialog (Mono.Android): the date picker dialog's listener interface.
+using Android.Runtime;
+
+namespace Android.App
+{
+	public class DatePickerDialog : AlertDialog
+	{
+		DatePickerDialog() : base(Application.Context)
+		{
+		}
+
+		public interface IOnDateSetListener : IJavaObject
+		{
+			void OnDateSet(Android.Widget.DatePicker view, int year, int month, int dayOfMonth);
+		}
+	}
+}

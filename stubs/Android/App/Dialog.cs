@@ -1,0 +1,224 @@
+// Stand-in for Android.App.Dialog (Mono.Android): a window over the current activity; kept in a list of showing dialogs a runner reads and presses.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.App
+{
+	public class Dialog : Java.Lang.Object, IDialogInterface
+	{
+		static readonly List<Dialog> showing = new List<Dialog>();
+
+		readonly Context context;
+		Window window;
+		bool created;
+		bool cancelable = true;
+		bool canceledOnTouchOutside = true;
+		IDialogInterfaceOnCancelListener cancelListener;
+		IDialogInterfaceOnDismissListener dismissListener;
+		IDialogInterfaceOnShowListener showListener;
+
+		public Dialog(Context context) : this(context, 0)
+		{
+		}
+
+		public Dialog(Context context, int themeResId)
+		{
+			this.context = themeResId == 0 ? context : new ContextThemeWrapper(context, themeResId);
+		}
+
+		protected Dialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+			context = Application.Context;
+		}
+
+		/// <summary>The dialogs on screen, oldest first.</summary>
+		internal static IReadOnlyList<Dialog> Showing
+		{
+			get
+			{
+				lock (showing)
+					return showing.ToArray();
+			}
+		}
+
+		public Context Context
+		{
+			get { return context; }
+		}
+
+		public Window Window
+		{
+			get { return window ?? (window = new Window(context)); }
+		}
+
+		public LayoutInflater LayoutInflater
+		{
+			get { return LayoutInflater.From(context); }
+		}
+
+		public bool IsShowing { get; private set; }
+
+		/// <summary>The title set on the dialog, if any.</summary>
+		internal string TitleText { get; private set; }
+
+		internal bool Cancelable
+		{
+			get { return cancelable; }
+		}
+
+		internal bool CanceledOnTouchOutside
+		{
+			get { return canceledOnTouchOutside; }
+		}
+
+		public event EventHandler ShowEvent;
+
+		public event EventHandler DismissEvent;
+
+		public event EventHandler CancelEvent;
+
+		protected virtual void OnCreate(Bundle savedInstanceState)
+		{
+		}
+
+		protected virtual void OnStart()
+		{
+		}
+
+		protected virtual void OnStop()
+		{
+		}
+
+		public virtual void SetTitle(int titleId)
+		{
+			TitleText = context.GetString(titleId);
+		}
+
+		public virtual void SetTitle(string title)
+		{
+			TitleText = title;
+		}
+
+		public virtual void SetContentView(int layoutResID)
+		{
+			Window.SetContentView(layoutResID);
+		}
+
+		public virtual void SetContentView(View view)
+		{
+			Window.SetContentView(view);
+		}
+
+		public View FindViewById(int id)
+		{
+			return Window.FindViewById(id);
+		}
+
+		public T FindViewById<T>(int id) where T : View
+		{
+			return (T)FindViewById(id);
+		}
+
+		public void SetCancelable(bool flag)
+		{
+			cancelable = flag;
+		}
+
+		public void SetCanceledOnTouchOutside(bool cancel)
+		{
+			if (cancel)
+				cancelable = true;
+			canceledOnTouchOutside = cancel;
+		}
+
+		public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener)
+		{
+			cancelListener = listener;
+		}
+
+		public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener)
+		{
+			dismissListener = listener;
+		}
+
+		public void SetOnShowListener(IDialogInterfaceOnShowListener listener)
+		{
+			showListener = listener;
+		}
+
+		internal void EnsureCreated()
+		{
+			if (created)
+				return;
+			created = true;
+			OnCreate(null);
+		}
+
+		public virtual void Show()
+		{
+			if (IsShowing)
+				return;
+			EnsureCreated();
+			OnStart();
+			IsShowing = true;
+			lock (showing)
+				showing.Add(this);
+			new Handler(Looper.MainLooper).Post(() =>
+			{
+				if (!IsShowing)
+					return;
+				if (showListener != null)
+					showListener.OnShow(this);
+				ShowEvent?.Invoke(this, EventArgs.Empty);
+			});
+		}
+
+		public void Hide()
+		{
+			IsShowing = false;
+			lock (showing)
+				showing.Remove(this);
+		}
+
+		public virtual void Dismiss()
+		{
+			if (!IsShowing)
+				return;
+			IsShowing = false;
+			lock (showing)
+				showing.Remove(this);
+			OnStop();
+			if (dismissListener != null)
+				dismissListener.OnDismiss(this);
+			DismissEvent?.Invoke(this, EventArgs.Empty);
+		}
+
+		public virtual void Cancel()
+		{
+			if (IsShowing)
+			{
+				if (cancelListener != null)
+					cancelListener.OnCancel(this);
+				CancelEvent?.Invoke(this, EventArgs.Empty);
+			}
+			Dismiss();
+		}
+
+		public virtual void OnBackPressed()
+		{
+			if (cancelable)
+				Cancel();
+		}
+
+		/// <summary>A touch outside the dialog: it is cancelled when it allows that.</summary>
+		internal void TouchOutside()
+		{
+			if (cancelable && canceledOnTouchOutside)
+				Cancel();
+		}
+	}
+}

@@ -1,0 +1,182 @@
+// Stand-in for Android.App.Job.JobScheduler, JobInfo, JobParameters, JobService and NetworkType (Mono.Android): scheduled jobs are kept; a runner may run one.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App.Job
+{
+	public class JobScheduler : Java.Lang.Object
+	{
+		public const int ResultSuccess = 1;
+
+		static readonly List<JobInfo> jobs = new List<JobInfo>();
+
+		internal JobScheduler()
+		{
+		}
+
+		internal static IReadOnlyList<JobInfo> Scheduled
+		{
+			get
+			{
+				lock (jobs)
+					return jobs.ToArray();
+			}
+		}
+
+		public int Schedule(JobInfo job)
+		{
+			lock (jobs)
+			{
+				jobs.RemoveAll(j => j.Id == job.Id);
+				jobs.Add(job);
+			}
+			return ResultSuccess;
+		}
+
+		public void Cancel(int jobId)
+		{
+			lock (jobs)
+				jobs.RemoveAll(j => j.Id == jobId);
+		}
+
+		/// <summary>Runs a scheduled job now, as the platform would when its conditions hold: the job service is created and OnStartJob called on the UI thread.</summary>
+		internal static void Run(JobInfo job)
+		{
+			lock (jobs)
+				jobs.Remove(job);
+			var intent = new Intent().SetComponent(job.Service);
+			var type = Components.ResolveService(intent);
+			if (type == null)
+				return;
+			new Handler(Looper.MainLooper).Post(() =>
+			{
+				var service = (JobService)Activator.CreateInstance(type);
+				service.OnCreate();
+				service.Start(new JobParameters(job.Id));
+			});
+		}
+	}
+
+	public class JobInfo : Java.Lang.Object
+	{
+		JobInfo(Builder builder)
+		{
+			Id = builder.id;
+			Service = builder.service;
+			MinLatencyMillis = builder.minLatency;
+			MaxExecutionDelayMillis = builder.overrideDeadline;
+			NetworkType = builder.networkType;
+		}
+
+		public int Id { get; }
+
+		public ComponentName Service { get; }
+
+		public long MinLatencyMillis { get; }
+
+		public long MaxExecutionDelayMillis { get; }
+
+		public NetworkType NetworkType { get; }
+
+		public sealed class Builder : Java.Lang.Object
+		{
+			internal readonly int id;
+			internal readonly ComponentName service;
+			internal long minLatency;
+			internal long overrideDeadline;
+			internal NetworkType networkType;
+
+			public Builder(int jobId, ComponentName jobService)
+			{
+				id = jobId;
+				service = jobService;
+			}
+
+			public Builder SetMinimumLatency(long minLatencyMillis)
+			{
+				minLatency = minLatencyMillis;
+				return this;
+			}
+
+			public Builder SetOverrideDeadline(long maxExecutionDelayMillis)
+			{
+				overrideDeadline = maxExecutionDelayMillis;
+				return this;
+			}
+
+			public Builder SetRequiredNetworkType([GeneratedEnum] NetworkType networkType)
+			{
+				this.networkType = networkType;
+				return this;
+			}
+
+			public Builder SetRequiresBatteryNotLow(bool batteryNotLow)
+			{
+				return this;
+			}
+
+			public Builder SetRequiresCharging(bool requiresCharging)
+			{
+				return this;
+			}
+
+			public JobInfo Build()
+			{
+				return new JobInfo(this);
+			}
+		}
+	}
+
+	public class JobParameters : Java.Lang.Object
+	{
+		internal JobParameters(int jobId)
+		{
+			JobId = jobId;
+		}
+
+		public int JobId { get; }
+	}
+
+	public abstract class JobService : Service
+	{
+		protected JobService()
+		{
+		}
+
+		protected JobService(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+
+		public override IBinder OnBind(Intent intent)
+		{
+			return null;
+		}
+
+		public abstract bool OnStartJob(JobParameters @params);
+
+		public abstract bool OnStopJob(JobParameters @params);
+
+		internal void Start(JobParameters parameters)
+		{
+			if (!OnStartJob(parameters))
+				OnDestroy();
+		}
+
+		public void JobFinished(JobParameters @params, bool wantsReschedule)
+		{
+			new Handler(Looper.MainLooper).Post(OnDestroy);
+		}
+	}
+
+	public enum NetworkType
+	{
+		None = 0,
+		Any = 1,
+		Unmetered = 2,
+		NotRoaming = 3,
+		Cellular = 4,
+	}
+}

@@ -1,0 +1,86 @@
+// Stand-in for Java.Lang.Object (Mono.Android): the root of every Java-side peer; here a plain managed object.
+using System;
+using System.Threading;
+using Android.Runtime;
+
+namespace Java.Lang
+{
+	public class Object : IJavaObject, IDisposable
+	{
+		static long nextHandle;
+
+		IntPtr handle;
+
+		public Object()
+		{
+			handle = new IntPtr(Interlocked.Increment(ref nextHandle));
+		}
+
+		public Object(IntPtr handle, JniHandleOwnership transfer)
+		{
+			this.handle = handle == IntPtr.Zero ? new IntPtr(Interlocked.Increment(ref nextHandle)) : handle;
+		}
+
+		public IntPtr Handle
+		{
+			get { return handle; }
+		}
+
+		public bool IsDisposed { get; private set; }
+
+		public void Dispose()
+		{
+			if (IsDisposed)
+				return;
+			IsDisposed = true;
+			Dispose(true);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+		}
+
+		public virtual Class Class
+		{
+			get { return new Class(GetType()); }
+		}
+
+		public static implicit operator Object(string value)
+		{
+			return value == null ? null : new String(value);
+		}
+
+		public static implicit operator Object(int value)
+		{
+			return new Integer(value);
+		}
+
+		public static implicit operator Object(long value)
+		{
+			return new Long(value);
+		}
+
+		public static implicit operator Object(bool value)
+		{
+			return new Boolean(value);
+		}
+
+		public static implicit operator Object(double value)
+		{
+			return new Double(value);
+		}
+
+		public static explicit operator int(Object value)
+		{
+			var integer = value as Integer;
+			if (integer == null)
+				throw new InvalidCastException("Unable to convert instance of type '" + (value == null ? "null" : value.GetType().FullName) + "' to type 'java.lang.Integer'.");
+			return integer.Value;
+		}
+
+		public static explicit operator string(Object value)
+		{
+			return value == null ? null : value.ToString();
+		}
+	}
+}

@@ -1,0 +1,313 @@
+// Stand-in for the Android device itself (process start, activity manager, permissions, storage): the entry points a device runner drives.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+
+namespace Android.Runtime
+{
+	/// <summary>
+	/// The device for a runner: start the app process (<see cref="Start"/>), launch its launcher activity, drain the UI queue,
+	/// press back, read the activity stack, dialogs, notifications and intents that left the app, and answer them.
+	/// Views are read from each activity's <c>Window.DecorView</c> (and each dialog's).
+	/// </summary>
+	public static class Platform
+	{
+		static string dataDirectory;
+		static readonly HashSet<string> granted = new HashSet<string>();
+		static readonly List<ExternalIntent> external = new List<ExternalIntent>();
+		static int backgroundWork;
+
+		/// <summary>The app's private storage root (files, cache, shared_prefs, external-files below it). Settable by a runner before the app uses it; defaults to a folder under the temp folder.</summary>
+		public static string DataDirectory
+		{
+			get { return dataDirectory ?? (dataDirectory = Path.Combine(Path.GetTempPath(), "android-device", ResourceReader.PackageName)); }
+			set { dataDirectory = value; }
+		}
+
+		internal static Java.IO.File Directory(string name)
+		{
+			var path = Path.Combine(DataDirectory, name);
+			System.IO.Directory.CreateDirectory(path);
+			return new Java.IO.File(path);
+		}
+
+		/// <summary>
+		/// Starts the app process on the calling thread, which becomes the UI thread: reads the app's resources from appAssembly (when given),
+		/// creates the application object (applicationType, else a plain Application), publishes Application.Context and calls OnCreate.
+		/// </summary>
+		public static Application Start(Assembly appAssembly = null, Type applicationType = null)
+		{
+			Looper.PrepareMainLooper();
+			if (appAssembly != null)
+				ResourceReader.Initialize(appAssembly);
+			var application = applicationType == null ? new Application() : (Application)Activator.CreateInstance(applicationType);
+			Application.Instance = application;
+			application.OnCreate();
+			return application;
+		}
+
+		/// <summary>Starts the [Activity(MainLauncher = true)] activity as the home screen would (ACTION_MAIN, CATEGORY_LAUNCHER, NEW_TASK); it runs when the UI queue is drained.</summary>
+		public static void LaunchMainActivity()
+		{
+			var type = Components.MainLauncher();
+			if (type == null)
+				throw new InvalidOperationException("The app has no activity with MainLauncher = true.");
+			var context = Application.Context;
+			var intent = new Intent(context, type).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
+			ActivityStack.Start(context, intent, -1, null);
+		}
+
+		// --- the UI thread ---
+
+		/// <summary>Runs the UI messages that are due (and those due within includeDelayedUpToMillis); returns how many ran.</summary>
+		public static int RunUiQueue(long includeDelayedUpToMillis = 0)
+		{
+			return Looper.MainLooper.RunPending(includeDelayedUpToMillis);
+		}
+
+		/// <summary>The number of background jobs the platform started (intent services, jobs) still running.</summary>
+		public static int BackgroundWorkCount
+		{
+			get { return Volatile.Read(ref backgroundWork); }
+		}
+
+		/// <summary>Runs platform-started work (intent services, async tasks, messaging) on the thread pool, counted in BackgroundWorkCount.</summary>
+		public static void RunInBackground(Action work)
+		{
+			Interlocked.Increment(ref backgroundWork);
+			Task.Run(() =>
+			{
+				try
+				{
+					work();
+				}
+				finally
+				{
+					Interlocked.Decrement(ref backgroundWork);
+				}
+			});
+		}
+
+		// --- activities ---
+
+		/// <summary>The activity task, bottom first.</summary>
+		public static IReadOnlyList<Activity> Activities
+		{
+			get { return ActivityStack.Activities; }
+		}
+
+		/// <summary>The top (shown) activity, or null when the app shows none.</summary>
+		public static Activity TopActivity
+		{
+			get { return ActivityStack.Top; }
+		}
+
+		/// <summary>Presses the device's back button: cancels the top dialog when it is cancelable, else ends an open action mode, else tells the top activity.</summary>
+		public static void PressBack()
+		{
+			var dialog = Dialogs.LastOrDefault();
+			if (dialog != null)
+			{
+				dialog.OnBackPressed();
+				return;
+			}
+			var mode = Android.Support.V7.View.StandaloneActionMode.Current;
+			if (mode != null)
+			{
+				mode.Finish();
+				return;
+			}
+			var activity = TopActivity;
+			if (activity != null && !activity.OnKeyDown(Android.Views.Keycode.Back, new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Back)))
+				activity.OnBackPressed();
+		}
+
+		/// <summary>The options menu the activity built (null when it shows none).</summary>
+		public static Android.Views.IMenu GetOptionsMenu(Activity activity)
+		{
+			return activity == null ? null : activity.OptionsMenu;
+		}
+
+		/// <summary>Presses an options-menu item of the activity (Android.Resource.Id.Home for the toolbar's up button).</summary>
+		public static bool SelectOptionsItem(Activity activity, Android.Views.IMenuItem item)
+		{
+			return activity.PerformOptionsItemSelected(item);
+		}
+
+		/// <summary>Presses the up (back arrow) button of the activity's support action bar: OnOptionsItemSelected with Android.Resource.Id.Home.</summary>
+		public static void PressUp(Activity activity)
+		{
+			var compat = activity as Android.Support.V7.App.AppCompatActivity;
+			if (compat != null)
+				compat.SupportActionBar.NavigateUp();
+		}
+
+		/// <summary>Rotates the device: every activity gets OnConfigurationChanged with the new orientation.</summary>
+		public static void SetOrientation(Android.Content.Res.Orientation orientation)
+		{
+			var configuration = Android.Content.Res.Resources.Application.Configuration;
+			configuration.Orientation = orientation;
+			var metrics = Android.Content.Res.Resources.Application.DisplayMetrics;
+			bool landscape = orientation == Android.Content.Res.Orientation.Landscape;
+			if (landscape != metrics.WidthPixels > metrics.HeightPixels)
+			{
+				int width = metrics.WidthPixels;
+				metrics.WidthPixels = metrics.HeightPixels;
+				metrics.HeightPixels = width;
+			}
+			ActivityStack.ConfigurationChanged(new Android.Content.Res.Configuration(configuration));
+		}
+
+		// --- dialogs ---
+
+		/// <summary>The dialogs on screen, oldest first.</summary>
+		public static IReadOnlyList<Dialog> Dialogs
+		{
+			get { return Dialog.Showing; }
+		}
+
+		/// <summary>Presses a button of an alert dialog (Positive, Negative or Neutral).</summary>
+		public static bool PressDialogButton(AlertDialog dialog, DialogButtonType which)
+		{
+			var button = dialog.GetButton((int)which);
+			return button != null && button.PerformClick();
+		}
+
+		/// <summary>Touches the screen outside the dialog: it is cancelled when it allows that.</summary>
+		public static void TouchOutsideDialog(Dialog dialog)
+		{
+			dialog.TouchOutside();
+		}
+
+		// --- intents that leave the app ---
+
+		/// <summary>An intent no activity of the app handles (a browser, share sheet, camera, file picker ...), as the app sent it.</summary>
+		public sealed class ExternalIntent
+		{
+			internal ExternalIntent(Intent intent, int requestCode, Activity requester)
+			{
+				Intent = intent;
+				RequestCode = requestCode;
+				Requester = requester;
+			}
+
+			public Intent Intent { get; }
+
+			/// <summary>The request code of StartActivityForResult, or -1.</summary>
+			public int RequestCode { get; }
+
+			/// <summary>The activity that waits for a result, or null.</summary>
+			public Activity Requester { get; }
+
+			/// <summary>Answers a StartActivityForResult request as the other app would (a picked file's data URI, say).</summary>
+			public void Answer(Result resultCode, Intent data)
+			{
+				if (Requester != null)
+					new Handler(Looper.MainLooper).Post(() => ActivityStack.SendResult(Requester, RequestCode, resultCode, data));
+			}
+		}
+
+		/// <summary>The intents the app sent outside itself, oldest first.</summary>
+		public static IReadOnlyList<ExternalIntent> ExternalIntents
+		{
+			get
+			{
+				lock (external)
+					return external.ToArray();
+			}
+		}
+
+		internal static void RecordExternalIntent(Intent intent, int requestCode, Activity requester)
+		{
+			lock (external)
+				external.Add(new ExternalIntent(intent, requestCode, requester));
+		}
+
+		/// <summary>Makes a content:// URI stand for a local file, for intents a runner hands to the app (a picked document, a shared image).</summary>
+		public static void MapContentUri(Android.Net.Uri uri, string path)
+		{
+			ContentResolver.MapContent(uri, path);
+		}
+
+		// --- permissions ---
+
+		/// <summary>When true (the default) a permission request is granted as if the user allowed it; when false it is denied.</summary>
+		public static bool GrantRequestedPermissions { get; set; } = true;
+
+		public static void GrantPermission(string permission)
+		{
+			lock (granted)
+				granted.Add(permission);
+		}
+
+		public static void RevokePermission(string permission)
+		{
+			lock (granted)
+				granted.Remove(permission);
+		}
+
+		internal static bool IsPermissionGranted(string permission)
+		{
+			lock (granted)
+				return granted.Contains(permission);
+		}
+
+		/// <summary>The platform's answer to a permission request: each is granted or denied per GrantRequestedPermissions, then the activity is told.</summary>
+		internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode, Action<int, string[], Android.Content.PM.Permission[]> deliver)
+		{
+			var results = permissions.Select(p =>
+			{
+				if (GrantRequestedPermissions)
+					GrantPermission(p);
+				return IsPermissionGranted(p) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied;
+			}).ToArray();
+			new Handler(Looper.MainLooper).Post(() => deliver(requestCode, permissions, results));
+		}
+
+		// --- notifications, alarms, jobs ---
+
+		/// <summary>The notifications the app shows, by id.</summary>
+		public static IReadOnlyDictionary<int, Notification> Notifications
+		{
+			get { return NotificationManager.Posted; }
+		}
+
+		/// <summary>The alarms the app has set (they do not fire by themselves; a runner may send their PendingIntent).</summary>
+		public static IReadOnlyList<AlarmManager.Alarm> Alarms
+		{
+			get { return AlarmManager.Scheduled; }
+		}
+
+		/// <summary>The jobs the app has scheduled (they do not run by themselves).</summary>
+		public static IReadOnlyList<Android.App.Job.JobInfo> Jobs
+		{
+			get { return Android.App.Job.JobScheduler.Scheduled; }
+		}
+
+		/// <summary>Runs a scheduled job now, as the platform does when its conditions hold.</summary>
+		public static void RunJob(Android.App.Job.JobInfo job)
+		{
+			Android.App.Job.JobScheduler.Run(job);
+		}
+
+		/// <summary>Connects the device to Wi-Fi or a mobile network, or takes it offline (connected false); the app's receivers get CONNECTIVITY_CHANGE.</summary>
+		public static void SetNetwork(bool connected, bool wifi = true)
+		{
+			Android.Net.ConnectivityManager.Active = connected ? new Android.Net.NetworkInfo(wifi ? Android.Net.ConnectivityType.Wifi : Android.Net.ConnectivityType.Mobile) : null;
+			SendBroadcast(new Intent(Android.Net.ConnectivityManager.ConnectivityAction));
+		}
+
+		/// <summary>Sends a broadcast to the app's registered and manifest receivers (e.g. a connectivity change).</summary>
+		public static void SendBroadcast(Intent intent)
+		{
+			Broadcasts.Send(Application.Context, intent);
+		}
+	}
+}

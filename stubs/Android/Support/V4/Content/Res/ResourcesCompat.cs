@@ -1,0 +1,25 @@
+// Stand-in for Android.Support.V4.Content.Res.ResourcesCompat (Xamarin.Android.Support.Compat): resource lookups through the platform's Resources.
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+
+namespace Android.Support.V4.Content.Res
+{
+	public static class ResourcesCompat
+	{
+		public static Drawable GetDrawable(Resources res, int id, Resources.Theme theme)
+		{
+			return res.GetDrawable(id, theme);
+		}
+
+		public static int GetColor(Resources res, int id, Resources.Theme theme)
+		{
+			return res.GetColor(id, theme);
+		}
+
+		public static ColorStateList GetColorStateList(Resources res, int id, Resources.Theme theme)
+		{
+			return res.GetColorStateList(id, theme);
+		}
+	}
+}

@@ -1,0 +1,252 @@
+// Stand-in for Android.Text.Style (Mono.Android): the span objects text carries; they keep their settings, and a clickable span acts when tapped.
+using System;
+using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.Text.Style
+{
+	public interface IUpdateAppearance : IJavaObject
+	{
+	}
+
+	public interface IParcelableSpan : IJavaObject
+	{
+	}
+
+	public abstract class CharacterStyle : Java.Lang.Object
+	{
+		protected CharacterStyle()
+		{
+		}
+
+		public abstract void UpdateDrawState(TextPaint tp);
+	}
+
+	public abstract class MetricAffectingSpan : CharacterStyle
+	{
+		public abstract void UpdateMeasureState(TextPaint textPaint);
+
+		public override void UpdateDrawState(TextPaint tp)
+		{
+			UpdateMeasureState(tp);
+		}
+	}
+
+	public abstract class ClickableSpan : CharacterStyle, IUpdateAppearance
+	{
+		protected ClickableSpan()
+		{
+		}
+
+		public abstract void OnClick(View widget);
+
+		public override void UpdateDrawState(TextPaint ds)
+		{
+			ds.Color = new Color(ds.LinkColor);
+			ds.UnderlineText = true;
+		}
+	}
+
+	public class URLSpan : ClickableSpan, IParcelableSpan
+	{
+		public URLSpan(string url)
+		{
+			URL = url;
+		}
+
+		public string URL { get; }
+
+		// Opens the address, as the platform does: a view intent started from the widget's context.
+		public override void OnClick(View widget)
+		{
+			var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(URL));
+			intent.PutExtra("com.android.browser.application_id", widget.Context.PackageName);
+			widget.Context.StartActivity(intent);
+		}
+	}
+
+	public class UnderlineSpan : CharacterStyle, IUpdateAppearance, IParcelableSpan
+	{
+		public UnderlineSpan()
+		{
+		}
+
+		public override void UpdateDrawState(TextPaint ds)
+		{
+			ds.UnderlineText = true;
+		}
+	}
+
+	public class ForegroundColorSpan : CharacterStyle, IUpdateAppearance, IParcelableSpan
+	{
+		public ForegroundColorSpan(Color color)
+		{
+			ForegroundColor = color;
+		}
+
+		public ForegroundColorSpan(int color) : this(new Color(color))
+		{
+		}
+
+		public Color ForegroundColor { get; }
+
+		public override void UpdateDrawState(TextPaint ds)
+		{
+			ds.Color = ForegroundColor;
+		}
+	}
+
+	public class BackgroundColorSpan : CharacterStyle, IUpdateAppearance, IParcelableSpan
+	{
+		public BackgroundColorSpan(Color color)
+		{
+			BackgroundColor = color;
+		}
+
+		public BackgroundColorSpan(int color) : this(new Color(color))
+		{
+		}
+
+		public Color BackgroundColor { get; }
+
+		public override void UpdateDrawState(TextPaint ds)
+		{
+			ds.BgColor = BackgroundColor;
+		}
+	}
+
+	public class StyleSpan : MetricAffectingSpan, IParcelableSpan
+	{
+		public StyleSpan(TypefaceStyle style)
+		{
+			Style = style;
+		}
+
+		public TypefaceStyle Style { get; }
+
+		public override void UpdateMeasureState(TextPaint textPaint)
+		{
+			textPaint.Typeface = Typeface.Create(textPaint.Typeface, (textPaint.Typeface == null ? TypefaceStyle.Normal : textPaint.Typeface.Style) | Style);
+		}
+	}
+
+	public class RelativeSizeSpan : MetricAffectingSpan, IParcelableSpan
+	{
+		public RelativeSizeSpan(float proportion)
+		{
+			SizeChange = proportion;
+		}
+
+		public float SizeChange { get; }
+
+		public override void UpdateMeasureState(TextPaint textPaint)
+		{
+			textPaint.TextSize *= SizeChange;
+		}
+	}
+
+	public class AbsoluteSizeSpan : MetricAffectingSpan, IParcelableSpan
+	{
+		public AbsoluteSizeSpan(int size) : this(size, false)
+		{
+		}
+
+		public AbsoluteSizeSpan(int size, bool dip)
+		{
+			Size = size;
+			Dip = dip;
+		}
+
+		public int Size { get; }
+
+		public bool Dip { get; }
+
+		public override void UpdateMeasureState(TextPaint textPaint)
+		{
+			textPaint.TextSize = Dip ? Size * textPaint.Density : Size;
+		}
+	}
+
+	public interface ILeadingMarginSpan : IJavaObject
+	{
+	}
+
+	public class BulletSpan : Java.Lang.Object, ILeadingMarginSpan, IParcelableSpan
+	{
+		public const int StandardGapWidth = 2;
+
+		public BulletSpan() : this(StandardGapWidth)
+		{
+		}
+
+		public BulletSpan(int gapWidth)
+		{
+			GapWidth = gapWidth;
+		}
+
+		public BulletSpan(int gapWidth, Color color) : this(gapWidth)
+		{
+			Color = color;
+		}
+
+		public int GapWidth { get; }
+
+		public Color Color { get; }
+	}
+
+	public enum SpanAlign
+	{
+		Bottom = 0,
+		Baseline = 1,
+		Center = 2,
+	}
+
+	public abstract class ReplacementSpan : MetricAffectingSpan
+	{
+		public override void UpdateMeasureState(TextPaint textPaint)
+		{
+		}
+	}
+
+	public abstract class DynamicDrawableSpan : ReplacementSpan
+	{
+		protected DynamicDrawableSpan() : this(SpanAlign.Bottom)
+		{
+		}
+
+		protected DynamicDrawableSpan(SpanAlign verticalAlignment)
+		{
+			VerticalAlignment = verticalAlignment;
+		}
+
+		public SpanAlign VerticalAlignment { get; }
+
+		public abstract Drawable Drawable { get; }
+	}
+
+	public class ImageSpan : DynamicDrawableSpan
+	{
+		readonly Drawable drawable;
+
+		public ImageSpan(Drawable drawable) : this(drawable, SpanAlign.Bottom)
+		{
+		}
+
+		public ImageSpan(Drawable drawable, SpanAlign verticalAlignment) : base(verticalAlignment)
+		{
+			this.drawable = drawable;
+		}
+
+		public ImageSpan(Context context, Bitmap bitmap) : this(new BitmapDrawable(bitmap))
+		{
+		}
+
+		public override Drawable Drawable
+		{
+			get { return drawable; }
+		}
+	}
+}

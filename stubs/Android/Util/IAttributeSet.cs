@@ -1,0 +1,95 @@
+// Stand-in for Android.Util.IAttributeSet (Mono.Android): the attributes of one XML element, raw names (prefix dropped) and raw values.
+using System.Collections.Generic;
+using Android.Runtime;
+
+namespace Android.Util
+{
+	public interface IAttributeSet : IJavaObject
+	{
+		int AttributeCount { get; }
+
+		string GetAttributeName(int index);
+
+		string GetAttributeValue(int index);
+
+		string GetAttributeValue(string namespaceURI, string name);
+
+		bool GetAttributeBooleanValue(int index, bool defaultValue);
+
+		bool GetAttributeBooleanValue(string namespaceURI, string attribute, bool defaultValue);
+
+		string ClassAttribute { get; }
+
+		string PositionDescription { get; }
+	}
+
+	// The attribute set of one element of a layout or menu file, as the inflater reads it.
+	public class XmlAttributeSet : Java.Lang.Object, IAttributeSet
+	{
+		readonly List<KeyValuePair<string, string>> attributes;
+		readonly List<string> namespaces;
+
+		public XmlAttributeSet(string elementName, string position)
+		{
+			ElementName = elementName;
+			PositionDescription = position;
+			attributes = new List<KeyValuePair<string, string>>();
+			namespaces = new List<string>();
+		}
+
+		public string ElementName { get; }
+
+		public string PositionDescription { get; }
+
+		public void Add(string namespaceURI, string name, string value)
+		{
+			attributes.Add(new KeyValuePair<string, string>(name, value));
+			namespaces.Add(namespaceURI ?? "");
+		}
+
+		public int AttributeCount
+		{
+			get { return attributes.Count; }
+		}
+
+		public string GetAttributeName(int index)
+		{
+			return attributes[index].Key;
+		}
+
+		public string GetAttributeValue(int index)
+		{
+			return attributes[index].Value;
+		}
+
+		public string GetAttributeValue(string namespaceURI, string name)
+		{
+			int index = IndexOf(namespaceURI, name);
+			return index < 0 ? null : attributes[index].Value;
+		}
+
+		int IndexOf(string namespaceURI, string name)
+		{
+			for (int i = 0; i < attributes.Count; i++)
+				if (attributes[i].Key == name && (namespaceURI == null || namespaces[i] == namespaceURI))
+					return i;
+			return -1;
+		}
+
+		public bool GetAttributeBooleanValue(int index, bool defaultValue)
+		{
+			return AttributeValues.ParseBoolean(attributes[index].Value, defaultValue);
+		}
+
+		public bool GetAttributeBooleanValue(string namespaceURI, string attribute, bool defaultValue)
+		{
+			int index = IndexOf(namespaceURI, attribute);
+			return index < 0 ? defaultValue : GetAttributeBooleanValue(index, defaultValue);
+		}
+
+		public string ClassAttribute
+		{
+			get { return GetAttributeValue(null, "class"); }
+		}
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for Android.Util.TypedValue and ComplexUnitType (Mono.Android): dimension units and their conversion to pixels.
+namespace Android.Util
+{
+	public enum ComplexUnitType
+	{
+		Px = 0,
+		Dip = 1,
+		Sp = 2,
+		Pt = 3,
+		In = 4,
+		Mm = 5,
+	}
+
+	public class TypedValue : Java.Lang.Object
+	{
+		public int Type;
+		public int Data;
+		public string String;
+
+		public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
+		{
+			switch (unit)
+			{
+				case ComplexUnitType.Px:
+					return value;
+				case ComplexUnitType.Dip:
+					return value * metrics.Density;
+				case ComplexUnitType.Sp:
+					return value * metrics.ScaledDensity;
+				case ComplexUnitType.Pt:
+					return value * metrics.Xdpi * (1.0f / 72);
+				case ComplexUnitType.In:
+					return value * metrics.Xdpi;
+				case ComplexUnitType.Mm:
+					return value * metrics.Xdpi * (1.0f / 25.4f);
+			}
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,255 @@
+// Stand-in for Android.Views.Window, IWindowManager, Display and WindowManagerLayoutParams (Mono.Android): a window is a decor view whose content frame holds the inflated layout.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Widget;
+
+namespace Android.Views
+{
+	public class Window : Java.Lang.Object
+	{
+		// Android.Resource.Id.Content, the frame that SetContentView fills.
+		public const int IdAndroidContent = 0x01020002;
+
+		readonly Context context;
+		readonly Binder token = new Binder();
+		FrameLayout decor;
+		FrameLayout contentParent;
+		readonly List<WindowFeatures> features = new List<WindowFeatures>();
+
+		public Window(Context context)
+		{
+			this.context = context;
+			Attributes = new WindowManagerLayoutParams();
+		}
+
+		public Context Context
+		{
+			get { return context; }
+		}
+
+		internal IBinder Token
+		{
+			get { return token; }
+		}
+
+		// The root of every view this window shows; a runner walks it from here.
+		public View DecorView
+		{
+			get
+			{
+				EnsureDecor();
+				return decor;
+			}
+		}
+
+		void EnsureDecor()
+		{
+			if (decor != null)
+				return;
+			decor = new FrameLayout(context);
+			decor.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+			decor.window = this;
+			contentParent = new FrameLayout(context);
+			contentParent.Id = IdAndroidContent;
+			decor.AddView(contentParent, new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+		}
+
+		public LayoutInflater LayoutInflater
+		{
+			get { return LayoutInflater.From(context); }
+		}
+
+		public virtual void SetContentView(int layoutResID)
+		{
+			EnsureDecor();
+			contentParent.RemoveAllViews();
+			LayoutInflater.Inflate(layoutResID, contentParent, true);
+		}
+
+		public virtual void SetContentView(View view)
+		{
+			SetContentView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+		}
+
+		public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
+		{
+			EnsureDecor();
+			contentParent.RemoveAllViews();
+			contentParent.AddView(view, @params);
+		}
+
+		public View FindViewById(int id)
+		{
+			return DecorView.FindViewById(id);
+		}
+
+		public View CurrentFocus
+		{
+			get { return decor == null ? null : decor.FindFocus(); }
+		}
+
+		public bool RequestFeature(WindowFeatures featureId)
+		{
+			if (!features.Contains(featureId))
+				features.Add(featureId);
+			return true;
+		}
+
+		public WindowManagerLayoutParams Attributes { get; set; }
+
+		public void SetSoftInputMode(SoftInput mode)
+		{
+			Attributes.SoftInputMode = mode;
+		}
+
+		public void AddFlags(WindowManagerFlags flags)
+		{
+			SetFlags(flags, flags);
+		}
+
+		public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask)
+		{
+			Attributes.Flags = (Attributes.Flags & ~mask) | (flags & mask);
+		}
+
+		public Color StatusBarColor { get; private set; }
+
+		public void SetStatusBarColor(Color color)
+		{
+			StatusBarColor = color;
+		}
+
+		public Drawable BackgroundDrawable { get; private set; }
+
+		public void SetBackgroundDrawable(Drawable drawable)
+		{
+			BackgroundDrawable = drawable;
+		}
+
+		// How long after a change the next layout pass runs: one frame.
+		const long FrameMillis = 16;
+
+		bool traversalScheduled;
+
+		internal void ScheduleTraversal()
+		{
+			if (traversalScheduled)
+				return;
+			traversalScheduled = true;
+			new Handler(Looper.MainLooper).PostDelayed(() =>
+			{
+				traversalScheduled = false;
+				PerformLayoutPass();
+			}, FrameMillis);
+		}
+
+		// One layout pass over the window: measure and place every view at the screen size, then tell the tree's observers.
+		public void PerformLayoutPass()
+		{
+			EnsureDecor();
+			var metrics = context != null ? context.Resources.DisplayMetrics : new DisplayMetrics();
+			decor.Measure(View.MeasureSpec.MakeMeasureSpec(metrics.WidthPixels, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(metrics.HeightPixels, MeasureSpecMode.Exactly));
+			decor.Layout(0, 0, metrics.WidthPixels, metrics.HeightPixels);
+			decor.ViewTreeObserver.DispatchOnGlobalLayout();
+			decor.ViewTreeObserver.DispatchOnPreDraw();
+		}
+	}
+
+	public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+	{
+		public WindowManagerLayoutParams() : base(MatchParent, MatchParent)
+		{
+		}
+
+		public WindowManagerFlags Flags { get; set; }
+
+		public SoftInput SoftInputMode { get; set; }
+
+		public GravityFlags Gravity { get; set; }
+
+		public int X { get; set; }
+
+		public int Y { get; set; }
+
+		public float Alpha { get; set; } = 1;
+	}
+
+	public interface IWindowManager : IViewManager
+	{
+		Display DefaultDisplay { get; }
+	}
+
+	public class Display : Java.Lang.Object
+	{
+		readonly DisplayMetrics metrics;
+
+		public Display(DisplayMetrics metrics)
+		{
+			this.metrics = metrics;
+		}
+
+		public SurfaceOrientation Rotation
+		{
+			get { return SurfaceOrientation.Rotation0; }
+		}
+
+		public void GetSize(Point outSize)
+		{
+			outSize.Set(metrics.WidthPixels, metrics.HeightPixels);
+		}
+
+		public int Width
+		{
+			get { return metrics.WidthPixels; }
+		}
+
+		public int Height
+		{
+			get { return metrics.HeightPixels; }
+		}
+	}
+
+	public enum SurfaceOrientation
+	{
+		Rotation0 = 0,
+	}
+
+	// The window manager of a context: views added here (pop-ups) sit on their own decor.
+	public class WindowManagerImpl : Java.Lang.Object, IWindowManager
+	{
+		readonly Context context;
+		readonly List<View> views = new List<View>();
+
+		public WindowManagerImpl(Context context)
+		{
+			this.context = context;
+		}
+
+		public Display DefaultDisplay
+		{
+			get { return new Display(context != null ? context.Resources.DisplayMetrics : new DisplayMetrics()); }
+		}
+
+		public IReadOnlyList<View> Views
+		{
+			get { return views.ToArray(); }
+		}
+
+		public void AddView(View view, ViewGroup.LayoutParams @params)
+		{
+			view.LayoutParameters = @params;
+			views.Add(view);
+		}
+
+		public void RemoveView(View view)
+		{
+			views.Remove(view);
+		}
+	}
+}

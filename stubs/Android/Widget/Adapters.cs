@@ -1,0 +1,557 @@
+// Stand-in for the adapter views of Android.Widget (Mono.Android): IAdapter, BaseAdapter, AdapterView, AbsListView, GridView, Spinner, DatePicker; the views hold one child per item (the spinner its selected item) and rebuild them when the data changes.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.Res;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+	public interface IAdapter : IJavaObject
+	{
+		int Count { get; }
+
+		Java.Lang.Object GetItem(int position);
+
+		long GetItemId(int position);
+
+		int GetItemViewType(int position);
+
+		View GetView(int position, View convertView, ViewGroup parent);
+
+		bool HasStableIds { get; }
+
+		bool IsEmpty { get; }
+	}
+
+	public interface IListAdapter : IAdapter
+	{
+		bool IsEnabled(int position);
+	}
+
+	public interface ISpinnerAdapter : IAdapter
+	{
+		View GetDropDownView(int position, View convertView, ViewGroup parent);
+	}
+
+	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+	{
+		readonly List<Action> changed = new List<Action>();
+
+		protected BaseAdapter()
+		{
+		}
+
+		public abstract int Count { get; }
+
+		public abstract Java.Lang.Object GetItem(int position);
+
+		public abstract long GetItemId(int position);
+
+		public abstract View GetView(int position, View convertView, ViewGroup parent);
+
+		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent)
+		{
+			return GetView(position, convertView, parent);
+		}
+
+		public virtual int GetItemViewType(int position)
+		{
+			return 0;
+		}
+
+		public virtual bool HasStableIds
+		{
+			get { return false; }
+		}
+
+		public virtual bool IsEmpty
+		{
+			get { return Count == 0; }
+		}
+
+		public virtual bool IsEnabled(int position)
+		{
+			return true;
+		}
+
+		public virtual void NotifyDataSetChanged()
+		{
+			foreach (var observer in changed.ToArray())
+				observer();
+		}
+
+		internal void Observe(Action onChanged)
+		{
+			changed.Add(onChanged);
+		}
+
+		internal void StopObserving(Action onChanged)
+		{
+			changed.Remove(onChanged);
+		}
+	}
+
+	public abstract class AdapterView : ViewGroup
+	{
+		public const int InvalidPosition = -1;
+		public const long InvalidRowId = long.MinValue;
+
+		protected AdapterView(Context context) : base(context)
+		{
+		}
+
+		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+
+		internal abstract IAdapter RawAdapter { get; }
+
+		public int Count
+		{
+			get { return RawAdapter == null ? 0 : RawAdapter.Count; }
+		}
+
+		public long GetItemIdAtPosition(int position)
+		{
+			var adapter = RawAdapter;
+			return adapter == null || position < 0 ? InvalidRowId : adapter.GetItemId(position);
+		}
+
+		int selectedPosition = InvalidPosition;
+
+		public virtual int SelectedItemPosition
+		{
+			get { return selectedPosition; }
+		}
+
+		public virtual View SelectedView
+		{
+			get { return null; }
+		}
+
+		internal void SetSelectedPositionInternal(int position)
+		{
+			selectedPosition = position;
+		}
+
+		public IOnItemSelectedListener OnItemSelectedListener { get; set; }
+
+		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+
+		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
+
+		internal void FireSelected(View view, int position, long id)
+		{
+			if (position == InvalidPosition)
+			{
+				OnItemSelectedListener?.OnNothingSelected(this);
+				NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
+				return;
+			}
+			OnItemSelectedListener?.OnItemSelected(this, view, position, id);
+			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
+		}
+
+		public interface IOnItemSelectedListener : IJavaObject
+		{
+			void OnItemSelected(AdapterView parent, View view, int position, long id);
+
+			void OnNothingSelected(AdapterView parent);
+		}
+
+		public class ItemClickEventArgs : EventArgs
+		{
+			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+			{
+				Parent = parent;
+				View = view;
+				Position = position;
+				Id = id;
+			}
+
+			public AdapterView Parent { get; }
+
+			public View View { get; }
+
+			public int Position { get; }
+
+			public long Id { get; }
+		}
+
+		public class ItemLongClickEventArgs : EventArgs
+		{
+			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
+			{
+				Handled = handled;
+				Parent = parent;
+				View = view;
+				Position = position;
+				Id = id;
+			}
+
+			public bool Handled { get; set; }
+
+			public AdapterView Parent { get; }
+
+			public View View { get; }
+
+			public int Position { get; }
+
+			public long Id { get; }
+		}
+
+		public class ItemSelectedEventArgs : EventArgs
+		{
+			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+			{
+				Parent = parent;
+				View = view;
+				Position = position;
+				Id = id;
+			}
+
+			public AdapterView Parent { get; }
+
+			public View View { get; }
+
+			public int Position { get; }
+
+			public long Id { get; }
+		}
+
+		public class NothingSelectedEventArgs : EventArgs
+		{
+			public NothingSelectedEventArgs(AdapterView parent)
+			{
+				Parent = parent;
+			}
+
+			public AdapterView Parent { get; }
+		}
+	}
+
+	public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
+	{
+		protected AdapterView(Context context) : base(context)
+		{
+		}
+
+		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+		}
+
+		protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+
+		public abstract T Adapter { get; set; }
+
+		internal override IAdapter RawAdapter
+		{
+			get { return Adapter; }
+		}
+
+		public abstract void SetSelection(int position);
+	}
+
+	// A list or grid: one child per item, made by the adapter.
+	public abstract class AbsListView : AdapterView<IListAdapter>
+	{
+		IListAdapter adapter;
+		readonly Action onChanged;
+
+		protected AbsListView(Context context) : base(context)
+		{
+			onChanged = SchedulePopulate;
+		}
+
+		protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			onChanged = SchedulePopulate;
+		}
+
+		protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+			onChanged = SchedulePopulate;
+		}
+
+		protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+			onChanged = SchedulePopulate;
+		}
+
+		protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+			onChanged = SchedulePopulate;
+		}
+
+		// The item count is read at once; the item views are made on the UI thread's next turn, as a layout pass would.
+		public override IListAdapter Adapter
+		{
+			get { return adapter; }
+			set
+			{
+				(adapter as BaseAdapter)?.StopObserving(onChanged);
+				adapter = value;
+				(adapter as BaseAdapter)?.Observe(onChanged);
+				itemCount = adapter == null ? 0 : adapter.Count;
+				SchedulePopulate();
+			}
+		}
+
+		int itemCount;
+		bool populatePending;
+
+		void SchedulePopulate()
+		{
+			if (populatePending)
+				return;
+			populatePending = true;
+			new Handler(Looper.MainLooper).Post(Populate);
+		}
+
+		void Populate()
+		{
+			populatePending = false;
+			RemoveAllViews();
+			if (adapter == null)
+				return;
+			itemCount = adapter.Count;
+			for (int i = 0; i < itemCount; i++)
+			{
+				var child = adapter.GetView(i, null, this);
+				if (child == null)
+					continue;
+				if (child.Parent != null)
+					((ViewGroup)child.Parent).RemoveView(child);
+				AddView(child);
+			}
+		}
+
+		public override void SetSelection(int position)
+		{
+			SetSelectedPositionInternal(position);
+		}
+
+		public void SmoothScrollToPosition(int position)
+		{
+		}
+
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
+		{
+			return new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+		}
+	}
+
+	public class GridView : AbsListView
+	{
+		public GridView(Context context) : base(context)
+		{
+		}
+
+		public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			ApplyGridAttributes(attrs);
+		}
+
+		public GridView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+			ApplyGridAttributes(attrs);
+		}
+
+		public GridView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+			ApplyGridAttributes(attrs);
+		}
+
+		protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+
+		void ApplyGridAttributes(IAttributeSet attrs)
+		{
+			string value;
+			if (AttributeValues.Of(attrs).TryGetValue("numColumns", out value))
+				NumColumns = value == "auto_fit" ? -1 : AttributeValues.ParseInt(value, 1);
+		}
+
+		public int NumColumns { get; set; } = 1;
+	}
+
+	public enum SpinnerMode
+	{
+		Dialog = 0,
+		Dropdown = 1,
+	}
+
+	// A spinner shows its selected item; choosing another (SetSelection) tells the listener on the next turn of the UI thread.
+	public class Spinner : AdapterView<ISpinnerAdapter>
+	{
+		ISpinnerAdapter adapter;
+		readonly Action onChanged;
+		int notifiedPosition = InvalidPosition;
+		bool notifyPosted;
+
+		public Spinner(Context context) : this(context, SpinnerMode.Dropdown)
+		{
+		}
+
+		public Spinner(Context context, SpinnerMode mode) : base(context)
+		{
+			onChanged = OnDataChanged;
+			Mode = mode;
+		}
+
+		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			onChanged = OnDataChanged;
+		}
+
+		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+			onChanged = OnDataChanged;
+		}
+
+		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr, SpinnerMode mode) : base(context, attrs, defStyleAttr)
+		{
+			onChanged = OnDataChanged;
+			Mode = mode;
+		}
+
+		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes, SpinnerMode mode) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+			onChanged = OnDataChanged;
+			Mode = mode;
+		}
+
+		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes, SpinnerMode mode, Resources.Theme popupTheme) : base(context, attrs, defStyleAttr, defStyleRes)
+		{
+			onChanged = OnDataChanged;
+			Mode = mode;
+		}
+
+		protected Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+			onChanged = OnDataChanged;
+		}
+
+		public SpinnerMode Mode { get; }
+
+		public override ISpinnerAdapter Adapter
+		{
+			get { return adapter; }
+			set
+			{
+				(adapter as BaseAdapter)?.StopObserving(onChanged);
+				adapter = value;
+				(adapter as BaseAdapter)?.Observe(onChanged);
+				notifiedPosition = InvalidPosition;
+				SetSelectedPositionInternal(adapter != null && adapter.Count > 0 ? 0 : InvalidPosition);
+				ShowSelected();
+			}
+		}
+
+		void OnDataChanged()
+		{
+			int count = adapter == null ? 0 : adapter.Count;
+			if (SelectedItemPosition >= count)
+				SetSelectedPositionInternal(count > 0 ? count - 1 : InvalidPosition);
+			else if (SelectedItemPosition == InvalidPosition && count > 0)
+				SetSelectedPositionInternal(0);
+			ShowSelected();
+		}
+
+		void ShowSelected()
+		{
+			RemoveAllViews();
+			int position = SelectedItemPosition;
+			if (adapter != null && position >= 0 && position < adapter.Count)
+			{
+				var child = adapter.GetView(position, null, this);
+				if (child != null)
+				{
+					if (child.Parent != null)
+						((ViewGroup)child.Parent).RemoveView(child);
+					AddView(child);
+				}
+			}
+			PostSelectionNotification();
+		}
+
+		void PostSelectionNotification()
+		{
+			if (notifyPosted)
+				return;
+			notifyPosted = true;
+			new Handler(Looper.MainLooper).Post(() =>
+			{
+				notifyPosted = false;
+				int position = SelectedItemPosition;
+				if (position == notifiedPosition)
+					return;
+				notifiedPosition = position;
+				FireSelected(SelectedView, position, GetItemIdAtPosition(position));
+			});
+		}
+
+		public override View SelectedView
+		{
+			get { return ChildCount > 0 ? GetChildAt(0) : null; }
+		}
+
+		public override void SetSelection(int position)
+		{
+			SetSelection(position, false);
+		}
+
+		public void SetSelection(int position, bool animate)
+		{
+			if (adapter == null || position < 0 || position >= adapter.Count)
+				return;
+			SetSelectedPositionInternal(position);
+			ShowSelected();
+		}
+	}
+
+	public class DatePicker : FrameLayout
+	{
+		public DatePicker(Context context) : base(context)
+		{
+		}
+
+		public DatePicker(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public int Year { get; private set; } = DateTime.Today.Year;
+
+		// Month from 0, as Java counts them.
+		public int Month { get; private set; } = DateTime.Today.Month - 1;
+
+		public int DayOfMonth { get; private set; } = DateTime.Today.Day;
+	}
+}

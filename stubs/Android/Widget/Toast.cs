@@ -1,0 +1,87 @@
+// Stand-in for Android.Widget.Toast (Mono.Android): a short message; shown toasts are kept so that a runner can print them.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Views;
+using Java.Lang;
+
+namespace Android.Widget
+{
+	public enum ToastLength
+	{
+		Short = 0,
+		Long = 1,
+	}
+
+	public class Toast : Java.Lang.Object
+	{
+		static readonly object gate = new object();
+		static readonly List<Toast> shown = new List<Toast>();
+
+		public Toast(Context context)
+		{
+			Context = context;
+		}
+
+		public Context Context { get; }
+
+		public ToastLength Duration { get; set; }
+
+		public ICharSequence TextFormatted { get; private set; }
+
+		public View View { get; set; }
+
+		public static Toast MakeText(Context context, string text, ToastLength duration)
+		{
+			return MakeText(context, new Java.Lang.String(text ?? ""), duration);
+		}
+
+		public static Toast MakeText(Context context, ICharSequence text, ToastLength duration)
+		{
+			return new Toast(context) { TextFormatted = text, Duration = duration };
+		}
+
+		public static Toast MakeText(Context context, int resId, ToastLength duration)
+		{
+			return MakeText(context, context.Resources.GetString(resId), duration);
+		}
+
+		public void SetText(string s)
+		{
+			TextFormatted = new Java.Lang.String(s ?? "");
+		}
+
+		public void SetText(int resId)
+		{
+			SetText(Context.Resources.GetString(resId));
+		}
+
+		public void Show()
+		{
+			lock (gate)
+				shown.Add(this);
+		}
+
+		public void Cancel()
+		{
+			lock (gate)
+				shown.Remove(this);
+		}
+
+		public override string ToString()
+		{
+			return TextFormatted == null ? "" : TextFormatted.ToString();
+		}
+
+		// The toasts shown since the last call, oldest first; taking them clears the list.
+		public static IList<Toast> TakeShown()
+		{
+			lock (gate)
+			{
+				var result = shown.ToArray();
+				shown.Clear();
+				return result;
+			}
+		}
+	}
+}
