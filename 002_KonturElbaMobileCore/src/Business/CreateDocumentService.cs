@@ -14,6 +14,7 @@ using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
+using Kontur.Elba.Mobile.Core.Helpers;
 
 namespace Kontur.Elba.Mobile.Core.Business
 {
@@ -74,7 +75,7 @@ namespace Kontur.Elba.Mobile.Core.Business
             }
 
             offlineAnalitics.SendEvent("CreateDocument");
-            offlineAnalitics.SendEvent($"CreateDocument_{documentType}");
+            offlineAnalitics.SendEvent($"CreateDocument_{documentType.GetFirstDeclaredName()}");
 
             // Other sends CreateDocument events here, and later CreateDocumentManually events if a
             // template is chosen through GoToCreateDocumentFinaly.
@@ -92,7 +93,7 @@ namespace Kontur.Elba.Mobile.Core.Business
             Guid? contractorId = null, ScreenHistory screenHistory = ScreenHistory.Push, EditDocumentInputModel.DocumentCreatingMode documentCreatingMode = EditDocumentInputModel.DocumentCreatingMode.Normal)
         {
             offlineAnalitics.SendEvent("CreateDocumentManually");
-            offlineAnalitics.SendEvent($"CreateDocumentManually_{documentType}");
+            offlineAnalitics.SendEvent($"CreateDocumentManually_{documentType.GetFirstDeclaredName()}");
 
             return new GoToFullscreenActionResult(typeof(EditDocumentViewModel),
                 screenHistory,

@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace Kontur.Elba.Mobile.Core.Business
 {
     /// <summary>
@@ -7,5 +9,12 @@ namespace Kontur.Elba.Mobile.Core.Business
     public interface IImagesPreviewModel
     {
         string GetPaginatorText(int currentPage);
+
+        /// <summary>
+        /// The images, one page each; empty until they are loaded.
+        /// </summary>
+        Stream[] ImagesStreams { get; }
+
+        bool Loaded { get; }
     }
 }

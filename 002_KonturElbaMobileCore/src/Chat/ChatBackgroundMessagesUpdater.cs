@@ -104,8 +104,11 @@ namespace Kontur.Elba.Mobile.Core.Chat
         public enum NextScheduleType
         {
             Never,
+            None = Never,
             Frequent,
-            Rarely
+            Fast = Frequent,
+            Rarely,
+            SlowTime = Rarely
         }
     }
 }

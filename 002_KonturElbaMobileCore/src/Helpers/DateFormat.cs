@@ -7,6 +7,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
 	{
 		Actual,
 		ActualTime,
+		Time = ActualTime,
 		Long,
 		DateMonthYear,
 	}

@@ -6,6 +6,8 @@ namespace Kontur.Elba.Mobile.Core.Helpers
 	public enum DocumentStatusLevel
 	{
 		Normal,
+		InProcess = Normal,
 		Bad,
+		Good,
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace Kontur.Elba.Mobile.Core.Helpers
 {
@@ -46,6 +47,19 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         public static T[] GetAllValues<T>()
         {
             return Enum.GetValues(typeof(T)).Cast<T>().ToArray();
+        }
+
+        /// <summary>
+        /// The name of the first member declared with this value. Where several members share a
+        /// value, ToString may give any of them; a value no member has gives ToString.
+        /// </summary>
+        public static string GetFirstDeclaredName<T>(this T value)
+            where T : struct
+        {
+            var field = typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .OrderBy(x => x.MetadataToken)
+                .FirstOrDefault(x => Equals(x.GetValue(null), value));
+            return field != null ? field.Name : value.ToString();
         }
 
         public static bool TryParseEnum<T>(string s, out T value)

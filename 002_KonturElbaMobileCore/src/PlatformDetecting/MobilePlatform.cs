@@ -3,8 +3,6 @@ namespace Kontur.Elba.Mobile.Core.PlatformDetecting
     public enum MobilePlatform
     {
         Android,
-        Ios,
-
-        AndroidPlatform = Android
+        Ios
     }
 }

@@ -84,7 +84,7 @@ namespace Kontur.Elba.Mobile.Core.PushNotifications
         /// </summary>
         public void OnClick(MobilePushNotificationType type, string dataString, bool insideApplication)
         {
-            SendAnalitics(type.ToString());
+            SendAnalitics(type.GetFirstDeclaredName());
 
             switch (type)
             {

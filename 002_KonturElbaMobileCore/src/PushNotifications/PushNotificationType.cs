@@ -10,14 +10,6 @@ namespace Kontur.Elba.Mobile.Core.PushNotifications
         PaymentImported,
         News,
         SpecialOffers,
-        LetterReceived,
-
-        /// <summary>
-        /// The Android part checks the three types that PushPreconfigurator turns on by these
-        /// names, in the same order.
-        /// </summary>
-        Cancel = SpecialOffers,
-        Feed = News,
-        Help = LetterReceived
+        LetterReceived
     }
 }

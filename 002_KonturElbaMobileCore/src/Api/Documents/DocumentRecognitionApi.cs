@@ -7,6 +7,7 @@ using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.Network;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
+using Kontur.Elba.Mobile.Core.Helpers;
 
 namespace Kontur.Elba.Mobile.Core.Api.Documents
 {
@@ -31,7 +32,7 @@ namespace Kontur.Elba.Mobile.Core.Api.Documents
 			return await Elba.PostTo("MobileDocumentRecognition/StartRecognition")
 			                 .WithOrganizationId(OrganizationContext.GetOrDefault())
 			                 .WithFiles(httpFiles)
-			                 .WithQuery("documentType", documentType.ToString())
+			                 .WithQuery("documentType", documentType.GetFirstDeclaredName())
                              .ExecuteAsync<Guid>(cancellationToken)
                              .ConfigureAwait(false);
 		}

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.Network;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.DSS;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Reporting;
+using Kontur.Elba.Mobile.Core.Helpers;
 
 namespace Kontur.Elba.Mobile.Core.Api.Reports
 {
@@ -28,7 +29,7 @@ namespace Kontur.Elba.Mobile.Core.Api.Reports
             return await elba
                 .PostTo("MobileDssSendReport/GetAlreadyStartedSaga")
                 .WithMobileTaskIdentity(taskIdentity)
-                .WithQuery("dcType", dcType.ToString())
+                .WithQuery("dcType", dcType.GetFirstDeclaredName())
                 .ExecuteAsync<MobileBeginDssOperationResult>()
                 .ConfigureAwait(false);
         }
@@ -38,7 +39,7 @@ namespace Kontur.Elba.Mobile.Core.Api.Reports
             return await elba
                 .PostTo("MobileDssSendReport/BeginSend")
                 .WithMobileTaskIdentity(taskIdentity)
-                .WithQuery("dcType", dcType.ToString())
+                .WithQuery("dcType", dcType.GetFirstDeclaredName())
                 .ExecuteAsync<MobileBeginDssOperationResult>()
                 .ConfigureAwait(false);
         }

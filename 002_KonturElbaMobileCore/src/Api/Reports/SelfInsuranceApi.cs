@@ -142,7 +142,7 @@ namespace Kontur.Elba.Mobile.Core.Api.Reports
                 .WithQuery("firstNumber", firstNumber.ToString())
                 .WithQuery("lastNumber", lastNumber.ToString())
                 .WithQuery("bankAccountId", bankAccountId.ToString())
-                .WithQuery("type", type.ToString())
+                .WithQuery("type", type.GetFirstDeclaredName())
                 .GetStreamAsync()
                 .ConfigureAwait(false);
         }

@@ -256,7 +256,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Contractors
 
         private IActionResult GoToKdrLineList(KdrLineIncomingFilterType type)
         {
-            SendAnalytics("GoToKdrLineListWithFilter_" + type.ToString());
+            SendAnalytics("GoToKdrLineListWithFilter_" + type.GetFirstDeclaredName());
 
             filterRepository.Save(KdrLineListFilterData
                 .CreateEmpty()

@@ -61,13 +61,13 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 		{
 			switch (type)
 			{
-				case MobileDocumentType.OutWaybill:
+				case MobileDocumentType.IncomingAct:
 					return "Акт";
-				case MobileDocumentType.FixingDocument:
+				case MobileDocumentType.IncomingBill:
 					return "Счёт";
-				case MobileDocumentType.InNonformalizedDocument:
+				case MobileDocumentType.IncomingDeliveryNote:
 					return "Накладная";
-				case MobileDocumentType.UniversalTransferDocument:
+				case MobileDocumentType.IncomingSimplifiedDocument:
 					return "УПД";
 				default:
 					return "";

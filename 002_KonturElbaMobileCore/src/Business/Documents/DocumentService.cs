@@ -158,7 +158,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
             }
 
             organizationScope.Save(document);
-            organizationAnalytics.SendEvent(isNew ? "CreateDocument" : "ChangeDocument", document.Type.ToString());
+            organizationAnalytics.SendEvent(isNew ? "CreateDocument" : "ChangeDocument", document.Type.GetFirstDeclaredName());
             documentSearchIndexRepository.UpdateByDocument(document.Id);
             factureAutocompleteSearchIndexRepository.UpdateIndex(items, document.Type.IsOutcoming());
 

@@ -1943,7 +1943,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 				}
 				if(needRevalidate)
 				{
-					// UpdateItemsView may run once per item. Invoices and supplementals always
+					// UpdateItemsView may run once per item. UPDs and supplementals always
 					// refresh so the RNPT column follows the date.
 					UpdateItemsView();
 				}
@@ -1976,7 +1976,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 				return dateValidator.Validate(Document.Date);
 			});
 
-			// Invoice numbers skip the uniqueness check because they are assigned automatically.
+			// UPD numbers skip the uniqueness check because they are assigned automatically.
 			// NumberLostFocus still shows a warning.
 			validationRules.Add(() => Number, number => Document.Type == MobileDocumentType.InvoiceForPayment ?
 																		ValidationResult.Success() : //На номер упрощенки не ругаемся, так как он будет проставлен автоматически
@@ -2010,7 +2010,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 			if(Document.Type == MobileDocumentType.InvoiceForPayment)
 			{
 				var factureSimplifiedStatus = Document.SimplifiedDocumentStatus;
-				// Requisites are checked only for a ForPleasureClient invoice with a contractor. A
+				// Requisites are checked only for a ForPleasureClient UPD with a contractor. A
 				// КПП is required only for legal entities.
 				if(factureSimplifiedStatus == MobileSimplifiedDocumentStatus.ForPleasureClient && contractorName.IsFilled())
 				{

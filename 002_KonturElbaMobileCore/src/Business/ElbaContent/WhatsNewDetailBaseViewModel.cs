@@ -4,6 +4,7 @@ using Kontur.Elba.Mobile.Core.DomainModel.ElbaContent;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
+using Kontur.Elba.Mobile.Core.Helpers;
 
 namespace Kontur.Elba.Mobile.Core.Business.ElbaContent
 {
@@ -53,7 +54,7 @@ namespace Kontur.Elba.Mobile.Core.Business.ElbaContent
 
         public IActionResult TryButtonClick()
         {
-            this.analyticsSender.Send("WhatsNew", $"Нажата кнопка попробовать: {this.topic}");
+            this.analyticsSender.Send("WhatsNew", $"Нажата кнопка попробовать: {this.topic.GetFirstDeclaredName()}");
             // The action may be null, as for unmapped topics; then only the close result applies.
             whatsNewBannerService.GetGoToTryAction(this.topic)?.Invoke();
             return whatsNewBannerService.GetGoToTryCloseResult(topic);

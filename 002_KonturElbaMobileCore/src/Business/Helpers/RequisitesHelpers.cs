@@ -125,7 +125,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
 			var data = new ComboboxViewModelInputData<UsnType?>
 			{
 				Title = "Система налогообложения",
-				Items = Enum.GetValues(typeof(UsnType)).Cast<UsnType?>().WrapToComboboxDataWrapDictionary(usnType),
+				Items = Enum.GetValues(typeof(UsnType)).Cast<UsnType?>().Distinct().WrapToComboboxDataWrapDictionary(usnType),
 
 			};
 			return data;

@@ -84,7 +84,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Iap
 		/// </summary>
 		public async Task<IActionResult> BuyTariffClick(Tariff data)
 		{
-			analyticsSender.Send("Iap", $"Начало оплаты {data.TariffLevel} {data.TariffPeriod}");
+			analyticsSender.Send("Iap", $"Начало оплаты {data.TariffLevel} {data.TariffPeriod.GetFirstDeclaredName()}");
 			var organization = organizationRepository.Get();
 			if (!IapRequisitesHelper.IsRequiredRequisitesFilled(organization))
 			{
@@ -130,7 +130,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Iap
 
 					await iapService.MakePurchase(tariff, Tariffs);
 
-					analyticsSender.Send("Iap", $"Оплата завершена {tariff.TariffLevel} {tariff.TariffPeriod}");
+					analyticsSender.Send("Iap", $"Оплата завершена {tariff.TariffLevel} {tariff.TariffPeriod.GetFirstDeclaredName()}");
 
 					//Синхронизация после совершения покупки обязательна, чтобы скачать чек в организации
 					await server.Pull(null);
@@ -141,7 +141,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Iap
 				}
 				catch (OperationCanceledException)
 				{
-					analyticsSender.Send("Iap", $"Оплата отменена пользователем {tariff.TariffLevel} {tariff.TariffPeriod}");
+					analyticsSender.Send("Iap", $"Оплата отменена пользователем {tariff.TariffLevel} {tariff.TariffPeriod.GetFirstDeclaredName()}");
 				}
 				catch (Exception error)
 				{

@@ -613,7 +613,7 @@ namespace Kontur.Elba.Mobile.Core.Business.PlannedPayments
             var data = new ComboboxViewModelInputData<MobileNdsRate>()
             {
                 Title = "НДС",
-                Items = EnumHelpers.GetAllValues<MobileNdsRate>().WrapToComboboxDataWrapDictionary(NdsRate ?? (MobileNdsRate)255)
+                Items = EnumHelpers.GetAllValues<MobileNdsRate>().Distinct().WrapToComboboxDataWrapDictionary(NdsRate ?? (MobileNdsRate)255)
             };
             return await comboboxHelper.GoToCombobox(data, data =>
             {

@@ -11,6 +11,7 @@ namespace Kontur.Elba.Mobile.Core.Business.PlannedPayments
 		public enum ViewMode
 		{
 			Payment,
+			PlannedPayment = Payment,
 			Date,
 			PaymentButton
 		}

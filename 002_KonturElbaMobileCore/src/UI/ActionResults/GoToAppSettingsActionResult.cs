@@ -9,8 +9,12 @@ namespace Kontur.Elba.Mobile.Core.UI.ActionResults
         public enum SettingsScreen
         {
             Notifications, 
+            Notification = Notifications,
             Permissions, 
-            TouchId
+            Self = Permissions,
+            ApplicationDetailsSettings = Permissions,
+            TouchId,
+            Biometric = TouchId
         }
 
         public GoToAppSettingsActionResult(SettingsScreen screen)

@@ -7,11 +7,14 @@ namespace Kontur.Elba.Mobile.Core.UI.CalendarPeriod
     {
         NONE,
         SINGLE,
+        NextTo = SINGLE,
         START,
         Start = START,
         BETWEEN,
+        Middle = BETWEEN,
         END,
         End = END,
         EMPTY,
+        Outside = EMPTY,
     }
 }

@@ -69,7 +69,7 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
                 .Show();
         }
         /// <summary>
-        /// Builds one menu item per template, always for InvoiceForPayment. Without documentId each
+        /// Builds one menu item per template, always for OtherDocuments. Without documentId each
         /// item creates a new document for contractorId. With documentId each item opens a document
         /// based on that one, and contractorId is ignored. An empty template array yields a menu
         /// with no items.
@@ -79,12 +79,12 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
             var menuItems = documentId == null
                 ? templates.Select(template => 
                     new MenuItem(template.Name,
-                        () => createDocumentService.GoToCreateDocumentFinaly(MobileDocumentType.InvoiceForPayment, template, contractorId,
+                        () => createDocumentService.GoToCreateDocumentFinaly(MobileDocumentType.OtherDocuments, template, contractorId,
                             ScreenHistory.Push, EditDocumentInputModel.DocumentCreatingMode.Normal)))
                     .ToList()
                 : templates.Select(template => 
                     new MenuItem(template.Name, () => ElbaViewModel.GoToFullscreen<EditDocumentViewModel, EditDocumentInputModel>(
-                        EditDocumentInputModel.BaseOnDocument(documentId.Value, MobileDocumentType.InvoiceForPayment, template),
+                        EditDocumentInputModel.BaseOnDocument(documentId.Value, MobileDocumentType.OtherDocuments, template),
                         ScreenHistory.Push
                     )))
                     .ToList();
