@@ -52,13 +52,13 @@ public class BackgroundDownloadingService : IntentService
 
         // In Wi-Fi mode a run off Wi-Fi is skipped but the alarm stays, so the next tick checks
         // again.
-        if (currentMode == BackgroundUpdateMode.Wifi && !NetworkAvailability.IsWiFi(this))
+        if (currentMode == BackgroundUpdateMode.WiFi && !NetworkAvailability.IsWiFi(this))
         {
             Console.WriteLine("!!!!!! Not WiFi!");
             return;
         }
 
-        if (currentMode == BackgroundUpdateMode.Disable)
+        if (currentMode == BackgroundUpdateMode.Off)
         {
             Console.WriteLine("!!!!!! Background off");
             // Disabled mode or a session that cannot be restored cancels the repeating alarm

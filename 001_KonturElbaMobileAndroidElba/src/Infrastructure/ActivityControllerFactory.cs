@@ -78,7 +78,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
             };
         }
 
-        public ViewContext GetContextForFragment(Type modelType, object initData)
+        public ViewContext GetContextForFragment(Type modelType, object initData = null)
         {
             // Unlike GetContext, there is no map lookup, so a model type without an activity is
             // still accepted.

@@ -8,7 +8,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
     {
         public MobilePlatform GetPlatform()
         {
-            return MobilePlatform.AndroidPlatform;
+            return MobilePlatform.Android;
         }
 
         public string GetPlatformVersion()

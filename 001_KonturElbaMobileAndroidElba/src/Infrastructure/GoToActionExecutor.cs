@@ -40,7 +40,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
                 actionResult.TargetViewModel,
                 actionResult.ScreenHistory,
                 actionResult.Data,
-                isFullscreen: true,
+                workWithFullscreen: true,
                 forceScreenOpening: actionResult.ForceScreenOpening);
         }
 

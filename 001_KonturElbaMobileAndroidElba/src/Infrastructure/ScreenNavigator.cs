@@ -13,9 +13,9 @@ using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.Dialogs;
 using Android.Support.V7.App;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
-using Kontur.Elba.Mobile.Core.Utils;
 using SimpleContainer;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.PinCode;
+using Kontur.Elba.Mobile.Core.Business;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
 {
@@ -217,6 +217,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
                     (ActivityKeeper.Instance.Activity as Android.App.Activity)?.Finish();
                     break;
                 case ScreenHistory.Normal:
+                case ScreenHistory.Save:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(screenHistory));

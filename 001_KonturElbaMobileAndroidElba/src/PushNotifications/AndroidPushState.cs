@@ -69,11 +69,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.PushNotifications
 			if (resolveAndroidPushTokenEveryLaunch)
 				return true;
 			//если не все нотифи включены, включим
-			if (!preconfigurator.TypeTurnedOn(PushNotificationType.Cancel))
+			if (!preconfigurator.TypeTurnedOn(PushNotificationType.SpecialOffers))
 				return true;
-			if (!preconfigurator.TypeTurnedOn(PushNotificationType.Feed))
+			if (!preconfigurator.TypeTurnedOn(PushNotificationType.News))
 				return true;
-			if (!preconfigurator.TypeTurnedOn(PushNotificationType.Help))
+			if (!preconfigurator.TypeTurnedOn(PushNotificationType.LetterReceived))
 				return true;
 			return false;
 		}

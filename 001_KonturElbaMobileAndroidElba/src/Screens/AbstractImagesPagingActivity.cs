@@ -9,8 +9,10 @@ using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Helpers;
-using Kontur.Elba.Mobile.Core.ModelBinding.Binding.BindingContainer;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
+using Kontur.Elba.Mobile.Core.Business;
+using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
+using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens
 {
@@ -75,6 +77,16 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 
 			Toolbar.SetBackgroundColor(this.GetColorObjectCrossplatform(2131034152));
 			Toolbar.SetTitleTextColor((int)this.GetColorObjectCrossplatform(2131034374));
+		}
+
+		/// <summary>
+		/// The images come with the model once it has loaded them; the progress shows until then.
+		/// </summary>
+		public override void Bind(ModelBinder binder)
+		{
+			viewPager.AddOnPageChangeListener(new ViewPagerSimpleOnPageChangeListener(PageChanged));
+			binder.Bind(() => ImagesData, () => Model.ImagesStreams);
+			binder.Bind(() => progressBar.Visibility, () => (!Model.Loaded).ToVisible());
 		}
 
 		private void PageChanged(int page)

@@ -7,7 +7,6 @@ using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure;
 using Kontur.Elba.Mobile.Core.Configuration;
 using Kontur.Elba.Mobile.Core.Configuration.Infrastructure;
-using Kontur.Elba.Mobile.Core.Reflection.Shared.Configuration;
 using Kontur.Elba.Mobile.Core.Shared;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.iOS.Storage.Lib.SQLite;

@@ -19,7 +19,6 @@ using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Kontur.Elba.Mobile.Core.ModelBinding.View;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using Kontur.Elba.Mobile.Core.Shared;
-using Kontur.Elba.Mobile.iOS.Controls;
 using Infection = SimpleContainer.Infection;
 using ScreenOrientation = Kontur.Elba.Mobile.Core.ModelBinding.View.ScreenOrientation;
 
@@ -86,7 +85,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
         /// async void because the framework callback cannot be awaited; an exception from SetResult
         /// is not returned to the caller.
         /// </summary>
-        protected override async void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        protected override async void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
             await filesAttachService.SetResult(requestCode, data);
@@ -338,7 +337,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 
         public void CallOnViewDidAppear() => OnViewDidAppear?.Invoke();
 
-        public override void OnConfigurationChanged(Configuration newConfig)
+        public override void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
         {
             base.OnConfigurationChanged(newConfig);
             this.OnViewDidRotate?.Invoke(newConfig.Orientation.ToCrossplatform());

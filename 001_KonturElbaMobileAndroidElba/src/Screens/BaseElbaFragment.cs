@@ -8,8 +8,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure;
-using Kontur.Elba.Mobile.AndroidElba.UI.Dialogs;
-using Kontur.Elba.Mobile.AndroidElba.UI.RecyclerViews;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens

@@ -56,7 +56,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 			SettingFilterViews();
 			BindContractorBlock(binder);
 			BindDateBlock(binder);
-			binder.BindAction(action =>
+			binder.BindAction<Guid>(action =>
 				{
 					// Chip tags are Guid strings set by CreateChip, so Guid.Parse fails on any
 					// chip added without one.
@@ -71,7 +71,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 
 		private void BindContractorBlock(ModelBinder binder)
 		{
-			binder.BindAction(
+			binder.BindAction<Guid>(
 				action => { contractorBlock.OnItemClick += (t) => action(Guid.Parse(t.ToString())); },
 				_ => Model.ChangeContractor(ListFilterDataHelper.EmptyContractor));
 
@@ -96,8 +96,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 
 		private void BindDateBlock(ModelBinder binder)
 		{
-			binder.BindAction(action => dateBlock.OnItemClick += t => action(Guid.Parse(t.ToString())),
-				id => Model.ChooseTimePeriod(id));
+			binder.BindAction<Guid>(action => dateBlock.OnItemClick += t => action(Guid.Parse(t.ToString())),
+				id => Model.ChooseTimePeriod(id, false));
 			binder.Bind(() => dateBlock.IsVisibleExtraChip, () => Model.ShowCustomChoosedPeriodFilter.ToVisible());
 			binder.Bind(
 				() => dateBlock.TextExtraChip,
@@ -121,7 +121,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 				}
 				else if (Model.GetMonths().ContainsValue(period) || Equals(period, Model.TodayPeriod))
 				{
-					Model.ChooseTimePeriod(Model.GetId(period));
+					Model.ChooseTimePeriod(Model.GetId(period), false);
 					dateBlock.SetCheckedChip(Model.GetId(period));
 				}
 			};

@@ -298,7 +298,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
             binder.BindAction(action => noMoneyBlockSwipeRefreshLayout.Refresh += (sender, args) => action(), () => OnPullToRefreshCallback());
 
             binder.Bind(() => filtersChipsBlock.Visibility, () => Model.FilterTurnedOn.ToVisible());
-            binder.BindAction(action => onTextChangedAction += action, text => Model.SearchTextChanged(text));
+            binder.BindAction<string>(action => onTextChangedAction += action, text => Model.SearchTextChanged(text));
             binder.BindAction(action => onFilterClick += action, () => Model.GoToFilterScreen());
 
             binder.Bind(() => WhatsNewBannerBlock.Visibility, () => Model.ShowWhatsNewBanner.ToVisible());

@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
-using Android.Net.Http;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;

@@ -4,8 +4,6 @@ using Android.OS;
 using Android.Support.V7.App;
 using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Keepers;
-using Kontur.Elba.Mobile.AndroidElba.SoftwareContainer;
-using Kontur.Elba.Mobile.Containers.AndroidConfiguration.Analytics;
 using Kontur.Elba.Mobile.Core;
 using Kontur.Elba.Mobile.Core.Analytics;
 using Kontur.Elba.Mobile.Core.ApplicationState;

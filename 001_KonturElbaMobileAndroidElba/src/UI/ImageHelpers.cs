@@ -59,13 +59,13 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             return ContextCompat.GetDrawable(context, nameId);
         }
 
-        public static Bitmap RotateImage(string path)
+        public static Bitmap RotateImage(this string path)
         {
             var orientation = GetOrientationByNative(path);
             return RotateImageByOrientation(BitmapFactory.DecodeFile(path), orientation);
         }
 
-        public static Bitmap RotateImage(byte[] bytes)
+        public static Bitmap RotateImage(this byte[] bytes)
         {
             return RotateImage(bytes, BitmapFromByteArray(bytes));
         }
@@ -75,7 +75,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             return BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length, options);
         }
 
-        public static Bitmap RotateImage(Stream stream)
+        public static Bitmap RotateImage(this Stream stream)
         {
             var orientation = GetOrientationByDotNet(stream);
             // The orientation read has put the position back at 0, so decoding starts from the
@@ -102,7 +102,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
         }
 
-        public static Bitmap CompressImage(Bitmap fullSizeImage)
+        public static Bitmap CompressImage(this Bitmap fullSizeImage)
         {
             if (fullSizeImage == null)
                 return null;

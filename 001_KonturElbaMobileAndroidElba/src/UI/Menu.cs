@@ -7,6 +7,7 @@ using Kontur.Elba.Mobile.Core.Exceptions;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
+using Kontur.Elba.Mobile.Core.UI.Dialogs;
 
 namespace Kontur.Elba.Mobile.AndroidElba.UI
 {

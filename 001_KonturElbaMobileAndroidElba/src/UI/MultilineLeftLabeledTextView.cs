@@ -12,7 +12,6 @@ using Kontur.Elba.Mobile.Core.Helpers;
 using Android.App;
 using Android.Support.V4.Content;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
-using Kontur.Elba.Mobile.Core.Screens.Authorization.ChooseOnline;
 
 namespace Kontur.Elba.Mobile.AndroidElba.UI
 {

@@ -6,7 +6,6 @@ using Android.Text.Method;
 using Android.Util;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
-using Kontur.Elba.Mobile.Core.Screens.Documents.Detailed.PaymentOrder;
 
 namespace Kontur.Elba.Mobile.AndroidElba.UI
 {

@@ -83,7 +83,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
         /// needs a Layout, which exists only after layout, so both a pre-draw and a global-layout
         /// listener retry once it appears, each removing itself after its first run with a Layout.
         /// </summary>
-        public static void SetDifferentSingleLines(Button button, string text, string textShort)
+        public static void SetDifferentSingleLines(this Button button, string text, string textShort)
         {
             if (button.Layout == null)
                 button.ViewTreeObserver.AddOnPreDrawListener(new SetDifferentSingleLinesListener(button, () => SetSize(button ,text, textShort)));
@@ -149,9 +149,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
         {
             switch (type)
             {
-                case ContractorReconciliationInitialSumType.NeedPay:
+                case ContractorReconciliationInitialSumType.ToContractor:
                     return GetColorObjectCrossplatform(context, Resource.Color.pink);
-                case ContractorReconciliationInitialSumType.HavePay:
+                case ContractorReconciliationInitialSumType.FromContractor:
                     return GetColorObjectCrossplatform(context, Resource.Color.green);
                 default:
                     return GetColorObjectCrossplatform(context, Resource.Color.theme_primary_text_default_material_light);
@@ -384,7 +384,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
                 GetColorCrossplatform(context, Resource.Color.red));
         }
 
-        public static void ChangeFabColor(FloatingActionButton fab, ColorStateList colorStateList)
+        public static void ChangeFabColor(this FloatingActionButton fab, ColorStateList colorStateList)
         {
             DrawableCompat.SetTintList(DrawableCompat.Wrap(fab.Background), colorStateList);
         }
@@ -466,7 +466,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
         /// Rounds half up: 10 dp at density 2.625 gives 26.75, stored as 27. Without a context the
         /// system display metrics are used.
         /// </summary>
-        public static int ConvertDpToPixels(int dpSize, Context context = null)
+        public static int ConvertDpToPixels(this int dpSize, Context context = null)
         {
             float scale = context == null ? Resources.System.DisplayMetrics.Density :
                 context.Resources.DisplayMetrics.Density;

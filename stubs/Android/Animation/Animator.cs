@@ -43,11 +43,6 @@ namespace Android.Animation
 
 		public virtual Java.Lang.Object Target { get; set; }
 
-		public IList<IAnimatorListener> Listeners
-		{
-			get { return listeners.ToList(); }
-		}
-
 		public event EventHandler AnimationStart;
 
 		public event EventHandler AnimationEnd;
@@ -166,11 +161,6 @@ namespace Android.Animation
 		public static ValueAnimator OfFloat(params float[] values)
 		{
 			return new ValueAnimator { floatValues = values };
-		}
-
-		public static ValueAnimator OfInt(params int[] values)
-		{
-			return new ValueAnimator { intValues = values };
 		}
 
 		public void SetFloatValues(params float[] values)
@@ -338,20 +328,6 @@ namespace Android.Animation
 			public Builder With(Animator anim)
 			{
 				step.Add(anim);
-				return this;
-			}
-
-			public Builder Before(Animator anim)
-			{
-				int index = set.sequence.IndexOf(step);
-				set.sequence.Insert(index + 1, new List<Animator> { anim });
-				return this;
-			}
-
-			public Builder After(Animator anim)
-			{
-				int index = set.sequence.IndexOf(step);
-				set.sequence.Insert(index, new List<Animator> { anim });
 				return this;
 			}
 		}

@@ -13,6 +13,16 @@ namespace Android.App
 		static readonly object sync = new object();
 		static readonly List<Activity> stack = new List<Activity>();
 
+		/// <summary>Forgets every activity (the process is gone).</summary>
+		public static void Reset()
+		{
+			lock (sync)
+			{
+				stack.Clear();
+				pendingResults.Clear();
+			}
+		}
+
 		/// <summary>The activities of the task, bottom first (finished ones removed).</summary>
 		public static IReadOnlyList<Activity> Activities
 		{

@@ -8,6 +8,12 @@ namespace Android.App
 	{
 		static readonly List<Alarm> alarms = new List<Alarm>();
 
+		internal static void Reset()
+		{
+			lock (alarms)
+				alarms.Clear();
+		}
+
 		internal AlarmManager()
 		{
 		}

@@ -12,6 +12,12 @@ namespace Android.App
 	{
 		static readonly List<Dialog> showing = new List<Dialog>();
 
+		internal static void Reset()
+		{
+			lock (showing)
+				showing.Clear();
+		}
+
 		readonly Context context;
 		Window window;
 		bool created;

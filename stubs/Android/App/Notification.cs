@@ -47,6 +47,14 @@ namespace Android.App
 		static readonly Dictionary<int, Notification> posted = new Dictionary<int, Notification>();
 		static readonly Dictionary<string, NotificationChannel> channels = new Dictionary<string, NotificationChannel>();
 
+		internal static void Reset()
+		{
+			lock (posted)
+				posted.Clear();
+			lock (channels)
+				channels.Clear();
+		}
+
 		internal NotificationManager()
 		{
 		}

@@ -17,6 +17,12 @@ namespace Android.App
 
 		static readonly List<PendingIntent> live = new List<PendingIntent>();
 
+		internal static void Reset()
+		{
+			lock (live)
+				live.Clear();
+		}
+
 		readonly Kind kind;
 		readonly Context context;
 		readonly int requestCode;

@@ -134,6 +134,12 @@ namespace Android.App
 		static readonly Dictionary<Type, Service> running = new Dictionary<Type, Service>();
 		static int startId;
 
+		internal static void Reset()
+		{
+			lock (running)
+				running.Clear();
+		}
+
 		public static IReadOnlyCollection<Service> Running
 		{
 			get

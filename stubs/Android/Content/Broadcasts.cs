@@ -10,6 +10,12 @@ namespace Android.Content
 	{
 		static readonly List<Tuple<BroadcastReceiver, IntentFilter>> registered = new List<Tuple<BroadcastReceiver, IntentFilter>>();
 
+		internal static void Reset()
+		{
+			lock (registered)
+				registered.Clear();
+		}
+
 		public static void Register(Context context, BroadcastReceiver receiver, IntentFilter filter)
 		{
 			lock (registered)

@@ -16,6 +16,12 @@ namespace Android.Content
 
 		static readonly Dictionary<string, string> contentFiles = new Dictionary<string, string>();
 
+		internal static void Reset()
+		{
+			lock (contentFiles)
+				contentFiles.Clear();
+		}
+
 		internal ContentResolver()
 		{
 		}

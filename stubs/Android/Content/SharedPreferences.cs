@@ -11,6 +11,12 @@ namespace Android.Content
 	{
 		static readonly Dictionary<string, SharedPreferences> open = new Dictionary<string, SharedPreferences>();
 
+		internal static void Reset()
+		{
+			lock (open)
+				open.Clear();
+		}
+
 		readonly object sync = new object();
 		readonly string path;
 		readonly Dictionary<string, string> values = new Dictionary<string, string>();

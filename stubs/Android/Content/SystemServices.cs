@@ -8,6 +8,12 @@ namespace Android.Content
 	{
 		static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
 
+		internal static void Reset()
+		{
+			lock (services)
+				services.Clear();
+		}
+
 		static readonly Dictionary<Type, string> namesByType = new Dictionary<Type, string>
 		{
 			{ typeof(ClipboardManager), Context.ClipboardService },

@@ -1,4 +1,4 @@
-// Stand-in for Android.Graphics.Bitmap and BitmapFactory (Mono.Android): images as ARGB pixel arrays; PNG is read and written, JPEG is written and only measured when read.
+// Stand-in for Android.Graphics.Bitmap and BitmapFactory (Mono.Android): images as ARGB pixel arrays; PNG and baseline JPEG are read and written.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -32,26 +32,9 @@ namespace Android.Graphics
 
 		public bool IsMutable { get; private set; } = true;
 
-		public int Density { get; set; } = 480;
-
 		public void Recycle()
 		{
 			IsRecycled = true;
-		}
-
-		internal int[] Pixels
-		{
-			get { return pixels; }
-		}
-
-		public Bitmap Copy(Config config, bool isMutable)
-		{
-			var copy = new Bitmap(Width, Height, config);
-			Array.Copy(pixels, copy.pixels, pixels.Length);
-			copy.SourceBytes = SourceBytes;
-			copy.SourceFormat = SourceFormat;
-			copy.IsMutable = isMutable;
-			return copy;
 		}
 
 		public static Bitmap CreateBitmap(int width, int height, Config config)
@@ -59,18 +42,6 @@ namespace Android.Graphics
 			if (width <= 0 || height <= 0)
 				throw new Java.Lang.IllegalArgumentException("width and height must be > 0");
 			return new Bitmap(width, height, config);
-		}
-
-		public static Bitmap CreateBitmap(int[] colors, int width, int height, Config config)
-		{
-			var bitmap = CreateBitmap(width, height, config);
-			Array.Copy(colors, bitmap.pixels, Math.Min(colors.Length, bitmap.pixels.Length));
-			return bitmap;
-		}
-
-		public static Bitmap CreateBitmap(Bitmap source)
-		{
-			return source.Copy(source.BitmapConfig, false);
 		}
 
 		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height)
@@ -265,11 +236,6 @@ namespace Android.Graphics
 		public static Task<Bitmap> DecodeStreamAsync(Stream @is)
 		{
 			return Task.Run(() => DecodeStream(@is, null, null));
-		}
-
-		public static Task<Bitmap> DecodeStreamAsync(Stream @is, Rect outPadding, Options opts)
-		{
-			return Task.Run(() => DecodeStream(@is, outPadding, opts));
 		}
 
 		public static Bitmap DecodeFile(string pathName)

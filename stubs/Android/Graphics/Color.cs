@@ -14,17 +14,8 @@ namespace Android.Graphics
 			this.argb = argb;
 		}
 
-		public Color(byte r, byte g, byte b) : this(r, g, b, (byte)255)
-		{
-		}
-
 		public Color(int r, int g, int b) : this(r, g, b, 255)
 		{
-		}
-
-		public Color(byte r, byte g, byte b, byte a)
-		{
-			argb = (a << 24) | (r << 16) | (g << 8) | b;
 		}
 
 		public Color(int r, int g, int b, int a)

@@ -33,37 +33,9 @@ namespace Android.Graphics
 			Bottom = bottom;
 		}
 
-		public void Set(Rect src)
-		{
-			Set(src.Left, src.Top, src.Right, src.Bottom);
-		}
-
 		public int Width()
 		{
 			return Right - Left;
-		}
-
-		public int Height()
-		{
-			return Bottom - Top;
-		}
-
-		public bool IsEmpty
-		{
-			get { return Left >= Right || Top >= Bottom; }
-		}
-
-		public bool Contains(int x, int y)
-		{
-			return Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
-		}
-
-		public void Offset(int dx, int dy)
-		{
-			Left += dx;
-			Right += dx;
-			Top += dy;
-			Bottom += dy;
 		}
 
 		public override bool Equals(object obj)
@@ -90,18 +62,9 @@ namespace Android.Graphics
 		public float Right;
 		public float Bottom;
 
-		public RectF()
-		{
-		}
-
 		public RectF(float left, float top, float right, float bottom)
 		{
 			Set(left, top, right, bottom);
-		}
-
-		public RectF(Rect r)
-		{
-			Set(r.Left, r.Top, r.Right, r.Bottom);
 		}
 
 		public void Set(float left, float top, float right, float bottom)
@@ -121,11 +84,6 @@ namespace Android.Graphics
 		{
 			return Bottom - Top;
 		}
-
-		public bool Contains(float x, float y)
-		{
-			return Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
-		}
 	}
 
 	public class Point : Java.Lang.Object
@@ -141,12 +99,6 @@ namespace Android.Graphics
 		{
 			X = x;
 			Y = y;
-		}
-
-		public Point(Point src)
-		{
-			X = src.X;
-			Y = src.Y;
 		}
 
 		public void Set(int x, int y)
@@ -182,12 +134,6 @@ namespace Android.Graphics
 			Y = y;
 		}
 
-		public PointF(Point p)
-		{
-			X = p.X;
-			Y = p.Y;
-		}
-
 		public void Set(float x, float y)
 		{
 			X = x;
@@ -198,17 +144,6 @@ namespace Android.Graphics
 		{
 			X = p.X;
 			Y = p.Y;
-		}
-
-		public float Length()
-		{
-			return (float)Math.Sqrt(X * X + Y * Y);
-		}
-
-		public void Offset(float dx, float dy)
-		{
-			X += dx;
-			Y += dy;
 		}
 	}
 }

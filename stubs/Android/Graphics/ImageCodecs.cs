@@ -1,4 +1,4 @@
-// Stand-in helper for Android.Graphics (Mono.Android): the image reading and writing behind BitmapFactory and Bitmap.Compress (PNG both ways, baseline JPEG written, JPEG/GIF/BMP measured).
+// Stand-in helper for Android.Graphics (Mono.Android): the image reading and writing behind BitmapFactory and Bitmap.Compress (PNG both ways, baseline JPEG both ways, GIF/BMP measured).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -28,6 +28,13 @@ namespace Android.Graphics
 				format = Bitmap.CompressFormat.Jpeg;
 				if (!JpegSize(bytes, out width, out height))
 					return null;
+				if (opts == null || !opts.InJustDecodeBounds)
+				{
+					int decodedWidth, decodedHeight;
+					var decoded = JpegDecoder.Decode(bytes, out decodedWidth, out decodedHeight);
+					if (decoded != null && decodedWidth == width && decodedHeight == height)
+						pixels = decoded;
+				}
 			}
 			else if (bytes.Length > 10 && bytes[0] == 'G' && bytes[1] == 'I' && bytes[2] == 'F')
 			{

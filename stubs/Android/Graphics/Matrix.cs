@@ -37,22 +37,9 @@ namespace Android.Graphics
 			get { return v[0] == 1 && v[1] == 0 && v[2] == 0 && v[3] == 0 && v[4] == 1 && v[5] == 0 && v[6] == 0 && v[7] == 0 && v[8] == 1; }
 		}
 
-		public void Set(Matrix src)
-		{
-			if (src == null)
-				Reset();
-			else
-				Array.Copy(src.v, v, 9);
-		}
-
 		public void GetValues(float[] values)
 		{
 			Array.Copy(v, values, 9);
-		}
-
-		public void SetValues(float[] values)
-		{
-			Array.Copy(values, v, 9);
 		}
 
 		static float[] Multiply(float[] a, float[] b)
@@ -101,20 +88,9 @@ namespace Android.Graphics
 			Array.Copy(Scale(sx, sy, 0, 0), v, 9);
 		}
 
-		public void SetScale(float sx, float sy, float px, float py)
-		{
-			Array.Copy(Scale(sx, sy, px, py), v, 9);
-		}
-
 		public bool PostTranslate(float dx, float dy)
 		{
 			Post(Translate(dx, dy));
-			return true;
-		}
-
-		public bool PostScale(float sx, float sy)
-		{
-			Post(Scale(sx, sy, 0, 0));
 			return true;
 		}
 
@@ -127,12 +103,6 @@ namespace Android.Graphics
 		public bool PostRotate(float degrees)
 		{
 			Post(Rotate(degrees, 0, 0));
-			return true;
-		}
-
-		public bool PostRotate(float degrees, float px, float py)
-		{
-			Post(Rotate(degrees, px, py));
 			return true;
 		}
 

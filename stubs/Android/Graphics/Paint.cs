@@ -58,11 +58,6 @@ namespace Android.Graphics
 			colorFilter = src.colorFilter;
 		}
 
-		public void Reset()
-		{
-			Set(new Paint());
-		}
-
 		public PaintFlags Flags { get; set; }
 
 		public bool AntiAlias
@@ -78,12 +73,6 @@ namespace Android.Graphics
 		}
 
 		public Color Color { get; set; }
-
-		public int Alpha
-		{
-			get { return Color.A; }
-			set { Color = new Color(Color.R, Color.G, Color.B, value); }
-		}
 
 		public float StrokeWidth { get; set; }
 
@@ -104,12 +93,6 @@ namespace Android.Graphics
 
 		public Typeface Typeface { get; set; }
 
-		public Typeface SetTypeface(Typeface typeface)
-		{
-			Typeface = typeface;
-			return typeface;
-		}
-
 		Xfermode xfermode;
 
 		public Xfermode SetXfermode(Xfermode xfermode)
@@ -119,12 +102,6 @@ namespace Android.Graphics
 		}
 
 		ColorFilter colorFilter;
-
-		public ColorFilter SetColorFilter(ColorFilter filter)
-		{
-			colorFilter = filter;
-			return filter;
-		}
 
 		public sealed class Style : Java.Lang.Object
 		{
@@ -155,7 +132,6 @@ namespace Android.Graphics
 
 			public static Cap Butt { get; } = new Cap("BUTT");
 			public static Cap Round { get; } = new Cap("ROUND");
-			public static Cap Square { get; } = new Cap("SQUARE");
 
 			public override string ToString()
 			{
@@ -190,27 +166,6 @@ namespace Android.Graphics
 		{
 		}
 
-		public Path(Path src)
-		{
-			operations.AddRange(src.operations);
-		}
-
-		public bool IsEmpty
-		{
-			get { return operations.Count == 0; }
-		}
-
-		public void Reset()
-		{
-			operations.Clear();
-		}
-
-		public void Set(Path src)
-		{
-			operations.Clear();
-			operations.AddRange(src.operations);
-		}
-
 		public void MoveTo(float x, float y)
 		{
 			operations.Add(new[] { 0f, x, y });
@@ -242,23 +197,9 @@ namespace Android.Graphics
 		Bitmap bitmap;
 		int saveCount = 1;
 
-		public Canvas()
-		{
-		}
-
 		public Canvas(Bitmap bitmap)
 		{
 			this.bitmap = bitmap;
-		}
-
-		public int Width
-		{
-			get { return bitmap == null ? 0 : bitmap.Width; }
-		}
-
-		public int Height
-		{
-			get { return bitmap == null ? 0 : bitmap.Height; }
 		}
 
 		public int Save()
@@ -287,18 +228,6 @@ namespace Android.Graphics
 		public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
 		{
 		}
-
-		public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint)
-		{
-		}
-
-		public void DrawBitmap(Bitmap bitmap, Rect src, RectF dst, Paint paint)
-		{
-		}
-
-		public void DrawBitmap(Bitmap bitmap, Matrix matrix, Paint paint)
-		{
-		}
 	}
 
 	public class Typeface : Java.Lang.Object
@@ -317,8 +246,6 @@ namespace Android.Graphics
 		{
 			get { return (Style & TypefaceStyle.Bold) != 0; }
 		}
-
-		public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
 		public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
 
 		public static Typeface Create(string familyName, TypefaceStyle style)
@@ -342,12 +269,9 @@ namespace Android.Graphics
 			{
 				this.name = name;
 			}
-
-			public static Mode Clear { get; } = new Mode("CLEAR");
 			public static Mode SrcIn { get; } = new Mode("SRC_IN");
 			public static Mode DstIn { get; } = new Mode("DST_IN");
 			public static Mode SrcAtop { get; } = new Mode("SRC_ATOP");
-			public static Mode Screen { get; } = new Mode("SCREEN");
 
 			public override string ToString()
 			{

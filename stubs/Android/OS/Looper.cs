@@ -19,6 +19,7 @@ namespace Android.OS
 		readonly List<Message> queue = new List<Message>();
 		long sequence;
 		System.Threading.Thread thread;
+		bool retired;
 
 		Looper(System.Threading.Thread thread)
 		{
@@ -60,8 +61,24 @@ namespace Android.OS
 			System.Threading.SynchronizationContext.SetSynchronizationContext(looper.SynchronizationContext);
 		}
 
+		/// <summary>Drops the main looper and its queue (the process is gone); the next one is made by PrepareMainLooper or MainLooper.</summary>
+		internal static void ResetMain()
+		{
+			lock (sync)
+			{
+				if (mainLooper != null)
+				{
+					mainLooper.Quit();
+					mainLooper.retired = true;
+				}
+				mainLooper = null;
+			}
+		}
+
 		public static Looper MyLooper()
 		{
+			if (current != null && current.retired)
+				current = null;
 			if (current == null && mainLooper != null && mainLooper.thread == System.Threading.Thread.CurrentThread)
 				current = mainLooper;
 			return current;

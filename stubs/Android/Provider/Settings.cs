@@ -17,6 +17,11 @@ namespace Android.Provider
 
 			static string androidId;
 
+			internal static void Reset()
+			{
+				androidId = null;
+			}
+
 			/// <summary>A secure setting; "android_id" is a random 64-bit hex id made once per device data folder.</summary>
 			public static string GetString(ContentResolver resolver, string name)
 			{

@@ -23,6 +23,7 @@ namespace Android.Runtime
 		static readonly HashSet<string> granted = new HashSet<string>();
 		static readonly List<ExternalIntent> external = new List<ExternalIntent>();
 		static int backgroundWork;
+		static int httpRequests;
 
 		/// <summary>The app's private storage root (files, cache, shared_prefs, external-files below it). Settable by a runner before the app uses it; defaults to a folder under the temp folder.</summary>
 		public static string DataDirectory
@@ -53,6 +54,39 @@ namespace Android.Runtime
 			return application;
 		}
 
+		/// <summary>
+		/// Takes the app process down as if the device were restarted, before a new Start: activities, dialogs, toasts, the UI queue,
+		/// services, receivers, notifications, alarms, jobs, pending intents, open preferences, permissions, intents that left the app,
+		/// the network (back to Wi-Fi) and the data folder setting are forgotten. Nothing of the app runs; files on disk stay.
+		/// </summary>
+		public static void Reset()
+		{
+			ActivityStack.Reset();
+			Dialog.Reset();
+			Android.Widget.Toast.TakeShown();
+			Android.Support.V7.View.StandaloneActionMode.Reset();
+			ServiceManager.Reset();
+			PendingIntent.Reset();
+			NotificationManager.Reset();
+			AlarmManager.Reset();
+			Android.App.Job.JobScheduler.Reset();
+			Broadcasts.Reset();
+			SharedPreferences.Reset();
+			SystemServices.Reset();
+			ContentResolver.Reset();
+			Android.Content.Res.Resources.Reset();
+			Android.Provider.Settings.Secure.Reset();
+			Android.Net.ConnectivityManager.Active = new Android.Net.NetworkInfo(Android.Net.ConnectivityType.Wifi);
+			Looper.ResetMain();
+			Application.Instance = null;
+			lock (granted)
+				granted.Clear();
+			lock (external)
+				external.Clear();
+			GrantRequestedPermissions = true;
+			dataDirectory = null;
+		}
+
 		/// <summary>Starts the [Activity(MainLauncher = true)] activity as the home screen would (ACTION_MAIN, CATEGORY_LAUNCHER, NEW_TASK); it runs when the UI queue is drained.</summary>
 		public static void LaunchMainActivity()
 		{
@@ -76,6 +110,22 @@ namespace Android.Runtime
 		public static int BackgroundWorkCount
 		{
 			get { return Volatile.Read(ref backgroundWork); }
+		}
+
+		/// <summary>The HTTP requests the app has sent through the platform's handler (AndroidClientHandler) that have not been answered yet.</summary>
+		public static int HttpRequestsInFlight
+		{
+			get { return Volatile.Read(ref httpRequests); }
+		}
+
+		internal static void HttpRequestStarted()
+		{
+			Interlocked.Increment(ref httpRequests);
+		}
+
+		internal static void HttpRequestEnded()
+		{
+			Interlocked.Decrement(ref httpRequests);
 		}
 
 		/// <summary>Runs platform-started work (intent services, async tasks, messaging) on the thread pool, counted in BackgroundWorkCount.</summary>

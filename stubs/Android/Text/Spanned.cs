@@ -16,7 +16,6 @@ namespace Android.Text
 		InclusiveExclusive = 17,
 		InclusiveInclusive = 18,
 		PointMarkMask = 51,
-		Priority = 16711680,
 	}
 
 	public interface ISpanned : ICharSequence
@@ -45,39 +44,13 @@ namespace Android.Text
 	{
 		IEditable Append(ICharSequence text);
 
-		IEditable Append(ICharSequence text, int start, int end);
-
-		IEditable Append(char text);
-
 		IEditable Replace(int st, int en, ICharSequence text);
 
 		IEditable Replace(int st, int en, ICharSequence source, int start, int end);
 
-		IEditable Insert(int where, ICharSequence text);
-
 		IEditable Delete(int st, int en);
 
-		void Clear();
-
 		void SetFilters(IInputFilter[] filters);
-	}
-
-	public static class IEditableExtensions
-	{
-		public static IEditable Append(this IEditable editable, string text)
-		{
-			return editable.Append(new Java.Lang.String(text ?? ""));
-		}
-
-		public static IEditable Replace(this IEditable editable, int st, int en, string text)
-		{
-			return editable.Replace(st, en, new Java.Lang.String(text ?? ""));
-		}
-
-		public static IEditable Insert(this IEditable editable, int where, string text)
-		{
-			return editable.Insert(where, new Java.Lang.String(text ?? ""));
-		}
 	}
 
 	public static class ICharSequenceExtensions
@@ -210,11 +183,6 @@ namespace Android.Text
 		{
 		}
 
-		public static SpannableString ValueOf(ICharSequence source)
-		{
-			return source as SpannableString ?? new SpannableString(source);
-		}
-
 		public override ICharSequence SubSequenceFormatted(int start, int end)
 		{
 			return new SpannableString(new SpannedView(this, start, end));
@@ -304,11 +272,6 @@ namespace Android.Text
 		{
 		}
 
-		public static SpannableStringBuilder ValueOf(ICharSequence source)
-		{
-			return source as SpannableStringBuilder ?? new SpannableStringBuilder(source);
-		}
-
 		public override ICharSequence SubSequenceFormatted(int start, int end)
 		{
 			return new SpannableStringBuilder(this, start, end);
@@ -323,17 +286,6 @@ namespace Android.Text
 		{
 			int length = Length();
 			return Replace(length, length, text, 0, text.Length());
-		}
-
-		public IEditable Append(ICharSequence text, int start, int end)
-		{
-			int length = Length();
-			return Replace(length, length, text, start, end);
-		}
-
-		public IEditable Append(char text)
-		{
-			return Append(new Java.Lang.String(text.ToString()));
 		}
 
 		public SpannableStringBuilder Append(string text)
@@ -355,19 +307,9 @@ namespace Android.Text
 			return this;
 		}
 
-		public IEditable Insert(int where, ICharSequence text)
-		{
-			return Replace(where, where, text, 0, text.Length());
-		}
-
 		public IEditable Delete(int st, int en)
 		{
 			return Replace(st, en, new Java.Lang.String(""), 0, 0);
-		}
-
-		public void Clear()
-		{
-			Replace(0, Length(), new Java.Lang.String(""), 0, 0);
 		}
 
 		public IEditable Replace(int st, int en, ICharSequence text)

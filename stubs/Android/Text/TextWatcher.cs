@@ -121,28 +121,6 @@ namespace Android.Text
 
 	public static class TextUtils
 	{
-		public static bool IsEmpty(ICharSequence str)
-		{
-			return str == null || str.Length() == 0;
-		}
-
-		public static bool IsEmpty(string str)
-		{
-			return string.IsNullOrEmpty(str);
-		}
-
-		public static string Join(string delimiter, IEnumerable<object> tokens)
-		{
-			return string.Join(delimiter, tokens);
-		}
-
-		public static bool Equals(ICharSequence a, ICharSequence b)
-		{
-			if (a == null || b == null)
-				return a == null && b == null;
-			return a.ToString() == b.ToString();
-		}
-
 		public sealed class TruncateAt : Java.Lang.Object
 		{
 			readonly string name;
@@ -166,33 +144,9 @@ namespace Android.Text
 
 	public class TextPaint : Paint
 	{
-		public TextPaint()
-		{
-		}
-
-		public TextPaint(PaintFlags flags) : base(flags)
-		{
-		}
-
-		public TextPaint(Paint p) : base(p)
-		{
-		}
-
 		public int BgColor;
-		public int BaselineShift;
 		public int LinkColor;
 		public float Density = 1;
-		public int[] DrawableState;
-
-		public void Set(TextPaint tp)
-		{
-			base.Set(tp);
-			BgColor = tp.BgColor;
-			BaselineShift = tp.BaselineShift;
-			LinkColor = tp.LinkColor;
-			Density = tp.Density;
-			DrawableState = tp.DrawableState;
-		}
 	}
 
 	// The lines of a text view after a layout pass; nothing here lays out text, so views have none.

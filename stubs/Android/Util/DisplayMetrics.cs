@@ -39,9 +39,6 @@ namespace Android.Util
 
 	public enum DisplayMetricsDensity
 	{
-		Low = 120,
-		High = 240,
 		Xxhigh = 480,
-		Default = 160,
 	}
 }

@@ -16,8 +16,6 @@ namespace Android.Util
 
 		bool GetAttributeBooleanValue(int index, bool defaultValue);
 
-		bool GetAttributeBooleanValue(string namespaceURI, string attribute, bool defaultValue);
-
 		string ClassAttribute { get; }
 
 		string PositionDescription { get; }
@@ -79,12 +77,6 @@ namespace Android.Util
 		public bool GetAttributeBooleanValue(int index, bool defaultValue)
 		{
 			return AttributeValues.ParseBoolean(attributes[index].Value, defaultValue);
-		}
-
-		public bool GetAttributeBooleanValue(string namespaceURI, string attribute, bool defaultValue)
-		{
-			int index = IndexOf(namespaceURI, attribute);
-			return index < 0 ? defaultValue : GetAttributeBooleanValue(index, defaultValue);
 		}
 
 		public string ClassAttribute

@@ -12,11 +12,5 @@ namespace Android.Util
 		// An address with or without scheme (http, https, rtsp, ftp), host, optional port and path.
 		public static Pattern WebUrl { get; } = Pattern.Compile(
 			"(?<![" + Letter + "@\\-.])(?:(?:https?|rtsp|ftp)://(?:[^\\s/?#@:]+(?::[^\\s/?#@]*)?@)?)?" + Host + "(?::\\d{1,5})?(?:[/?#][^\\s]*)?(?![" + Letter + "])");
-
-		public static Pattern EmailAddress { get; } = Pattern.Compile(
-			"[a-zA-Z0-9\\+\\._%\\-]{1,256}@[a-zA-Z0-9][a-zA-Z0-9\\-]{0,64}(?:\\.[a-zA-Z0-9][a-zA-Z0-9\\-]{0,25})+");
-
-		public static Pattern Phone { get; } = Pattern.Compile(
-			"(\\+[0-9]+[\\- \\.]*)?(\\([0-9]+\\)[\\- \\.]*)?([0-9][0-9\\- \\.]+[0-9])");
 	}
 }

@@ -11,10 +11,6 @@ namespace Android.Util
 		{
 		}
 
-		public SparseBooleanArray(int initialCapacity)
-		{
-		}
-
 		public bool Get(int key)
 		{
 			return Get(key, false);
@@ -29,31 +25,6 @@ namespace Android.Util
 		public void Put(int key, bool value)
 		{
 			values[key] = value;
-		}
-
-		public void Append(int key, bool value)
-		{
-			values[key] = value;
-		}
-
-		public void Delete(int key)
-		{
-			values.Remove(key);
-		}
-
-		public void RemoveAt(int index)
-		{
-			values.RemoveAt(index);
-		}
-
-		public void Clear()
-		{
-			values.Clear();
-		}
-
-		public int Size()
-		{
-			return values.Count;
 		}
 	}
 }

@@ -13,10 +13,6 @@ namespace Android.Util
 
 	public class TypedValue : Java.Lang.Object
 	{
-		public int Type;
-		public int Data;
-		public string String;
-
 		public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
 		{
 			switch (unit)

@@ -12,10 +12,6 @@ namespace Android.Views
 		Resources.Theme theme;
 		int themeResource;
 
-		public ContextThemeWrapper() : base((Context)null)
-		{
-		}
-
 		public ContextThemeWrapper(Context @base, int themeResId) : base(@base)
 		{
 			themeResource = themeResId;

@@ -46,30 +46,21 @@ namespace Android.Views
 
 	public enum Keycode
 	{
-		Unknown = 0,
-		Home = 3,
 		Back = 4,
-		Call = 5,
 		Num0 = 7,
 		Num9 = 16,
-		Star = 17,
-		Camera = 27,
-		Clear = 28,
 		Comma = 55,
 		Period = 56,
-		Tab = 61,
 		Space = 62,
 		Enter = 66,
 		Del = 67,
 		Minus = 69,
 		Menu = 82,
-		Search = 84,
 	}
 
 	public enum KeyEventActions
 	{
 		Down = 0,
-		Up = 1,
 	}
 
 	[Flags]
@@ -79,9 +70,7 @@ namespace Android.Views
 		Up = 1,
 		Move = 2,
 		Cancel = 3,
-		Outside = 4,
 		PointerUp = 6,
-		Scroll = 8,
 		Mask = 255,
 		Pointer2Up = 262,
 		Pointer3Up = 518,
@@ -90,24 +79,17 @@ namespace Android.Views
 	[Flags]
 	public enum SystemUiFlags
 	{
-		Visible = 0,
-		Fullscreen = 4,
 		LightStatusBar = 8192,
 	}
 
 	[Flags]
 	public enum StatusBarVisibility
 	{
-		Visible = 0,
-		Hidden = 1,
 	}
 
 	public enum WindowFeatures
 	{
 		NoTitle = 1,
-		Progress = 2,
-		CustomTitle = 7,
-		ActionBar = 8,
 		SwipeToDismiss = 11,
 	}
 
@@ -115,18 +97,11 @@ namespace Android.Views
 	public enum WindowManagerFlags
 	{
 		LayoutNoLimits = 512,
-		Fullscreen = 1024,
-		Secure = 8192,
-		Scaled = 16384,
 		DismissKeyguard = 4194304,
-		HardwareAccelerated = 16777216,
 	}
 
 	public enum FocusSearchDirection
 	{
-		Left = 17,
-		Up = 33,
-		Right = 66,
 		Down = 130,
 	}
 
@@ -143,6 +118,5 @@ namespace Android.Views
 	[Flags]
 	public enum MenuPerformFlags
 	{
-		None = 0,
 	}
 }

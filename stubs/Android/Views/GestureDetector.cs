@@ -24,10 +24,6 @@ namespace Android.Views
 			doubleTapListener = listener as IOnDoubleTapListener;
 		}
 
-		public GestureDetector(Context context, IOnGestureListener listener, Handler handler) : this(context, listener)
-		{
-		}
-
 		public bool IsLongpressEnabled { get; set; } = true;
 
 		public virtual bool OnTouchEvent(MotionEvent ev)
@@ -153,8 +149,6 @@ namespace Android.Views
 		public float FocusX { get; private set; }
 
 		public float FocusY { get; private set; }
-
-		public bool IsInProgress { get; private set; }
 
 		public virtual bool OnTouchEvent(MotionEvent e)
 		{

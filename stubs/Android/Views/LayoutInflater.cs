@@ -61,17 +61,6 @@ namespace Android.Views
 			return Inflate(document.Root, root, attachToRoot, XmlResources.Describe(context, resource));
 		}
 
-		public View Inflate(XmlReader parser, ViewGroup root)
-		{
-			return Inflate(parser, root, root != null);
-		}
-
-		public View Inflate(XmlReader parser, ViewGroup root, bool attachToRoot)
-		{
-			var document = XDocument.Load(parser, LoadOptions.SetLineInfo);
-			return Inflate(document.Root, root, attachToRoot, "xml");
-		}
-
 		View Inflate(XElement element, ViewGroup root, bool attachToRoot, string source)
 		{
 			if (element.Name.LocalName == "merge")

@@ -15,12 +15,6 @@ namespace Android.Views
 	{
 		IMenuItem Add(int groupId, int itemId, int order, ICharSequence title);
 
-		IMenuItem Add(int groupId, int itemId, int order, int titleRes);
-
-		IMenuItem Add(ICharSequence title);
-
-		IMenuItem Add(int titleRes);
-
 		ISubMenu AddSubMenu(int groupId, int itemId, int order, ICharSequence title);
 
 		IMenuItem FindItem(int id);
@@ -28,10 +22,6 @@ namespace Android.Views
 		IMenuItem GetItem(int index);
 
 		int Size();
-
-		void Clear();
-
-		void Close();
 
 		void RemoveItem(int id);
 
@@ -74,8 +64,6 @@ namespace Android.Views
 
 		IMenuItem SetTitle(ICharSequence title);
 
-		IMenuItem SetTitle(int title);
-
 		IMenuItem SetTitleCondensed(ICharSequence title);
 
 		bool IsVisible { get; }
@@ -117,11 +105,6 @@ namespace Android.Views
 
 	public static class IMenuExtensions
 	{
-		public static IMenuItem Add(this IMenu menu, string title)
-		{
-			return menu.Add(title == null ? null : new Java.Lang.String(title));
-		}
-
 		public static IMenuItem Add(this IMenu menu, int groupId, int itemId, int order, string title)
 		{
 			return menu.Add(groupId, itemId, order, title == null ? null : new Java.Lang.String(title));
@@ -156,8 +139,6 @@ namespace Android.Views
 		// Called when an item is pressed and its own listener did not take it (the activity's OnOptionsItemSelected, say).
 		public Func<IMenuItem, bool> ItemSelected { get; set; }
 
-		public bool IsClosed { get; private set; }
-
 		public IReadOnlyList<IMenuItem> Items
 		{
 			get { return items.OrderBy(i => i.Order).ToArray(); }
@@ -177,21 +158,6 @@ namespace Android.Views
 		public IMenuItem Add(int groupId, int itemId, int order, ICharSequence title)
 		{
 			return AddInternal(groupId, itemId, order, title);
-		}
-
-		public IMenuItem Add(int groupId, int itemId, int order, int titleRes)
-		{
-			return AddInternal(groupId, itemId, order, new Java.Lang.String(Context.Resources.GetString(titleRes)));
-		}
-
-		public IMenuItem Add(ICharSequence title)
-		{
-			return AddInternal(0, 0, 0, title);
-		}
-
-		public IMenuItem Add(int titleRes)
-		{
-			return Add(0, 0, 0, titleRes);
 		}
 
 		public ISubMenu AddSubMenu(int groupId, int itemId, int order, ICharSequence title)
@@ -227,17 +193,6 @@ namespace Android.Views
 		public int Size()
 		{
 			return items.Count;
-		}
-
-		public void Clear()
-		{
-			items.Clear();
-			Changed?.Invoke();
-		}
-
-		public void Close()
-		{
-			IsClosed = true;
 		}
 
 		public void RemoveItem(int id)
@@ -372,11 +327,6 @@ namespace Android.Views
 		{
 			this.title = title;
 			return this;
-		}
-
-		public IMenuItem SetTitle(int title)
-		{
-			return SetTitle(new Java.Lang.String(menu.Context.Resources.GetString(title)));
 		}
 
 		public IMenuItem SetTitleCondensed(ICharSequence title)

@@ -17,6 +17,12 @@ namespace Android.Views
 		{
 		}
 
+		/// <summary>A new touch event at (x, y) in window coordinates (the raw position too), with one pointer.</summary>
+		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
+		{
+			return new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y, rawX = x, rawY = y, MetaState = metaState, PointerCount = 1 };
+		}
+
 		public static MotionEvent Obtain(MotionEvent other)
 		{
 			return new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y, rawX = other.rawX, rawY = other.rawY, MetaState = other.MetaState, PointerCount = other.PointerCount };
@@ -55,24 +61,10 @@ namespace Android.Views
 			return y;
 		}
 
-		public float GetX(int pointerIndex)
-		{
-			return x;
-		}
-
-		public float GetY(int pointerIndex)
-		{
-			return y;
-		}
-
 		public void OffsetLocation(float deltaX, float deltaY)
 		{
 			x += deltaX;
 			y += deltaY;
-		}
-
-		public void Recycle()
-		{
 		}
 	}
 

@@ -260,8 +260,6 @@ namespace Android.Views
 
 		public virtual float ScaleY { get; set; } = 1;
 
-		public virtual float Rotation { get; set; }
-
 		public virtual StatusBarVisibility SystemUiVisibility { get; set; }
 
 		public virtual bool ClipToOutline { get; set; }
@@ -335,16 +333,6 @@ namespace Android.Views
 		public virtual float GetY()
 		{
 			return top + TranslationY;
-		}
-
-		public virtual void SetX(float x)
-		{
-			TranslationX = x - left;
-		}
-
-		public virtual void SetY(float y)
-		{
-			TranslationY = y - top;
 		}
 
 		public int PaddingLeft
@@ -448,14 +436,6 @@ namespace Android.Views
 			return IsShown && Width > 0 && Height > 0;
 		}
 
-		public bool GetGlobalVisibleRect(Rect r, Point globalOffset)
-		{
-			bool visible = GetGlobalVisibleRect(r);
-			if (globalOffset != null && r != null)
-				globalOffset.Set(r.Left, r.Top);
-			return visible;
-		}
-
 		public virtual void GetLocationInWindow(int[] location)
 		{
 			float x = 0, y = 0;
@@ -505,10 +485,6 @@ namespace Android.Views
 		}
 
 		public virtual void Invalidate()
-		{
-		}
-
-		public void Invalidate(Rect dirty)
 		{
 		}
 
@@ -771,11 +747,6 @@ namespace Android.Views
 			return RequestFocus(FocusSearchDirection.Down, null);
 		}
 
-		public bool RequestFocus(FocusSearchDirection direction)
-		{
-			return RequestFocus(direction, null);
-		}
-
 		public virtual bool RequestFocus(FocusSearchDirection direction, Rect previouslyFocusedRect)
 		{
 			if (!focusable || visibility != ViewStates.Visible)
@@ -1001,23 +972,6 @@ namespace Android.Views
 			}
 		}
 
-		sealed class LayoutChangeRelay : Java.Lang.Object, IOnLayoutChangeListener
-		{
-			readonly object sender;
-			public readonly EventHandler<LayoutChangeEventArgs> Handler;
-
-			public LayoutChangeRelay(object sender, EventHandler<LayoutChangeEventArgs> handler)
-			{
-				this.sender = sender;
-				Handler = handler;
-			}
-
-			public void OnLayoutChange(View v, int left, int top, int right, int bottom, int oldLeft, int oldTop, int oldRight, int oldBottom)
-			{
-				Handler(sender, new LayoutChangeEventArgs(left, top, right, bottom, oldLeft, oldTop, oldRight, oldBottom));
-			}
-		}
-
 		public virtual bool PerformClick()
 		{
 			if (onClickListener == null)
@@ -1116,11 +1070,6 @@ namespace Android.Views
 			return false;
 		}
 
-		public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e)
-		{
-			return false;
-		}
-
 		// --- animation ---
 
 		public virtual void StartAnimation(Android.Views.Animations.Animation animation)
@@ -1157,24 +1106,9 @@ namespace Android.Views
 			return new Handler(Looper.MainLooper).Post(action);
 		}
 
-		public bool Post(Java.Lang.IRunnable action)
-		{
-			return new Handler(Looper.MainLooper).Post(action);
-		}
-
 		public bool PostDelayed(Action action, long delayMillis)
 		{
 			return new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
-		}
-
-		public bool PostDelayed(Java.Lang.IRunnable action, long delayMillis)
-		{
-			return new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
-		}
-
-		public Handler Handler
-		{
-			get { return new Handler(Looper.MainLooper); }
 		}
 
 		public override string ToString()
@@ -1201,11 +1135,6 @@ namespace Android.Views
 			public static int GetSize(int measureSpec)
 			{
 				return measureSpec & ~ModeMask;
-			}
-
-			public static string ToString(int measureSpec)
-			{
-				return "MeasureSpec: " + GetMode(measureSpec) + " " + GetSize(measureSpec);
 			}
 		}
 
@@ -1272,22 +1201,6 @@ namespace Android.Views
 			public bool HasFocus { get; }
 		}
 
-		public class KeyEventArgs : EventArgs
-		{
-			public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e)
-			{
-				Handled = handled;
-				KeyCode = keyCode;
-				Event = e;
-			}
-
-			public bool Handled { get; set; }
-
-			public Keycode KeyCode { get; }
-
-			public KeyEvent Event { get; }
-		}
-
 		public class ScrollChangeEventArgs : EventArgs
 		{
 			public ScrollChangeEventArgs(int scrollX, int scrollY, int oldScrollX, int oldScrollY)
@@ -1336,19 +1249,6 @@ namespace Android.Views
 			public int OldRight { get; }
 
 			public int OldBottom { get; }
-		}
-
-		public class CreateContextMenuEventArgs : EventArgs
-		{
-			public CreateContextMenuEventArgs(IContextMenu menu, IContextMenuContextMenuInfo menuInfo)
-			{
-				Menu = menu;
-				MenuInfo = menuInfo;
-			}
-
-			public IContextMenu Menu { get; }
-
-			public IContextMenuContextMenuInfo MenuInfo { get; }
 		}
 
 		public class ViewAttachedToWindowEventArgs : EventArgs

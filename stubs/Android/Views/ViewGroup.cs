@@ -10,8 +10,6 @@ namespace Android.Views
 {
 	public interface IViewParent : IJavaObject
 	{
-		IViewParent Parent { get; }
-
 		void RequestLayout();
 
 		void RequestDisallowInterceptTouchEvent(bool disallowIntercept);
@@ -59,11 +57,6 @@ namespace Android.Views
 				ClipChildren = AttributeValues.ParseBoolean(value, true);
 			if (values.TryGetValue("clipToPadding", out value))
 				ClipToPadding = AttributeValues.ParseBoolean(value, true);
-		}
-
-		IViewParent IViewParent.Parent
-		{
-			get { return Parent; }
 		}
 
 		public int ChildCount
@@ -131,14 +124,6 @@ namespace Android.Views
 			if (lp == null)
 				lp = GenerateDefaultLayoutParams();
 			AddView(child, index, lp);
-		}
-
-		public virtual void AddView(View child, int width, int height)
-		{
-			var lp = GenerateDefaultLayoutParams();
-			lp.Width = width;
-			lp.Height = height;
-			AddView(child, -1, lp);
 		}
 
 		public virtual void AddView(View child, LayoutParams @params)

@@ -24,14 +24,7 @@ namespace Android.Views
 			this.view = view;
 		}
 
-		public long Duration
-		{
-			get { return duration; }
-		}
-
 		public long StartDelay { get; private set; }
-
-		public ITimeInterpolator Interpolator { get; private set; }
 
 		ViewPropertyAnimator Queue(Action apply)
 		{
@@ -67,40 +60,9 @@ namespace Android.Views
 			return Queue(() => view.ScaleY = value);
 		}
 
-		public ViewPropertyAnimator TranslationX(float value)
-		{
-			return Queue(() => view.TranslationX = value);
-		}
-
-		public ViewPropertyAnimator TranslationY(float value)
-		{
-			return Queue(() => view.TranslationY = value);
-		}
-
-		public ViewPropertyAnimator X(float value)
-		{
-			return Queue(() => view.SetX(value));
-		}
-
-		public ViewPropertyAnimator Y(float value)
-		{
-			return Queue(() => view.SetY(value));
-		}
-
-		public ViewPropertyAnimator Rotation(float value)
-		{
-			return Queue(() => view.Rotation = value);
-		}
-
 		public ViewPropertyAnimator SetDuration(long duration)
 		{
 			this.duration = duration;
-			return this;
-		}
-
-		public ViewPropertyAnimator SetInterpolator(ITimeInterpolator interpolator)
-		{
-			Interpolator = interpolator;
 			return this;
 		}
 
@@ -133,19 +95,6 @@ namespace Android.Views
 				endAction?.Invoke();
 			};
 			handler.PostDelayed(pendingEnd, StartDelay + duration);
-		}
-
-		public void Cancel()
-		{
-			scheduled = false;
-			pendingValues.Clear();
-			if (pendingEnd != null)
-			{
-				handler.RemoveCallbacks(pendingEnd);
-				pendingEnd = null;
-				listener?.OnAnimationCancel(null);
-				listener?.OnAnimationEnd(null);
-			}
 		}
 	}
 

@@ -28,11 +28,6 @@ namespace Android.Views
 			Attributes = new WindowManagerLayoutParams();
 		}
 
-		public Context Context
-		{
-			get { return context; }
-		}
-
 		internal IBinder Token
 		{
 			get { return token; }
@@ -108,11 +103,6 @@ namespace Android.Views
 			Attributes.SoftInputMode = mode;
 		}
 
-		public void AddFlags(WindowManagerFlags flags)
-		{
-			SetFlags(flags, flags);
-		}
-
 		public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask)
 		{
 			Attributes.Flags = (Attributes.Flags & ~mask) | (flags & mask);
@@ -123,13 +113,6 @@ namespace Android.Views
 		public void SetStatusBarColor(Color color)
 		{
 			StatusBarColor = color;
-		}
-
-		public Drawable BackgroundDrawable { get; private set; }
-
-		public void SetBackgroundDrawable(Drawable drawable)
-		{
-			BackgroundDrawable = drawable;
 		}
 
 		// How long after a change the next layout pass runs: one frame.
@@ -172,12 +155,6 @@ namespace Android.Views
 		public SoftInput SoftInputMode { get; set; }
 
 		public GravityFlags Gravity { get; set; }
-
-		public int X { get; set; }
-
-		public int Y { get; set; }
-
-		public float Alpha { get; set; } = 1;
 	}
 
 	public interface IWindowManager : IViewManager
@@ -194,30 +171,10 @@ namespace Android.Views
 			this.metrics = metrics;
 		}
 
-		public SurfaceOrientation Rotation
-		{
-			get { return SurfaceOrientation.Rotation0; }
-		}
-
 		public void GetSize(Point outSize)
 		{
 			outSize.Set(metrics.WidthPixels, metrics.HeightPixels);
 		}
-
-		public int Width
-		{
-			get { return metrics.WidthPixels; }
-		}
-
-		public int Height
-		{
-			get { return metrics.HeightPixels; }
-		}
-	}
-
-	public enum SurfaceOrientation
-	{
-		Rotation0 = 0,
 	}
 
 	// The window manager of a context: views added here (pop-ups) sit on their own decor.
@@ -234,11 +191,6 @@ namespace Android.Views
 		public Display DefaultDisplay
 		{
 			get { return new Display(context != null ? context.Resources.DisplayMetrics : new DisplayMetrics()); }
-		}
-
-		public IReadOnlyList<View> Views
-		{
-			get { return views.ToArray(); }
 		}
 
 		public void AddView(View view, ViewGroup.LayoutParams @params)

@@ -14,8 +14,6 @@ namespace Android.Webkit
 	public interface IWebResourceRequest : IJavaObject
 	{
 		Android.Net.Uri Url { get; }
-
-		string Method { get; }
 	}
 
 	public class WebSettings : Java.Lang.Object
@@ -71,10 +69,6 @@ namespace Android.Webkit
 		WebViewClient client = new WebViewClient();
 		readonly List<string> history = new List<string>();
 
-		public WebView(Context context) : this(context, null)
-		{
-		}
-
 		public WebView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}
@@ -97,17 +91,7 @@ namespace Android.Webkit
 			this.client = client ?? new WebViewClient();
 		}
 
-		public WebViewClient WebViewClient
-		{
-			get { return client; }
-		}
-
 		public void LoadUrl(string url)
-		{
-			Load(url, null);
-		}
-
-		public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders)
 		{
 			Load(url, null);
 		}
@@ -150,15 +134,6 @@ namespace Android.Webkit
 			return false;
 		}
 
-		public void Reload()
-		{
-			if (Url != null)
-			{
-				history.RemoveAt(history.Count - 1);
-				Load(Url, PostData);
-			}
-		}
-
 		sealed class Request : Java.Lang.Object, IWebResourceRequest
 		{
 			public Request(string url)
@@ -167,11 +142,6 @@ namespace Android.Webkit
 			}
 
 			public Android.Net.Uri Url { get; }
-
-			public string Method
-			{
-				get { return "GET"; }
-			}
 		}
 	}
 

@@ -18,18 +18,11 @@ namespace Android.Widget
 
 		long GetItemId(int position);
 
-		int GetItemViewType(int position);
-
 		View GetView(int position, View convertView, ViewGroup parent);
-
-		bool HasStableIds { get; }
-
-		bool IsEmpty { get; }
 	}
 
 	public interface IListAdapter : IAdapter
 	{
-		bool IsEnabled(int position);
 	}
 
 	public interface ISpinnerAdapter : IAdapter
@@ -56,26 +49,6 @@ namespace Android.Widget
 		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent)
 		{
 			return GetView(position, convertView, parent);
-		}
-
-		public virtual int GetItemViewType(int position)
-		{
-			return 0;
-		}
-
-		public virtual bool HasStableIds
-		{
-			get { return false; }
-		}
-
-		public virtual bool IsEmpty
-		{
-			get { return Count == 0; }
-		}
-
-		public virtual bool IsEnabled(int position)
-		{
-			return true;
 		}
 
 		public virtual void NotifyDataSetChanged()
@@ -173,47 +146,6 @@ namespace Android.Widget
 			void OnItemSelected(AdapterView parent, View view, int position, long id);
 
 			void OnNothingSelected(AdapterView parent);
-		}
-
-		public class ItemClickEventArgs : EventArgs
-		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
-			{
-				Parent = parent;
-				View = view;
-				Position = position;
-				Id = id;
-			}
-
-			public AdapterView Parent { get; }
-
-			public View View { get; }
-
-			public int Position { get; }
-
-			public long Id { get; }
-		}
-
-		public class ItemLongClickEventArgs : EventArgs
-		{
-			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
-			{
-				Handled = handled;
-				Parent = parent;
-				View = view;
-				Position = position;
-				Id = id;
-			}
-
-			public bool Handled { get; set; }
-
-			public AdapterView Parent { get; }
-
-			public View View { get; }
-
-			public int Position { get; }
-
-			public long Id { get; }
 		}
 
 		public class ItemSelectedEventArgs : EventArgs
@@ -357,10 +289,6 @@ namespace Android.Widget
 			SetSelectedPositionInternal(position);
 		}
 
-		public void SmoothScrollToPosition(int position)
-		{
-		}
-
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
 		{
 			return new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
@@ -404,7 +332,6 @@ namespace Android.Widget
 
 	public enum SpinnerMode
 	{
-		Dialog = 0,
 		Dropdown = 1,
 	}
 
@@ -539,19 +466,8 @@ namespace Android.Widget
 
 	public class DatePicker : FrameLayout
 	{
-		public DatePicker(Context context) : base(context)
-		{
-		}
-
 		public DatePicker(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public int Year { get; private set; } = DateTime.Today.Year;
-
-		// Month from 0, as Java counts them.
-		public int Month { get; private set; } = DateTime.Today.Month - 1;
-
-		public int DayOfMonth { get; private set; } = DateTime.Today.Day;
 	}
 }

@@ -57,11 +57,6 @@ namespace Android.Widget
 			SetSelectionInternal(index, index);
 		}
 
-		public void SetSelection(int start, int stop)
-		{
-			SetSelectionInternal(start, stop);
-		}
-
 		public void SelectAll()
 		{
 			SetSelectionInternal(0, Length());
@@ -108,10 +103,6 @@ namespace Android.Widget
 
 		// A group that keeps track of its buttons hears every change too.
 		internal IOnCheckedChangeListener GroupListener;
-
-		protected CompoundButton(Context context) : this(context, null)
-		{
-		}
 
 		protected CompoundButton(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
@@ -228,10 +219,6 @@ namespace Android.Widget
 
 	public class CheckBox : CompoundButton
 	{
-		public CheckBox(Context context) : this(context, null)
-		{
-		}
-
 		public CheckBox(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}

@@ -100,19 +100,9 @@ namespace Android.Widget
 
 		public bool CropToPadding { get; set; }
 
-		public void SetColorFilter(ColorFilter cf)
-		{
-			colorFilter = cf;
-		}
-
 		public void SetColorFilter(Color color, PorterDuff.Mode mode)
 		{
 			colorFilter = new PorterDuffColorFilter(color, mode);
-		}
-
-		public void SetColorFilter(Color color)
-		{
-			SetColorFilter(color, PorterDuff.Mode.SrcAtop);
 		}
 
 		public Android.Content.Res.ColorStateList ImageTintList { get; set; }
@@ -160,10 +150,6 @@ namespace Android.Widget
 
 	public class ImageButton : ImageView
 	{
-		public ImageButton(Context context) : this(context, null)
-		{
-		}
-
 		public ImageButton(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}
@@ -183,10 +169,6 @@ namespace Android.Widget
 	{
 		int progress;
 		int max = 100;
-
-		public ProgressBar(Context context) : this(context, null)
-		{
-		}
 
 		public ProgressBar(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
@@ -211,17 +193,6 @@ namespace Android.Widget
 		public virtual bool Indeterminate { get; set; }
 
 		public virtual Drawable IndeterminateDrawable { get; set; }
-
-		public virtual int Max
-		{
-			get { return max; }
-			set
-			{
-				max = Math.Max(0, value);
-				if (progress > max)
-					progress = max;
-			}
-		}
 
 		public virtual int Progress
 		{
@@ -302,10 +273,6 @@ namespace Android.Widget
 	{
 		IViewFactory factory;
 
-		public ViewSwitcher(Context context) : base(context)
-		{
-		}
-
 		public ViewSwitcher(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
@@ -331,10 +298,6 @@ namespace Android.Widget
 
 	public class ImageSwitcher : ViewSwitcher
 	{
-		public ImageSwitcher(Context context) : base(context)
-		{
-		}
-
 		public ImageSwitcher(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}

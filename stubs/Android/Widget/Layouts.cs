@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget FrameLayout, LinearLayout, and RelativeLayout (Mono.Android): containers with their own layout params; children are stacked when a layout pass runs.
+// Stand-in for Android.Widget FrameLayout, LinearLayout, RelativeLayout and AbsoluteLayout (Mono.Android): containers with their own layout params; children are stacked when a layout pass runs.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -68,11 +68,6 @@ namespace Android.Widget
 
 			public LayoutParams(int width, int height) : base(width, height)
 			{
-			}
-
-			public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height)
-			{
-				Gravity = gravity;
 			}
 
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
@@ -301,19 +296,7 @@ namespace Android.Widget
 	{
 		public const int True = -1;
 
-		public RelativeLayout(Context context) : base(context)
-		{
-		}
-
 		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
 		{
 		}
 
@@ -396,20 +379,11 @@ namespace Android.Widget
 			{
 				rules[(int)verb] = True;
 			}
-
-			public void AddRule(LayoutRules verb, int subject)
-			{
-				rules[(int)verb] = subject;
-			}
 		}
 	}
 
 	public class AbsoluteLayout : ViewGroup
 	{
-		public AbsoluteLayout(Context context) : base(context)
-		{
-		}
-
 		public AbsoluteLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}

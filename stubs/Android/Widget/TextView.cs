@@ -200,19 +200,10 @@ namespace Android.Widget
 			set { SetText(value, BufferType.Normal); }
 		}
 
-		public void SetText(string text)
+		// The editable text of an editable view (null otherwise); typing goes through it.
+		public IEditable EditableText
 		{
-			Text = text;
-		}
-
-		public void SetText(int resid)
-		{
-			Text = Resources.GetString(resid);
-		}
-
-		public void SetText(string text, BufferType type)
-		{
-			SetText(new Java.Lang.String(text ?? ""), type);
+			get { return text as IEditable; }
 		}
 
 		// The filters see the new text against an empty destination, then the watchers hear of the swap.
@@ -250,24 +241,6 @@ namespace Android.Widget
 			OnTextChanged(this.text, 0, oldLength, this.text.Length());
 			SendAfterTextChanged(this.text as IEditable ?? new SpannableStringBuilder(this.text));
 			RequestLayout();
-		}
-
-		public void Append(string text)
-		{
-			Append(new Java.Lang.String(text ?? ""));
-		}
-
-		public void Append(ICharSequence text)
-		{
-			var editable = this.text as IEditable;
-			if (editable != null)
-				editable.Append(text);
-			else
-			{
-				var builder = new SpannableStringBuilder(this.text);
-				builder.Append(text);
-				SetText(builder, BufferType.Normal);
-			}
 		}
 
 		protected virtual void OnTextChanged(ICharSequence text, int start, int lengthBefore, int lengthAfter)
@@ -314,7 +287,7 @@ namespace Android.Widget
 			watchers.Add(watcher);
 		}
 
-		// The three text events share one watcher, added when the first handler comes, as Xamarin's do.
+		// The text events share one watcher, added when the first handler comes, as Xamarin's do.
 		TextWatcherRelay watcherRelay;
 
 		TextWatcherRelay Relay
@@ -328,12 +301,6 @@ namespace Android.Widget
 				}
 				return watcherRelay;
 			}
-		}
-
-		public event EventHandler<TextChangedEventArgs> BeforeTextChanged
-		{
-			add { Relay.Before += value; }
-			remove { Relay.Before -= value; }
 		}
 
 		public event EventHandler<TextChangedEventArgs> TextChanged
@@ -351,7 +318,6 @@ namespace Android.Widget
 		sealed class TextWatcherRelay : Java.Lang.Object, ITextWatcher
 		{
 			readonly object sender;
-			public EventHandler<TextChangedEventArgs> Before;
 			public EventHandler<TextChangedEventArgs> Changed;
 			public EventHandler<AfterTextChangedEventArgs> After;
 
@@ -362,7 +328,6 @@ namespace Android.Widget
 
 			public void BeforeTextChanged(ICharSequence s, int start, int count, int after)
 			{
-				Before?.Invoke(sender, new TextChangedEventArgs(s.ToString(), start, count, after));
 			}
 
 			public void OnTextChanged(ICharSequence s, int start, int before, int count)
@@ -393,11 +358,6 @@ namespace Android.Widget
 		{
 			get { return hint; }
 			set { hint = value; }
-		}
-
-		public void SetHint(int resid)
-		{
-			Hint = Resources.GetString(resid);
 		}
 
 		public string Error
@@ -433,11 +393,6 @@ namespace Android.Widget
 			hintTextColors = ColorStateList.ValueOf(color);
 		}
 
-		public void SetHintTextColor(ColorStateList colors)
-		{
-			hintTextColors = colors;
-		}
-
 		// The size in pixels.
 		public float TextSize
 		{
@@ -455,11 +410,6 @@ namespace Android.Widget
 		{
 			get { return typeface; }
 			set { typeface = value; }
-		}
-
-		public void SetTypeface(Typeface tf)
-		{
-			typeface = tf;
 		}
 
 		public virtual void SetTypeface(Typeface tf, TypefaceStyle style)
@@ -482,17 +432,6 @@ namespace Android.Widget
 		public virtual void SetMaxLines(int maxLines)
 		{
 			this.maxLines = maxLines;
-		}
-
-		public bool SingleLine
-		{
-			get { return singleLine; }
-			set { SetSingleLine(value); }
-		}
-
-		public void SetSingleLine()
-		{
-			SetSingleLine(true);
 		}
 
 		public void SetSingleLine(bool singleLine)
@@ -519,13 +458,6 @@ namespace Android.Widget
 		public Layout Layout
 		{
 			get { return null; }
-		}
-
-		public PaintFlags PaintFlags { get; set; } = PaintFlags.AntiAlias;
-
-		public TextPaint Paint
-		{
-			get { return new TextPaint { TextSize = textSize, Typeface = typeface, Color = new Color(CurrentTextColor), Flags = PaintFlags }; }
 		}
 
 		public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom)

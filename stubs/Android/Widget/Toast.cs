@@ -29,8 +29,6 @@ namespace Android.Widget
 
 		public ICharSequence TextFormatted { get; private set; }
 
-		public View View { get; set; }
-
 		public static Toast MakeText(Context context, string text, ToastLength duration)
 		{
 			return MakeText(context, new Java.Lang.String(text ?? ""), duration);
@@ -41,31 +39,10 @@ namespace Android.Widget
 			return new Toast(context) { TextFormatted = text, Duration = duration };
 		}
 
-		public static Toast MakeText(Context context, int resId, ToastLength duration)
-		{
-			return MakeText(context, context.Resources.GetString(resId), duration);
-		}
-
-		public void SetText(string s)
-		{
-			TextFormatted = new Java.Lang.String(s ?? "");
-		}
-
-		public void SetText(int resId)
-		{
-			SetText(Context.Resources.GetString(resId));
-		}
-
 		public void Show()
 		{
 			lock (gate)
 				shown.Add(this);
-		}
-
-		public void Cancel()
-		{
-			lock (gate)
-				shown.Remove(this);
 		}
 
 		public override string ToString()

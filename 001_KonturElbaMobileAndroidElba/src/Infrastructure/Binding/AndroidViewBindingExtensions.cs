@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Support.V7.Widget;
 using Android.Text;
-using Java.Interop;
 using Java.Lang;
 using Android.Text.Style;
 using Android.Views;
@@ -22,7 +21,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding
         /// An unfilled string gives an empty span rather than a parse. On API 24 and later, legacy
         /// mode is requested explicitly to match the older single-argument overload.
         /// </summary>
-        public static ISpanned FromHtml(this string value, bool withUnderline)
+        public static ISpanned FromHtml(this string value, bool withUnderline = true)
         {
             if (value.IsNotFilled())
                 return new SpannableString("");
@@ -176,6 +175,20 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding
         public static Action<Action> OnTextChange(this LabeledNumberEditText editText)
         {
             return action => { editText.OnTextChanged += action; };
+        }
+
+        /// <summary>
+        /// Shows the black clear button in the field; a tap on it clears the text and runs the
+        /// action.
+        /// </summary>
+        public static Action<Action> OnBlackClearButtonClick(this EditText editText)
+        {
+            return editText.SetupBlackClearButtonWithAction;
+        }
+
+        public static Action<Action> OnBlueClearButtonClick(this EditText editText)
+        {
+            return editText.SetupBlueClearButtonWithAction;
         }
 
         public static Action<Action> OnComplete(this EditText editText)

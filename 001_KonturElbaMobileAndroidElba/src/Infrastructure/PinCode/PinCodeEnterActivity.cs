@@ -7,7 +7,6 @@ using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Infrastructure.FirstRun;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Requisites;

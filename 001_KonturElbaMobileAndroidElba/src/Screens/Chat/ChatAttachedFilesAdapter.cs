@@ -6,9 +6,7 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure;
-using Kontur.Elba.Mobile.AndroidElba.Listener;
 using Kontur.Elba.Mobile.Core.Helpers;
-using Kontur.Elba.Mobile.Core.Models.Storage;
 using Kontur.Elba.Mobile.Core.Storage;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Chat

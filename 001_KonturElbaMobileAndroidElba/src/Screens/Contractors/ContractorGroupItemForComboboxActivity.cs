@@ -4,7 +4,6 @@ using Android.App;
 using Android.Content;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Modals.StaticComboboxSelector;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.List;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;

@@ -6,7 +6,6 @@ using Android.Support.V4.View;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Common;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.List;
@@ -15,7 +14,6 @@ using Kontur.Elba.Mobile.Core.Business.Contractors;
 using Android.Runtime;
 using Android.Views.InputMethods;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
-using Kontur.Elba.Mobile.AndroidElba.Utils;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 

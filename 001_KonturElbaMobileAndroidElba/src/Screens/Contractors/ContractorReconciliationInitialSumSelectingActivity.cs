@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.Views;
 using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Common;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Contractors;
@@ -43,7 +42,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
         /// Starts as NotSelected until the first scatter copies the model's type in through the
         /// property below.
         /// </summary>
-        private ContractorReconciliationInitialSumType initialSumType = ContractorReconciliationInitialSumType.NotSelected;
+        private ContractorReconciliationInitialSumType initialSumType = ContractorReconciliationInitialSumType.Equals;
 
         ContractorReconciliationInitialSumType InitialSumType
         {

@@ -6,14 +6,12 @@ using Android.Provider;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using Lottie.Android.Animation;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.Core.Business.Contractors;
 using Kontur.Elba.Mobile.Core.Logging;
 using Android.App;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Groups.Activities;
 using Kontur.Elba.Mobile.AndroidElba.UI.List;
 using Kontur.Elba.Mobile.Core.Business.Modals.Autocomplete;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
@@ -56,7 +54,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
         protected override void ClickOnFAB()
         {
             HideFloatMenu();
-            zu.GoTo(typeof(CreateContractorFromFocusViewModel), ScreenHistory.First);
+            screenNavigator.GoTo(typeof(CreateContractorFromFocusViewModel), ScreenHistory.First, null);
         }
 
         protected override void OnBind(ModelBinder binder)

@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.Views;
 using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Common;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Reconciliation;

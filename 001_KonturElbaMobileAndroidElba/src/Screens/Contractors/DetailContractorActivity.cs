@@ -89,7 +89,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors {
         /// The starting value is None until the binder pushes the last reconciliation act's sum
         /// type.
         /// </summary>
-        private ContractorReconciliationInitialSumType sumType = ContractorReconciliationInitialSumType.None;
+        private ContractorReconciliationInitialSumType sumType = ContractorReconciliationInitialSumType.Equals;
 
         /// <summary>
         /// The empty handler means the OnEditClick() call in OnOptionsItemSelected never meets a
@@ -252,13 +252,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors {
             binder.BindAction(
                 action => contractClickableBlock.Click += (_, __) => { action(); },
                 () => GoToCreateDocument(MobileDocumentType.Contract));
-            // The "other" block in the sheet creates a Letter-type document.
             binder.BindAction(
                 action => otherDocClickableBlock.Click += (_, __) => { action(); },
-                () => GoToCreateDocument(MobileDocumentType.Letter));
+                () => GoToCreateDocument(MobileDocumentType.OtherDocuments));
             binder.BindAction(
                 action => deliveryNoteClickableBlock.Click += (_, __) => { action(); },
-                () => GoToCreateDocument(MobileDocumentType.ConsignmentNote2TOR));
+                () => GoToCreateDocument(MobileDocumentType.DeliveryNote));
             binder.BindAction(
                 action => simplifiedDocumentClickableBlock.Click += (_, __) => { action(); },
                 () => GoToCreateDocument(MobileDocumentType.SimplifiedDocument));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Common;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Android.App;
 using Android.Content.PM;

@@ -3,13 +3,9 @@ using Android.App;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Documents.DocumentSetupPaymentOrder.Activities;
 using Kontur.Elba.Mobile.AndroidElba.UI;
-using Kontur.Elba.Mobile.AndroidElba.UI.Combobox;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Requisites;
-using Kontur.Elba.Mobile.Core.Legacy;
-using ElbaResources = Kontur.Elba.Mobile.AndroidElba.Infrastructure.ElbaResources;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
 {

@@ -6,6 +6,7 @@ using System.Linq.Expressions;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.DSS;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
+using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.DSS
 {

@@ -326,7 +326,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Dashboard
                 {
                     action();
                 };
-            }, () => Model.GoToCreateDocument(MobileDocumentType.Letter, delegate
+            }, () => Model.GoToCreateDocument(MobileDocumentType.OtherDocuments, delegate
             {
                 fabAndSheetAnimator?.HideMenu(animated: false);
             }));
@@ -424,7 +424,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Dashboard
         {
             contentRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.elba_content);
             contentAdapter = new ElbaDashboardContentAdapter(LayoutInflater, internetImagesCache, uiThread);
-            BaseLinearLayoutManager layoutManager = new BaseLinearLayoutManager(supportActivity);
+            BaseLinearLayoutManager layoutManager = new BaseLinearLayoutManager(supportActivity, false);
             contentRecyclerView.SetLayoutManager(layoutManager);
             contentRecyclerView.SetAdapter(contentAdapter);
             contentRecyclerView.AddItemDecoration(new HorizontalSpaceItemDecoration(8));
@@ -769,6 +769,43 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Dashboard
                 Model.CanDrawArrow = show;
                 binder.ScatterOnUiThread();
             };
+        }
+
+        private void BindDocuments(ModelBinder binder)
+        {
+            binder.Bind(() => documentsDashboardCard.Visibility, () => (Model.Documents.Length > 0).ToVisible());
+            binder.BindAction(delegate (Action action)
+            {
+                documentsDashboardCard.OnTitleClick += action;
+            }, () => Model.GoToDocumentsList());
+            binder.Bind(() => documentsDashboardCard.Items, () => Model.Documents);
+            binder.BindAction(delegate (Action<DocumentViewData> action)
+            {
+                documentsDashboardCard.OnItemClick += delegate (object d)
+                {
+                    action((DocumentViewData)d);
+                };
+            }, (DocumentViewData document) => Model.GoToDocument(document));
+        }
+
+        /// <summary>
+        /// The card lists the contractors that owe by unpaid bills.
+        /// </summary>
+        private void BindContractors(ModelBinder binder)
+        {
+            binder.Bind(() => contractorsDashboardCard.Visibility, () => (Model.ContractorDebts.Length > 0).ToVisible());
+            binder.BindAction(delegate (Action action)
+            {
+                contractorsDashboardCard.OnTitleClick += action;
+            }, () => Model.GoToContractorList());
+            binder.Bind(() => contractorsDashboardCard.Items, () => Model.ContractorDebts);
+            binder.BindAction(delegate (Action<ContractorsDebt> action)
+            {
+                contractorsDashboardCard.OnItemClick += delegate (object c)
+                {
+                    action((ContractorsDebt)c);
+                };
+            }, (ContractorsDebt contractor) => Model.GoToContractor(contractor));
         }
 
         private void BindTasks(ModelBinder binder)

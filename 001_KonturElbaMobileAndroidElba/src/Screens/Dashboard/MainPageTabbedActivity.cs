@@ -16,8 +16,6 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 using Kontur.Elba.Mobile.AndroidElba.BackgroundDataLoader;
-using Kontur.Elba.Mobile.AndroidElba.Extensions;
-using Kontur.Elba.Mobile.AndroidElba.Feedback;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.PushNotifications;
@@ -40,7 +38,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Dashboard
 {
     [Activity(Theme = "@style/DismissAnimateElbaTheme", WindowSoftInputMode = SoftInput.AdjustResize,
         ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
-    public class MainPageTabbedActivity : BaseElbaActivity<MainPageTabbedModel>
+    public class MainPageTabbedActivity : BaseElbaActivity<MainPageTabbedModel>, SearchView.IOnQueryTextListener, MenuItemCompat.IOnActionExpandListener
     {
         private const int ALPHA_OF_ENABLED_VIEW = 255;
 
@@ -239,7 +237,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Dashboard
             return base.OnOptionsItemSelected(item);
         }
 
-        public override bool OnCreateOptionsMenu(IMenu menu)
+        public override bool OnCreateOptionsMenu(Android.Views.IMenu menu)
         {
             MenuInflater.Inflate(Resource.Menu.search_filter_bar, menu);
             searchMenuItem = menu.FindItem(Resource.Id.search);

@@ -3,7 +3,6 @@ using Android.Views;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Helpers;
-using Kontur.Elba.Mobile.Core.ModelBinding.Property;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents

@@ -424,7 +424,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
         }
 
 
-        public override bool OnCreateOptionsMenu(IMenu menu)
+        public override bool OnCreateOptionsMenu(Android.Views.IMenu menu)
         {
             MenuInflater.Inflate(Resource.Menu.action_EditDismiss, menu);
             // The edit item is hidden instead of removed when the document cannot be edited. Model

@@ -32,7 +32,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
         static readonly ColorStateList ButtonGood = new ColorStateList(new[] { new int[1] }, new[] { (int)Color.ParseColor("#66BB6A") });
         static readonly ColorStateList ButtonNormal = new ColorStateList(new[] { new int[1] }, new[] { (int)Color.ParseColor("#366AF3") });
 
-        public static ColorStateList GetDocumentStatusButtonColor(MobileDocumentStatus? status)
+        public static ColorStateList GetDocumentStatusButtonColor(this MobileDocumentStatus? status)
         {
             if (!status.HasValue)
                 return ButtonNormal;
@@ -49,7 +49,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
             }
         }
 
-        public static Color GetDocumentStatusBackgroundColor(MobileDocumentStatus? status)
+        public static Color GetDocumentStatusBackgroundColor(this MobileDocumentStatus? status)
         {
             if (!status.HasValue)
                 return BackgroundNormal;
@@ -66,7 +66,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
             }
         }
 
-        public static Color GetDocumentStatusTextColor(MobileDocumentStatus? status)
+        public static Color GetDocumentStatusTextColor(this MobileDocumentStatus? status)
         {
             if (!status.HasValue)
                 return TextNormal;
@@ -84,18 +84,18 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
         }
 
         /// <summary>
-        /// For reconciliation, Debet is drawn as bad and Credit as good. Null and NoContractorSum
+        /// For reconciliation, ToContractor is drawn as bad and FromContractor as good. Null and Equals
         /// fall through to normal.
         /// </summary>
         public static ColorStateList GetReconciliationStatusButtonColor(ContractorReconciliationInitialSumType? status)
         {
             switch (status)
             {
-                case ContractorReconciliationInitialSumType.Debet:
+                case ContractorReconciliationInitialSumType.ToContractor:
                     return ButtonBad;
-                case ContractorReconciliationInitialSumType.Credit:
+                case ContractorReconciliationInitialSumType.FromContractor:
                     return ButtonGood;
-                case ContractorReconciliationInitialSumType.NoContractorSum:
+                case ContractorReconciliationInitialSumType.Equals:
                     return ButtonNormal;
                 default:
                     return ButtonNormal;
@@ -106,11 +106,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
         {
             switch (status)
             {
-                case ContractorReconciliationInitialSumType.Debet:
+                case ContractorReconciliationInitialSumType.ToContractor:
                     return BackgroundBad;
-                case ContractorReconciliationInitialSumType.Credit:
+                case ContractorReconciliationInitialSumType.FromContractor:
                     return BackgroundGood;
-                case ContractorReconciliationInitialSumType.NoContractorSum:
+                case ContractorReconciliationInitialSumType.Equals:
                     return BackgroundNormal;
                 default:
                     return BackgroundNormal;

@@ -8,6 +8,7 @@ using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
+using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 {

@@ -14,9 +14,7 @@ using Kontur.Elba.Mobile.AndroidElba.Screens.Documents.Adapters;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Infrastructure;
-using Kontur.Elba.Mobile.Core.Infrastructure.Disposables;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
-using Kontur.Elba.Mobile.Core.ModelBinding.Property;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 {

@@ -9,7 +9,6 @@ using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Documents.Adapters;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
-using Kontur.Elba.Mobile.Core.ModelBinding.Property;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 {

@@ -10,6 +10,7 @@ using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Java.Lang;
 using Android.Support.V7.Widget;
+using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 {

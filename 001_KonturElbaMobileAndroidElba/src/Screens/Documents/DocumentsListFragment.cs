@@ -17,7 +17,6 @@ using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Kontur.Elba.Mobile.Core.ModelBinding.View;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Documents.Adapters;
-using Kontur.Elba.Mobile.CSharpExtentions;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using SimpleContainer.Infection;
 using Android.Views;
@@ -224,7 +223,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
         /// </summary>
         private async Task RefreshListBody()
         {
-            await Model.ReloadData(forceReload: true);
+            await Model.ReloadData(true);
 
             this.adapter.OnCacheRefresh();
             adapter.NotifyDataSetChanged();
@@ -348,29 +347,29 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
             binder.BindAction(action => billClickableBlock.Click += (_, __) => action(), () =>
                 Model.GoToCreateDocument(MobileDocumentType.Bill, () => FabAndSheetAnimatorOutcoming?.HideMenu(false)));
             binder.BindAction(action => actClickableBlock.Click += (_, __) => action(), () =>
-                Model.GoToCreateDocument(MobileDocumentType.UPD, () => FabAndSheetAnimatorOutcoming?.HideMenu(false)));
+                Model.GoToCreateDocument(MobileDocumentType.Act, () => FabAndSheetAnimatorOutcoming?.HideMenu(false)));
             binder.BindAction(action => deliveryNoteClickableBlock.Click += (_, __) => action(), () =>
-                Model.GoToCreateDocument(MobileDocumentType.CFC, () => FabAndSheetAnimatorOutcoming?.HideMenu(false)));
+                Model.GoToCreateDocument(MobileDocumentType.DeliveryNote, () => FabAndSheetAnimatorOutcoming?.HideMenu(false)));
             binder.BindAction(action => simplifiedDocumentClickableBlock.Click += (_, __) => action(), () =>
-                Model.GoToCreateDocument(MobileDocumentType.Waybill,
+                Model.GoToCreateDocument(MobileDocumentType.SimplifiedDocument,
                     () => FabAndSheetAnimatorOutcoming?.HideMenu(false)));
             binder.BindAction(action => contractClickableBlock.Click += (_, __) => action(), () =>
                 Model.GoToCreateDocument(MobileDocumentType.Contract,
                     () => FabAndSheetAnimatorOutcoming?.HideMenu(false)));
             binder.BindAction(action => otherDocClickableBlock.Click += (_, __) => action(), () =>
-                Model.GoToCreateDocument(MobileDocumentType.FreeFormDocument,
+                Model.GoToCreateDocument(MobileDocumentType.OtherDocuments,
                     () => FabAndSheetAnimatorOutcoming?.HideMenu(false)));
             binder.BindAction(action => billIncomingClickableBlock.Click += (_, __) => action(), () =>
-                Model.GoToCreateDocument(MobileDocumentType.DemandBill,
+                Model.GoToCreateDocument(MobileDocumentType.IncomingBill,
                     () => FabAndSheetAnimatorIncoming?.HideMenu(false)));
             binder.BindAction(action => actIncomingClickableBlock.Click += (_, __) => action(), () =>
                 Model.GoToCreateDocument(MobileDocumentType.Act,
                     () => FabAndSheetAnimatorIncoming?.HideMenu(false)));
             binder.BindAction(action => deliveryNoteIncomingClickableBlock.Click += (_, __) => action(), () =>
-                Model.GoToCreateDocument(MobileDocumentType.IncomingCFC,
+                Model.GoToCreateDocument(MobileDocumentType.IncomingDeliveryNote,
                     () => FabAndSheetAnimatorIncoming?.HideMenu(false)));
             binder.BindAction(action => simplifiedDocumentIncomingClickableBlock.Click += (_, __) => action(), () =>
-                Model.GoToCreateDocument(MobileDocumentType.IncomingWaybill,
+                Model.GoToCreateDocument(MobileDocumentType.IncomingSimplifiedDocument,
                     () => FabAndSheetAnimatorIncoming?.HideMenu(false)));
             // The reconciliation act item hides the incoming menu first, then opens the form.
             binder.BindAction(action => reconciliationActClickableBlock.Click += (_, __) => action(), () =>

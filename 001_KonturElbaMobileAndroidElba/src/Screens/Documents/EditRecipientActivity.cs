@@ -10,7 +10,6 @@ using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Infrastructure;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
-using Kontur.Elba.Mobile.Core.ModelBinding.Property;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Documents.Adapters;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
@@ -78,7 +77,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 
             // The adapter reads the model's list source, so Model must already be set, which means
             // this has to run in Bind and not in OnActivityCreate.
-            recyclerView.SetLayoutManager(new PreloadLinearLayoutManager(this));
+            recyclerView.SetLayoutManager(new PreloadLinearLayoutManager(this, null));
             recyclerView.SetAdapter(adapter);
             var dividerItemDecoration = new DividerItemDecoration(this, DividerItemDecoration.Vertical);
             dividerItemDecoration.SetDrawable(

@@ -1,9 +1,6 @@
 using Android.Support.V7.App;
 using Kontur.Elba.Mobile.Core.Business.Documents;
-using Kontur.Elba.Mobile.Core.ModelBinding.Controllers;
-using Kontur.Elba.Mobile.Core.ModelBinding.Telemetry;
 using Kontur.Elba.Mobile.Core.ModelBinding.View;
-using SimpleContainerPortable;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 {

@@ -1,11 +1,7 @@
 using Android.Support.V7.App;
 using Kontur.Elba.Mobile.Core.Business.Documents;
-using Kontur.Elba.Mobile.Core.ModelBinding.Controllers;
-using Kontur.Elba.Mobile.Core.ModelBinding.Telemetry;
 using Kontur.Elba.Mobile.Core.ModelBinding.View;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
-using Kontur.Elba.Mobile.Core.Services.DI;
-using SimpleContainerPortable;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 {

@@ -6,6 +6,7 @@ using Android.Support.V4.Widget;
 using Android.Views;
 using Android.Widget;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
+using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.AndroidElba.UI;
@@ -129,6 +130,108 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
             copyButton = FindViewById<Button>(Resource.Id.copy_button);
             contractorIsWithoutClosingDocumentsBlock = FindViewById(Resource.Id.contractor_is_without_closing_documents);
             withoutClosingDocumentsCheckBox = FindViewById<CheckBox>(Resource.Id.checkbox_without_closing_documents);
+        }
+
+        public override void Bind(ModelBinder binder)
+        {
+            this.binder = binder;
+            Subtitle = Model.Subtitle;
+
+            binder.Bind(() => formOfMoneyQuasiEditLabeledArrowButton.Text, () => Model.FormOfMoneyCaption);
+            binder.BindAction(formOfMoneyQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangeFormOfMoney());
+            binder.Bind(() => operationTypeQuasiEditLabeledArrowButton.Text, () => Model.OperationTypeName);
+            binder.Bind(() => operationTypeQuasiEditLabeledArrowButton.Enabled, () => Model.OperationTypeEnabled);
+            binder.BindAction(operationTypeQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangeOperationType());
+            binder.Bind(() => documentTypeQuasiEditLabeledArrowButton.Text, () => Model.DocumentTypeName);
+            binder.BindAction(documentTypeQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangeDocumentType());
+
+            binder.Bind(() => sumDecimalEditText.Hint, () => Model.SumEditHint);
+            binder.Bind(() => sumDecimalEditText.Sum, () => Model.Sum);
+            binder.Bind(() => taxSumDecimalEditText.Hint, () => Model.TaxSumEditHint);
+            binder.Bind(() => taxSumDecimalEditText.Sum, () => Model.TaxSum);
+            binder.Bind(() => taxSumDecimalEditText.Visibility, () => Model.ShowTaxSum.ToVisible());
+            binder.Bind(() => taxSumAcquiringDecimalEditText.Hint, () => Model.AcquiringHintText);
+            binder.Bind(() => taxSumAcquiringDecimalEditText.Sum, () => Model.FeeSum);
+            binder.Bind(() => taxSumAcquiringDecimalEditText.Visibility, () => Model.IsAcquiring.ToVisible());
+
+            binder.Bind(() => dateLabeledEditText.Hint, () => Model.DateHint);
+            binder.Bind(() => dateLabeledEditText.Text, () => Model.KdrLine.Date.FormatDayMonthYear());
+            binder.BindAction(dateLabeledEditText.OnClick(), () => Model.ChangeDate());
+            binder.Bind(() => numberEditText.Text, () => Model.KdrLine.DocumentNumber);
+            binder.BindAction(numberEditText.OnAfterLostFocus(), () => Model.NumberLostFocus());
+            binder.Bind(() => descriptionEditText.Text, () => Model.KdrLine.Description);
+            binder.BindAction(descriptionEditText.OnAfterLostFocus(), () => Model.CommentLostFocus());
+            binder.Bind(() => appendixLabeledEditText.Text, () => Model.KdrLine.Appendix);
+            binder.Bind(() => appendixLabeledEditText.Visibility, () => Model.ShowAppendixText.ToVisible());
+
+            binder.Bind(() => contractorLabeledEditText.Text, () => Model.ContractorName);
+            binder.Bind(() => contractorLabeledEditText.Visibility, () => Model.ShowContractor.ToVisible());
+            binder.BindAction(contractorLabeledEditText.OnClick(), () => Model.ChangeContractor());
+            binder.Bind(() => contractorBankAccountQuasiEditLabeledArrowButton.Text, () => Model.ContractorBankAccountTitle);
+            binder.Bind(() => contractorBankAccountQuasiEditLabeledArrowButton.Visibility, () => Model.ShowContractorBankAccounts.ToVisible());
+            binder.BindAction(contractorBankAccountQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangeContractorBankAccount());
+            binder.Bind(() => employeeLabeledEditText.Hint, () => Model.employeeInputName);
+            binder.Bind(() => employeeLabeledEditText.Text, () => Model.KdrLine.OtherTypeContractorName);
+            binder.Bind(() => employeeLabeledEditText.Visibility, () => Model.ShowEmployee.ToVisible());
+            binder.Bind(() => contractorIsWithoutClosingDocumentsBlock.Visibility, () => Model.ShowContractorIsWithoutClosingDocumentsBlock.ToVisible());
+            binder.Bind(() => withoutClosingDocumentsCheckBox.Checked, () => Model.ContractorWithoutClosingDocuments);
+
+            binder.Bind(() => bankAccountQuasiEditLabeledArrowButton.Text, () => Model.BankAccountTitle);
+            binder.Bind(() => bankAccountQuasiEditLabeledArrowButton.Visibility, () => Model.ShowBankAccounts.ToVisible());
+            binder.BindAction(bankAccountQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangeBankAccount());
+            binder.Bind(() => addBankAccountButton.Visibility, () => Model.ShowAddBankAccountButton.ToVisible());
+            binder.BindAction(addBankAccountButton.OnClick(), () => Model.AddBankAccount());
+
+            binder.Bind(() => taxSchemeQuasiEditLabeledArrowButton.Text, () => Model.TaxSchemeTitle);
+            binder.Bind(() => taxSchemeQuasiEditLabeledArrowButton.Visibility, () => Model.ShowTaxSchemeSelector.ToVisible());
+            binder.BindAction(taxSchemeQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangeTaxScheme());
+            binder.Bind(() => taxTypeQuasiEditLabeledArrowButton.Text, () => Model.TaxTypeName);
+            binder.Bind(() => taxTypeQuasiEditLabeledArrowButton.Visibility, () => Model.ShowTaxTypeSelector.ToVisible());
+            binder.BindAction(taxTypeQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangeTaxType());
+            binder.Bind(() => contributionSubtypeQuasiEditLabeledArrowButton.Text, () => Model.ContributionSubtypeName);
+            binder.Bind(() => contributionSubtypeQuasiEditLabeledArrowButton.Visibility, () => Model.ShowContributionSubtypeSelector.ToVisible());
+            binder.Bind(() => contributionSubtypeQuasiEditLabeledArrowButton.Enabled, () => Model.ContributionSubtypeEnabled);
+            binder.BindAction(contributionSubtypeQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangeContributionSubtype());
+            binder.Bind(() => contributionYearItemEditLabeledArrowButton.Text, () => Model.ContributionYearTitle);
+            binder.Bind(() => contributionYearItemEditLabeledArrowButton.Visibility, () => Model.ShowContributionYearSelector.ToVisible());
+            binder.Bind(() => contributionYearItemEditLabeledArrowButton.Enabled, () => Model.ContributionYearEnabled);
+            binder.BindAction(contributionYearItemEditLabeledArrowButton.OnClick(), () => Model.ChangeContributionYearSelector());
+            binder.Bind(() => penaltyTypeQuasiEditLabeledArrowButton.Text, () => Model.PenaltyTypeName);
+            binder.Bind(() => penaltyTypeQuasiEditLabeledArrowButton.Visibility, () => Model.ShowPenaltyTypeSelector.ToVisible());
+            binder.BindAction(penaltyTypeQuasiEditLabeledArrowButton.OnClick(), () => Model.ChangePenaltyTypeButtonSubtype());
+
+            binder.Bind(() => nonRubCurrencyApologyView.Visibility, () => Model.FormNonRubCurrency.ToVisible());
+            binder.Bind(() => DisableIfNonRubCurrency, () => Model.FormNonRubCurrency);
+            binder.Bind(() => DisableIfIsIntegratedOrNonRubCurrency, () => Model.IsIntegrated || Model.FormNonRubCurrency);
+
+            // Linked documents open on a tap; linking is offered while the sum is not all linked.
+            binder.Bind(() => connectedDocumentsBlock.Visibility, () => Model.ShowConnectedDocuments.ToVisible());
+            binder.Bind(() => connectedDocumentsQuasiList.Items, () => Model.ConnectedDocuments);
+            binder.BindAction<object>(action => connectedDocumentsQuasiList.OnItemClick += action, data => Model.GoToDocument((ConnectedDocument)data));
+            binder.Bind(() => remainderForRelatingBlock.Visibility, () => Model.ShowRemainderMoney.ToVisible());
+            binder.Bind(() => remainderForRelatingTextView.Text, () => Model.RemainderMoneyForRelating.FormatMoneyWithCopecksAndSpaces(false));
+            binder.Bind(() => relateBlock.Visibility, () => Model.IsCanRelating.ToVisible());
+            binder.Bind(() => relateButton.Visibility, () => (!Model.ShowConnectedDocuments).ToVisible());
+            binder.Bind(() => editRelationButton.Visibility, () => Model.ShowConnectedDocuments.ToVisible());
+            binder.BindAction(relateButton.OnClick(), () => Model.GoToRelatedDocs());
+            binder.BindAction(editRelationButton.OnClick(), () => Model.GoToRelatedDocs());
+
+            binder.Bind(() => deleteAndCopyBlock.Visibility, () => Model.CanDeleteOrCopy.ToVisible());
+            binder.Bind(() => deleteButton.Text, () => Model.DeleteButtonTitle);
+            binder.Bind(() => copyButton.Text, () => Model.CopyButtonTitle);
+            binder.BindAction(deleteButton.OnClick(), () => Model.Delete());
+            binder.BindAction(copyButton.OnClick(), () => Model.Copy());
+
+            binder.BindAction(action => OnSaveClick += action, () => Model.Save());
+            binder.BindAction(action => OnBackClick += action, () => Model.ShowAlertAboutUnsavedChanges());
+
+            Model.validation.updateErrorList += list =>
+            {
+                errorView.Errors = list;
+                // The error list sits at the top of the form, so the form scrolls up to it.
+                if (list.Any())
+                    mainScrollView.ScrollTo(0, 0);
+            };
         }
 
         protected override void OnResume()

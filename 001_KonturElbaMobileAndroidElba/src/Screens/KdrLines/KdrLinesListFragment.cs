@@ -11,6 +11,7 @@ using Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.ModelBinding;
+using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Kontur.Elba.Mobile.Core.ModelBinding.View;
 using Kontur.Elba.Mobile.Core.UI;
 using Kontur.Elba.Mobile.Core.Logging;
@@ -23,6 +24,7 @@ using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.Helpers;
 using ModelBindingActionResult = Kontur.Elba.Mobile.Core.ModelBinding.ActionResults.IActionResult;
+using Orientation = Android.Widget.Orientation;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
 {
@@ -146,6 +148,39 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
             SetArrowToFab();
         }
 
+        protected override void OnBind(ModelBinder binder)
+        {
+            adapter = new KdrLinesListAdapter(Activity, Model.ListSource, log);
+            searchAdapter = new KdrLinesListAdapter(Activity, Model.SearchListSource, log);
+            recyclerView.SetAdapter(adapter);
+            foreach (var listAdapter in new[] { adapter, searchAdapter })
+            {
+                listAdapter.OnAfterReset = InitBlockVisibleState;
+                binder.BindAction<KdrLineListViewData>(action => listAdapter.OnClick = action, GoToDetail);
+            }
+
+            Model.ListSource.CollectionChanged += OnListSourceChanged;
+            EndlessRecyclerOnScrollListener.FirstCellChangedCallback += UpdateFloatingDate;
+
+            binder.Bind(() => kdrLinesListActivitySyncBlock.SyncData, () => Model.SyncData);
+            binder.Bind(() => kdrLinesListActivitySyncBlock.SyncDataBlock.Visibility, () => Model.SyncDataViewIsVisible.ToVisible());
+            binder.BindAction(kdrLinesListActivitySyncBlock.SyncDataBlock.OnClick(), GoToBankAccountsInWeb);
+            binder.Bind(() => plannedPaymentBlock.Visibility, () => Model.ShowPlannedPaymentHeader.ToVisible());
+            binder.Bind(() => plannedPaymentBlockCaptionTextView.Text, () => Model.PlannedPaymentHeaderTitle);
+            binder.BindAction(plannedPaymentBlock.OnClick(), GoToPlannedPaymentList);
+
+            // The totals are counted only while a filter is on.
+            binder.Bind(() => turnoversBlock.Visibility, () => Model.FilterTurnedOn.ToVisible());
+            binder.Bind(() => incomeTurnovers.MoneyText, () => Model.IncomeTurnovers);
+            binder.Bind(() => outcomeTurnovers.MoneyText, () => Model.OutcomeTurnovers);
+            binder.Bind(() => IsBiggerTurnovers, () => Model.IsBiggerTurnovers);
+
+            binder.BindAction(incomingMoneyClickableBlock.OnClick(), CreateIncomingMoney);
+            binder.BindAction(outcomingMoneyClickableBlock.OnClick(), CreateOutcomingMoney);
+
+            InitChips();
+        }
+
         public void SetArrowToFab(params View[] additionalViews)
         {
             View[] currentAdditionalViews = new View[] {
@@ -171,7 +206,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
         {
             // Back closes an open add-money menu and consumes the press. With the menu closed,
             // returning false leaves back handling to the caller.
-            fabAndSheetAnimator.HideMenu(generateClickTo: true);
+            fabAndSheetAnimator.HideMenu(animated: true);
         }
 
         public override bool OnBackPressed()
@@ -180,7 +215,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
             {
                 return false;
             }
-            fabAndSheetAnimator.HideMenu(generateClickTo: true);
+            fabAndSheetAnimator.HideMenu(animated: true);
             return true;
         }
 
@@ -297,9 +332,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
 
         private async Task refreshListBody()
         {
-            // force: true reloads even if the model thinks its data is current. It is used after
-            // an edit has been detected.
-            await Model.ReloadData(force: true).ContinueWith(a =>
+            // Used after an edit has been detected; true keeps the continuation on the captured
+            // context.
+            await Model.ReloadData(true).ContinueWith(a =>
             {
                 Model.UpdateTurnoversAndOtherDataIfNeed();
             });
@@ -318,9 +353,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
                 InitChips();
             }
 
-            // generateClickTo: false closes a menu left open when returning from a creation screen
-            // without triggering a click.
-            fabAndSheetAnimator?.HideMenu(generateClickTo: false);
+            // animated: false closes a menu left open when returning from a creation screen at
+            // once.
+            fabAndSheetAnimator?.HideMenu(animated: false);
 
             // The marker is set elsewhere when a payment changes. Without it, only the chips and
             // menu are refreshed.
@@ -401,7 +436,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
             // The callback closes the add-money sheet once the model has handled the action.
             return Model.CreateIncomingMoney(() =>
             {
-                fabAndSheetAnimator?.HideMenu(generateClickTo: false);
+                fabAndSheetAnimator?.HideMenu(animated: false);
             });
         }
 
@@ -409,7 +444,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
         {
             return Model.CreateOutcomingMoney(() =>
             {
-                fabAndSheetAnimator?.HideMenu(generateClickTo: false);
+                fabAndSheetAnimator?.HideMenu(animated: false);
             });
         }
 

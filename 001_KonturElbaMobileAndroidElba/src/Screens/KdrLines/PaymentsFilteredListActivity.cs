@@ -14,7 +14,6 @@ using SimpleContainer.Infection;
 using Kontur.Elba.Mobile.Core.Logging;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
-using Kontur.Elba.Mobile.Core.Services;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface;
@@ -225,10 +224,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
         }
 
         /// <summary>
-        /// Does nothing when the menu is closed or an animation is running. With animate false it
+        /// Does nothing when the menu is closed or an animation is running. With animated false it
         /// snaps everything back at once, as OnResume and the create actions do.
         /// </summary>
-        public void HideMenu(bool animate = true)
+        public void HideMenu(bool animated = true)
         {
             if (animationInProgress || !IsMenuOpened)
             {
@@ -237,11 +236,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
             animationInProgress = true;
 
             IsMenuOpened = false;
-            hideFabBackground(animate);
+            hideFabBackground(animated);
 
             floatActionButton.Visibility = ViewStates.Visible;
 
-            if (animate)
+            if (animated)
             {
                 // A reverse reveal shrinks the sheet from its larger side down to half the FAB
                 // diagonal, then scales the FAB back to 1. For a 56x56 FAB the final radius is

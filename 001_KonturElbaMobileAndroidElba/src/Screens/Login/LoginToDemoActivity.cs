@@ -8,7 +8,6 @@ using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Login;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
-using Kontur.Elba.Mobile.Core.ModelBinding.Notifications;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Login
 {

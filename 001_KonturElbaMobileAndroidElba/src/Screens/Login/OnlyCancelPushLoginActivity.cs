@@ -1,5 +1,4 @@
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Localization;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Login;

@@ -1,9 +1,6 @@
 using Android.Graphics;
-using Android.Net.Wifi.Aware;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Localization;
-using Kontur.Elba.Mobile.AndroidElba.Screens.PageStack;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Login;

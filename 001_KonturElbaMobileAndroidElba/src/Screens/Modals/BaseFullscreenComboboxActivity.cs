@@ -7,12 +7,9 @@ using Android.Views.Animations;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.List;
 using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
-using Kontur.Elba.Mobile.Core.Business.Modals.ItemsModal;
 using Kontur.Elba.Mobile.Core.Logging;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
-using Kontur.Elba.Mobile.Core.Request;
-using Kontur.Elba.Mobile.Core.Sdk;
 using SimpleContainer.Infection;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Modals

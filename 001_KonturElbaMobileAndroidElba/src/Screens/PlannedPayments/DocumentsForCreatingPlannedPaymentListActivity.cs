@@ -126,7 +126,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.PlannedPayments
 
             recyclerView.AddItemDecoration(divider);
             
-            binder.BindAction(action => adapter.OnClick = action, Model.GoToDetail);
+            binder.BindAction<DocumentViewData>(action => adapter.OnClick = action, Model.GoToDetail);
             binder.BindAction(createDocumentButton.OnClick(), () => Model.CreateDocument());
             binder.BindAction(manualCreatingButton.OnClick(), () => Model.CreateManually());
             // Each bind adds another subscriber, so repeated binding would call Model.AddNew more

@@ -9,7 +9,6 @@ using Android.Support.V4.Widget;
 using Kontur.Elba.Mobile.Core.Business.PlannedPayments;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Sasw;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 

@@ -6,7 +6,6 @@ using Android.Content.PM;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using Kontur.Elba.Mobile.AndroidElba.Extensions;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;

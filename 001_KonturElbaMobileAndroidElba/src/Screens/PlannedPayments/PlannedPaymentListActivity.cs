@@ -20,7 +20,6 @@ using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.List;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business;
-using Kontur.Elba.Mobile.Core.Business.Financial;
 using Kontur.Elba.Mobile.Core.Business.PlannedPayments;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding;
@@ -77,7 +76,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.PlannedPayments
         protected override void OnActivityCreate()
         {
             var tabBox = LayoutInflater.Inflate(Resource.Layout.screen_planned_payment_tab, AppBarLayoutBox, false);
-            var tabParams = new LinearLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
+            var tabParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             tabBox.LayoutParameters = tabParams;
             AppBarLayoutBox.AddView(tabBox);
             tabLayout = FindViewById<TabLayout>(Resource.Id.screen_agreements_tabLayout);
@@ -86,7 +85,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.PlannedPayments
             // The floating pay-selected button is pinned to the bottom of the sheets layout; it
             // stays hidden until the model's ShowFloatingPaymentButton turns it on.
             var floatingButton = LayoutInflater.Inflate(Resource.Layout.screen_planned_payment_floating_button_with_counter, SheetsLayout, false);
-            var btnParams = new RelativeLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
+            var btnParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             btnParams.AddRule(LayoutRules.AlignParentBottom);
             SheetsLayout.AddView(floatingButton, btnParams);
             floatingPaymentFilterButton = floatingButton.FindViewById<Button>(Resource.Id.screen_agreements_add_new);
@@ -137,7 +136,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.PlannedPayments
             adapter.OnAfterReset = InitBlockVisibleState;
             adapter.SetActionModeReceiver(this);
 
-            binder.BindAction(action => adapter.OnClick = action, data => Model.GoToDetail(data));
+            binder.BindAction<PlannedPaymentViewData>(action => adapter.OnClick = action, data => Model.GoToDetail(data));
             binder.BindAction(action => OnFilterClick += action, () => Model.GoToFilterScreen());
             // Multiselect is started directly by the activity rather than through the binder,
             // because StartMultiselectMode has to swap the adapter click handler first.

@@ -11,6 +11,7 @@ using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.Business.PlannedPayments;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
+using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.PlannedPayments
 {

@@ -83,24 +83,22 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.PlannedPayments
       set
       {
         pageMode = value;
-        // Modes are grouped by icon: success, warning-like, errors, and network, nothing-found or
-        // busy states.
+        // Modes are grouped by icon: done, left to finish in a bank or with downloaded documents,
+        // and failed.
         switch (value) {
           case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.Success:
+          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.PaidInUMoney:
+          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.SavedToPlannedPayment:
             imageView.SetImageResource(Resource.Drawable.completed);
             break;
-          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.Warning:
-          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.DownloadDocuments:
+          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.GoToInternetBank:
+          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.DownloadedForBank:
+          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.DownloadedQuittanceForSberbank:
             imageView.SetImageResource(Resource.Drawable.billiard_ball);
             break;
-          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.Error:
-          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.DocumentsNotFound:
+          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.Fail:
+          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.PartFail:
             imageView.SetImageResource(Resource.Drawable.error);
-            break;
-          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.NetworkError:
-          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.NothingFound:
-          case SelfInsuranceAndPlannedPaymentCompleteViewModel.PageMode.Busy:
-            imageView.SetImageResource(Resource.Drawable.witch);
             break;
           default:
             // A mode with no icon mapping fails loudly instead of leaving a stale image.

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Content.PM;
-using Android.Gms.Tasks;
 using Android.OS;
 using Android.Views;
 using Android.Widget;

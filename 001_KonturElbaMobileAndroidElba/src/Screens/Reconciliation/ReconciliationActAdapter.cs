@@ -6,9 +6,7 @@ using Kontur.Elba.Mobile.AndroidElba.UI.List;
 using Kontur.Elba.Mobile.Core.Business.Reconciliation;
 using Kontur.Elba.Mobile.Core.DomainModel.ReconciliationAct;
 using Kontur.Elba.Mobile.Core.Logging;
-using Kontur.Elba.Mobile.Core.ModelBinding.ViewData;
 using Kontur.Elba.Mobile.Core.UI;
-using LegacySupport.AndroidExtensions;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Reconciliation
 {

@@ -7,10 +7,10 @@ using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.Core.Business;
 using Kontur.Elba.Mobile.Core.Business.Reconciliation;
-using Kontur.Elba.Mobile.Core.ModelBinding.ViewData;
 using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.Logging;
 using SimpleContainer.Infection;
+using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Reconciliation
 {

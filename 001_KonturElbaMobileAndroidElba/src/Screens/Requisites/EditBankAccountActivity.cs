@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.Views;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
-using Kontur.Elba.Mobile.AndroidElba.UI.ViewBinders;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.Business.Requisites;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;

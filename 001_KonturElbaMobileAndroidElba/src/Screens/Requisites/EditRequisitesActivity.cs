@@ -18,7 +18,6 @@ using Kontur.Elba.Mobile.Core.Business.Requisites;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
-using Kontur.ElbaMobile.Android;
 using SimpleContainer.Infection;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.Requisites

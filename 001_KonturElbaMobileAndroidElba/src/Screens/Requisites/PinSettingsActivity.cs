@@ -1,5 +1,4 @@
 using Android.App;
-using Kontur.Elba.Mobile.AndroidElba.Rooting;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Requisites;

@@ -4,9 +4,7 @@ using Android.Content.PM;
 using Android.Views;
 using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Screens.KdrAutoImport;
 using Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters;
-using Kontur.Elba.Mobile.AndroidElba.Screens.SelfEmployed;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.Business.SelfInsurance;
@@ -82,7 +80,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.SelfInsurance
             recyclerView.SetAdapter(adapter);
             adapter.OnAfterReset = InitBlockVisibleState;
 
-            binder.BindAction(action => adapter.OnClick = action, data => Model.GoToDetail(data));
+            binder.BindAction<KdrLineListViewData>(action => adapter.OnClick = action, data => Model.GoToDetail(data));
             binder.BindAction(action => ClickOnFABAction += action, () => Model.AddNew());
             binder.BindAction(warningButton.OnClick(), () => Model.ShowOverpayment());
             binder.Bind(() => warningBlockView.Visibility, () => Model.ShowOverpayments.ToVisible());

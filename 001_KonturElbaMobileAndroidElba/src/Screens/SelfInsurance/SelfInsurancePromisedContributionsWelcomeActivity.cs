@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.Views;
 using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
-using Kontur.Elba.Mobile.AndroidElba.Mvvm;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.SelfInsurance;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;

@@ -7,7 +7,6 @@ using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
-using Kontur.Elba.Mobile.AndroidElba.UI.ViewBinders;
 using Kontur.Elba.Mobile.Core.Business.SelfInsurance;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Object = Java.Lang.Object;
@@ -43,7 +42,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.SelfInsurance
         {
             // The layout manager and adapter are attached before binding, so the first Items
             // assignment already has a list to refresh.
-            var baseLinearLayoutManager = new BaseLinearLayoutManager(this);
+            var baseLinearLayoutManager = new BaseLinearLayoutManager(this, false);
             recyclerView.SetLayoutManager(baseLinearLayoutManager);
             recyclerView.SetAdapter(adapter);
 
@@ -130,13 +129,13 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.SelfInsurance
         {
             // The view type number that GetItemViewType returns is read back here to pick one of
             // the two cell layouts.
-            var patentViewMode = (SelfInsurancePatentsListViewModel.PatentViewMode) viewType;
+            var patentViewMode = (SelfInsuranceUMoneyListViewModel.ItemViewType) viewType;
 
             switch (patentViewMode)
             {
-                case SelfInsurancePatentsListViewModel.PatentViewMode.Items:
+                case SelfInsuranceUMoneyListViewModel.ItemViewType.UMoneyItem:
                     return new ViewHolderItem(layoutInflater.Inflate(Resource.Layout.SelfInsuranceUMoneyCellLayout, parent, false), OnClickInner);
-                case SelfInsurancePatentsListViewModel.PatentViewMode.Text:
+                case SelfInsuranceUMoneyListViewModel.ItemViewType.Text:
                     return new ViewHolderText(layoutInflater.Inflate(Resource.Layout.TextCellForPatentsLayout, parent, false));
                 default:
                     throw new ArgumentOutOfRangeException();

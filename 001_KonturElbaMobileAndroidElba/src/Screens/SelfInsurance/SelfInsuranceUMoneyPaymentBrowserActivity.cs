@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Webkit;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
-using Kontur.Elba.Mobile.AndroidElba.UI.ViewBinders;
 using Kontur.Elba.Mobile.Core.Business.SelfInsurance;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using System.Text;

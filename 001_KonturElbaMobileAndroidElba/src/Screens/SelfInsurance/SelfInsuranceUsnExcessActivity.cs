@@ -7,7 +7,6 @@ using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
-using Kontur.Elba.Mobile.AndroidElba.UI.ViewBinders;
 using Kontur.Elba.Mobile.Core.Business.SelfInsurance;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 

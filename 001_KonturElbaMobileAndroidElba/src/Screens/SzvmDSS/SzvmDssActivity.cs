@@ -4,7 +4,6 @@ using Android.Views;
 using Kontur.Elba.Mobile.AndroidElba.Screens.DSS;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Szvm;
-using Kontur.Elba.Mobile.Core.Constants;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 

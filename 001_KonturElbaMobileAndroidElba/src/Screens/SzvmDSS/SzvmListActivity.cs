@@ -7,7 +7,6 @@ using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business;
-using Kontur.Elba.Mobile.Core.Business.Base;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;

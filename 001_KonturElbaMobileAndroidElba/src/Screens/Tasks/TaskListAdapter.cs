@@ -111,8 +111,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Tasks
 				// Position is stored in the Tag for the row-wide click listener.
 				itemView.Tag = position;
 				titleTextView.Text = task.Caption;
-				statusTextView.SetTextColor(task.StatusColor);
-				titleTextView.SetTextColor(task.CaptionColor);
+				statusTextView.SetTextColor((Color)task.StatusColor);
+				titleTextView.SetTextColor((Color)task.CaptionColor);
 				statusTextView.Text = task.Status;
 				// The status is hidden when empty or a single space.
 				statusTextView.Visibility = (StringHelpers.IsFilled(task.Status) && task.Status != " ").ToVisible();

@@ -13,7 +13,6 @@ using Android.Util;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Com.Lottie;
 using Java.Lang;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
@@ -344,12 +343,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Tasks
 
             binder.Bind(
                 () => usn6RateComment.TextFormatted,
-                () => Model.UsnRateCommentTextAndroid.FromHtml(trim: true));
+                () => Model.UsnRateCommentTextAndroid.FromHtml(true));
             binder.Bind(() => usn6RateComment.IsVisible, () => Model.Usn6);
 
             binder.Bind(
                 () => usn15RateComment.TextFormatted,
-                () => Model.UsnRateCommentTextAndroid.FromHtml(trim: true));
+                () => Model.UsnRateCommentTextAndroid.FromHtml(true));
             binder.Bind(() => usn15RateComment.IsVisible, () => Model.Usn15);
 
             binder.Bind(() => titleMyData.Visibility, () => (!(Model.IsInnFilled && Model.IsRegistrationDateFilled)).ToVisible());

@@ -16,6 +16,15 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.Grid
         [CanBeNull]
         private LayoutInflater layoutInflater;
 
+        protected BaseGridAdapter()
+        {
+        }
+
+        protected BaseGridAdapter([CanBeNull] LayoutInflater layoutInflater)
+        {
+            this.layoutInflater = layoutInflater;
+        }
+
         [NotNull]
         protected abstract int GetItemLayoutId();
 

@@ -14,9 +14,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.List
     public abstract class ListSourceBaseListAdapter<T> : BaseListAdapter<T>
     {
         /// <param name="activity">Здесь ОБЯЗАТЕЛЬНО должна быть Main Activity</param>
-        protected void SetListSource(ListSource<T> listSource, Activity activity, ILog log)
+        protected ListSourceBaseListAdapter(Activity activity, ListSource<T> listSource, ILog log) : base(activity, listSource)
         {
-            base.SetListSource(listSource);
             listSource.CollectionChanged += ListSourceCollectionChanged;
 
             // The handler changes Items on the event's thread and posts only the notifications to

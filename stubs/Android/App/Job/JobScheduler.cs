@@ -13,6 +13,12 @@ namespace Android.App.Job
 
 		static readonly List<JobInfo> jobs = new List<JobInfo>();
 
+		internal static void Reset()
+		{
+			lock (jobs)
+				jobs.Clear();
+		}
+
 		internal JobScheduler()
 		{
 		}

@@ -16,6 +16,11 @@ namespace Android.Content.Res
 		static Resources system;
 		static Resources application;
 
+		internal static void Reset()
+		{
+			application = null;
+		}
+
 		readonly bool frameworkOnly;
 
 		Resources(bool frameworkOnly)

@@ -32,11 +32,6 @@ namespace Android.Graphics.Drawables
 			bounds = new Rect(left, top, right, bottom);
 		}
 
-		public void SetBounds(Rect bounds)
-		{
-			this.bounds = new Rect(bounds);
-		}
-
 		public virtual int IntrinsicWidth
 		{
 			get { return -1; }
@@ -56,11 +51,6 @@ namespace Android.Graphics.Drawables
 
 		public virtual ColorFilter ColorFilter { get; private set; }
 
-		public virtual void SetColorFilter(ColorFilter colorFilter)
-		{
-			ColorFilter = colorFilter;
-		}
-
 		public void SetColorFilter(Color color, PorterDuff.Mode mode)
 		{
 			ColorFilter = new PorterDuffColorFilter(color, mode);
@@ -78,15 +68,6 @@ namespace Android.Graphics.Drawables
 			return this;
 		}
 
-		public virtual bool IsVisible { get; private set; } = true;
-
-		public virtual bool SetVisible(bool visible, bool restart)
-		{
-			bool changed = IsVisible != visible;
-			IsVisible = visible;
-			return changed;
-		}
-
 		int[] state = new int[0];
 
 		public abstract void Draw(Canvas canvas);
@@ -94,10 +75,6 @@ namespace Android.Graphics.Drawables
 
 	public class ColorDrawable : Drawable
 	{
-		public ColorDrawable()
-		{
-		}
-
 		public ColorDrawable(Color color)
 		{
 			Color = color;
@@ -118,10 +95,6 @@ namespace Android.Graphics.Drawables
 
 	public class BitmapDrawable : Drawable
 	{
-		public BitmapDrawable()
-		{
-		}
-
 		public BitmapDrawable(Bitmap bitmap)
 		{
 			Bitmap = bitmap;

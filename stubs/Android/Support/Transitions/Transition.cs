@@ -10,14 +10,6 @@ namespace Android.Support.Transitions
 		protected Transition()
 		{
 		}
-
-		public long Duration { get; private set; } = -1;
-
-		public virtual Transition SetDuration(long duration)
-		{
-			Duration = duration;
-			return this;
-		}
 	}
 
 	public abstract class Visibility : Transition
@@ -32,13 +24,6 @@ namespace Android.Support.Transitions
 		public Fade()
 		{
 		}
-
-		public Fade(int fadingMode)
-		{
-			Mode = fadingMode;
-		}
-
-		public int Mode { get; } = In | Out;
 	}
 
 	public class TransitionSet : Transition

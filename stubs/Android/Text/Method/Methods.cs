@@ -32,23 +32,12 @@ namespace Android.Text.Method
 
 	public class ScrollingMovementMethod : BaseMovementMethod
 	{
-		public static IMovementMethod Instance { get; } = new ScrollingMovementMethod();
-
-		public static IMovementMethod GetInstance()
-		{
-			return Instance;
-		}
 	}
 
 	// A tap on a clickable span calls it; taps elsewhere are not handled.
 	public class LinkMovementMethod : ScrollingMovementMethod
 	{
 		public new static IMovementMethod Instance { get; } = new LinkMovementMethod();
-
-		public new static IMovementMethod GetInstance()
-		{
-			return Instance;
-		}
 
 		public override bool CanSelectArbitrarily()
 		{
@@ -73,8 +62,6 @@ namespace Android.Text.Method
 		InputTypes InputType { get; }
 
 		bool OnKeyDown(View view, IEditable text, Keycode keyCode, KeyEvent e);
-
-		bool OnKeyUp(View view, IEditable text, Keycode keyCode, KeyEvent e);
 	}
 
 	public abstract class NumberKeyListener : Java.Lang.Object, IKeyListener, IInputFilter
@@ -103,48 +90,15 @@ namespace Android.Text.Method
 			text.Replace(at, at, new Java.Lang.String(c.ToString()));
 			return true;
 		}
-
-		public virtual bool OnKeyUp(View view, IEditable text, Keycode keyCode, KeyEvent e)
-		{
-			return false;
-		}
 	}
 
 	public class DigitsKeyListener : NumberKeyListener
 	{
 		readonly char[] accepted;
-		readonly bool signed;
-		readonly bool @decimal;
-
-		public DigitsKeyListener() : this(false, false)
-		{
-		}
-
-		public DigitsKeyListener(bool sign, bool @decimal)
-		{
-			signed = sign;
-			this.@decimal = @decimal;
-			var chars = "0123456789";
-			if (sign)
-				chars += "-+";
-			if (@decimal)
-				chars += ".";
-			accepted = chars.ToCharArray();
-		}
 
 		DigitsKeyListener(string accepted)
 		{
 			this.accepted = accepted.ToCharArray();
-		}
-
-		public static DigitsKeyListener GetInstance()
-		{
-			return new DigitsKeyListener(false, false);
-		}
-
-		public static DigitsKeyListener GetInstance(bool sign, bool @decimal)
-		{
-			return new DigitsKeyListener(sign, @decimal);
 		}
 
 		public static DigitsKeyListener GetInstance(string accepted)
@@ -162,26 +116,12 @@ namespace Android.Text.Method
 			get
 			{
 				var type = InputTypes.ClassNumber;
-				if (signed)
+				if (Array.IndexOf(accepted, '-') >= 0 || Array.IndexOf(accepted, '+') >= 0)
 					type |= InputTypes.NumberFlagSigned;
-				if (@decimal)
+				if (Array.IndexOf(accepted, '.') >= 0 || Array.IndexOf(accepted, ',') >= 0)
 					type |= InputTypes.NumberFlagDecimal;
 				return type;
 			}
-		}
-	}
-
-	public interface ITransformationMethod : IJavaObject
-	{
-	}
-
-	public class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod
-	{
-		public static PasswordTransformationMethod Instance { get; } = new PasswordTransformationMethod();
-
-		public static PasswordTransformationMethod GetInstance()
-		{
-			return Instance;
 		}
 	}
 }

@@ -87,10 +87,6 @@ namespace Android.Text.Style
 			ForegroundColor = color;
 		}
 
-		public ForegroundColorSpan(int color) : this(new Color(color))
-		{
-		}
-
 		public Color ForegroundColor { get; }
 
 		public override void UpdateDrawState(TextPaint ds)
@@ -104,10 +100,6 @@ namespace Android.Text.Style
 		public BackgroundColorSpan(Color color)
 		{
 			BackgroundColor = color;
-		}
-
-		public BackgroundColorSpan(int color) : this(new Color(color))
-		{
 		}
 
 		public Color BackgroundColor { get; }
@@ -135,11 +127,6 @@ namespace Android.Text.Style
 
 	public class RelativeSizeSpan : MetricAffectingSpan, IParcelableSpan
 	{
-		public RelativeSizeSpan(float proportion)
-		{
-			SizeChange = proportion;
-		}
-
 		public float SizeChange { get; }
 
 		public override void UpdateMeasureState(TextPaint textPaint)
@@ -150,16 +137,6 @@ namespace Android.Text.Style
 
 	public class AbsoluteSizeSpan : MetricAffectingSpan, IParcelableSpan
 	{
-		public AbsoluteSizeSpan(int size) : this(size, false)
-		{
-		}
-
-		public AbsoluteSizeSpan(int size, bool dip)
-		{
-			Size = size;
-			Dip = dip;
-		}
-
 		public int Size { get; }
 
 		public bool Dip { get; }
@@ -176,32 +153,18 @@ namespace Android.Text.Style
 
 	public class BulletSpan : Java.Lang.Object, ILeadingMarginSpan, IParcelableSpan
 	{
-		public const int StandardGapWidth = 2;
-
-		public BulletSpan() : this(StandardGapWidth)
-		{
-		}
-
 		public BulletSpan(int gapWidth)
 		{
 			GapWidth = gapWidth;
 		}
 
-		public BulletSpan(int gapWidth, Color color) : this(gapWidth)
-		{
-			Color = color;
-		}
-
 		public int GapWidth { get; }
-
-		public Color Color { get; }
 	}
 
 	public enum SpanAlign
 	{
 		Bottom = 0,
 		Baseline = 1,
-		Center = 2,
 	}
 
 	public abstract class ReplacementSpan : MetricAffectingSpan
@@ -213,10 +176,6 @@ namespace Android.Text.Style
 
 	public abstract class DynamicDrawableSpan : ReplacementSpan
 	{
-		protected DynamicDrawableSpan() : this(SpanAlign.Bottom)
-		{
-		}
-
 		protected DynamicDrawableSpan(SpanAlign verticalAlignment)
 		{
 			VerticalAlignment = verticalAlignment;
@@ -231,17 +190,9 @@ namespace Android.Text.Style
 	{
 		readonly Drawable drawable;
 
-		public ImageSpan(Drawable drawable) : this(drawable, SpanAlign.Bottom)
-		{
-		}
-
 		public ImageSpan(Drawable drawable, SpanAlign verticalAlignment) : base(verticalAlignment)
 		{
 			this.drawable = drawable;
-		}
-
-		public ImageSpan(Context context, Bitmap bitmap) : this(new BitmapDrawable(bitmap))
-		{
 		}
 
 		public override Drawable Drawable

@@ -33,51 +33,9 @@ namespace Android.Views.Animations
 		{
 		}
 
-		public AccelerateDecelerateInterpolator(Context context, IAttributeSet attrs)
-		{
-		}
-
 		public override float GetInterpolation(float input)
 		{
 			return (float)(Math.Cos((input + 1) * Math.PI) / 2.0) + 0.5f;
-		}
-	}
-
-	public class AccelerateInterpolator : BaseInterpolator
-	{
-		readonly float factor;
-
-		public AccelerateInterpolator() : this(1)
-		{
-		}
-
-		public AccelerateInterpolator(float factor)
-		{
-			this.factor = factor;
-		}
-
-		public override float GetInterpolation(float input)
-		{
-			return factor == 1 ? input * input : (float)Math.Pow(input, 2 * factor);
-		}
-	}
-
-	public class DecelerateInterpolator : BaseInterpolator
-	{
-		readonly float factor;
-
-		public DecelerateInterpolator() : this(1)
-		{
-		}
-
-		public DecelerateInterpolator(float factor)
-		{
-			this.factor = factor;
-		}
-
-		public override float GetInterpolation(float input)
-		{
-			return factor == 1 ? 1 - (1 - input) * (1 - input) : (float)(1 - Math.Pow(1 - input, 2 * factor));
 		}
 	}
 
@@ -119,13 +77,6 @@ namespace Android.Views.Animations
 
 		public virtual int RepeatCount { get; set; }
 
-		public virtual IInterpolator Interpolator { get; set; }
-
-		public void SetInterpolator(Context context, int resID)
-		{
-			Interpolator = AnimationUtils.LoadInterpolator(context, resID);
-		}
-
 		public virtual bool HasStarted { get; private set; }
 
 		public virtual bool HasEnded { get; private set; }
@@ -142,18 +93,6 @@ namespace Android.Views.Animations
 		public virtual long ComputeDurationHint()
 		{
 			return StartOffset + Duration;
-		}
-
-		public void Start()
-		{
-			HasStarted = false;
-			HasEnded = false;
-		}
-
-		public void Reset()
-		{
-			HasStarted = false;
-			HasEnded = false;
 		}
 
 		// Runs on a view: started on the next turn of the UI thread, ended after its offset and duration (one that repeats for ever runs until cancelled).
@@ -232,20 +171,6 @@ namespace Android.Views.Animations
 
 			public Animation Animation { get; }
 		}
-
-		public class AnimationRepeatEventArgs : EventArgs
-		{
-			public AnimationRepeatEventArgs(Animation animation)
-			{
-				Animation = animation;
-			}
-
-			public Animation Animation { get; }
-		}
-	}
-
-	public enum Dimension
-	{
 	}
 
 	public class AlphaAnimation : Animation
@@ -279,11 +204,6 @@ namespace Android.Views.Animations
 			ToYDelta = toYDelta;
 		}
 
-		public TranslateAnimation(Dimension fromXType, float fromXValue, Dimension toXType, float toXValue, Dimension fromYType, float fromYValue, Dimension toYType, float toYValue)
-			: this(fromXValue, toXValue, fromYValue, toYValue)
-		{
-		}
-
 		public TranslateAnimation(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			var values = AttributeValues.Of(attrs);
@@ -310,14 +230,6 @@ namespace Android.Views.Animations
 
 	public class ScaleAnimation : Animation
 	{
-		public ScaleAnimation(float fromX, float toX, float fromY, float toY)
-		{
-			FromX = fromX;
-			ToX = toX;
-			FromY = fromY;
-			ToY = toY;
-		}
-
 		public ScaleAnimation(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			var values = AttributeValues.Of(attrs);
@@ -339,12 +251,6 @@ namespace Android.Views.Animations
 
 	public class RotateAnimation : Animation
 	{
-		public RotateAnimation(float fromDegrees, float toDegrees)
-		{
-			FromDegrees = fromDegrees;
-			ToDegrees = toDegrees;
-		}
-
 		public RotateAnimation(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			var values = AttributeValues.Of(attrs);
@@ -362,10 +268,6 @@ namespace Android.Views.Animations
 	{
 		readonly List<Animation> animations = new List<Animation>();
 
-		public AnimationSet(bool shareInterpolator)
-		{
-		}
-
 		public AnimationSet(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
@@ -373,11 +275,6 @@ namespace Android.Views.Animations
 		public void AddAnimation(Animation a)
 		{
 			animations.Add(a);
-		}
-
-		public IList<Animation> Animations
-		{
-			get { return animations.ToList(); }
 		}
 
 		public override long Duration
@@ -420,11 +317,6 @@ namespace Android.Views.Animations
 				default:
 					throw new Java.Lang.RuntimeException("Unknown animation name: " + element.Name.LocalName);
 			}
-		}
-
-		public static IInterpolator LoadInterpolator(Context context, int id)
-		{
-			return new AccelerateDecelerateInterpolator();
 		}
 	}
 }

@@ -11,4 +11,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.Business.Modals.Combobox
         /// </summary>
         TData GetRealItem(int position);
     }
+
+    /// <summary>
+    /// Any adapter of a selection list, whatever its item type.
+    /// </summary>
+    public interface IComboboxListAdapter
+    {
+    }
 }

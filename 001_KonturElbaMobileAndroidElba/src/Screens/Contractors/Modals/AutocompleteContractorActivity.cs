@@ -6,11 +6,7 @@ using Kontur.Elba.Mobile.AndroidElba.UI.List;
 using Kontur.Elba.Mobile.Core.Business.Contractors;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Business.Modals.Autocomplete;
-using Kontur.Elba.Mobile.Core.Domain.Services;
-using Kontur.Elba.Mobile.Core.Infrastructure.BackgroundSynchronizationRules.SyncProcesses;
 using Kontur.Elba.Mobile.Core.Logging;
-using Kontur.Elba.Mobile.Core.Storage.ContractorRepository;
-using Kontur.Elba.Mobile.Core.Storage.Repository;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using SimpleContainer.Infection;
 
@@ -32,7 +28,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Modals
         {
             // Goes to creation by tax number with ScreenHistory.Last, unlike the list screen,
             // which uses First.
-            zu.GoTo(typeof(CreateContractorFromFocusViewModel), ScreenHistory.Last);
+            screenNavigator.GoTo(typeof(CreateContractorFromFocusViewModel), ScreenHistory.Last, null);
         }
 
         protected override BaseAutocompleteListAdapter<ContractorAutocompleteItem> GetAdapter()

@@ -1,6 +1,5 @@
 using System;
 using Android.Views;
-using Kontur.Elba.Mobile.AndroidElba.Business.Contractors;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters;
 using Kontur.Elba.Mobile.AndroidElba.UI.List;

@@ -2,7 +2,6 @@ using Android.Views;
 using Android.Widget;
 
 using Kontur.Elba.Mobile.AndroidElba.Business.Modals.Combobox;
-using Kontur.Elba.Mobile.AndroidElba.Screens.Common.ModalWindowView;
 using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.Helpers;
 

@@ -5,7 +5,6 @@ using Android.Widget;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
-using Kontur.Elba.Mobile.Core.Costs;
 using Kontur.Elba.Mobile.Core.DomainModel.BankAccounts;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.UI;

@@ -13,22 +13,15 @@ using Android.Widget;
 
 using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
 using Kontur.Elba.Mobile.AndroidElba.UI.List;
-using Kontur.Elba.Mobile.AndroidElba.Screens.BaseViews;
 using Kontur.Elba.Mobile.Core.DomainModel.Groups;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.DomainModel.Documents;
 using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
-using Kontur.Elba.Mobile.Core.Logic.Documents.EditTemplate;
-using Kontur.Elba.Mobile.Core.Logic.Documents.Templates;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.Basics;
 using Kontur.Elba.Mobile.Core.Business.Reconciliation;
 using Kontur.Elba.Mobile.Core.Business.Requisites;
-using Kontur.Elba.Mobile.Core.UI.ViewModels;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
-using Kontur.Elba.Mobile.Core.Services.ReferenceData;
-using Kontur.Elba.Mobile.AndroidElba.Infrastructure.DI;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Kontur.Elba.Mobile.Core.DomainModel.BankAccounts;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
@@ -107,13 +100,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
                     }
                 });
 
-            UiObject.GoTo(
-                actionResult.TargetViewModel,
-                callback: data =>
+            screenNavigator.GoTo(
+                actionResult.TargetViewModel, ScreenHistory.None, actionResult.Input,
+                continuation: data =>
                 {
                     actionResult.Callback(data);
-                },
-                isModal: true);
+                });
         }
     }
 }

@@ -11,7 +11,6 @@ using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
 using Kontur.Elba.Mobile.Core.Business.Requisites;
 using Kontur.Elba.Mobile.Core.DomainModel.Contractors;
-using Kontur.Elba.Mobile.Core.Helpers.Extensions;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.ModelBinding.Binding;
 using Kontur.Elba.Mobile.Core.Storage;

@@ -7,6 +7,7 @@ using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
+using Kontur.Elba.Mobile.AndroidElba.UI.List;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
 {

@@ -3,7 +3,6 @@ using System;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using Kontur.Elba.Mobile.AndroidElba.Business.Documents;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.Binding;
 using Kontur.Elba.Mobile.AndroidElba.UI;
 using Kontur.Elba.Mobile.AndroidElba.UI.List;

@@ -10,6 +10,7 @@ using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.UI;
 using Object = Java.Lang.Object;
+using Kontur.Elba.Mobile.Core.Business.BankAccounts;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
 {
@@ -36,7 +37,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
                 // A filled comment goes on a second line under the bank name; otherwise nothing is
                 // appended.
                 var comment = data.BankAccount.Comment.IsFilled() ? string.Concat("\n", data.BankAccount.Comment) : "";
-                bankAccountTextView.Text = data.BankAccount.AccountNumber.AccountNumberSplit();
+                bankAccountTextView.Text = BankAccountHelpers.AccountNumberSplit(data.BankAccount.AccountNumber);
                 nameTextView.Text = data.BankAccount.BankName + comment;
                 nameTextView.Visibility = ViewStates.Visible;
                 iconImageView.Visibility = ViewStates.Visible;

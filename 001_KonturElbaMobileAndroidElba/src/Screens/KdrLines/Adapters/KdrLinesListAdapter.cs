@@ -16,7 +16,6 @@ using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Logging;
 using Kontur.Elba.Mobile.Core.UI;
 using System.Linq;
-using Kontur.Elba.Mobile.AndroidElba.Screens.PrepareNewPayment;
 using Object = Java.Lang.Object;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters

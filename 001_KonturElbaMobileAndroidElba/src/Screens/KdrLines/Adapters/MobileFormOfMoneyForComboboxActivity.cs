@@ -6,7 +6,6 @@ using Kontur.Elba.Mobile.AndroidElba.UI.List;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
-using ElbaMobileAndroid.Resources.layout;
 using SimpleContainer.Infection;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters

@@ -7,8 +7,8 @@ using Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.Business.Modals.Combobox;
-using Kontur.Elba.Mobile.Core.Extensions;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
+using Kontur.Elba.Mobile.AndroidElba.UI.List;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
 {

@@ -4,6 +4,7 @@ using Android.Views;
 using Kontur.Elba.Mobile.AndroidElba.Screens.Modals;
 using Kontur.Elba.Mobile.AndroidElba.UI.Styles;
 using Kontur.Elba.Mobile.Core.DomainModel;
+using Kontur.Elba.Mobile.AndroidElba.UI.List;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
 {

@@ -59,35 +59,11 @@ namespace Java.Util.Regex
 			return true;
 		}
 
-		public bool Matches()
-		{
-			current = regex.Match(input);
-			return current.Success && current.Index == 0 && current.Length == input.Length;
-		}
-
 		public string Group()
 		{
 			if (current == null || !current.Success)
 				throw new Java.Lang.IllegalStateException("No match found");
 			return current.Value;
-		}
-
-		public string Group(int group)
-		{
-			if (current == null || !current.Success)
-				throw new Java.Lang.IllegalStateException("No match found");
-			var g = current.Groups[group];
-			return g.Success ? g.Value : null;
-		}
-
-		public int Start()
-		{
-			return current == null ? -1 : current.Index;
-		}
-
-		public int End()
-		{
-			return current == null ? -1 : current.Index + current.Length;
 		}
 	}
 }

@@ -80,11 +80,6 @@ namespace Android.Support.Design.Chip
 		int checkedId = View.NoId;
 		bool protectFromCheckedChange;
 		readonly CheckedStateTracker tracker;
-		IOnCheckedChangeListener onCheckedChangeListener;
-
-		public ChipGroup(Context context) : this(context, null)
-		{
-		}
 
 		public ChipGroup(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
@@ -143,23 +138,11 @@ namespace Android.Support.Design.Chip
 			base.RemoveViewAt(index);
 		}
 
-		public void Check(int id)
-		{
-			if (id == checkedId)
-				return;
-			if (checkedId != View.NoId && SingleSelection)
-				SetCheckedStateForView(checkedId, false);
-			if (id != View.NoId)
-				SetCheckedStateForView(id, true);
-			SetCheckedId(id);
-		}
-
 		void SetCheckedId(int id)
 		{
 			checkedId = id;
 			if (SingleSelection)
 			{
-				onCheckedChangeListener?.OnCheckedChanged(this, id);
 				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(this, id));
 			}
 		}
@@ -173,11 +156,6 @@ namespace Android.Support.Design.Chip
 				chip.Checked = @checked;
 				protectFromCheckedChange = false;
 			}
-		}
-
-		public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener)
-		{
-			onCheckedChangeListener = listener;
 		}
 
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
@@ -205,11 +183,6 @@ namespace Android.Support.Design.Chip
 				else if (group.checkedId == id)
 					group.SetCheckedId(View.NoId);
 			}
-		}
-
-		public interface IOnCheckedChangeListener : IJavaObject
-		{
-			void OnCheckedChanged(ChipGroup group, int checkedId);
 		}
 
 		public class CheckedChangeEventArgs : EventArgs

@@ -34,11 +34,6 @@ namespace Android.Support.Design.Internal
 
 		public int LabelVisibilityMode { get; set; } = -1;
 
-		public int SelectedItemId
-		{
-			get { return selectedItemId; }
-		}
-
 		internal void Attach(BottomNavigationView parent, MenuBuilder menu)
 		{
 			this.menu = menu;

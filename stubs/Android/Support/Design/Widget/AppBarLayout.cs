@@ -15,10 +15,6 @@ namespace Android.Support.Design.Widget
 
 	public class AppBarLayout : LinearLayout
 	{
-		public AppBarLayout(Context context) : this(context, null)
-		{
-		}
-
 		public AppBarLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			Orientation = Orientation.Vertical;
@@ -133,10 +129,6 @@ namespace Android.Support.Design.Widget
 
 	public class CoordinatorLayout : ViewGroup
 	{
-		public CoordinatorLayout(Context context) : this(context, null)
-		{
-		}
-
 		public CoordinatorLayout(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}
@@ -221,10 +213,6 @@ namespace Android.Support.Design.Widget
 
 		public abstract class Behavior : Java.Lang.Object
 		{
-			protected Behavior()
-			{
-			}
-
 			protected Behavior(Context context, IAttributeSet attrs)
 			{
 			}

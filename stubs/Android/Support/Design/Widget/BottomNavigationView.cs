@@ -17,10 +17,6 @@ namespace Android.Support.Design.Widget
 		readonly BottomNavigationMenuView menuView;
 		IOnNavigationItemSelectedListener selectedListener;
 
-		public BottomNavigationView(Context context) : this(context, null)
-		{
-		}
-
 		public BottomNavigationView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}
@@ -51,12 +47,6 @@ namespace Android.Support.Design.Widget
 		{
 			new MenuInflater(Context).Inflate(resId, menu);
 			menuView.BuildMenuView();
-		}
-
-		public int LabelVisibilityMode
-		{
-			get { return menuView.LabelVisibilityMode; }
-			set { menuView.LabelVisibilityMode = value; }
 		}
 
 		public void SetOnNavigationItemSelectedListener(IOnNavigationItemSelectedListener listener)

@@ -14,12 +14,6 @@ namespace Android.Support.Design.Widget
 
 	public class FloatingActionButton : ImageButton
 	{
-		public const int SizeAuto = -1;
-
-		public FloatingActionButton(Context context) : this(context, null)
-		{
-		}
-
 		public FloatingActionButton(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}
@@ -31,24 +25,12 @@ namespace Android.Support.Design.Widget
 				SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
 		}
 
-		public int Size { get; set; } = SizeAuto;
-
-		public void Show()
-		{
-			Show(null);
-		}
-
 		// The listener hears of it on the UI thread's next turn, when the show animation would be over.
 		public void Show(OnVisibilityChangedListener listener)
 		{
 			Visibility = ViewStates.Visible;
 			if (listener != null)
 				new Handler(Looper.MainLooper).Post(() => listener.OnShown(this));
-		}
-
-		public void Hide()
-		{
-			Hide(null);
 		}
 
 		public void Hide(OnVisibilityChangedListener listener)

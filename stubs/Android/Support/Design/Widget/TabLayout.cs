@@ -22,10 +22,6 @@ namespace Android.Support.Design.Widget
 		IOnTabSelectedListener setListener;
 		Tab selected;
 
-		public TabLayout(Context context) : this(context, null)
-		{
-		}
-
 		public TabLayout(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}
@@ -121,11 +117,6 @@ namespace Android.Support.Design.Widget
 			return tabs.IndexOf(tab);
 		}
 
-		internal Tab SelectedTab
-		{
-			get { return selected; }
-		}
-
 		public interface IOnTabSelectedListener : IJavaObject
 		{
 			void OnTabReselected(Tab tab);
@@ -152,11 +143,6 @@ namespace Android.Support.Design.Widget
 				get { return text; }
 			}
 
-			public string Text
-			{
-				get { return text == null ? null : text.ToString(); }
-			}
-
 			public Tab SetText(ICharSequence text)
 			{
 				this.text = text;
@@ -169,37 +155,11 @@ namespace Android.Support.Design.Widget
 				return SetText(text == null ? null : new Java.Lang.String(text));
 			}
 
-			public Tab SetText(int resId)
-			{
-				return SetText(Parent.Resources.GetString(resId));
-			}
-
-			public Drawable Icon { get; private set; }
-
-			public Java.Lang.Object Tag { get; private set; }
-
 			public View CustomView { get; private set; }
-
-			public Tab SetCustomView(View view)
-			{
-				CustomView = view;
-				View.Update();
-				return this;
-			}
-
-			public Tab SetCustomView(int resId)
-			{
-				return SetCustomView(LayoutInflater.From(Parent.Context).Inflate(resId, View, false));
-			}
 
 			public int Position
 			{
 				get { return Parent.IndexOf(this); }
-			}
-
-			public bool IsSelected
-			{
-				get { return Parent.SelectedTab == this; }
 			}
 
 			public void Select()

@@ -14,11 +14,6 @@ namespace Android.Support.V4.View
 			return item.SetOnActionExpandListener(listener == null ? null : new ExpandRelay(listener));
 		}
 
-		public static bool CollapseActionView(IMenuItem item)
-		{
-			return item.CollapseActionView();
-		}
-
 		sealed class ExpandRelay : Java.Lang.Object, IMenuItemOnActionExpandListener
 		{
 			readonly IOnActionExpandListener listener;
@@ -52,11 +47,6 @@ namespace Android.Support.V4.View
 		public static void SetNestedScrollingEnabled(View view, bool nestedScrolling)
 		{
 			view.NestedScrollingEnabled = nestedScrolling;
-		}
-
-		public static int GenerateViewId()
-		{
-			return View.GenerateViewId();
 		}
 	}
 }

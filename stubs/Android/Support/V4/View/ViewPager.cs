@@ -59,12 +59,6 @@ namespace Android.Support.V4.View
 			return PositionUnchanged;
 		}
 
-		public virtual void NotifyDataSetChanged()
-		{
-			foreach (var observer in observers.ToArray())
-				observer();
-		}
-
 		internal void Observe(Action onChanged)
 		{
 			observers.Add(onChanged);
@@ -78,8 +72,6 @@ namespace Android.Support.V4.View
 
 	public class ViewPager : ViewGroup
 	{
-		public const int ScrollStateIdle = 0;
-
 		sealed class ItemInfo
 		{
 			public Java.Lang.Object Object;
@@ -226,6 +218,11 @@ namespace Android.Support.V4.View
 			adapter.FinishUpdate(this);
 		}
 
+		public void AddOnPageChangeListener(IOnPageChangeListener listener)
+		{
+			listeners.Add(listener);
+		}
+
 		public event EventHandler<PageSelectedEventArgs> PageSelected;
 
 		public override bool OnInterceptTouchEvent(MotionEvent ev)
@@ -267,8 +264,6 @@ namespace Android.Support.V4.View
 			public LayoutParams(Context context, IAttributeSet attrs) : base(context, attrs)
 			{
 			}
-
-			public int Gravity;
 		}
 
 		public interface IOnPageChangeListener : IJavaObject

@@ -13,10 +13,6 @@ namespace Android.Support.V4.Widget
 
 	public class NestedScrollView : FrameLayout
 	{
-		public NestedScrollView(Context context) : this(context, null)
-		{
-		}
-
 		public NestedScrollView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}
@@ -55,10 +51,6 @@ namespace Android.Support.V4.Widget
 	{
 		bool refreshing;
 		IOnRefreshListener listener;
-
-		public SwipeRefreshLayout(Context context) : this(context, null)
-		{
-		}
 
 		public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{

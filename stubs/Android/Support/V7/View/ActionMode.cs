@@ -23,19 +23,11 @@ namespace Android.Support.V7.View
 
 		public abstract ICharSequence SubtitleFormatted { get; set; }
 
-		public string Subtitle
-		{
-			get { return SubtitleFormatted == null ? null : SubtitleFormatted.ToString(); }
-			set { SubtitleFormatted = value == null ? null : new Java.Lang.String(value); }
-		}
-
 		public abstract IMenu Menu { get; }
 
 		public abstract MenuInflater MenuInflater { get; }
 
 		public abstract Android.Views.View CustomView { get; set; }
-
-		public virtual Java.Lang.Object Tag { get; set; }
 
 		public abstract void Finish();
 
@@ -70,6 +62,11 @@ namespace Android.Support.V7.View
 
 		// The action mode open now, if any.
 		public static StandaloneActionMode Current { get; private set; }
+
+		internal static void Reset()
+		{
+			Current = null;
+		}
 
 		// Opens an action mode: null when the callback declines to create it.
 		public static ActionMode Start(Context context, ICallback callback)

@@ -122,17 +122,11 @@ namespace Android.Support.V7.Widget
 			SpanCount = spanCount;
 		}
 
-		public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout)
-		{
-			SpanCount = spanCount;
-		}
-
 		public int SpanCount { get; set; }
 	}
 
 	public class DividerItemDecoration : RecyclerView.ItemDecoration
 	{
-		public const int Horizontal = 0;
 		public const int Vertical = 1;
 
 		Drawable divider;
@@ -147,11 +141,6 @@ namespace Android.Support.V7.Widget
 		public void SetDrawable(Drawable drawable)
 		{
 			divider = drawable ?? throw new Java.Lang.IllegalArgumentException("Drawable cannot be null.");
-		}
-
-		public Drawable Drawable
-		{
-			get { return divider; }
 		}
 
 		public override void GetItemOffsets(Android.Graphics.Rect outRect, View view, RecyclerView parent, RecyclerView.State state)

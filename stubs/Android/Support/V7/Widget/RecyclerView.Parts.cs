@@ -116,11 +116,6 @@ namespace Android.Support.V7.Widget
 				NotifyItemRangeChanged(position, 1, null);
 			}
 
-			public void NotifyItemChanged(int position, Java.Lang.Object payload)
-			{
-				NotifyItemRangeChanged(position, 1, payload);
-			}
-
 			public void NotifyItemRangeChanged(int positionStart, int itemCount)
 			{
 				NotifyItemRangeChanged(positionStart, itemCount, null);
@@ -374,7 +369,8 @@ namespace Android.Support.V7.Widget
 				bool bind = holder == null || holder.Updated;
 				if (holder == null)
 				{
-					holder = scrap.FirstOrDefault(h => h.ItemViewType == type && (h.Invalid || h.Removed || h.Position != position))
+					// A scrapped holder that still shows another item stays for that item; only stale ones are taken.
+					holder = scrap.FirstOrDefault(h => h.ItemViewType == type && (h.Invalid || h.Removed || h.Position >= adapter.ItemCount))
 						?? pool.FirstOrDefault(h => h.ItemViewType == type);
 					if (holder != null)
 					{
@@ -423,11 +419,6 @@ namespace Android.Support.V7.Widget
 				recyclerView = view;
 				if (view != null)
 					OnAttachedToWindow(view);
-			}
-
-			protected RecyclerView RecyclerView
-			{
-				get { return recyclerView; }
 			}
 
 			public abstract LayoutParams GenerateDefaultLayoutParams();
@@ -482,11 +473,6 @@ namespace Android.Support.V7.Widget
 			{
 			}
 
-			public virtual void SmoothScrollToPosition(RecyclerView recyclerView, State state, int position)
-			{
-				ScrollToPosition(position);
-			}
-
 			internal virtual int FirstPositionForDispatch
 			{
 				get { return 0; }
@@ -500,11 +486,6 @@ namespace Android.Support.V7.Widget
 			public void AddView(View child, int index)
 			{
 				recyclerView?.AddLaidOutView(child, index);
-			}
-
-			public void RemoveAllViews()
-			{
-				recyclerView?.RemoveAllViews();
 			}
 
 			public int ChildCount
@@ -538,16 +519,6 @@ namespace Android.Support.V7.Widget
 						return child;
 				}
 				return null;
-			}
-
-			public int Width
-			{
-				get { return recyclerView == null ? 0 : recyclerView.Width; }
-			}
-
-			public int Height
-			{
-				get { return recyclerView == null ? 0 : recyclerView.Height; }
 			}
 
 			public int PaddingLeft

@@ -20,8 +20,6 @@ namespace Android.Support.V7.Widget
 		public const int InvalidType = -1;
 		public const int ScrollStateIdle = 0;
 		public const int ScrollStateSettling = 2;
-		public const int Horizontal = 0;
-		public const int Vertical = 1;
 
 		Adapter adapter;
 		LayoutManager layout;

@@ -18,11 +18,6 @@ namespace Android.Support.V7.Widget
 		ICharSequence title;
 		ICharSequence subtitle;
 		IOnClickListener navigationListener;
-		MenuBuilder menu;
-
-		public Toolbar(Context context) : this(context, null)
-		{
-		}
 
 		public Toolbar(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
@@ -43,12 +38,6 @@ namespace Android.Support.V7.Widget
 		{
 			get { return title == null ? null : title.ToString(); }
 			set { title = value == null ? null : new Java.Lang.String(value); }
-		}
-
-		public ICharSequence TitleFormatted
-		{
-			get { return title; }
-			set { title = value; }
 		}
 
 		public string Subtitle
@@ -82,11 +71,6 @@ namespace Android.Support.V7.Widget
 				return false;
 			navigationListener.OnClick(this);
 			return true;
-		}
-
-		public IMenu Menu
-		{
-			get { return menu ?? (menu = new MenuBuilder(Context)); }
 		}
 
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
@@ -212,10 +196,6 @@ namespace Android.Support.V7.Widget
 
 	public class AppCompatTextView : TextView
 	{
-		public AppCompatTextView(Context context) : this(context, null)
-		{
-		}
-
 		public AppCompatTextView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}

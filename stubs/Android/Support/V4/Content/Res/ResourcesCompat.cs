@@ -11,15 +11,5 @@ namespace Android.Support.V4.Content.Res
 		{
 			return res.GetDrawable(id, theme);
 		}
-
-		public static int GetColor(Resources res, int id, Resources.Theme theme)
-		{
-			return res.GetColor(id, theme);
-		}
-
-		public static ColorStateList GetColorStateList(Resources res, int id, Resources.Theme theme)
-		{
-			return res.GetColorStateList(id, theme);
-		}
 	}
 }

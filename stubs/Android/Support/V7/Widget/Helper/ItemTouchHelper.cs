@@ -1,4 +1,4 @@
-// Stand-in for Android.Support.V7.Widget.Helper.ItemTouchHelper (Xamarin.Android.Support.v7.RecyclerView): drag and swipe settings of a list; with no touch stream, a runner starts a drag or swipe through the helper.
+// Stand-in for Android.Support.V7.Widget.Helper.ItemTouchHelper (Xamarin.Android.Support.v7.RecyclerView): drag and swipe settings of a list; with no touch stream, a drag starts only when asked for.
 using System;
 using Android.Graphics;
 using Android.Runtime;
@@ -12,8 +12,6 @@ namespace Android.Support.V7.Widget.Helper
 	{
 		public const int Up = 1;
 		public const int Down = 2;
-		public const int Left = 4;
-		public const int Right = 8;
 		public const int Start = 16;
 		public const int End = 32;
 		public const int ActionStateIdle = 0;
@@ -21,20 +19,10 @@ namespace Android.Support.V7.Widget.Helper
 		public const int ActionStateDrag = 2;
 
 		readonly Callback callback;
-		RecyclerView recyclerView;
 
 		public ItemTouchHelper(Callback callback)
 		{
 			this.callback = callback;
-		}
-
-		public void AttachToRecyclerView(RecyclerView recyclerView)
-		{
-			if (this.recyclerView == recyclerView)
-				return;
-			this.recyclerView?.RemoveItemDecoration(this);
-			this.recyclerView = recyclerView;
-			recyclerView?.AddItemDecoration(this);
 		}
 
 		public void StartDrag(RecyclerView.ViewHolder viewHolder)
@@ -93,23 +81,11 @@ namespace Android.Support.V7.Widget.Helper
 				view.TranslationX = dX;
 				view.TranslationY = dY;
 			}
-
-			public void OnDrawOver(Canvas c, RecyclerView recyclerView, View view, float dX, float dY, int actionState, bool isCurrentlyActive)
-			{
-			}
-
-			public void OnSelected(View view)
-			{
-			}
 		}
 	}
 
 	public interface IItemTouchUIUtil : IJavaObject
 	{
 		void OnDraw(Canvas c, RecyclerView recyclerView, View view, float dX, float dY, int actionState, bool isCurrentlyActive);
-
-		void OnDrawOver(Canvas c, RecyclerView recyclerView, View view, float dX, float dY, int actionState, bool isCurrentlyActive);
-
-		void OnSelected(View view);
 	}
 }
