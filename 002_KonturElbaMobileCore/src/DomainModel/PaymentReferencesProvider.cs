@@ -28,7 +28,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
 
         private readonly IReferenceApi referenceApi;
         private readonly IApplicationKeyValueStorage applicationKeyValueStorage;
-        private readonly OrganizationRepository organizationRepository;
+        private readonly Lazy<OrganizationRepository> organizationRepository;
         private readonly ILog log;
 
         private volatile MobilePaymentReferences references;
@@ -36,7 +36,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         public PaymentReferencesProvider(
             IReferenceApi referenceApi,
             IApplicationKeyValueStorage applicationKeyValueStorage,
-            OrganizationRepository organizationRepository,
+            Lazy<OrganizationRepository> organizationRepository,
             ILog log)
         {
             this.referenceApi = referenceApi;
@@ -112,7 +112,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// </summary>
         public MobileOperationType[] GetOperationTypesForPlannedPayments(bool canBePlanned, bool forCurrentOrganization = false)
         {
-            var legalForm = organizationRepository.Get()?.LegalForm;
+            var legalForm = organizationRepository.Value.Get()?.LegalForm;
             return OperationTypes
                 .Where(x => x.FormOfMoney == MobileFormOfMoney.Bank && !x.IsIncome)
                 .Where(x => !canBePlanned || x.CanBePlanned)
