@@ -63,6 +63,8 @@ namespace DeviceRunner
 			"menu ID              press an options-menu item (by id name or title); 'menu up' presses the toolbar's back arrow\n" +
 			"dialog BUTTON        press a dialog button: positive, negative, neutral or the button's text (or a list row's text); 'dialog outside' touches outside it\n" +
 			"back                 press the back button\n" +
+			"home                 press the home button (the app goes to the background)\n" +
+			"open                 touch the app's launcher icon (the app comes back from the background, or starts)\n" +
 			"push TYPE DATA       deliver a push message (TYPE: MobilePushNotificationType name or number; DATA: the rest of the line)\n" +
 			"notification ID [ACTION]  tap a notification (or its action button by title)\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
@@ -128,9 +130,10 @@ namespace DeviceRunner
 		/// <summary>
 		/// Starts the app as the phone would: a data folder (a new one under the temp folder when none is given), the backend
 		/// stand-in on the port the app's settings name (unless startServer is false or something listens there already),
-		/// the app process, then the launcher activity; returns once the app has settled.
+		/// the app process, then the launcher activity; returns once the app has settled. A profile other than null starts the
+		/// app as a build whose settings.txt names that profile would (any but "Production" opens the server picker first).
 		/// </summary>
-		public static Device Launch(string dataDirectory = null, bool startServer = true, TextWriter serverLog = null, bool throwOnCrash = true)
+		public static Device Launch(string dataDirectory = null, bool startServer = true, TextWriter serverLog = null, bool throwOnCrash = true, string profile = null)
 		{
 			lock (gate)
 			{
@@ -142,6 +145,7 @@ namespace DeviceRunner
 				current = device;
 				try
 				{
+					AppSettings.UseProfile(profile);
 					device.Start(startServer, serverLog);
 					return device;
 				}
@@ -422,6 +426,12 @@ namespace DeviceRunner
 				case "back":
 					Platform.PressBack();
 					return true;
+				case "home":
+					Platform.PressHome();
+					return true;
+				case "open":
+					Platform.OpenFromLauncher();
+					return true;
 				case "push":
 				{
 					string data;
@@ -542,6 +552,9 @@ namespace DeviceRunner
 		void TypeText(View view, string text)
 		{
 			var field = view as EditText;
+			// A labelled field (a layout around one text field) passes the touch to its text field, as on a phone.
+			if (field == null && view is ViewGroup)
+				field = ShownViews(view).OfType<EditText>().Take(2).Count() == 1 ? ShownViews(view).OfType<EditText>().First() : null;
 			if (field == null)
 				throw new CommandException("'" + (ScreenText.IdName(view.Id) ?? view.GetType().Name) + "' is a " + view.GetType().Name + ", not a text field");
 			if (!field.Enabled)

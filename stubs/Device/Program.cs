@@ -10,10 +10,11 @@ namespace DeviceRunner
 	public static class Program
 	{
 		const string Usage =
-			"usage: dotnet run --project stubs/Device [-- --data DIR] [--no-server] [--server-log]\n" +
+			"usage: dotnet run --project stubs/Device [-- --data DIR] [--no-server] [--server-log] [--profile NAME]\n" +
 			"  --data DIR     the app's data folder (default: a new folder under the temp folder)\n" +
 			"  --no-server    do not start the backend stand-in\n" +
-			"  --server-log   print one line per backend request (to standard error)\n";
+			"  --server-log   print one line per backend request (to standard error)\n" +
+			"  --profile NAME start the app as a build whose settings.txt names profile NAME (not Production: the server picker first)\n";
 
 		public static int Main(string[] args)
 		{
@@ -22,6 +23,7 @@ namespace DeviceRunner
 			string data = null;
 			bool server = true;
 			TextWriter serverLog = null;
+			string profile = null;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -40,6 +42,14 @@ namespace DeviceRunner
 					case "--server-log":
 						serverLog = Console.Error;
 						break;
+					case "--profile":
+						if (i + 1 >= args.Length)
+						{
+							Console.Error.Write(Usage);
+							return 2;
+						}
+						profile = args[++i];
+						break;
 					case "-h":
 					case "--help":
 						Console.Write(Usage + "\ncommands (one a line on standard input):\n" + Device.Commands);
@@ -54,7 +64,7 @@ namespace DeviceRunner
 			var signals = new[] { PosixSignal.SIGINT, PosixSignal.SIGTERM, PosixSignal.SIGQUIT }
 				.Select(signal => PosixSignalRegistration.Create(signal, context => Environment.Exit(128 + (context.Signal == PosixSignal.SIGINT ? 2 : context.Signal == PosixSignal.SIGQUIT ? 3 : 15))))
 				.ToArray();
-			using (var device = Device.Launch(data, server, serverLog, throwOnCrash: false))
+			using (var device = Device.Launch(data, server, serverLog, throwOnCrash: false, profile: profile))
 			{
 				Console.WriteLine("Device: data folder " + device.DataDirectory + "; " + device.ServerNote);
 				Console.WriteLine("Type 'help' for the commands.");

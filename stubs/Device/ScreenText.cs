@@ -180,6 +180,8 @@ namespace DeviceRunner
 			var activity = Platform.TopActivity;
 			if (activity == null)
 				output.Append("Screen: (no activity: the app shows nothing)\n");
+			else if (Platform.InBackground)
+				output.Append("Screen: (home screen: the app is in the background, ").Append(activity.GetType().Name).Append(" on top of it)\n");
 			else
 			{
 				output.Append("Screen: ").Append(activity.GetType().Name);

@@ -241,8 +241,8 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// Polled by the waiting device: pending until a trusted device answers, then the session
-		/// or the refusal, once.
+		/// Polled by the waiting device (by both of its push login screens at once): pending until a
+		/// trusted device answers, then the session or the refusal for every poll.
 		/// </summary>
 		private static object CompletePushAuthentication(Call c)
 		{
@@ -252,14 +252,12 @@ namespace StubServer
 			switch (saga.State)
 			{
 				case SagaState.Approved:
-					c.State.Accounts.EndSaga(saga);
 					return LoggedIn(c, saga.Account);
 				case SagaState.Rejected:
-					c.State.Accounts.EndSaga(saga);
 					return new MobileLoginResponse { AuthenticationResult = LoginResult.TrustedPushNotAcceptedError };
 				default:
-					// Still waiting: the app's push login screen polls again while the answer is Error.
-					return new MobileLoginResponse { AuthenticationResult = LoginResult.Error, SagaToken = saga.Token };
+					// Still waiting: the app's push login screens poll again while the answer is NeedToWaitPushAnswer.
+					return new MobileLoginResponse { AuthenticationResult = LoginResult.NeedToWaitPushAnswer, SagaToken = saga.Token };
 			}
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in for the app's backend server: the host, the request dispatch and the in-process API for tests.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -55,6 +56,7 @@ namespace StubServer
 		private readonly WebApplication app;
 		private readonly TextWriter log;
 		private readonly Dictionary<string, Func<Call, object>> routes = new Dictionary<string, Func<Call, object>>(StringComparer.OrdinalIgnoreCase);
+		private readonly ConcurrentDictionary<string, TaskCompletionSource<bool>> held = new ConcurrentDictionary<string, TaskCompletionSource<bool>>(StringComparer.OrdinalIgnoreCase);
 
 		public ServerState State { get; } = new ServerState();
 
@@ -99,6 +101,8 @@ namespace StubServer
 
 		public void Dispose()
 		{
+			foreach (var path in held.Keys.ToArray())
+				ReleaseCalls(path);
 			app.StopAsync().GetAwaiter().GetResult();
 			((IDisposable)app).Dispose();
 		}
@@ -113,6 +117,8 @@ namespace StubServer
 				await request.Body.CopyToAsync(buffer);
 				body = buffer.ToArray();
 			}
+			if (path.StartsWith(MobilePrefix, StringComparison.OrdinalIgnoreCase) && held.TryGetValue(path.Substring(MobilePrefix.Length).Trim('/'), out var gate))
+				await gate.Task;
 			var call = new Call(context, State, body);
 			int status;
 			object result = null;
@@ -209,7 +215,7 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>The saga's state, or null once it has ended (completed or unknown).</summary>
+		/// <summary>The saga's state, or null when it is unknown (an SMS saga ends once its code is taken).</summary>
 		public SagaState? GetSagaState(string sagaToken)
 		{
 			lock (State)
@@ -244,6 +250,22 @@ namespace StubServer
 		{
 			lock (State)
 				return State.Organizations.Create(State.RequireAccount(email), legalForm).Id;
+		}
+
+		/// <summary>
+		/// Holds the answers to the mobile call at this path (e.g. "MobileGetUpdates") until ReleaseCalls, as a slow
+		/// network would: the app waits for them.
+		/// </summary>
+		public void HoldCalls(string mobilePath)
+		{
+			held.TryAdd(mobilePath.Trim('/'), new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously));
+		}
+
+		/// <summary>Answers the held calls at this path and lets the next ones through.</summary>
+		public void ReleaseCalls(string mobilePath)
+		{
+			if (held.TryRemove(mobilePath.Trim('/'), out var gate))
+				gate.TrySetResult(true);
 		}
 
 		/// <summary>All accounts (a demo account has no e-mail), as plain summaries.</summary>
@@ -288,6 +310,15 @@ namespace StubServer
 					return StartLoginFromAnotherDevice(email, call.Query("type") ?? "UserLoginToOrganization");
 				if (count == 3 && post && segments[2] == "organizations")
 					return AddOrganization(email, Parse<MobileLegalFormType>(call.Query("legalForm")));
+			}
+			if ((segments[0] == "hold" || segments[0] == "release") && count >= 2 && post)
+			{
+				var mobilePath = string.Join("/", segments.Skip(1));
+				if (segments[0] == "hold")
+					HoldCalls(mobilePath);
+				else
+					ReleaseCalls(mobilePath);
+				return null;
 			}
 			if (segments[0] == "push-sagas" && count >= 2)
 			{

@@ -282,6 +282,28 @@ namespace Android.App
 				Finish(a);
 		}
 
+		/// <summary>The home button: the task goes to the background, its top activity paused and stopped (the activities stay).</summary>
+		public static void MoveTaskToBack()
+		{
+			var top = Top;
+			if (top == null)
+				return;
+			PauseIfResumed(top);
+			if (top.LifecycleState == Activity.State.Started || top.LifecycleState == Activity.State.Paused)
+				top.PerformStop();
+		}
+
+		/// <summary>The launcher icon with the task alive: its top activity comes back (restart, start, resume); false when the task has no activity.</summary>
+		public static bool MoveTaskToFront()
+		{
+			var top = Top;
+			if (top == null)
+				return false;
+			if (top.LifecycleState != Activity.State.Resumed)
+				BringUp(top);
+			return true;
+		}
+
 		/// <summary>Tells every live activity that the configuration changed (they all declare their ConfigurationChanges).</summary>
 		public static void ConfigurationChanged(Android.Content.Res.Configuration configuration)
 		{

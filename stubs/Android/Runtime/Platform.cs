@@ -179,6 +179,29 @@ namespace Android.Runtime
 				activity.OnBackPressed();
 		}
 
+		/// <summary>Presses the device's home button: the app goes to the background.</summary>
+		public static void PressHome()
+		{
+			ActivityStack.MoveTaskToBack();
+		}
+
+		/// <summary>True while the app's task is in the background (its top activity stopped, as after the home button).</summary>
+		public static bool InBackground
+		{
+			get
+			{
+				var top = ActivityStack.Top;
+				return top != null && top.LifecycleState == Activity.State.Stopped;
+			}
+		}
+
+		/// <summary>Touches the app's launcher icon: a task in the background comes back as it was, else the launcher activity starts.</summary>
+		public static void OpenFromLauncher()
+		{
+			if (!ActivityStack.MoveTaskToFront())
+				LaunchMainActivity();
+		}
+
 		/// <summary>The options menu the activity built (null when it shows none).</summary>
 		public static Android.Views.IMenu GetOptionsMenu(Activity activity)
 		{

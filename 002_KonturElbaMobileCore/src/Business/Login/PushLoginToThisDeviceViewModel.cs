@@ -47,7 +47,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Login
             Process,
             Success,
             Timeout,
-            NoPush,
+            NoPush = Success,
             JustAsk = Process,
         }
 

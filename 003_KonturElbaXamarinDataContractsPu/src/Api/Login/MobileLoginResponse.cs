@@ -27,7 +27,7 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Login
 
             Ok = Success,
             Failure = InvalidPassword,
-            Error = Fail,
+            Error = Push,
             NeedCodeSms = SMS,
             NeedToWaitPushAnswer = Push,
             TimeoutError = Timeout,

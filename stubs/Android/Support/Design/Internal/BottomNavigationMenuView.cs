@@ -1,4 +1,4 @@
-// Stand-in for Android.Support.Design.Internal BottomNavigationMenuView and BottomNavigationItemView (Xamarin.Android.Support.Design): one item view per menu item, with the item's id; a tap on it presses the item.
+// Stand-in for Android.Support.Design.Internal BottomNavigationMenuView and BottomNavigationItemView (Xamarin.Android.Support.Design): one item view per menu item, with the item's id, an icon and a label; a tap on it presses the item.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -84,6 +84,9 @@ namespace Android.Support.Design.Internal
 
 		public BottomNavigationItemView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
+			// The item's icon, under the id "icon" that the support library shares with the app's resources.
+			AddView(new ImageView(context) { Id = Android.Runtime.ResourceReader.GetId("id", "icon") },
+				new FrameLayout.LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent));
 			label = new TextView(context);
 			AddView(label);
 		}

@@ -40,6 +40,8 @@ namespace Android.Support.V4.App
 		internal override void PerformStart()
 		{
 			base.PerformStart();
+			// As the platform's onStart does: transactions committed in OnCreate are carried out now, before the start.
+			SupportFragmentManager.ExecutePendingTransactions();
 			SupportFragmentManager.MoveAll(Fragment.State.Started);
 		}
 
