@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
+using StubServer;
 using Xunit;
 
 namespace Tests.Device
@@ -57,42 +60,58 @@ namespace Tests.Device
                 Assert.StartsWith("Screen: MainPageTabbedActivity \"Ещё\"", screen);
                 Assert.DoesNotContain("Back stack:", screen);
                 Assert.Contains("elba_action_bar_screen_organization_subtitle TextView \"ООО Лютик\"", screen);
+                Assert.StartsWith("Screen: MainPageTabbedActivity \"ООО Лютик\"", device.Do("tap rlDashboardFragment"));
             }
         }
 
         /// <summary>
         /// J11: a PIN set in Settings → "Код на вход" is asked for when the app comes back from the background, and the
-        /// right PIN returns to the screen the user left.
+        /// right PIN returns to the screen the user left; on the next start of the app it is asked for once, before the
+        /// main screen.
         /// </summary>
         [Fact]
-        public void PinSetInSettingsIsAskedOnReturnAndTheRightPinUnlocks()
+        public void PinSetInSettingsIsAskedOnReturnAndOnTheNextStart()
         {
-            using (var device = DeviceRunner.Device.Launch())
+            var data = Path.Combine(Path.GetTempPath(), "android-device", "pin-" + Guid.NewGuid().ToString("N"));
+            using (BackendServer.Start(StubServer.Program.DefaultPort))
             {
-                RegisterAndOpenMainScreen(device, "pin-lock@test.ru");
-                device.Do("tap rlMorePagesFragment");
-                device.Do("tap SettingsButton");
-                device.Do("tap pincode_button");
+                using (var device = DeviceRunner.Device.Launch(data, startServer: false))
+                {
+                    RegisterAndOpenMainScreen(device, "pin-lock@test.ru");
+                    device.Do("tap rlMorePagesFragment");
+                    device.Do("tap SettingsButton");
+                    device.Do("tap pincode_button");
 
-                var screen = device.Do("tap pincode_turned_on_switch");
-                Assert.StartsWith("Screen: PinCodeSetActivity", screen);
-                Assert.Contains("topText TextView \"Введите код\"", screen);
-                screen = EnterPin(device, Pin);
-                Assert.Contains("topText TextView \"Повторите код\"", screen);
-                screen = EnterPin(device, Pin);
-                Assert.StartsWith("Screen: PinSettingsActivity \"Код на вход\"", screen);
-                Assert.Contains("pincode_turned_on_switch WithoutNotifySwitchCompat [x]", screen);
+                    var screen = device.Do("tap pincode_turned_on_switch");
+                    Assert.StartsWith("Screen: PinCodeSetActivity", screen);
+                    Assert.Contains("topText TextView \"Введите код\"", screen);
+                    screen = EnterPin(device, Pin);
+                    Assert.Contains("topText TextView \"Повторите код\"", screen);
+                    screen = EnterPin(device, Pin);
+                    Assert.StartsWith("Screen: PinSettingsActivity \"Код на вход\"", screen);
+                    Assert.Contains("pincode_turned_on_switch WithoutNotifySwitchCompat [x]", screen);
 
-                device.Do("home");
-                screen = device.Do("open");
+                    device.Do("home");
+                    screen = device.Do("open");
 
-                Assert.StartsWith("Screen: PinCodeEnterActivity", screen);
-                Assert.Contains("topText TextView \"Введите код\"", screen);
+                    Assert.StartsWith("Screen: PinCodeEnterActivity", screen);
+                    Assert.Contains("topText TextView \"Введите код\"", screen);
 
-                screen = EnterPin(device, Pin);
+                    screen = EnterPin(device, Pin);
 
-                Assert.StartsWith("Screen: PinSettingsActivity \"Код на вход\"", screen);
-                Assert.Contains("Back stack: MainPageTabbedActivity > SettingsActivity > PinSettingsActivity\n", screen);
+                    Assert.StartsWith("Screen: PinSettingsActivity \"Код на вход\"", screen);
+                    Assert.Contains("Back stack: MainPageTabbedActivity > SettingsActivity > PinSettingsActivity\n", screen);
+                }
+
+                using (var device = DeviceRunner.Device.Launch(data, startServer: false))
+                {
+                    Assert.StartsWith("Screen: PinCodeEnterActivity", device.Screen);
+
+                    var screen = EnterPin(device, Pin);
+
+                    Assert.StartsWith("Screen: MainPageTabbedActivity", screen);
+                    Assert.DoesNotContain("Back stack:", screen);
+                }
             }
         }
 

@@ -43,9 +43,14 @@ namespace Android.App
 			}
 		}
 
+		/// <summary>
+		/// Starts and finishes go by way of the activity manager and come back later: what the app posts to the UI queue in
+		/// the same turn runs first (hence two hops), and starts and finishes keep their order among themselves.
+		/// </summary>
 		static void Post(Action action)
 		{
-			new Handler(Looper.MainLooper).Post(action);
+			var handler = new Handler(Looper.MainLooper);
+			handler.Post(() => handler.Post(action));
 		}
 
 		/// <summary>Starts the activity an intent names (on the UI queue, as Android does); an intent no activity of the app handles goes outside the app.</summary>
@@ -266,7 +271,12 @@ namespace Android.App
 					BringUp(next);
 				}
 			}
-			Destroy(activity);
+			// A task left empty waits for what the app starts next: Android stops and destroys a finishing activity once the
+			// next one shows, so that one starts while this one still counts as started.
+			if (wasTop && Top == null)
+				Post(() => Destroy(activity));
+			else
+				Destroy(activity);
 		}
 
 		/// <summary>Finishes the activity and every activity below it in the task.</summary>
