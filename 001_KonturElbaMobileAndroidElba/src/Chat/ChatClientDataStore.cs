@@ -178,9 +178,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Chat
 
 		private static bool IsUnread(StoredMessage stored)
 		{
-			return !stored.Message.MessageIsRead
-			       && !(stored.Message is ChatUserMessageView)
-			       && !(stored.Message is ChatUserFileMessageView);
+			return !stored.Message.MessageIsRead && !ChatHelpers.IsUserMessage(stored.Message.Type);
 		}
 
 		private class StoredMessage

@@ -171,8 +171,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Chat
 			var request = executor.PostTo("UploadFile")
 				.WithQuery("fileName", fileName)
 				.WithFiles(new HttpFile(bytes, fileName));
-			using (var response = await Send(request, chatInfo, null))
-				return JsonSerializer.Deserialize<FileUploadResult>(await response.ReadContentAsStringAsync());
+			return await Read<FileUploadResult>(request, chatInfo, null);
 		}
 
 		public Task SendFileLink(ChatInfo chatInfo, FileUploadResult file, Guid id)
@@ -204,7 +203,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.Chat
 
 		private async Task<T> Post<T>(string path, ChatInfo chatInfo, object body, CancellationToken? cancellationToken = null)
 		{
-			var request = executor.PostTo(path).WithJsonBody(body);
+			return await Read<T>(executor.PostTo(path).WithJsonBody(body), chatInfo, cancellationToken);
+		}
+
+		private static async Task<T> Read<T>(HttpRequestBuilder request, ChatInfo chatInfo, CancellationToken? cancellationToken)
+		{
 			using (var response = await Send(request, chatInfo, cancellationToken))
 			{
 				var text = await response.ReadContentAsStringAsync();

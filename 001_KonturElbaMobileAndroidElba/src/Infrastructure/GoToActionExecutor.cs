@@ -35,7 +35,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
         public void Execute(GoToFullscreenActionResult actionResult)
         {
             applicationApiRestrictionsProvider.CheckModelApiRestriction(actionResult.TargetViewModel);
-            // Same as GoToActionResult except for isFullscreen.
+            // Same as GoToActionResult except for workWithFullscreen.
             screenNavigator.GoTo(
                 actionResult.TargetViewModel,
                 actionResult.ScreenHistory,

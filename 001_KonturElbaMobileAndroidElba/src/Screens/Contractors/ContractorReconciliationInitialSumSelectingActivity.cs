@@ -39,7 +39,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
         }
 
         /// <summary>
-        /// Starts as NotSelected until the first scatter copies the model's type in through the
+        /// Starts as Equals until the first scatter copies the model's type in through the
         /// property below.
         /// </summary>
         private ContractorReconciliationInitialSumType initialSumType = ContractorReconciliationInitialSumType.Equals;

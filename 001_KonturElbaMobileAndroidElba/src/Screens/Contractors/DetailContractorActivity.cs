@@ -86,7 +86,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors {
         private View otherDocClickableBlock;
 
         /// <summary>
-        /// The starting value is None until the binder pushes the last reconciliation act's sum
+        /// The starting value is Equals until the binder pushes the last reconciliation act's sum
         /// type.
         /// </summary>
         private ContractorReconciliationInitialSumType sumType = ContractorReconciliationInitialSumType.Equals;

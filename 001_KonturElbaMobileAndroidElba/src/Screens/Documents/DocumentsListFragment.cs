@@ -218,8 +218,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
         }
 
         /// <summary>
-        /// forceReload skips any cached result; the adapter cache is refreshed before
-        /// NotifyDataSetChanged so the rebound rows read fresh data.
+        /// true keeps the continuation on the captured context; the adapter cache is refreshed
+        /// before NotifyDataSetChanged so the rebound rows read fresh data.
         /// </summary>
         private async Task RefreshListBody()
         {

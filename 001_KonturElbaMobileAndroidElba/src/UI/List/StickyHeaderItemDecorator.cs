@@ -49,8 +49,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.List
             if (topPosition == RecyclerView.NoPosition || !adapter.ItemHasHeader(topPosition))
                 return;
 
-            var header = GetHeaderView(parent, topPosition);
             var topHeaderId = adapter.GetHeaderId(topPosition);
+            var header = GetHeaderView(parent, topPosition, topHeaderId);
             var offset = 0;
             for (var i = 1; i < parent.ChildCount; i++)
             {
@@ -70,12 +70,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.List
             c.Restore();
         }
 
-        private View GetHeaderView(RecyclerView parent, int position)
+        private View GetHeaderView(RecyclerView parent, int position, string headerId)
         {
             if (headerViewHolder == null)
                 headerViewHolder = adapter.OnCreateHeaderViewHolder(parent);
 
-            var headerId = adapter.GetHeaderId(position);
             if (headerId != boundHeaderId)
             {
                 adapter.OnBindHeaderViewHolder(headerViewHolder, position);
