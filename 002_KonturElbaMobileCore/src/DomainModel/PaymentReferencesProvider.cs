@@ -112,7 +112,8 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         /// </summary>
         public MobileOperationType[] GetOperationTypesForPlannedPayments(bool canBePlanned, bool forCurrentOrganization = false)
         {
-            var legalForm = organizationRepository.Value.Get()?.LegalForm;
+            // The organization is read only when its legal form filters the list: list rows call this once each.
+            var legalForm = forCurrentOrganization ? organizationRepository.Value.Get()?.LegalForm : null;
             return OperationTypes
                 .Where(x => x.FormOfMoney == MobileFormOfMoney.Bank && !x.IsIncome)
                 .Where(x => !canBePlanned || x.CanBePlanned)

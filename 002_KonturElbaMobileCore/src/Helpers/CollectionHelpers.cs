@@ -16,11 +16,11 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         private const int DefaultChunkSize = 500;
 
         /// <summary>
-        /// True for null and "".
+        /// True for null and ""; the same as StringHelpers.IsNotFilled.
         /// </summary>
         public static bool IsEmpty(this string s)
         {
-            return string.IsNullOrEmpty(s);
+            return s.IsNotFilled();
         }
 
         /// <summary>
