@@ -215,23 +215,20 @@ namespace DeviceRunner
 		/// </summary>
 		static void OnUiThread(Action action)
 		{
-			var caller = SynchronizationContext.Current;
-			SynchronizationContext.SetSynchronizationContext(Looper.MainLooper.SynchronizationContext);
-			try
-			{
-				action();
-			}
-			finally
-			{
-				SynchronizationContext.SetSynchronizationContext(caller);
-			}
+			WithContext(Looper.MainLooper.SynchronizationContext, action);
 		}
 
 		/// <summary>Runs a blocking call into the backend stand-in without the UI queue's context: its awaits must not wait for the UI queue.</summary>
 		static void WithoutUiContext(Action action)
 		{
+			WithContext(null, action);
+		}
+
+		/// <summary>Runs the action with that SynchronizationContext on this thread, then puts back the one the thread had.</summary>
+		static void WithContext(SynchronizationContext context, Action action)
+		{
 			var caller = SynchronizationContext.Current;
-			SynchronizationContext.SetSynchronizationContext(null);
+			SynchronizationContext.SetSynchronizationContext(context);
 			try
 			{
 				action();
@@ -516,11 +513,17 @@ namespace DeviceRunner
 			return e;
 		}
 
+		/// <summary>The view as an error names it: its id name, else its type.</summary>
+		static string Name(View view)
+		{
+			return ScreenText.IdName(view.Id) ?? view.GetType().Name;
+		}
+
 		/// <summary>A finger's press and release on the view: the view under the finger that takes the touch (it, or the nearest parent that does) gets both.</summary>
 		void Tap(View view)
 		{
 			if (!view.Enabled)
-				throw new CommandException("'" + (ScreenText.IdName(view.Id) ?? view.GetType().Name) + "' is disabled");
+				throw new CommandException("'" + Name(view) + "' is disabled");
 			var at = Center(view);
 			long down = Looper.UptimeMillis;
 			for (var target = view; target != null; target = target.Parent as View)
@@ -531,7 +534,7 @@ namespace DeviceRunner
 					return;
 				}
 			}
-			throw new CommandException("'" + (ScreenText.IdName(view.Id) ?? view.GetType().Name) + "' does not respond to touch");
+			throw new CommandException("'" + Name(view) + "' does not respond to touch");
 		}
 
 		/// <summary>A long press: the view, or the nearest parent that takes long presses.</summary>
@@ -545,7 +548,7 @@ namespace DeviceRunner
 					return;
 				}
 			}
-			throw new CommandException("'" + (ScreenText.IdName(view.Id) ?? view.GetType().Name) + "' does not respond to a long press");
+			throw new CommandException("'" + Name(view) + "' does not respond to a long press");
 		}
 
 		/// <summary>Focuses a text field and replaces its text, as typing over it would.</summary>
@@ -554,11 +557,14 @@ namespace DeviceRunner
 			var field = view as EditText;
 			// A labelled field (a layout around one text field) passes the touch to its text field, as on a phone.
 			if (field == null && view is ViewGroup)
-				field = ShownViews(view).OfType<EditText>().Take(2).Count() == 1 ? ShownViews(view).OfType<EditText>().First() : null;
+			{
+				var fields = ShownViews(view).OfType<EditText>().Take(2).ToList();
+				field = fields.Count == 1 ? fields[0] : null;
+			}
 			if (field == null)
-				throw new CommandException("'" + (ScreenText.IdName(view.Id) ?? view.GetType().Name) + "' is a " + view.GetType().Name + ", not a text field");
+				throw new CommandException("'" + Name(view) + "' is a " + view.GetType().Name + ", not a text field");
 			if (!field.Enabled)
-				throw new CommandException("'" + ScreenText.IdName(view.Id) + "' is disabled");
+				throw new CommandException("'" + Name(view) + "' is disabled");
 			field.RequestFocus();
 			field.Text = text ?? "";
 		}
@@ -599,8 +605,8 @@ namespace DeviceRunner
 				}
 			}
 			else
-				throw new CommandException("'" + ScreenText.IdName(view.Id) + "' is not a list");
-			throw new CommandException("'" + ScreenText.IdName(view.Id) + "' has no item " + n.ToString(CultureInfo.InvariantCulture));
+				throw new CommandException("'" + Name(view) + "' is not a list");
+			throw new CommandException("'" + Name(view) + "' has no item " + n.ToString(CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>Presses an options-menu item by id name or title ('up' or 'home': the toolbar's back arrow).</summary>

@@ -29,6 +29,14 @@ namespace StubServer
 
 		/// <summary>Hardware ids of the devices that confirm logins by push.</summary>
 		public List<string> PushAuthDevices { get; } = new List<string>();
+
+		/// <summary>The device with this hardware id, added when the account has none yet.</summary>
+		public Device DeviceOf(string hardwareId)
+		{
+			if (!Devices.TryGetValue(hardwareId, out var device))
+				Devices[hardwareId] = device = new Device { HardwareId = hardwareId };
+			return device;
+		}
 	}
 
 	public class Device

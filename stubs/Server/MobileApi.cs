@@ -328,9 +328,7 @@ namespace StubServer
 		{
 			var account = c.RequireAccount();
 			var request = c.Body<MobileUpdatePushNotificationSettingsRequest>();
-			var hardwareId = request.DeviceHardwareId ?? "";
-			if (!account.Devices.TryGetValue(hardwareId, out var device))
-				account.Devices[hardwareId] = device = new Device { HardwareId = hardwareId };
+			var device = account.DeviceOf(request.DeviceHardwareId ?? "");
 			device.RegistrationId = request.RegistrationId;
 			device.TypesToSend = request.TypesToSend;
 			device.Name = request.DeviceName;
@@ -343,8 +341,7 @@ namespace StubServer
 		{
 			var account = c.RequireAccount();
 			var hardwareId = c.Query("deviceHardwareId") ?? "";
-			if (!account.Devices.ContainsKey(hardwareId))
-				account.Devices[hardwareId] = new Device { HardwareId = hardwareId };
+			account.DeviceOf(hardwareId);
 			if (!account.PushAuthDevices.Contains(hardwareId))
 				account.PushAuthDevices.Add(hardwareId);
 			return null;

@@ -117,7 +117,8 @@ namespace StubServer
 				await request.Body.CopyToAsync(buffer);
 				body = buffer.ToArray();
 			}
-			if (path.StartsWith(MobilePrefix, StringComparison.OrdinalIgnoreCase) && held.TryGetValue(path.Substring(MobilePrefix.Length).Trim('/'), out var gate))
+			var mobilePath = path.StartsWith(MobilePrefix, StringComparison.OrdinalIgnoreCase) ? path.Substring(MobilePrefix.Length).Trim('/') : null;
+			if (mobilePath != null && held.TryGetValue(mobilePath, out var gate))
 				await gate.Task;
 			var call = new Call(context, State, body);
 			int status;
@@ -126,8 +127,7 @@ namespace StubServer
 			try
 			{
 				Func<Call, object> handler;
-				if (path.StartsWith(MobilePrefix, StringComparison.OrdinalIgnoreCase) &&
-				    routes.TryGetValue(request.Method + " " + path.Substring(MobilePrefix.Length).Trim('/'), out handler))
+				if (mobilePath != null && routes.TryGetValue(request.Method + " " + mobilePath, out handler))
 				{
 					lock (State)
 						result = handler(call);

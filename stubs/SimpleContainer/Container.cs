@@ -140,11 +140,11 @@ namespace SimpleContainer
 			}
 		}
 
-		private object Call(string method, Type typeArgument, Type consumer)
+		private object Call(string method, Type typeArgument, params object[] arguments)
 		{
 			return GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)
 				.MakeGenericMethod(typeArgument)
-				.Invoke(this, BindingFlags.DoNotWrapExceptions, null, new object[] { consumer }, null);
+				.Invoke(this, BindingFlags.DoNotWrapExceptions, null, arguments, null);
 		}
 
 		private T[] All<T>(Type consumer)
@@ -184,9 +184,7 @@ namespace SimpleContainer
 			try
 			{
 				binding = new ServiceBinding();
-				GetType().GetMethod(nameof(Configure), BindingFlags.Instance | BindingFlags.NonPublic)
-					.MakeGenericMethod(service)
-					.Invoke(this, BindingFlags.DoNotWrapExceptions, null, new object[] { binding, list }, null);
+				Call(nameof(Configure), service, binding, list);
 				bindings[service] = binding;
 				return binding;
 			}
