@@ -17,7 +17,7 @@ namespace Tests.Core
         [InlineData(false, true, MobileTariffLevel.Business, 5, true, true)]
         [InlineData(false, true, MobileTariffLevel.Free, 5, true, false)]
         [InlineData(false, false, MobileTariffLevel.Free, 4, true, true)]
-        [InlineData(false, false, MobileTariffLevel.Free, 5, true, false)]
+        [InlineData(false, false, MobileTariffLevel.Business, 5, true, false)]
         [InlineData(false, false, MobileTariffLevel.Free, 5, false, true)]
         public void CanCreateDocumentWithoutPaid(bool demoMode, bool paid, MobileTariffLevel tariffLevel,
             int createdDocuments, bool loggedIn, bool expected)

@@ -1,4 +1,3 @@
-using System;
 using Kontur.Elba.Mobile.Core.Business.KdrLines;
 using Kontur.Elba.Mobile.Core.Exceptions;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
@@ -11,7 +10,7 @@ namespace Tests.Core
     {
         /// <summary>
         /// A money line can be created in demo mode, or when the organization is paid and its
-        /// tariff level is known.
+        /// tariff level is known; on Android a refused creation runs the error callback, then throws.
         /// </summary>
         [Theory]
         [InlineData(true, false, MobileTariffLevel.Unknown, true)]
@@ -23,27 +22,17 @@ namespace Tests.Core
             var account = new TestAccount(paid, tariffLevel);
             if (demoMode)
                 account.InDemoMode();
+            var service = new KdrLineCreateService(account.OrganizationRepository, null, account.InstallationHistory,
+                new FixedPlatformDetector(MobilePlatform.Android), null);
 
-            Assert.Equal(expected, CreateService(account, MobilePlatform.Android).CanCreateKdrLine);
-        }
-
-        [Fact]
-        public void RefusedCreationRunsTheErrorCallbackAndThrowsOnAndroid()
-        {
-            var service = CreateService(new TestAccount(false, MobileTariffLevel.Free), MobilePlatform.Android);
+            Assert.Equal(expected, service.CanCreateKdrLine);
+            if (expected)
+                return;
             var callbackRuns = 0;
-
             var exception = Assert.Throws<NotPaidKdrLineCreationException>(
                 () => service.GoToCreateKdrLine(true, null, () => callbackRuns++));
-
             Assert.True(exception.IsCredit);
             Assert.Equal(1, callbackRuns);
-        }
-
-        private static KdrLineCreateService CreateService(TestAccount account, MobilePlatform platform)
-        {
-            return new KdrLineCreateService(account.OrganizationRepository, null, account.InstallationHistory,
-                new FixedPlatformDetector(platform), null);
         }
     }
 }

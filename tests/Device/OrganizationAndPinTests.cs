@@ -1,8 +1,7 @@
-using System;
-using System.IO;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using StubServer;
 using Xunit;
+using static Tests.Device.Steps;
 
 namespace Tests.Device
 {
@@ -13,7 +12,6 @@ namespace Tests.Device
     [Collection(DeviceCollection.Name)]
     public class OrganizationAndPinTests
     {
-        private const string Password = "secret123";
         private const string Pin = "1234";
 
         /// <summary>
@@ -33,11 +31,8 @@ namespace Tests.Device
                     server.State.Organizations.Create(account, MobileLegalFormType.UL).Data.OrganizationShortName = "ООО Ромашка";
                     server.State.Organizations.Create(account, MobileLegalFormType.UL).Data.OrganizationShortName = "ООО Лютик";
                 }
-                device.Do("tap loginButton");
-                device.Do("type loginEditText two@test.ru");
-                device.Do("type passwordEditText " + Password);
 
-                var screen = device.Do("tap login");
+                var screen = LogIn(device, "two@test.ru");
 
                 Assert.StartsWith("Screen: OrganizationSelectionActivity \"Организации\"", screen);
                 Assert.Contains("#0 - LinearLayout\n      CaptionTextView TextView \"ООО Ромашка\"", screen);
@@ -72,7 +67,7 @@ namespace Tests.Device
         [Fact]
         public void PinSetInSettingsIsAskedOnReturnAndOnTheNextStart()
         {
-            var data = Path.Combine(Path.GetTempPath(), "android-device", "pin-" + Guid.NewGuid().ToString("N"));
+            var data = NewDataFolder();
             using (BackendServer.Start(StubServer.Program.DefaultPort))
             {
                 using (var device = DeviceRunner.Device.Launch(data, startServer: false))
@@ -161,10 +156,7 @@ namespace Tests.Device
 
                 device.Do("home");
                 Assert.StartsWith("Screen: PreloginActivity\n", device.Do("open"));
-                device.Do("tap loginButton");
-                device.Do("type loginEditText five-wrong@test.ru");
-                device.Do("type passwordEditText " + Password);
-                screen = device.Do("tap login");
+                screen = LogIn(device, "five-wrong@test.ru");
 
                 Assert.StartsWith("Screen: PinCodeFirstSetActivity", screen);
                 Assert.Contains("topText TextView \"Придумайте код для входа\"", screen);
@@ -231,15 +223,6 @@ namespace Tests.Device
             device.Do("home");
             var screen = device.Do("open");
             Assert.StartsWith("Screen: PinCodeEnterActivity", screen);
-        }
-
-        /// <summary>Taps the PIN pad's digits; returns the screen after the last one.</summary>
-        private static string EnterPin(DeviceRunner.Device device, string pin)
-        {
-            string screen = null;
-            foreach (var digit in pin)
-                screen = device.Do("tap constraintLayoutStarted" + digit);
-            return screen;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Xunit;
+using static Tests.Device.Steps;
 
 namespace Tests.Device
 {
@@ -11,8 +12,6 @@ namespace Tests.Device
     [Collection(DeviceCollection.Name)]
     public class RegistrationDemoFirstRunTests
     {
-        private const string Password = "secret123";
-
         /// <summary>
         /// J7: a new user registers an ИП; the stand-in then holds a real (not demo) account with one organization of that
         /// legal form, and the app goes on to set the PIN.
@@ -78,12 +77,9 @@ namespace Tests.Device
                 }
                 server.HoldCalls("MobileGetUpdates");
                 device.CommandTimeout = TimeSpan.FromMilliseconds(500);
-                device.Do("tap loginButton");
-                device.Do("type loginEditText first-run@test.ru");
-                device.Do("type passwordEditText " + Password);
 
                 // While the download is held the app stays busy, and the runner puts its busy note above each screen.
-                var screen = device.Do("tap login");
+                var screen = LogIn(device, "first-run@test.ru");
                 Assert.Contains("Screen: PinCodeFirstSetActivity", screen);
                 screen = EnterPin(device, "1234");
                 Assert.Contains("topText TextView \"Повторите код\"", screen);
@@ -185,15 +181,6 @@ namespace Tests.Device
             device.Do("type SignInPage_LoginEdit " + email);
             device.Do("type SignInPage_PasswordEdit " + Password);
             return device.Do("tap RegistrationPage_Registration_Button");
-        }
-
-        /// <summary>Taps the PIN pad's digits; returns the screen after the last one.</summary>
-        private static string EnterPin(DeviceRunner.Device device, string pin)
-        {
-            string screen = null;
-            foreach (var digit in pin)
-                screen = device.Do("tap constraintLayoutStarted" + digit);
-            return screen;
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Threading;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using StubServer;
 using Xunit;
+using static Tests.Device.Steps;
 
 namespace Tests.Device
 {
@@ -16,8 +17,6 @@ namespace Tests.Device
     [Collection(DeviceCollection.Name)]
     public class SecondFactorPushRecoveryTests
     {
-        private const string Password = "secret123";
-
         /// <summary>
         /// J4 by SMS: the login asks for the code the server sent, and the right code finishes the login (first-run PIN).
         /// </summary>
@@ -188,25 +187,6 @@ namespace Tests.Device
         }
 
         // ---- helpers ----
-
-        /// <summary>An account with one organization, as registration on the web would leave it.</summary>
-        private static void AddAccount(BackendServer server, string email)
-        {
-            lock (server.State)
-            {
-                var account = server.State.Accounts.Create(email, Password, demo: false);
-                server.State.Organizations.Create(account, MobileLegalFormType.IP);
-            }
-        }
-
-        /// <summary>Prelogin → login form → e-mail and password → the login button; returns the screen after it.</summary>
-        private static string LogIn(DeviceRunner.Device device, string email)
-        {
-            device.Do("tap loginButton");
-            device.Do("type loginEditText " + email);
-            device.Do("type passwordEditText " + Password);
-            return device.Do("tap login");
-        }
 
         /// <summary>Looks at the screen until it shows the text (the app polls and waits on timers of a few seconds).</summary>
         private static string WaitFor(DeviceRunner.Device device, string text, int seconds = 20)

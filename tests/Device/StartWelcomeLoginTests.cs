@@ -1,10 +1,9 @@
-using System;
 using System.IO;
 using System.Linq;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Newtonsoft.Json.Linq;
 using StubServer;
 using Xunit;
+using static Tests.Device.Steps;
 
 namespace Tests.Device
 {
@@ -15,8 +14,6 @@ namespace Tests.Device
     [Collection(DeviceCollection.Name)]
     public class StartWelcomeLoginTests
     {
-        private const string Password = "secret123";
-
         /// <summary>
         /// J1: a phone that is logged in and has a PIN starts on the PIN screen, not on the welcome screen. The backend
         /// stand-in outlives the app here, as a real server outlives a phone's restart.
@@ -114,14 +111,17 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J2: the welcome screen's content tiles and buttons each open their screen, and back returns to the welcome
-        /// screen; the first start is reported to the server once.
+        /// J2: a fresh install starts on the welcome (prelogin) screen; its content tiles and buttons each open their
+        /// screen, and back returns to the welcome screen (the login screen opens over it); the first start is reported
+        /// to the server once.
         /// </summary>
         [Fact]
         public void WelcomeScreenTilesAndButtonsOpenTheirScreens()
         {
             using (var device = DeviceRunner.Device.Launch())
             {
+                Assert.StartsWith("Screen: PreloginActivity\n", device.Screen);
+                Assert.Contains("  loginButton Button", device.Screen);
                 Assert.Contains("contentRecyclerView RecyclerView (2 items)", device.Screen);
 
                 Assert.StartsWith("Screen: ElbaContentActivity \"Статьи и видео\"", device.Do("item contentRecyclerView 0"));
@@ -130,7 +130,10 @@ namespace Tests.Device
                 Assert.StartsWith("Screen: PreloginActivity", device.Do("back"));
                 Assert.StartsWith("Screen: LoginToDemoActivity \"Демоверсия\"", device.Do("tap registrationDemoButton"));
                 Assert.StartsWith("Screen: PreloginActivity", device.Do("back"));
-                Assert.StartsWith("Screen: LoginActivity \"Вход\"", device.Do("tap loginButton"));
+                var screen = device.Do("tap loginButton");
+                Assert.StartsWith("Screen: LoginActivity \"Вход\"", screen);
+                Assert.Contains("Back stack: PreloginActivity > LoginActivity", screen);
+                Assert.Contains("loginEditText SpecialEditText", screen);
 
                 Assert.Single(device.Server.State.FirstOpens);
             }
@@ -234,38 +237,6 @@ namespace Tests.Device
         }
 
         // ---- helpers ----
-
-        /// <summary>An account with one organization, as registration on the web would leave it.</summary>
-        private static void AddAccount(BackendServer server, string email)
-        {
-            lock (server.State)
-            {
-                var account = server.State.Accounts.Create(email, Password, demo: false);
-                server.State.Organizations.Create(account, MobileLegalFormType.IP);
-            }
-        }
-
-        private static string NewDataFolder()
-        {
-            return Path.Combine(Path.GetTempPath(), "android-device", "run-" + Guid.NewGuid().ToString("N"));
-        }
-
-        /// <summary>Prelogin → login form → e-mail and password → the login button; returns the screen after it.</summary>
-        private static string LogIn(DeviceRunner.Device device, string email)
-        {
-            device.Do("tap loginButton");
-            device.Do("type loginEditText " + email);
-            device.Do("type passwordEditText " + Password);
-            return device.Do("tap login");
-        }
-
-        private static string EnterPin(DeviceRunner.Device device, string pin)
-        {
-            string screen = null;
-            foreach (var digit in pin)
-                screen = device.Do("tap constraintLayoutStarted" + digit);
-            return screen;
-        }
 
         /// <summary>The welcome screen of the first run and the push offer; returns the screen after them.</summary>
         private static string FinishFirstRun(DeviceRunner.Device device)
