@@ -5,18 +5,15 @@ using System.Linq;
 using System.Reflection;
 using Android.OS;
 using Android.Runtime;
-using Android.Views;
 
 namespace Android.Animation
 {
 	public interface ITimeInterpolator : IJavaObject
 	{
-		float GetInterpolation(float input);
 	}
 
 	public abstract class Animator : Java.Lang.Object
 	{
-		readonly List<IAnimatorListener> listeners = new List<IAnimatorListener>();
 		Action pendingEnd;
 		Handler handler;
 
@@ -37,17 +34,11 @@ namespace Android.Animation
 			Interpolator = value;
 		}
 
-		public virtual bool IsRunning { get; private set; }
-
 		public virtual bool IsStarted { get; private set; }
 
 		public virtual Java.Lang.Object Target { get; set; }
 
-		public event EventHandler AnimationStart;
-
 		public event EventHandler AnimationEnd;
-
-		public event EventHandler AnimationCancel;
 
 		// Starts now; the end comes after the delay and duration, through the UI thread's queue.
 		public virtual void Start()
@@ -55,23 +46,9 @@ namespace Android.Animation
 			if (IsStarted)
 				Cancel();
 			IsStarted = true;
-			IsRunning = true;
-			foreach (var listener in listeners.ToArray())
-				listener.OnAnimationStart(this);
-			AnimationStart?.Invoke(this, EventArgs.Empty);
-			OnStarted();
 			handler = new Handler(Looper.MainLooper);
 			pendingEnd = Finish;
-			handler.PostDelayed(pendingEnd, StartDelay + TotalDuration);
-		}
-
-		internal virtual long TotalDuration
-		{
-			get { return Math.Max(0, Duration); }
-		}
-
-		internal virtual void OnStarted()
-		{
+			handler.PostDelayed(pendingEnd, StartDelay + Math.Max(0, Duration));
 		}
 
 		internal virtual void ApplyEnd()
@@ -84,10 +61,7 @@ namespace Android.Animation
 				return;
 			pendingEnd = null;
 			ApplyEnd();
-			IsRunning = false;
 			IsStarted = false;
-			foreach (var listener in listeners.ToArray())
-				listener.OnAnimationEnd(this);
 			AnimationEnd?.Invoke(this, EventArgs.Empty);
 		}
 
@@ -98,13 +72,7 @@ namespace Android.Animation
 			if (pendingEnd != null)
 				handler.RemoveCallbacks(pendingEnd);
 			pendingEnd = null;
-			foreach (var listener in listeners.ToArray())
-				listener.OnAnimationCancel(this);
-			AnimationCancel?.Invoke(this, EventArgs.Empty);
-			IsRunning = false;
 			IsStarted = false;
-			foreach (var listener in listeners.ToArray())
-				listener.OnAnimationEnd(this);
 			AnimationEnd?.Invoke(this, EventArgs.Empty);
 		}
 
@@ -119,32 +87,9 @@ namespace Android.Animation
 
 		public interface IAnimatorListener : IJavaObject
 		{
-			void OnAnimationCancel(Animator animation);
-
 			void OnAnimationEnd(Animator animation);
 
-			void OnAnimationRepeat(Animator animation);
-
 			void OnAnimationStart(Animator animation);
-		}
-	}
-
-	public abstract class AnimatorListenerAdapter : Java.Lang.Object, Animator.IAnimatorListener
-	{
-		public virtual void OnAnimationCancel(Animator animation)
-		{
-		}
-
-		public virtual void OnAnimationEnd(Animator animation)
-		{
-		}
-
-		public virtual void OnAnimationRepeat(Animator animation)
-		{
-		}
-
-		public virtual void OnAnimationStart(Animator animation)
-		{
 		}
 	}
 
@@ -196,34 +141,6 @@ namespace Android.Animation
 			return this;
 		}
 
-		public float AnimatedFraction { get; private set; }
-
-		public event EventHandler<AnimatorUpdateEventArgs> Update;
-
-		readonly List<IAnimatorUpdateListener> updateListeners = new List<IAnimatorUpdateListener>();
-
-		internal override void ApplyEnd()
-		{
-			AnimatedFraction = 1;
-			foreach (var listener in updateListeners.ToArray())
-				listener.OnAnimationUpdate(this);
-			Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
-		}
-
-		public interface IAnimatorUpdateListener : IJavaObject
-		{
-			void OnAnimationUpdate(ValueAnimator animation);
-		}
-
-		public class AnimatorUpdateEventArgs : EventArgs
-		{
-			public AnimatorUpdateEventArgs(ValueAnimator animation)
-			{
-				Animation = animation;
-			}
-
-			public ValueAnimator Animation { get; }
-		}
 	}
 
 	public sealed class ObjectAnimator : ValueAnimator
@@ -255,7 +172,6 @@ namespace Android.Animation
 		// The target's property ("scaleX" is ScaleX) takes the last value.
 		internal override void ApplyEnd()
 		{
-			base.ApplyEnd();
 			if (Target == null || string.IsNullOrEmpty(PropertyName))
 				return;
 			string name = char.ToUpperInvariant(PropertyName[0]) + PropertyName.Substring(1);

@@ -1,7 +1,5 @@
 // Stand-in for Android.App.Activity (Mono.Android): a screen with its window, options menu and lifecycle, driven by the activity stack.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Android.Content;
 using Android.Content.PM;
@@ -34,34 +32,15 @@ namespace Android.App
 		{
 		}
 
-		protected Activity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			Attach(new ContextImpl());
-		}
-
 		internal State LifecycleState { get; set; }
 
 		internal Activity ResultTo { get; set; }
 
 		internal int RequestCode { get; set; } = -1;
 
-		internal Result ResultCode { get; private set; } = Result.Canceled;
-
-		internal Intent ResultData { get; private set; }
-
 		public Intent Intent { get; set; }
 
-		public Application Application
-		{
-			get { return Application.Instance; }
-		}
-
 		public bool IsFinishing { get; internal set; }
-
-		public bool IsDestroyed
-		{
-			get { return LifecycleState == State.Destroyed; }
-		}
 
 		/// <summary>The [Activity] attribute of this screen's class (the manifest entry), or null.</summary>
 		internal ActivityAttribute ManifestEntry
@@ -121,16 +100,6 @@ namespace Android.App
 			Window.SetContentView(layoutResID);
 		}
 
-		public virtual void SetContentView(View view)
-		{
-			Window.SetContentView(view);
-		}
-
-		public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
-		{
-			Window.SetContentView(view, @params);
-		}
-
 		public virtual View FindViewById(int id)
 		{
 			return Window.FindViewById(id);
@@ -163,11 +132,6 @@ namespace Android.App
 			}
 		}
 
-		public void SetTitle(int titleId)
-		{
-			Title = GetString(titleId);
-		}
-
 		protected virtual void OnTitleChanged(Java.Lang.ICharSequence title, Android.Graphics.Color color)
 		{
 		}
@@ -184,12 +148,6 @@ namespace Android.App
 				new Handler(Looper.MainLooper).Post(action);
 		}
 
-		public void RunOnUiThread(Java.Lang.IRunnable action)
-		{
-			if (action != null)
-				RunOnUiThread(action.Run);
-		}
-
 		// --- navigation ---
 
 		public override void StartActivity(Intent intent)
@@ -200,18 +158,6 @@ namespace Android.App
 		public virtual void StartActivityForResult(Intent intent, int requestCode)
 		{
 			ActivityStack.Start(this, intent, requestCode, this);
-		}
-
-		public void SetResult(Result resultCode)
-		{
-			ResultCode = resultCode;
-			ResultData = null;
-		}
-
-		public void SetResult(Result resultCode, Intent data)
-		{
-			ResultCode = resultCode;
-			ResultData = data;
 		}
 
 		public virtual void Finish()
@@ -233,18 +179,10 @@ namespace Android.App
 		{
 		}
 
-		internal virtual void DispatchActivityResult(int requestCode, Result resultCode, Intent data)
+		// The finished activity set no result (none of the app's does), so it comes back canceled, without data.
+		internal void DispatchActivityResult(int requestCode)
 		{
-			OnActivityResult(requestCode, resultCode, data);
-		}
-
-		protected virtual void OnNewIntent(Intent intent)
-		{
-		}
-
-		internal void DispatchNewIntent(Intent intent)
-		{
-			OnNewIntent(intent);
+			OnActivityResult(requestCode, Result.Canceled, null);
 		}
 
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
@@ -258,10 +196,6 @@ namespace Android.App
 		}
 
 		protected virtual void OnStart()
-		{
-		}
-
-		protected virtual void OnRestart()
 		{
 		}
 
@@ -303,8 +237,6 @@ namespace Android.App
 
 		internal virtual void PerformStart()
 		{
-			if (LifecycleState == State.Stopped)
-				OnRestart();
 			OnStart();
 			LifecycleState = State.Started;
 		}
@@ -335,11 +267,6 @@ namespace Android.App
 			LifecycleState = State.Destroyed;
 		}
 
-		internal void PerformConfigurationChanged(Configuration newConfig)
-		{
-			OnConfigurationChanged(newConfig);
-		}
-
 		// --- keys ---
 
 		public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
@@ -360,11 +287,6 @@ namespace Android.App
 		// --- options menu ---
 
 		public virtual bool OnCreateOptionsMenu(IMenu menu)
-		{
-			return true;
-		}
-
-		public virtual bool OnPrepareOptionsMenu(IMenu menu)
 		{
 			return true;
 		}
@@ -393,7 +315,7 @@ namespace Android.App
 			var menu = new MenuBuilder(this);
 			menu.ItemSelected = PerformOptionsItemSelected;
 			bool show = CreateOptionsMenuCore(menu);
-			optionsMenu = show && OnPrepareOptionsMenu(menu) ? menu : null;
+			optionsMenu = show ? menu : null;
 		}
 
 		internal virtual bool CreateOptionsMenuCore(IMenu menu)
@@ -416,11 +338,6 @@ namespace Android.App
 		public virtual bool OnContextItemSelected(IMenuItem item)
 		{
 			return false;
-		}
-
-		public virtual void RegisterForContextMenu(View view)
-		{
-			view.SetOnCreateContextMenuListener(this);
 		}
 
 		public override string ToString()

@@ -61,7 +61,7 @@ namespace Android.App
 			var type = Components.ResolveActivity(intent);
 			if (type == null)
 			{
-				Platform.RecordExternalIntent(intent, requestCode, requestCode >= 0 ? caller : null);
+				Platform.RecordExternalIntent(intent);
 				return;
 			}
 			Post(() => Launch(type, intent, requestCode >= 0 ? caller : null, requestCode));
@@ -92,17 +92,13 @@ namespace Android.App
 				if (existing != null && (flags & ActivityFlags.ReorderToFront) != 0 && (flags & ActivityFlags.ClearTop) == 0)
 				{
 					if (existing == previous)
-					{
-						existing.DispatchNewIntent(intent);
 						return;
-					}
 					PauseIfResumed(previous);
 					lock (sync)
 					{
 						stack.Remove(existing);
 						stack.Add(existing);
 					}
-					existing.DispatchNewIntent(intent);
 					BringUp(existing);
 					StopIfNotFinishing(previous);
 					return;
@@ -121,7 +117,6 @@ namespace Android.App
 					if ((flags & ActivityFlags.SingleTop) != 0)
 					{
 						PauseIfResumed(previous);
-						existing.DispatchNewIntent(intent);
 						BringUp(existing);
 						DestroyAll(cleared);
 						return;
@@ -130,10 +125,7 @@ namespace Android.App
 					cleared.Add(existing);
 				}
 				else if (previous != null && previous.GetType() == type && (flags & ActivityFlags.SingleTop) != 0)
-				{
-					previous.DispatchNewIntent(intent);
 					return;
-				}
 			}
 
 			var activity = (Activity)Activator.CreateInstance(type);
@@ -174,37 +166,37 @@ namespace Android.App
 				activity.PerformResume();
 		}
 
-		static readonly Dictionary<Activity, List<Tuple<int, Result, Intent>>> pendingResults = new Dictionary<Activity, List<Tuple<int, Result, Intent>>>();
+		static readonly Dictionary<Activity, List<int>> pendingResults = new Dictionary<Activity, List<int>>();
 
 		static void DeliverResults(Activity activity)
 		{
-			List<Tuple<int, Result, Intent>> results;
+			List<int> requestCodes;
 			lock (sync)
 			{
-				if (!pendingResults.TryGetValue(activity, out results))
+				if (!pendingResults.TryGetValue(activity, out requestCodes))
 					return;
 				pendingResults.Remove(activity);
 			}
-			foreach (var result in results)
-				activity.DispatchActivityResult(result.Item1, result.Item2, result.Item3);
+			foreach (var requestCode in requestCodes)
+				activity.DispatchActivityResult(requestCode);
 		}
 
 		/// <summary>Hands an activity result to the activity that asked for it (now if it is on top and resumed, else when it resumes).</summary>
-		public static void SendResult(Activity target, int requestCode, Result resultCode, Intent data)
+		static void SendResult(Activity target, int requestCode)
 		{
 			if (target == null || target.LifecycleState == Activity.State.Destroyed)
 				return;
 			if (target == Top && target.LifecycleState == Activity.State.Resumed)
 			{
-				target.DispatchActivityResult(requestCode, resultCode, data);
+				target.DispatchActivityResult(requestCode);
 				return;
 			}
 			lock (sync)
 			{
-				List<Tuple<int, Result, Intent>> results;
-				if (!pendingResults.TryGetValue(target, out results))
-					pendingResults[target] = results = new List<Tuple<int, Result, Intent>>();
-				results.Add(Tuple.Create(requestCode, resultCode, data));
+				List<int> requestCodes;
+				if (!pendingResults.TryGetValue(target, out requestCodes))
+					pendingResults[target] = requestCodes = new List<int>();
+				requestCodes.Add(requestCode);
 			}
 		}
 
@@ -224,7 +216,7 @@ namespace Android.App
 			if (activity.LifecycleState == Activity.State.Started || activity.LifecycleState == Activity.State.Paused)
 				activity.PerformStop();
 			if (activity.ResultTo != null && activity.RequestCode >= 0)
-				SendResult(activity.ResultTo, activity.RequestCode, activity.ResultCode, activity.ResultData);
+				SendResult(activity.ResultTo, activity.RequestCode);
 			activity.PerformDestroy();
 			lock (sync)
 				pendingResults.Remove(activity);
@@ -255,7 +247,7 @@ namespace Android.App
 				stack.Remove(activity);
 			if (activity.ResultTo != null && activity.RequestCode >= 0)
 			{
-				SendResult(activity.ResultTo, activity.RequestCode, activity.ResultCode, activity.ResultData);
+				SendResult(activity.ResultTo, activity.RequestCode);
 				activity.RequestCode = -1;
 			}
 			if (wasTop)
@@ -312,16 +304,6 @@ namespace Android.App
 			if (top.LifecycleState != Activity.State.Resumed)
 				BringUp(top);
 			return true;
-		}
-
-		/// <summary>Tells every live activity that the configuration changed (they all declare their ConfigurationChanges).</summary>
-		public static void ConfigurationChanged(Android.Content.Res.Configuration configuration)
-		{
-			foreach (var activity in Activities)
-			{
-				if (activity.LifecycleState != Activity.State.Destroyed)
-					activity.PerformConfigurationChanged(configuration);
-			}
 		}
 	}
 }

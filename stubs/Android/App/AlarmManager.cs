@@ -38,15 +38,6 @@ namespace Android.App
 			public PendingIntent Operation { get; }
 		}
 
-		internal static IReadOnlyList<Alarm> Scheduled
-		{
-			get
-			{
-				lock (alarms)
-					return alarms.ToArray();
-			}
-		}
-
 		public static AlarmManager FromContext(Context context)
 		{
 			return (AlarmManager)context.GetSystemService(Context.AlarmService);

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using Android.Content;
-using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
@@ -32,10 +30,6 @@ namespace Android.App
 		{
 		}
 
-		protected AlertDialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		/// <summary>The button of a DialogButtonType value (Positive -1, Negative -2, Neutral -3), once the dialog is shown; null when it has none.</summary>
 		public Button GetButton(int whichButton)
 		{
@@ -60,7 +54,6 @@ namespace Android.App
 
 		public override void Show()
 		{
-			EnsureCreated();
 			Build();
 			base.Show();
 		}
@@ -168,11 +161,6 @@ namespace Android.App
 				this.themeResId = themeResId;
 			}
 
-			public Context Context
-			{
-				get { return context; }
-			}
-
 			Builder Step(Action<AlertDialog> step)
 			{
 				steps.Add(step);
@@ -182,11 +170,6 @@ namespace Android.App
 			public Builder SetTitle(string title)
 			{
 				return Step(d => d.SetTitle(title));
-			}
-
-			public Builder SetTitle(int titleId)
-			{
-				return Step(d => d.SetTitle(titleId));
 			}
 
 			public Builder SetMessage(string message)
@@ -204,11 +187,6 @@ namespace Android.App
 				return Step(d => d.SetCustomTitle(customTitleView));
 			}
 
-			public Builder SetCancelable(bool cancelable)
-			{
-				return Step(d => d.SetCancelable(cancelable));
-			}
-
 			Builder AddButton(DialogButtonType which, string text, Action<AlertDialog, int> click)
 			{
 				return Step(d =>
@@ -223,29 +201,14 @@ namespace Android.App
 				return AddButton(DialogButtonType.Positive, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs(w)));
 			}
 
-			public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener)
-			{
-				return AddButton(DialogButtonType.Positive, text, (d, w) => listener?.OnClick(d, w));
-			}
-
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
 			{
 				return AddButton(DialogButtonType.Negative, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs(w)));
 			}
 
-			public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener)
-			{
-				return AddButton(DialogButtonType.Negative, text, (d, w) => listener?.OnClick(d, w));
-			}
-
 			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
 			{
 				return AddButton(DialogButtonType.Neutral, text, (d, w) => handler?.Invoke(d, new DialogClickEventArgs(w)));
-			}
-
-			public Builder SetNeutralButton(string text, IDialogInterfaceOnClickListener listener)
-			{
-				return AddButton(DialogButtonType.Neutral, text, (d, w) => listener?.OnClick(d, w));
 			}
 
 			public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)

@@ -1,7 +1,5 @@
 // Stand-in for Android.App.Application (Mono.Android): the app process's application object and its context.
-using System;
 using Android.Content;
-using Android.Runtime;
 
 namespace Android.App
 {
@@ -11,11 +9,6 @@ namespace Android.App
 
 		public Application() : base(new ContextImpl())
 		{
-		}
-
-		protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			Attach(new ContextImpl());
 		}
 
 		/// <summary>The application context, set when the app process starts (Platform.Start).</summary>
@@ -37,10 +30,6 @@ namespace Android.App
 		}
 
 		public virtual void OnCreate()
-		{
-		}
-
-		public virtual void OnTerminate()
 		{
 		}
 	}

@@ -61,8 +61,6 @@ namespace Android.App
 		public string Name { get; }
 
 		public string Resource { get; set; }
-
-		public string Value { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]

@@ -11,7 +11,6 @@ namespace Android.App
 
 		public interface IOnDateSetListener : IJavaObject
 		{
-			void OnDateSet(Android.Widget.DatePicker view, int year, int month, int dayOfMonth);
 		}
 	}
 }

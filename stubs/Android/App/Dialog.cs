@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.App
@@ -20,12 +19,10 @@ namespace Android.App
 
 		readonly Context context;
 		Window window;
-		bool created;
 		bool cancelable = true;
 		bool canceledOnTouchOutside = true;
 		IDialogInterfaceOnCancelListener cancelListener;
 		IDialogInterfaceOnDismissListener dismissListener;
-		IDialogInterfaceOnShowListener showListener;
 
 		public Dialog(Context context) : this(context, 0)
 		{
@@ -34,11 +31,6 @@ namespace Android.App
 		public Dialog(Context context, int themeResId)
 		{
 			this.context = themeResId == 0 ? context : new ContextThemeWrapper(context, themeResId);
-		}
-
-		protected Dialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			context = Application.Context;
 		}
 
 		/// <summary>The dialogs on screen, oldest first.</summary>
@@ -61,43 +53,12 @@ namespace Android.App
 			get { return window ?? (window = new Window(context)); }
 		}
 
-		public LayoutInflater LayoutInflater
-		{
-			get { return LayoutInflater.From(context); }
-		}
-
 		public bool IsShowing { get; private set; }
 
 		/// <summary>The title set on the dialog, if any.</summary>
 		internal string TitleText { get; private set; }
 
-		internal bool Cancelable
-		{
-			get { return cancelable; }
-		}
-
-		internal bool CanceledOnTouchOutside
-		{
-			get { return canceledOnTouchOutside; }
-		}
-
 		public event EventHandler ShowEvent;
-
-		public event EventHandler DismissEvent;
-
-		public event EventHandler CancelEvent;
-
-		protected virtual void OnCreate(Bundle savedInstanceState)
-		{
-		}
-
-		protected virtual void OnStart()
-		{
-		}
-
-		protected virtual void OnStop()
-		{
-		}
 
 		public virtual void SetTitle(int titleId)
 		{
@@ -109,24 +70,9 @@ namespace Android.App
 			TitleText = title;
 		}
 
-		public virtual void SetContentView(int layoutResID)
-		{
-			Window.SetContentView(layoutResID);
-		}
-
 		public virtual void SetContentView(View view)
 		{
 			Window.SetContentView(view);
-		}
-
-		public View FindViewById(int id)
-		{
-			return Window.FindViewById(id);
-		}
-
-		public T FindViewById<T>(int id) where T : View
-		{
-			return (T)FindViewById(id);
 		}
 
 		public void SetCancelable(bool flag)
@@ -151,35 +97,17 @@ namespace Android.App
 			dismissListener = listener;
 		}
 
-		public void SetOnShowListener(IDialogInterfaceOnShowListener listener)
-		{
-			showListener = listener;
-		}
-
-		internal void EnsureCreated()
-		{
-			if (created)
-				return;
-			created = true;
-			OnCreate(null);
-		}
-
 		public virtual void Show()
 		{
 			if (IsShowing)
 				return;
-			EnsureCreated();
-			OnStart();
 			IsShowing = true;
 			lock (showing)
 				showing.Add(this);
 			new Handler(Looper.MainLooper).Post(() =>
 			{
-				if (!IsShowing)
-					return;
-				if (showListener != null)
-					showListener.OnShow(this);
-				ShowEvent?.Invoke(this, EventArgs.Empty);
+				if (IsShowing)
+					ShowEvent?.Invoke(this, EventArgs.Empty);
 			});
 		}
 
@@ -197,20 +125,14 @@ namespace Android.App
 			IsShowing = false;
 			lock (showing)
 				showing.Remove(this);
-			OnStop();
 			if (dismissListener != null)
 				dismissListener.OnDismiss(this);
-			DismissEvent?.Invoke(this, EventArgs.Empty);
 		}
 
 		public virtual void Cancel()
 		{
-			if (IsShowing)
-			{
-				if (cancelListener != null)
-					cancelListener.OnCancel(this);
-				CancelEvent?.Invoke(this, EventArgs.Empty);
-			}
+			if (IsShowing && cancelListener != null)
+				cancelListener.OnCancel(this);
 			Dismiss();
 		}
 

@@ -1,7 +1,6 @@
 // Stand-in for Android.App.Notification, NotificationManager, NotificationChannel and their enums (Mono.Android): notifications the app posts are kept for a runner to show and tap.
 using System;
 using System.Collections.Generic;
-using Android.Content;
 
 namespace Android.App
 {

@@ -25,19 +25,6 @@ namespace Android.App
 			return intent == null ? null : intent.GetBundleExtra(ResultsExtra);
 		}
 
-		/// <summary>Puts inline-reply answers (result key to text) into an intent, as the platform does when the user replies.</summary>
-		public static void AddResultsToIntent(RemoteInput[] remoteInputs, Intent intent, Bundle results)
-		{
-			var bundle = GetResultsFromIntent(intent) ?? new Bundle();
-			foreach (var input in remoteInputs)
-			{
-				var value = results.GetCharSequence(input.ResultKey);
-				if (value != null)
-					bundle.PutCharSequence(input.ResultKey, value);
-			}
-			intent.PutExtra(ResultsExtra, bundle);
-		}
-
 		public sealed class Builder : Java.Lang.Object
 		{
 			readonly string resultKey;

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -13,16 +12,6 @@ namespace Android.App
 	{
 		protected Service() : base(new ContextImpl())
 		{
-		}
-
-		protected Service(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			Attach(new ContextImpl());
-		}
-
-		public Application Application
-		{
-			get { return Application.Instance; }
 		}
 
 		public abstract IBinder OnBind(Intent intent);
@@ -54,14 +43,6 @@ namespace Android.App
 		bool running;
 
 		protected IntentService()
-		{
-		}
-
-		protected IntentService(string name)
-		{
-		}
-
-		protected IntentService(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -140,15 +121,6 @@ namespace Android.App
 				running.Clear();
 		}
 
-		public static IReadOnlyCollection<Service> Running
-		{
-			get
-			{
-				lock (running)
-					return new List<Service>(running.Values);
-			}
-		}
-
 		public static ComponentName Start(Context context, Intent intent)
 		{
 			var type = Components.ResolveService(intent);
@@ -172,19 +144,6 @@ namespace Android.App
 				service.OnStartCommand(intent, 0, Interlocked.Increment(ref startId));
 			});
 			return new ComponentName(context, type);
-		}
-
-		public static bool Stop(Intent intent)
-		{
-			var type = Components.ResolveService(intent);
-			Service service;
-			lock (running)
-			{
-				if (type == null || !running.TryGetValue(type, out service))
-					return false;
-			}
-			new Handler(Looper.MainLooper).Post(() => StopInstance(service));
-			return true;
 		}
 
 		public static void StopInstance(Service service)

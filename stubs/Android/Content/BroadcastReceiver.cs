@@ -1,16 +1,11 @@
 // Stand-in for Android.Content.BroadcastReceiver and BroadcastReceiverAttribute (Mono.Android): receives broadcast intents.
 using System;
-using Android.Runtime;
 
 namespace Android.Content
 {
 	public abstract class BroadcastReceiver : Java.Lang.Object
 	{
 		protected BroadcastReceiver()
-		{
-		}
-
-		protected BroadcastReceiver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

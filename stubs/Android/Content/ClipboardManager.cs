@@ -10,11 +10,6 @@ namespace Android.Content
 		}
 
 		public ClipData PrimaryClip { get; set; }
-
-		public bool HasPrimaryClip
-		{
-			get { return PrimaryClip != null; }
-		}
 	}
 
 	public class ClipData : Java.Lang.Object
@@ -37,11 +32,6 @@ namespace Android.Content
 		public Item GetItemAt(int index)
 		{
 			return items[index];
-		}
-
-		public void AddItem(Item item)
-		{
-			items.Add(item);
 		}
 
 		public static ClipData NewPlainText(string label, string text)

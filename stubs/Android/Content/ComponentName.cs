@@ -12,12 +12,6 @@ namespace Android.Content
 			ClassName = cls;
 		}
 
-		public ComponentName(Context pkg, string cls)
-		{
-			PackageName = pkg == null ? ResourceReader.PackageName : pkg.PackageName;
-			ClassName = cls;
-		}
-
 		public ComponentName(Context pkg, Type cls)
 		{
 			PackageName = pkg == null ? ResourceReader.PackageName : pkg.PackageName;

@@ -1,4 +1,4 @@
-// Stand-in for the platform's package manager index of the app's components (what the manifest would list): activities, services, receivers.
+// Stand-in for the platform's package manager index of the app's components (what the manifest would list): activities and services; also finds the app classes a layout names.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,7 +53,8 @@ namespace Android.Content
 			return name == "mscorlib" || name == "netstandard" || name.StartsWith("System", StringComparison.Ordinal) || name.StartsWith("Microsoft", StringComparison.Ordinal);
 		}
 
-		static Type FindByName(string className, Type baseType)
+		/// <summary>The app type deriving from baseType whose full name or [Register] name is className, or null.</summary>
+		internal static Type FindByName(string className, Type baseType)
 		{
 			if (className == null)
 				return null;
@@ -117,17 +118,6 @@ namespace Android.Content
 			if (intent.Component != null)
 				return Explicit(intent, typeof(Service));
 			return Implicit(intent, typeof(Service)).FirstOrDefault();
-		}
-
-		/// <summary>The manifest receivers ([BroadcastReceiver] classes) an intent reaches.</summary>
-		public static IEnumerable<Type> ResolveReceivers(Intent intent)
-		{
-			if (intent.Component != null)
-			{
-				var type = Explicit(intent, typeof(BroadcastReceiver));
-				return type == null ? Enumerable.Empty<Type>() : new[] { type };
-			}
-			return Implicit(intent, typeof(BroadcastReceiver)).Where(t => t.GetCustomAttribute<BroadcastReceiverAttribute>(false) != null);
 		}
 
 		/// <summary>The launcher activity: the one with [Activity(MainLauncher = true)].</summary>

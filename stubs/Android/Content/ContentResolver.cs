@@ -6,7 +6,6 @@ using System.Linq;
 using Android.Content.Res;
 using Android.Database;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Content
 {
@@ -53,14 +52,6 @@ namespace Android.Content
 			if (path == null || !File.Exists(path))
 				throw new Java.IO.FileNotFoundException("No content provider: " + uri);
 			return File.OpenRead(path);
-		}
-
-		public Stream OpenOutputStream(Android.Net.Uri uri)
-		{
-			var path = LocalPath(uri);
-			if (path == null)
-				throw new Java.IO.FileNotFoundException("No content provider: " + uri);
-			return File.Create(path);
 		}
 
 		public string GetType(Android.Net.Uri uri)

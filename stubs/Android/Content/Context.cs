@@ -3,8 +3,6 @@ using System;
 using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
-using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
@@ -147,16 +145,6 @@ namespace Android.Content
 		public virtual ComponentName StartService(Intent service)
 		{
 			return ServiceManager.Start(this, service);
-		}
-
-		public virtual bool StopService(Intent service)
-		{
-			return ServiceManager.Stop(service);
-		}
-
-		public virtual void SendBroadcast(Intent intent)
-		{
-			Broadcasts.Send(this, intent);
 		}
 
 		public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)

@@ -6,7 +6,7 @@ namespace Android.Content
 {
 	public partial class ContextWrapper : Context
 	{
-		Context baseContext;
+		readonly Context baseContext;
 
 		public ContextWrapper(Context @base)
 		{
@@ -20,16 +20,6 @@ namespace Android.Content
 		public virtual Context BaseContext
 		{
 			get { return baseContext; }
-		}
-
-		protected virtual void AttachBaseContext(Context @base)
-		{
-			baseContext = @base;
-		}
-
-		internal void Attach(Context @base)
-		{
-			AttachBaseContext(@base);
 		}
 	}
 }

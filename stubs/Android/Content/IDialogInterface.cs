@@ -6,9 +6,6 @@ namespace Android.Content
 {
 	public interface IDialogInterface : IJavaObject
 	{
-		void Cancel();
-
-		void Dismiss();
 	}
 
 	public interface IDialogInterfaceOnCancelListener : IJavaObject
@@ -21,14 +18,8 @@ namespace Android.Content
 		void OnDismiss(IDialogInterface dialog);
 	}
 
-	public interface IDialogInterfaceOnShowListener : IJavaObject
-	{
-		void OnShow(IDialogInterface dialog);
-	}
-
 	public interface IDialogInterfaceOnClickListener : IJavaObject
 	{
-		void OnClick(IDialogInterface dialog, int which);
 	}
 
 	public class DialogClickEventArgs : EventArgs

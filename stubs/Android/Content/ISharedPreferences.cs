@@ -5,8 +5,6 @@ namespace Android.Content
 {
 	public interface ISharedPreferences : IJavaObject
 	{
-		bool Contains(string key);
-
 		ISharedPreferencesEditor Edit();
 
 		string GetString(string key, string defValue);
@@ -17,8 +15,6 @@ namespace Android.Content
 		ISharedPreferencesEditor Clear();
 
 		bool Commit();
-
-		void Apply();
 
 		ISharedPreferencesEditor PutString(string key, string value);
 

@@ -1,7 +1,6 @@
 // Stand-in for Android.Content.Intent (Mono.Android): an action, data, component, flags and a key/value map of extras.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.OS;
 using Android.Runtime;
 
@@ -167,12 +166,6 @@ namespace Android.Content
 			return this;
 		}
 
-		public Intent PutExtra(string name, long value)
-		{
-			ExtrasForWrite.PutRaw(name, value);
-			return this;
-		}
-
 		public Intent PutExtra(string name, bool value)
 		{
 			ExtrasForWrite.PutRaw(name, value);
@@ -200,12 +193,6 @@ namespace Android.Content
 		public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value)
 		{
 			ExtrasForWrite.PutRaw(name, value == null ? null : new List<IParcelable>(value));
-			return this;
-		}
-
-		public Intent PutExtras(Bundle extras)
-		{
-			ExtrasForWrite.PutAll(extras);
 			return this;
 		}
 

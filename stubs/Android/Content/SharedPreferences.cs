@@ -45,12 +45,6 @@ namespace Android.Content
 			}
 		}
 
-		public bool Contains(string key)
-		{
-			lock (sync)
-				return values.ContainsKey(key);
-		}
-
 		public string GetString(string key, string defValue)
 		{
 			lock (sync)
@@ -117,11 +111,6 @@ namespace Android.Content
 					owner.Save();
 				}
 				return true;
-			}
-
-			public void Apply()
-			{
-				Commit();
 			}
 		}
 	}

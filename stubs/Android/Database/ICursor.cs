@@ -8,13 +8,9 @@ namespace Android.Database
 {
 	public interface ICursor : IJavaObject, IDisposable
 	{
-		int Count { get; }
-
 		bool MoveToFirst();
 
 		bool MoveToNext();
-
-		int GetColumnIndex(string columnName);
 
 		int GetColumnIndexOrThrow(string columnName);
 
@@ -23,8 +19,6 @@ namespace Android.Database
 		int GetInt(int columnIndex);
 
 		long GetLong(int columnIndex);
-
-		void Close();
 	}
 
 	/// <summary>A cursor over rows held in memory (the stand-in's content queries answer with it).</summary>
@@ -40,11 +34,6 @@ namespace Android.Database
 			this.rows = rows;
 		}
 
-		public int Count
-		{
-			get { return rows.Count; }
-		}
-
 		public bool MoveToFirst()
 		{
 			position = 0;
@@ -58,14 +47,9 @@ namespace Android.Database
 			return position < rows.Count;
 		}
 
-		public int GetColumnIndex(string columnName)
-		{
-			return Array.IndexOf(columns, columnName);
-		}
-
 		public int GetColumnIndexOrThrow(string columnName)
 		{
-			int index = GetColumnIndex(columnName);
+			int index = Array.IndexOf(columns, columnName);
 			if (index < 0)
 				throw new Java.Lang.IllegalArgumentException("column '" + columnName + "' does not exist");
 			return index;
@@ -94,10 +78,6 @@ namespace Android.Database
 		{
 			var value = Value(columnIndex);
 			return value == null ? 0 : Convert.ToInt64(value, CultureInfo.InvariantCulture);
-		}
-
-		public void Close()
-		{
 		}
 	}
 

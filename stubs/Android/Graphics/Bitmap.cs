@@ -1,7 +1,6 @@
 // Stand-in for Android.Graphics.Bitmap and BitmapFactory (Mono.Android): images as ARGB pixel arrays; PNG and baseline JPEG are read and written.
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Threading.Tasks;
 
 namespace Android.Graphics
@@ -29,8 +28,6 @@ namespace Android.Graphics
 		public Config BitmapConfig { get; }
 
 		public bool IsRecycled { get; private set; }
-
-		public bool IsMutable { get; private set; } = true;
 
 		public void Recycle()
 		{

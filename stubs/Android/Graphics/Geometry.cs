@@ -1,6 +1,4 @@
 // Stand-in for Android.Graphics.Rect, RectF, Point and PointF (Mono.Android): plain rectangles and points.
-using System;
-
 namespace Android.Graphics
 {
 	public sealed class Rect : Java.Lang.Object

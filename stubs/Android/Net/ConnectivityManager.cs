@@ -1,4 +1,4 @@
-// Stand-in for Android.Net.ConnectivityManager, NetworkInfo and ConnectivityType (Mono.Android): the device's network state (connected, settable by a runner).
+// Stand-in for Android.Net.ConnectivityManager, NetworkInfo and ConnectivityType (Mono.Android): the device's network, always connected over Wi-Fi.
 using Android.Content;
 
 namespace Android.Net
@@ -11,8 +11,7 @@ namespace Android.Net
 		{
 		}
 
-		/// <summary>The active network: Wi-Fi unless a runner says otherwise; null when the device is offline.</summary>
-		internal static NetworkInfo Active { get; set; } = new NetworkInfo(ConnectivityType.Wifi);
+		static readonly NetworkInfo wifi = new NetworkInfo(ConnectivityType.Wifi);
 
 		public static ConnectivityManager FromContext(Context context)
 		{
@@ -21,7 +20,7 @@ namespace Android.Net
 
 		public NetworkInfo ActiveNetworkInfo
 		{
-			get { return Active; }
+			get { return wifi; }
 		}
 	}
 
@@ -33,11 +32,6 @@ namespace Android.Net
 		}
 
 		public ConnectivityType Type { get; }
-
-		public bool IsConnected
-		{
-			get { return true; }
-		}
 
 		public bool IsConnectedOrConnecting
 		{

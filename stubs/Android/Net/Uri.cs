@@ -1,25 +1,17 @@
-// Stand-in for Android.Net.Uri (Mono.Android): an immutable URI reference (scheme, authority, path, query, fragment).
+// Stand-in for Android.Net.Uri (Mono.Android): an immutable URI reference (scheme, authority, path).
 using System;
 using System.Linq;
 using Android.OS;
 
 namespace Android.Net
 {
-	public abstract class Uri : Java.Lang.Object, IParcelable, IComparable
+	public abstract class Uri : Java.Lang.Object, IParcelable
 	{
 		public abstract string Scheme { get; }
 
-		public abstract string SchemeSpecificPart { get; }
-
 		public abstract string Authority { get; }
 
-		public abstract string Host { get; }
-
 		public abstract string Path { get; }
-
-		public abstract string Query { get; }
-
-		public abstract string Fragment { get; }
 
 		public string LastPathSegment
 		{
@@ -56,11 +48,6 @@ namespace Android.Net
 			return new StringUri("file://" + string.Join("/", file.AbsolutePath.Split('/').Select(System.Uri.EscapeDataString)));
 		}
 
-		public int CompareTo(object obj)
-		{
-			return string.CompareOrdinal(ToString(), obj == null ? null : obj.ToString());
-		}
-
 		public override bool Equals(object obj)
 		{
 			var other = obj as Uri;
@@ -76,31 +63,25 @@ namespace Android.Net
 		{
 			readonly string text;
 			readonly string scheme;
-			readonly string ssp;
-			readonly string fragment;
 			readonly string authority;
 			readonly string path;
-			readonly string query;
 
 			public StringUri(string text)
 			{
 				this.text = text;
 				int hash = text.IndexOf('#');
 				var main = hash >= 0 ? text.Substring(0, hash) : text;
-				fragment = hash >= 0 ? System.Uri.UnescapeDataString(text.Substring(hash + 1)) : null;
 				int colon = main.IndexOf(':');
 				int firstSeparator = main.IndexOfAny(new[] { '/', '?', '#' });
+				var rest = main;
 				if (colon > 0 && (firstSeparator < 0 || colon < firstSeparator))
 				{
 					scheme = main.Substring(0, colon);
-					ssp = main.Substring(colon + 1);
+					rest = main.Substring(colon + 1);
 				}
-				else
-					ssp = main;
-				var rest = ssp;
 				if (scheme != null && !rest.StartsWith("/", StringComparison.Ordinal))
 				{
-					// Opaque ("mailto:a@b", "tel:123"): no authority, path or query.
+					// Opaque ("mailto:a@b", "tel:123"): no authority or path.
 					return;
 				}
 				if (rest.StartsWith("//", StringComparison.Ordinal))
@@ -112,7 +93,6 @@ namespace Android.Net
 				}
 				int question = rest.IndexOf('?');
 				path = System.Uri.UnescapeDataString(question >= 0 ? rest.Substring(0, question) : rest);
-				query = question >= 0 ? rest.Substring(question + 1) : null;
 			}
 
 			public override string Scheme
@@ -120,46 +100,14 @@ namespace Android.Net
 				get { return scheme; }
 			}
 
-			public override string SchemeSpecificPart
-			{
-				get { return System.Uri.UnescapeDataString(ssp); }
-			}
-
 			public override string Authority
 			{
 				get { return authority; }
 			}
 
-			public override string Host
-			{
-				get
-				{
-					if (authority == null)
-						return null;
-					var host = authority;
-					int at = host.LastIndexOf('@');
-					if (at >= 0)
-						host = host.Substring(at + 1);
-					int colon = host.LastIndexOf(':');
-					if (colon >= 0 && !host.EndsWith("]", StringComparison.Ordinal))
-						host = host.Substring(0, colon);
-					return host;
-				}
-			}
-
 			public override string Path
 			{
 				get { return path; }
-			}
-
-			public override string Query
-			{
-				get { return query == null ? null : System.Uri.UnescapeDataString(query); }
-			}
-
-			public override string Fragment
-			{
-				get { return fragment; }
 			}
 
 			public override string ToString()

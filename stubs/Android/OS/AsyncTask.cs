@@ -1,5 +1,4 @@
 // Stand-in for Android.OS.AsyncTask (Mono.Android): work run on a background thread, results posted back to the UI thread.
-using System;
 using Android.Runtime;
 
 namespace Android.OS
@@ -7,10 +6,6 @@ namespace Android.OS
 	public abstract class AsyncTask : Java.Lang.Object
 	{
 		protected AsyncTask()
-		{
-		}
-
-		protected AsyncTask(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

@@ -1,7 +1,5 @@
 // Stand-in for Android.OS.Bundle (Mono.Android): a plain key/value map; nothing is parcelled.
-using System;
 using System.Collections.Generic;
-using Android.Runtime;
 
 namespace Android.OS
 {
@@ -23,11 +21,6 @@ namespace Android.OS
 		public ICollection<string> KeySet()
 		{
 			return new List<string>(values.Keys);
-		}
-
-		public bool ContainsKey(string key)
-		{
-			return key != null && values.ContainsKey(key);
 		}
 
 		public int Size()
@@ -56,21 +49,12 @@ namespace Android.OS
 
 		public void PutString(string key, string value) { values[key] = value; }
 		public string GetString(string key) { return GetValue<string>(key, null); }
-		public string GetString(string key, string defaultValue) { return GetValue(key, defaultValue); }
 		public void PutBoolean(string key, bool value) { values[key] = value; }
-		public bool GetBoolean(string key) { return GetValue(key, false); }
 		public bool GetBoolean(string key, bool defaultValue) { return GetValue(key, defaultValue); }
-		public void PutCharSequence(string key, string value) { values[key] = value; }
 		public string GetCharSequence(string key)
 		{
 			var value = GetRaw(key);
 			return value as string ?? (value is Java.Lang.ICharSequence c ? c.ToString() : null);
-		}
-		public void PutAll(Bundle bundle)
-		{
-			if (bundle != null)
-				foreach (var pair in bundle.values)
-					values[pair.Key] = pair.Value;
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for Android.OS.Handler (Mono.Android): posts work to a looper's queue.
 using System;
-using Android.Runtime;
 
 namespace Android.OS
 {
@@ -13,11 +12,6 @@ namespace Android.OS
 		public Handler(Looper looper)
 		{
 			Looper = looper ?? Looper.MainLooper;
-		}
-
-		protected Handler(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			Looper = Looper.MainLooper;
 		}
 
 		public Looper Looper { get; }
@@ -40,19 +34,6 @@ namespace Android.OS
 		{
 			Looper.Enqueue(action, delayMillis, this);
 			return true;
-		}
-
-		public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis)
-		{
-			if (r == null)
-				return false;
-			Looper.Enqueue(r.Run, delayMillis, this);
-			return true;
-		}
-
-		public void RemoveCallbacksAndMessages(Java.Lang.Object token)
-		{
-			Looper.Remove(this, null);
 		}
 
 		public void RemoveCallbacks(Action action)

@@ -123,13 +123,7 @@ namespace Android.OS
 		internal void Remove(object token, Action action)
 		{
 			lock (queueLock)
-				queue.RemoveAll(m => (token == null || m.Token == token) && (action == null || m.Action == action));
-		}
-
-		internal bool HasMessages(object token)
-		{
-			lock (queueLock)
-				return queue.Exists(m => token == null || m.Token == token);
+				queue.RemoveAll(m => m.Token == token && m.Action == action);
 		}
 
 		/// <summary>The number of queued messages (due or delayed).</summary>

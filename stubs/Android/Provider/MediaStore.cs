@@ -1,5 +1,4 @@
 // Stand-in for Android.Provider.MediaStore, DocumentsContract and OpenableColumns (Mono.Android): the names of the media and document columns and actions.
-using System.IO;
 using Android.Content;
 using Android.Graphics;
 

@@ -1,10 +1,9 @@
-// Stand-in for Android.Runtime.IJavaObject (Mono.Android): an object with a (here only nominal) Java handle.
+// Stand-in for Android.Runtime.IJavaObject (Mono.Android): the mark of an object with a Java-side peer.
 using System;
 
 namespace Android.Runtime
 {
 	public interface IJavaObject : IDisposable
 	{
-		IntPtr Handle { get; }
 	}
 }

@@ -14,7 +14,7 @@ namespace Android.Runtime
 {
 	/// <summary>
 	/// The device for a runner: start the app process (<see cref="Start"/>), launch its launcher activity, drain the UI queue,
-	/// press back, read the activity stack, dialogs, notifications and intents that left the app, and answer them.
+	/// press back, read the activity stack, dialogs, notifications and intents that left the app.
 	/// Views are read from each activity's <c>Window.DecorView</c> (and each dialog's).
 	/// </summary>
 	public static class Platform
@@ -56,8 +56,8 @@ namespace Android.Runtime
 
 		/// <summary>
 		/// Takes the app process down as if the device were restarted, before a new Start: activities, dialogs, toasts, the UI queue,
-		/// services, receivers, notifications, alarms, jobs, pending intents, open preferences, permissions, intents that left the app,
-		/// the network (back to Wi-Fi) and the data folder setting are forgotten. Nothing of the app runs; files on disk stay.
+		/// services, receivers, notifications, alarms, jobs, pending intents, open preferences, permissions, intents that left the app
+		/// and the data folder setting are forgotten. Nothing of the app runs; files on disk stay.
 		/// </summary>
 		public static void Reset()
 		{
@@ -76,7 +76,6 @@ namespace Android.Runtime
 			ContentResolver.Reset();
 			Android.Content.Res.Resources.Reset();
 			Android.Provider.Settings.Secure.Reset();
-			Android.Net.ConnectivityManager.Active = new Android.Net.NetworkInfo(Android.Net.ConnectivityType.Wifi);
 			Looper.ResetMain();
 			Application.Instance = null;
 			lock (granted)
@@ -222,22 +221,6 @@ namespace Android.Runtime
 				compat.SupportActionBar.NavigateUp();
 		}
 
-		/// <summary>Rotates the device: every activity gets OnConfigurationChanged with the new orientation.</summary>
-		public static void SetOrientation(Android.Content.Res.Orientation orientation)
-		{
-			var configuration = Android.Content.Res.Resources.Application.Configuration;
-			configuration.Orientation = orientation;
-			var metrics = Android.Content.Res.Resources.Application.DisplayMetrics;
-			bool landscape = orientation == Android.Content.Res.Orientation.Landscape;
-			if (landscape != metrics.WidthPixels > metrics.HeightPixels)
-			{
-				int width = metrics.WidthPixels;
-				metrics.WidthPixels = metrics.HeightPixels;
-				metrics.HeightPixels = width;
-			}
-			ActivityStack.ConfigurationChanged(new Android.Content.Res.Configuration(configuration));
-		}
-
 		// --- dialogs ---
 
 		/// <summary>The dialogs on screen, oldest first.</summary>
@@ -264,27 +247,12 @@ namespace Android.Runtime
 		/// <summary>An intent no activity of the app handles (a browser, share sheet, camera, file picker ...), as the app sent it.</summary>
 		public sealed class ExternalIntent
 		{
-			internal ExternalIntent(Intent intent, int requestCode, Activity requester)
+			internal ExternalIntent(Intent intent)
 			{
 				Intent = intent;
-				RequestCode = requestCode;
-				Requester = requester;
 			}
 
 			public Intent Intent { get; }
-
-			/// <summary>The request code of StartActivityForResult, or -1.</summary>
-			public int RequestCode { get; }
-
-			/// <summary>The activity that waits for a result, or null.</summary>
-			public Activity Requester { get; }
-
-			/// <summary>Answers a StartActivityForResult request as the other app would (a picked file's data URI, say).</summary>
-			public void Answer(Result resultCode, Intent data)
-			{
-				if (Requester != null)
-					new Handler(Looper.MainLooper).Post(() => ActivityStack.SendResult(Requester, RequestCode, resultCode, data));
-			}
 		}
 
 		/// <summary>The intents the app sent outside itself, oldest first.</summary>
@@ -297,34 +265,16 @@ namespace Android.Runtime
 			}
 		}
 
-		internal static void RecordExternalIntent(Intent intent, int requestCode, Activity requester)
+		internal static void RecordExternalIntent(Intent intent)
 		{
 			lock (external)
-				external.Add(new ExternalIntent(intent, requestCode, requester));
-		}
-
-		/// <summary>Makes a content:// URI stand for a local file, for intents a runner hands to the app (a picked document, a shared image).</summary>
-		public static void MapContentUri(Android.Net.Uri uri, string path)
-		{
-			ContentResolver.MapContent(uri, path);
+				external.Add(new ExternalIntent(intent));
 		}
 
 		// --- permissions ---
 
 		/// <summary>When true (the default) a permission request is granted as if the user allowed it; when false it is denied.</summary>
 		public static bool GrantRequestedPermissions { get; set; } = true;
-
-		public static void GrantPermission(string permission)
-		{
-			lock (granted)
-				granted.Add(permission);
-		}
-
-		public static void RevokePermission(string permission)
-		{
-			lock (granted)
-				granted.Remove(permission);
-		}
 
 		internal static bool IsPermissionGranted(string permission)
 		{
@@ -333,54 +283,24 @@ namespace Android.Runtime
 		}
 
 		/// <summary>The platform's answer to a permission request: each is granted or denied per GrantRequestedPermissions, then the activity is told.</summary>
-		internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode, Action<int, string[], Android.Content.PM.Permission[]> deliver)
+		internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
 		{
 			var results = permissions.Select(p =>
 			{
 				if (GrantRequestedPermissions)
-					GrantPermission(p);
+					lock (granted)
+						granted.Add(p);
 				return IsPermissionGranted(p) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied;
 			}).ToArray();
-			new Handler(Looper.MainLooper).Post(() => deliver(requestCode, permissions, results));
+			new Handler(Looper.MainLooper).Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
 		}
 
-		// --- notifications, alarms, jobs ---
+		// --- notifications ---
 
 		/// <summary>The notifications the app shows, by id.</summary>
 		public static IReadOnlyDictionary<int, Notification> Notifications
 		{
 			get { return NotificationManager.Posted; }
-		}
-
-		/// <summary>The alarms the app has set (they do not fire by themselves; a runner may send their PendingIntent).</summary>
-		public static IReadOnlyList<AlarmManager.Alarm> Alarms
-		{
-			get { return AlarmManager.Scheduled; }
-		}
-
-		/// <summary>The jobs the app has scheduled (they do not run by themselves).</summary>
-		public static IReadOnlyList<Android.App.Job.JobInfo> Jobs
-		{
-			get { return Android.App.Job.JobScheduler.Scheduled; }
-		}
-
-		/// <summary>Runs a scheduled job now, as the platform does when its conditions hold.</summary>
-		public static void RunJob(Android.App.Job.JobInfo job)
-		{
-			Android.App.Job.JobScheduler.Run(job);
-		}
-
-		/// <summary>Connects the device to Wi-Fi or a mobile network, or takes it offline (connected false); the app's receivers get CONNECTIVITY_CHANGE.</summary>
-		public static void SetNetwork(bool connected, bool wifi = true)
-		{
-			Android.Net.ConnectivityManager.Active = connected ? new Android.Net.NetworkInfo(wifi ? Android.Net.ConnectivityType.Wifi : Android.Net.ConnectivityType.Mobile) : null;
-			SendBroadcast(new Intent(Android.Net.ConnectivityManager.ConnectivityAction));
-		}
-
-		/// <summary>Sends a broadcast to the app's registered and manifest receivers (e.g. a connectivity change).</summary>
-		public static void SendBroadcast(Intent intent)
-		{
-			Broadcasts.Send(Application.Context, intent);
 		}
 	}
 }

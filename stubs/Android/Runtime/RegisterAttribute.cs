@@ -11,21 +11,6 @@ namespace Android.Runtime
 			Name = name;
 		}
 
-		public RegisterAttribute(string name, string signature, string connector)
-		{
-			Name = name;
-			Signature = signature;
-			Connector = connector;
-		}
-
 		public string Name { get; }
-
-		public string Signature { get; set; }
-
-		public string Connector { get; set; }
-
-		public bool DoNotGenerateAcw { get; set; }
-
-		public int ApiSince { get; set; }
 	}
 }

@@ -16,7 +16,7 @@ namespace Android.Runtime
 	/// <c>Android.Resource</c> (package "android").
 	/// Files are the app assembly's embedded resources named <c>Resources/&lt;dir&gt;/&lt;file&gt;</c> (values, layout, menu,
 	/// drawable, color, anim, xml, ...) and <c>Assets/&lt;path&gt;</c>.
-	/// For layout and menu XML by id use <see cref="LoadLayout"/>, <see cref="LoadMenu"/> or <see cref="LoadXml(int)"/>.
+	/// For the XML of a layout or menu by id use <see cref="LoadXml(int)"/>.
 	/// </summary>
 	public static class ResourceReader
 	{
@@ -30,7 +30,6 @@ namespace Android.Runtime
 		static Dictionary<string, string> files;
 		static Dictionary<string, XElement> values;
 		static Dictionary<string, string> assets;
-		static string packageName;
 		static XElement manifest;
 
 		sealed class Table
@@ -69,13 +68,13 @@ namespace Android.Runtime
 			{ "Xml", "xml" },
 		};
 
-		/// <summary>Uses the given assembly as the app (it must carry ResourceDesignerAttribute with IsApplication = true, or name the Resource class type).</summary>
-		public static void Initialize(Assembly assembly, Type resourceClass = null)
+		/// <summary>Uses the given assembly as the app (it must carry ResourceDesignerAttribute with IsApplication = true).</summary>
+		public static void Initialize(Assembly assembly)
 		{
 			lock (sync)
 			{
 				appAssembly = assembly;
-				resourceType = resourceClass ?? FindResourceType(assembly);
+				resourceType = FindResourceType(assembly);
 				app = null;
 				files = null;
 				values = null;
@@ -94,23 +93,11 @@ namespace Android.Runtime
 			}
 		}
 
-		/// <summary>The app's generated Resource class, or null while none is loaded.</summary>
-		public static Type ResourceClass
-		{
-			get
-			{
-				EnsureApp();
-				return resourceType;
-			}
-		}
-
-		/// <summary>The app's package name: settable by a runner; else the manifest's package, else the app assembly's name in lower case.</summary>
+		/// <summary>The app's package name: the manifest's package, else the app assembly's name in lower case.</summary>
 		public static string PackageName
 		{
 			get
 			{
-				if (packageName != null)
-					return packageName;
 				var m = Manifest;
 				var package = m == null ? null : (string)m.Attribute("package");
 				if (!string.IsNullOrEmpty(package))
@@ -118,7 +105,6 @@ namespace Android.Runtime
 				var assembly = AppAssembly;
 				return assembly == null ? "app" : assembly.GetName().Name.ToLowerInvariant();
 			}
-			set { packageName = value; }
 		}
 
 		/// <summary>The app's AndroidManifest.xml when the assembly embeds one (as "AndroidManifest.xml" or "Properties/AndroidManifest.xml"), else null.</summary>
@@ -361,13 +347,6 @@ namespace Android.Runtime
 			return false;
 		}
 
-		/// <summary>The name of a resource id without type ("login_button"), or null.</summary>
-		public static string GetEntryName(int id)
-		{
-			string type, name;
-			return TryGetName(id, out type, out name) ? name : null;
-		}
-
 		/// <summary>"package:type/name" of a resource id, or null.</summary>
 		public static string GetFullName(int id)
 		{
@@ -381,26 +360,6 @@ namespace Android.Runtime
 		public static bool IsFrameworkId(int id)
 		{
 			return ((uint)id >> 24) == 0x01;
-		}
-
-		/// <summary>The ids of one resource type, by name (e.g. every "id" for a runner that prints names).</summary>
-		public static IReadOnlyDictionary<string, int> GetIds(string type)
-		{
-			var result = new Dictionary<string, int>();
-			foreach (var pair in App.ByName)
-			{
-				if (pair.Key.StartsWith(type + "/", StringComparison.Ordinal))
-					result[pair.Key.Substring(type.Length + 1)] = pair.Value;
-			}
-			return result;
-		}
-
-		/// <summary>A styleable array (int[] field of Resource.Styleable) by name, or null.</summary>
-		public static int[] GetStyleable(string name)
-		{
-			var type = ResourceClass == null ? null : ResourceClass.GetNestedType("Styleable", BindingFlags.Public | BindingFlags.NonPublic);
-			var field = type == null ? null : type.GetField(NormalizeName(name), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-			return field == null ? null : field.GetValue(null) as int[];
 		}
 
 		// --- files ---
@@ -476,13 +435,6 @@ namespace Android.Runtime
 			return Files.TryGetValue(type + "/" + NormalizeName(name), out resource) ? resource : null;
 		}
 
-		/// <summary>Opens the embedded file of a resource, or returns null.</summary>
-		public static Stream OpenFile(int id)
-		{
-			var resource = GetFileName(id);
-			return resource == null ? null : appAssembly.GetManifestResourceStream(resource);
-		}
-
 		/// <summary>The XML file of a resource (layout, menu, anim, drawable, color, xml ...) by id, or null when it has none.</summary>
 		public static XDocument LoadXml(int id)
 		{
@@ -491,39 +443,6 @@ namespace Android.Runtime
 				return null;
 			using (var stream = appAssembly.GetManifestResourceStream(resource))
 				return XDocument.Load(stream, LoadOptions.SetLineInfo);
-		}
-
-		/// <summary>The XML file of a resource by type and name, or null.</summary>
-		public static XDocument LoadXml(string type, string name)
-		{
-			var resource = GetFileName(type, name);
-			if (resource == null || !resource.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
-				return null;
-			using (var stream = appAssembly.GetManifestResourceStream(resource))
-				return XDocument.Load(stream, LoadOptions.SetLineInfo);
-		}
-
-		/// <summary>The layout XML of a layout id (Resources/layout/*.xml); throws Resources.NotFoundException when there is none.</summary>
-		public static XDocument LoadLayout(int layoutId)
-		{
-			return LoadXmlOfType(layoutId, "layout");
-		}
-
-		/// <summary>The menu XML of a menu id (Resources/menu/*.xml); throws Resources.NotFoundException when there is none.</summary>
-		public static XDocument LoadMenu(int menuId)
-		{
-			return LoadXmlOfType(menuId, "menu");
-		}
-
-		static XDocument LoadXmlOfType(int id, string expected)
-		{
-			string type, name;
-			if (!TryGetName(id, out type, out name))
-				throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + id.ToString("x", CultureInfo.InvariantCulture));
-			var document = LoadXml(id);
-			if (document == null)
-				throw new Android.Content.Res.Resources.NotFoundException("File res/" + type + "/" + name + ".xml from " + expected + " resource ID #0x" + id.ToString("x", CultureInfo.InvariantCulture) + " not found");
-			return document;
 		}
 
 		// --- assets ---
@@ -536,21 +455,6 @@ namespace Android.Runtime
 			if (map == null || path == null || !map.TryGetValue(path.TrimStart('/'), out resource))
 				return null;
 			return appAssembly.GetManifestResourceStream(resource);
-		}
-
-		/// <summary>The asset names directly inside a folder of Assets/ (files and sub-folders).</summary>
-		public static string[] ListAssets(string path)
-		{
-			var map = Files == null ? null : assets;
-			if (map == null)
-				return new string[0];
-			var prefix = string.IsNullOrEmpty(path) ? "" : path.Trim('/') + "/";
-			return map.Keys
-				.Where(k => k.StartsWith(prefix, StringComparison.Ordinal))
-				.Select(k => k.Substring(prefix.Length).Split('/')[0])
-				.Distinct()
-				.OrderBy(k => k, StringComparer.Ordinal)
-				.ToArray();
 		}
 
 		// --- values ---
@@ -566,7 +470,6 @@ namespace Android.Runtime
 					{
 						var map = new Dictionary<string, XElement>(StringComparer.Ordinal);
 						var qualified = new Dictionary<string, XElement>(StringComparer.Ordinal);
-						EnsureApp();
 						if (appAssembly != null)
 						{
 							foreach (var resource in appAssembly.GetManifestResourceNames())

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Android.Runtime;
 using Java.Lang;
 
 namespace Android.Text
@@ -27,8 +26,6 @@ namespace Android.Text
 		int GetSpanEnd(Java.Lang.Object tag);
 
 		SpanTypes GetSpanFlags(Java.Lang.Object tag);
-
-		int NextSpanTransition(int start, int limit, Class type);
 	}
 
 	public interface ISpannable : ISpanned
@@ -42,11 +39,7 @@ namespace Android.Text
 
 	public interface IEditable : ISpannable, IGetChars
 	{
-		IEditable Append(ICharSequence text);
-
 		IEditable Replace(int st, int en, ICharSequence text);
-
-		IEditable Replace(int st, int en, ICharSequence source, int start, int end);
 
 		IEditable Delete(int st, int en);
 
@@ -146,21 +139,6 @@ namespace Android.Text
 			return span == null ? 0 : span.Flags;
 		}
 
-		public int NextSpanTransition(int start, int limit, Class type)
-		{
-			int next = limit;
-			foreach (var s in spans)
-			{
-				if (type != null && !type.Type.IsInstanceOfType(s.What))
-					continue;
-				if (s.Start > start && s.Start < next)
-					next = s.Start;
-				if (s.End > start && s.End < next)
-					next = s.End;
-			}
-			return next;
-		}
-
 		public override bool Equals(object obj)
 		{
 			var other = obj as ICharSequence;
@@ -240,11 +218,6 @@ namespace Android.Text
 			public SpanTypes GetSpanFlags(Java.Lang.Object tag)
 			{
 				return source.GetSpanFlags(tag);
-			}
-
-			public int NextSpanTransition(int s, int limit, Class type)
-			{
-				return source.NextSpanTransition(start + s, start + limit, type) - start;
 			}
 		}
 	}

@@ -53,16 +53,6 @@ namespace Android.Text
 		}
 	}
 
-	public class InputFilterAllCaps : Java.Lang.Object, IInputFilter
-	{
-		public ICharSequence FilterFormatted(ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
-		{
-			string part = source.ToString().Substring(start, end - start);
-			string upper = part.ToUpperInvariant();
-			return upper == part ? null : new Java.Lang.String(upper);
-		}
-	}
-
 	[Flags]
 	public enum InputTypes
 	{
@@ -144,9 +134,7 @@ namespace Android.Text
 
 	public class TextPaint : Paint
 	{
-		public int BgColor;
 		public int LinkColor;
-		public float Density = 1;
 	}
 
 	// The lines of a text view after a layout pass; nothing here lays out text, so views have none.

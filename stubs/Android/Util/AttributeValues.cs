@@ -121,28 +121,15 @@ namespace Android.Util
 			}
 			if (value[0] == '?')
 				return 0;
-			var units = new[] { "dip", "dp", "sp", "px", "pt", "in", "mm" };
-			var kinds = new[] { ComplexUnitType.Dip, ComplexUnitType.Dip, ComplexUnitType.Sp, ComplexUnitType.Px, ComplexUnitType.Pt, ComplexUnitType.In, ComplexUnitType.Mm };
-			for (int i = 0; i < units.Length; i++)
-			{
-				if (value.EndsWith(units[i], StringComparison.Ordinal))
-				{
-					float number = ParseFloat(value.Substring(0, value.Length - units[i].Length), 0);
-					var resources = ResourcesOf(context);
-					var metrics = resources != null ? resources.DisplayMetrics : new DisplayMetrics();
-					return TypedValue.ApplyDimension(kinds[i], number, metrics);
-				}
-			}
-			return ParseFloat(value, 0);
+			var resources = ResourcesOf(context);
+			float pixels;
+			Android.Runtime.ResourceReader.TryParseDimension(value, resources != null ? resources.DisplayMetrics : null, out pixels);
+			return pixels;
 		}
 
 		public static int ParseDimension(Context context, string value)
 		{
-			float f = ParseDimensionFloat(context, value);
-			int res = (int)(f >= 0 ? f + 0.5f : f - 0.5f);
-			if (res == 0 && f != 0)
-				return f > 0 ? 1 : -1;
-			return res;
+			return TypedValue.PixelSize(ParseDimensionFloat(context, value));
 		}
 
 		public static int ParseLayoutSize(Context context, string value, int defaultValue)

@@ -12,8 +12,6 @@ namespace Android.Util
 
 		string GetAttributeValue(int index);
 
-		string GetAttributeValue(string namespaceURI, string name);
-
 		bool GetAttributeBooleanValue(int index, bool defaultValue);
 
 		string ClassAttribute { get; }
@@ -60,12 +58,6 @@ namespace Android.Util
 			return attributes[index].Value;
 		}
 
-		public string GetAttributeValue(string namespaceURI, string name)
-		{
-			int index = IndexOf(namespaceURI, name);
-			return index < 0 ? null : attributes[index].Value;
-		}
-
 		int IndexOf(string namespaceURI, string name)
 		{
 			for (int i = 0; i < attributes.Count; i++)
@@ -81,7 +73,11 @@ namespace Android.Util
 
 		public string ClassAttribute
 		{
-			get { return GetAttributeValue(null, "class"); }
+			get
+			{
+				int index = IndexOf(null, "class");
+				return index < 0 ? null : attributes[index].Value;
+			}
 		}
 	}
 }

@@ -32,5 +32,14 @@ namespace Android.Util
 			}
 			return 0;
 		}
+
+		// A dimension in whole pixels, as Android rounds it: to the nearest, but at least one pixel when it is not zero.
+		internal static int PixelSize(float value)
+		{
+			int res = (int)(value >= 0 ? value + 0.5f : value - 0.5f);
+			if (res != 0 || value == 0)
+				return res;
+			return value > 0 ? 1 : -1;
+		}
 	}
 }

@@ -90,14 +90,12 @@ namespace Android.Views
 	public enum WindowFeatures
 	{
 		NoTitle = 1,
-		SwipeToDismiss = 11,
 	}
 
 	[Flags]
 	public enum WindowManagerFlags
 	{
 		LayoutNoLimits = 512,
-		DismissKeyguard = 4194304,
 	}
 
 	public enum FocusSearchDirection

@@ -24,8 +24,6 @@ namespace Android.Views
 			doubleTapListener = listener as IOnDoubleTapListener;
 		}
 
-		public bool IsLongpressEnabled { get; set; } = true;
-
 		public virtual bool OnTouchEvent(MotionEvent ev)
 		{
 			bool handled = false;
@@ -54,7 +52,7 @@ namespace Android.Views
 				case MotionEventActions.Up:
 					if (down != null && !moved)
 					{
-						if (IsLongpressEnabled && ev.EventTime - down.DownTime >= ViewConfiguration.LongPressTimeout)
+						if (ev.EventTime - down.DownTime >= ViewConfiguration.LongPressTimeout)
 							listener.OnLongPress(down);
 						else
 						{
@@ -137,11 +135,8 @@ namespace Android.Views
 	// Single-pointer events carry no pinch, so a scale gesture never begins here; the detector keeps its last state.
 	public class ScaleGestureDetector : Java.Lang.Object
 	{
-		readonly IOnScaleGestureListener listener;
-
 		public ScaleGestureDetector(Context context, IOnScaleGestureListener listener)
 		{
-			this.listener = listener;
 		}
 
 		public float ScaleFactor { get; private set; } = 1;

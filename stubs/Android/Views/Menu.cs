@@ -1,8 +1,7 @@
-// Stand-in for the menus of Android.Views (Mono.Android): IMenu, IMenuItem, ISubMenu, IContextMenu, MenuInflater from Resources/menu, and the menu objects a runner presses.
+// Stand-in for the menus of Android.Views (Mono.Android): IMenu, IMenuItem, IContextMenu, MenuInflater from Resources/menu, and the menu objects a runner presses.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Linq;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Runtime;
@@ -15,8 +14,6 @@ namespace Android.Views
 	{
 		IMenuItem Add(int groupId, int itemId, int order, ICharSequence title);
 
-		ISubMenu AddSubMenu(int groupId, int itemId, int order, ICharSequence title);
-
 		IMenuItem FindItem(int id);
 
 		IMenuItem GetItem(int index);
@@ -25,16 +22,7 @@ namespace Android.Views
 
 		void RemoveItem(int id);
 
-		void SetGroupVisible(int group, bool visible);
-
-		void SetGroupEnabled(int group, bool enabled);
-
 		bool PerformIdentifierAction(int id, MenuPerformFlags flags);
-	}
-
-	public interface ISubMenu : IMenu
-	{
-		IMenuItem Item { get; }
 	}
 
 	public interface IContextMenu : IMenu
@@ -64,8 +52,6 @@ namespace Android.Views
 
 		IMenuItem SetTitle(ICharSequence title);
 
-		IMenuItem SetTitleCondensed(ICharSequence title);
-
 		bool IsVisible { get; }
 
 		IMenuItem SetVisible(bool visible);
@@ -73,8 +59,6 @@ namespace Android.Views
 		bool IsEnabled { get; }
 
 		IMenuItem SetEnabled(bool enabled);
-
-		IMenuItem SetCheckable(bool checkable);
 
 		bool IsChecked { get; }
 
@@ -88,17 +72,11 @@ namespace Android.Views
 
 		IMenuItem SetActionView(View view);
 
-		IMenuItem SetActionView(int resId);
-
 		void SetShowAsAction(ShowAsAction actionEnum);
 
 		bool ExpandActionView();
 
 		bool CollapseActionView();
-
-		bool HasSubMenu { get; }
-
-		ISubMenu SubMenu { get; }
 
 		IMenuItem SetOnActionExpandListener(IMenuItemOnActionExpandListener listener);
 	}
@@ -116,11 +94,6 @@ namespace Android.Views
 		public static IMenuItem SetTitle(this IMenuItem menuItem, string title)
 		{
 			return menuItem.SetTitle(title == null ? null : new Java.Lang.String(title));
-		}
-
-		public static IMenuItem SetTitleCondensed(this IMenuItem menuItem, string title)
-		{
-			return menuItem.SetTitleCondensed(title == null ? null : new Java.Lang.String(title));
 		}
 	}
 
@@ -147,7 +120,7 @@ namespace Android.Views
 		// Told when items are added or removed (a view that shows the menu rebuilds itself).
 		internal Action Changed;
 
-		internal MenuItemImpl AddInternal(int groupId, int itemId, int order, ICharSequence title)
+		public IMenuItem Add(int groupId, int itemId, int order, ICharSequence title)
 		{
 			var item = new MenuItemImpl(this, groupId, itemId, order, title);
 			items.Add(item);
@@ -155,34 +128,9 @@ namespace Android.Views
 			return item;
 		}
 
-		public IMenuItem Add(int groupId, int itemId, int order, ICharSequence title)
-		{
-			return AddInternal(groupId, itemId, order, title);
-		}
-
-		public ISubMenu AddSubMenu(int groupId, int itemId, int order, ICharSequence title)
-		{
-			var item = AddInternal(groupId, itemId, order, title);
-			var subMenu = new SubMenuBuilder(Context, item);
-			subMenu.ItemSelected = i => ItemSelected != null && ItemSelected(i);
-			item.SetSubMenu(subMenu);
-			return subMenu;
-		}
-
 		public IMenuItem FindItem(int id)
 		{
-			foreach (var item in items)
-			{
-				if (item.ItemId == id)
-					return item;
-				if (item.HasSubMenu)
-				{
-					var found = item.SubMenu.FindItem(id);
-					if (found != null)
-						return found;
-				}
-			}
-			return null;
+			return items.FirstOrDefault(i => i.ItemId == id);
 		}
 
 		public IMenuItem GetItem(int index)
@@ -201,18 +149,6 @@ namespace Android.Views
 			Changed?.Invoke();
 		}
 
-		public void SetGroupVisible(int group, bool visible)
-		{
-			foreach (var item in items.Where(i => i.GroupId == group))
-				item.SetVisible(visible);
-		}
-
-		public void SetGroupEnabled(int group, bool enabled)
-		{
-			foreach (var item in items.Where(i => i.GroupId == group))
-				item.SetEnabled(enabled);
-		}
-
 		// Presses the item with this id, as a tap on it would.
 		public bool PerformIdentifierAction(int id, MenuPerformFlags flags)
 		{
@@ -226,63 +162,11 @@ namespace Android.Views
 		}
 	}
 
-	public class SubMenuBuilder : MenuBuilder, ISubMenu
-	{
-		readonly MenuItemImpl item;
-
-		public SubMenuBuilder(Context context, MenuItemImpl item) : base(context)
-		{
-			this.item = item;
-		}
-
-		public IMenuItem Item
-		{
-			get { return item; }
-		}
-	}
-
-	// A context menu opened by a long press; the last one opened is kept for a runner.
+	// A context menu, filled by the views' listeners when a long press opens it.
 	public class ContextMenuBuilder : MenuBuilder, IContextMenu
 	{
 		public ContextMenuBuilder(Context context) : base(context)
 		{
-		}
-
-		public static ContextMenuBuilder Current { get; private set; }
-
-		public View View { get; private set; }
-
-		internal void Show(View view)
-		{
-			View = view;
-			var activity = ActivityOf(view.Context);
-			if (activity != null)
-				ItemSelected = item =>
-				{
-					Current = null;
-					return activity.OnContextItemSelected(item);
-				};
-			Current = this;
-		}
-
-		public static void Dismiss()
-		{
-			Current = null;
-		}
-
-		static Android.App.Activity ActivityOf(Context context)
-		{
-			while (context != null)
-			{
-				var activity = context as Android.App.Activity;
-				if (activity != null)
-					return activity;
-				var wrapper = context as ContextWrapper;
-				if (wrapper == null)
-					return null;
-				context = wrapper.BaseContext;
-			}
-			return null;
 		}
 	}
 
@@ -290,15 +174,12 @@ namespace Android.Views
 	{
 		readonly MenuBuilder menu;
 		ICharSequence title;
-		ICharSequence titleCondensed;
 		bool visible = true;
 		bool enabled = true;
-		bool checkable;
 		bool @checked;
 		Drawable icon;
 		View actionView;
 		bool actionViewExpanded;
-		SubMenuBuilder subMenu;
 		IMenuItemOnActionExpandListener expandListener;
 
 		internal MenuItemImpl(MenuBuilder menu, int groupId, int itemId, int order, ICharSequence title)
@@ -329,12 +210,6 @@ namespace Android.Views
 			return this;
 		}
 
-		public IMenuItem SetTitleCondensed(ICharSequence title)
-		{
-			titleCondensed = title;
-			return this;
-		}
-
 		public bool IsVisible
 		{
 			get { return visible; }
@@ -354,12 +229,6 @@ namespace Android.Views
 		public IMenuItem SetEnabled(bool enabled)
 		{
 			this.enabled = enabled;
-			return this;
-		}
-
-		public IMenuItem SetCheckable(bool checkable)
-		{
-			this.checkable = checkable;
 			return this;
 		}
 
@@ -396,12 +265,6 @@ namespace Android.Views
 			return this;
 		}
 
-		public IMenuItem SetActionView(int resId)
-		{
-			actionView = LayoutInflater.From(menu.Context).Inflate(resId, null, false);
-			return this;
-		}
-
 		public void SetShowAsAction(ShowAsAction actionEnum)
 		{
 			ShowAsAction = actionEnum;
@@ -429,21 +292,6 @@ namespace Android.Views
 			return true;
 		}
 
-		public bool HasSubMenu
-		{
-			get { return subMenu != null; }
-		}
-
-		public ISubMenu SubMenu
-		{
-			get { return subMenu; }
-		}
-
-		internal void SetSubMenu(SubMenuBuilder subMenu)
-		{
-			this.subMenu = subMenu;
-		}
-
 		public IMenuItem SetOnActionExpandListener(IMenuItemOnActionExpandListener listener)
 		{
 			expandListener = listener;
@@ -459,7 +307,7 @@ namespace Android.Views
 				return true;
 			if (actionView != null && (ShowAsAction & ShowAsAction.CollapseActionView) != 0)
 				return ExpandActionView();
-			return subMenu != null;
+			return false;
 		}
 
 		public override string ToString()
@@ -484,41 +332,15 @@ namespace Android.Views
 			this.context = context;
 		}
 
-		// Adds the items of the menu resource to the menu, groups and sub-menus included.
+		// Adds the items of the menu resource to the menu.
 		public virtual void Inflate(int menuRes, IMenu menu)
 		{
-			var document = XmlResources.Load(context, menuRes, "menu");
-			AddItems(document.Root, menu, 0);
+			foreach (var element in XmlResources.Load(context, menuRes, "menu").Root.Elements())
+				if (element.Name.LocalName == "item")
+					AddItem(AttributeValues.Of(XmlResources.AttributesOf(element, "menu")), menu);
 		}
 
-		void AddItems(XElement parent, IMenu menu, int groupId)
-		{
-			foreach (var element in parent.Elements())
-			{
-				var values = element.Attributes().Where(a => !a.IsNamespaceDeclaration).GroupBy(a => a.Name.LocalName).ToDictionary(g => g.Key, g => g.Last().Value);
-				string value;
-				switch (element.Name.LocalName)
-				{
-					case "group":
-					{
-						int group = values.TryGetValue("id", out value) ? AttributeValues.ResolveId(context, value) : 0;
-						AddItems(element, menu, group);
-						bool visible = !values.TryGetValue("visible", out value) || AttributeValues.ParseBoolean(value, true);
-						bool enabled = !values.TryGetValue("enabled", out value) || AttributeValues.ParseBoolean(value, true);
-						if (!visible)
-							menu.SetGroupVisible(group, false);
-						if (!enabled)
-							menu.SetGroupEnabled(group, false);
-						break;
-					}
-					case "item":
-						AddItem(element, values, menu, groupId);
-						break;
-				}
-			}
-		}
-
-		void AddItem(XElement element, Dictionary<string, string> values, IMenu menu, int groupId)
+		void AddItem(Dictionary<string, string> values, IMenu menu)
 		{
 			string value;
 			int id = values.TryGetValue("id", out value) ? AttributeValues.ResolveId(context, value) : 0;
@@ -526,17 +348,7 @@ namespace Android.Views
 				id = 0;
 			int order = values.TryGetValue("orderInCategory", out value) ? AttributeValues.ParseInt(value, 0) : 0;
 			string title = values.TryGetValue("title", out value) ? AttributeValues.ResolveString(context, value) : null;
-			var titleSequence = title == null ? null : new Java.Lang.String(title);
-			var subMenuElement = element.Element(element.Name.Namespace + "menu") ?? element.Elements().FirstOrDefault(e => e.Name.LocalName == "menu");
-			IMenuItem item;
-			if (subMenuElement != null)
-			{
-				var subMenu = menu.AddSubMenu(groupId, id, order, titleSequence);
-				item = subMenu.Item;
-				AddItems(subMenuElement, subMenu, 0);
-			}
-			else
-				item = menu.Add(groupId, id, order, titleSequence);
+			var item = menu.Add(0, id, order, title == null ? null : new Java.Lang.String(title));
 			if (values.TryGetValue("icon", out value))
 			{
 				int icon = AttributeValues.ResolveReference(context, value, "drawable");
@@ -547,21 +359,11 @@ namespace Android.Views
 				item.SetVisible(AttributeValues.ParseBoolean(value, true));
 			if (values.TryGetValue("enabled", out value))
 				item.SetEnabled(AttributeValues.ParseBoolean(value, true));
-			if (values.TryGetValue("checkable", out value))
-				item.SetCheckable(AttributeValues.ParseBoolean(value, false));
 			if (values.TryGetValue("checked", out value))
 				item.SetChecked(AttributeValues.ParseBoolean(value, false));
-			if (values.TryGetValue("titleCondensed", out value))
-				item.SetTitleCondensed(AttributeValues.ResolveString(context, value));
 			if (values.TryGetValue("showAsAction", out value))
 				item.SetShowAsAction(ParseShowAsAction(value));
-			if (values.TryGetValue("actionLayout", out value))
-			{
-				int layout = AttributeValues.ResolveReference(context, value, "layout");
-				if (layout != 0)
-					item.SetActionView(layout);
-			}
-			else if (values.TryGetValue("actionViewClass", out value))
+			if (values.TryGetValue("actionViewClass", out value))
 				item.SetActionView(CreateActionView(value));
 		}
 

@@ -20,12 +20,12 @@ namespace Android.Views
 		/// <summary>A new touch event at (x, y) in window coordinates (the raw position too), with one pointer.</summary>
 		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
 		{
-			return new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y, rawX = x, rawY = y, MetaState = metaState, PointerCount = 1 };
+			return new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y, rawX = x, rawY = y };
 		}
 
 		public static MotionEvent Obtain(MotionEvent other)
 		{
-			return new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y, rawX = other.rawX, rawY = other.rawY, MetaState = other.MetaState, PointerCount = other.PointerCount };
+			return new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y, rawX = other.rawX, rawY = other.rawY };
 		}
 
 		public long DownTime { get; private set; }
@@ -36,10 +36,6 @@ namespace Android.Views
 		{
 			get { return Action & MotionEventActions.Mask; }
 		}
-
-		public int MetaState { get; private set; }
-
-		public int PointerCount { get; private set; }
 
 		public float RawX
 		{

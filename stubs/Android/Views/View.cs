@@ -28,7 +28,6 @@ namespace Android.Views
 		bool focused;
 		bool selected;
 		Java.Lang.Object tag;
-		Dictionary<int, Java.Lang.Object> keyedTags;
 		ViewGroup.LayoutParams layoutParameters;
 		Drawable background;
 		Drawable foreground;
@@ -140,25 +139,14 @@ namespace Android.Views
 				if (visibility == value)
 					return;
 				visibility = value;
-				OnVisibilityChanged(this, value);
 				RequestLayout();
 			}
-		}
-
-		protected virtual void OnVisibilityChanged(View changedView, ViewStates visibility)
-		{
 		}
 
 		public virtual bool Enabled
 		{
 			get { return enabled; }
-			set
-			{
-				if (enabled == value)
-					return;
-				enabled = value;
-				RefreshDrawableState();
-			}
+			set { enabled = value; }
 		}
 
 		public virtual bool Clickable
@@ -215,13 +203,6 @@ namespace Android.Views
 		{
 			get { return tag; }
 			set { tag = value; }
-		}
-
-		public virtual void SetTag(int key, Java.Lang.Object tag)
-		{
-			if (keyedTags == null)
-				keyedTags = new Dictionary<int, Java.Lang.Object>();
-			keyedTags[key] = tag;
 		}
 
 		public virtual ViewGroup.LayoutParams LayoutParameters
@@ -488,15 +469,6 @@ namespace Android.Views
 		{
 		}
 
-		public virtual void RefreshDrawableState()
-		{
-			DrawableStateChanged();
-		}
-
-		protected virtual void DrawableStateChanged()
-		{
-		}
-
 		public virtual void Draw(Canvas canvas)
 		{
 			OnDraw(canvas);
@@ -591,15 +563,6 @@ namespace Android.Views
 		{
 		}
 
-		protected virtual void OnFinishInflate()
-		{
-		}
-
-		internal void FinishInflate()
-		{
-			OnFinishInflate();
-		}
-
 		public void AddOnLayoutChangeListener(IOnLayoutChangeListener listener)
 		{
 			if (layoutChangeListeners == null)
@@ -624,11 +587,6 @@ namespace Android.Views
 		internal virtual View FindViewTraversal(int id)
 		{
 			return Id == id ? this : null;
-		}
-
-		internal virtual View FindViewWithTagTraversal(Java.Lang.Object tag)
-		{
-			return tag.Equals(this.tag) ? this : null;
 		}
 
 		// The views of this subtree that react to touch (clickable or long-clickable ones), in tree order.
@@ -705,7 +663,6 @@ namespace Android.Views
 		internal void DispatchAttachedToWindow()
 		{
 			OnAttachedToWindow();
-			ViewAttachedToWindow?.Invoke(this, new ViewAttachedToWindowEventArgs(this));
 			foreach (var child in ChildrenForDispatch())
 				child.DispatchAttachedToWindow();
 		}
@@ -715,7 +672,6 @@ namespace Android.Views
 			foreach (var child in ChildrenForDispatch())
 				child.DispatchDetachedFromWindow();
 			OnDetachedFromWindow();
-			ViewDetachedFromWindow?.Invoke(this, new ViewDetachedFromWindowEventArgs(this));
 		}
 
 		internal virtual IEnumerable<View> ChildrenForDispatch()
@@ -730,10 +686,6 @@ namespace Android.Views
 		protected virtual void OnDetachedFromWindow()
 		{
 		}
-
-		public event EventHandler<ViewAttachedToWindowEventArgs> ViewAttachedToWindow;
-
-		public event EventHandler<ViewDetachedFromWindowEventArgs> ViewDetachedFromWindow;
 
 		public static View Inflate(Context context, int resource, ViewGroup root)
 		{
@@ -770,23 +722,12 @@ namespace Android.Views
 		internal void ChangeFocus(bool gainFocus)
 		{
 			focused = gainFocus;
-			OnFocusChanged(gainFocus, FocusSearchDirection.Down, null);
 			onFocusChangeListener?.OnFocusChange(this, gainFocus);
-		}
-
-		protected virtual void OnFocusChanged(bool gainFocus, FocusSearchDirection direction, Rect previouslyFocusedRect)
-		{
 		}
 
 		public virtual View FindFocus()
 		{
 			return focused ? this : null;
-		}
-
-		public IOnFocusChangeListener OnFocusChangeListener
-		{
-			get { return onFocusChangeListener; }
-			set { onFocusChangeListener = value; }
 		}
 
 		// --- clicks and touches ---
@@ -885,7 +826,7 @@ namespace Android.Views
 				if (focusRelay == null || onFocusChangeListener != focusRelay)
 				{
 					focusRelay = new FocusRelay(this);
-					OnFocusChangeListener = focusRelay;
+					onFocusChangeListener = focusRelay;
 				}
 				focusRelay.Handler += value;
 			}
@@ -996,10 +937,7 @@ namespace Android.Views
 				return false;
 			var menu = new ContextMenuBuilder(context);
 			CreateContextMenu(menu);
-			if (menu.Size() == 0)
-				return false;
-			menu.Show(this);
-			return true;
+			return menu.Size() > 0;
 		}
 
 		public void CreateContextMenu(IContextMenu menu)
@@ -1218,57 +1156,6 @@ namespace Android.Views
 			public int OldScrollX { get; }
 
 			public int OldScrollY { get; }
-		}
-
-		public class LayoutChangeEventArgs : EventArgs
-		{
-			public LayoutChangeEventArgs(int left, int top, int right, int bottom, int oldLeft, int oldTop, int oldRight, int oldBottom)
-			{
-				Left = left;
-				Top = top;
-				Right = right;
-				Bottom = bottom;
-				OldLeft = oldLeft;
-				OldTop = oldTop;
-				OldRight = oldRight;
-				OldBottom = oldBottom;
-			}
-
-			public int Left { get; }
-
-			public int Top { get; }
-
-			public int Right { get; }
-
-			public int Bottom { get; }
-
-			public int OldLeft { get; }
-
-			public int OldTop { get; }
-
-			public int OldRight { get; }
-
-			public int OldBottom { get; }
-		}
-
-		public class ViewAttachedToWindowEventArgs : EventArgs
-		{
-			public ViewAttachedToWindowEventArgs(View attachedView)
-			{
-				AttachedView = attachedView;
-			}
-
-			public View AttachedView { get; }
-		}
-
-		public class ViewDetachedFromWindowEventArgs : EventArgs
-		{
-			public ViewDetachedFromWindowEventArgs(View detachedView)
-			{
-				DetachedView = detachedView;
-			}
-
-			public View DetachedView { get; }
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android.Views.ViewGroup, IViewParent, IViewManager and the layout params (Mono.Android): a view that holds children in order.
+// Stand-in for Android.Views.ViewGroup, IViewParent and the layout params (Mono.Android): a view that holds children in order.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -11,18 +11,9 @@ namespace Android.Views
 	public interface IViewParent : IJavaObject
 	{
 		void RequestLayout();
-
-		void RequestDisallowInterceptTouchEvent(bool disallowIntercept);
 	}
 
-	public interface IViewManager : IJavaObject
-	{
-		void AddView(View view, ViewGroup.LayoutParams @params);
-
-		void RemoveView(View view);
-	}
-
-	public abstract partial class ViewGroup : View, IViewParent, IViewManager
+	public abstract partial class ViewGroup : View, IViewParent
 	{
 		readonly List<View> children = new List<View>();
 
@@ -32,31 +23,18 @@ namespace Android.Views
 
 		protected ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
-			ApplyGroupAttributes(attrs);
 		}
 
 		protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
 		{
-			ApplyGroupAttributes(attrs);
 		}
 
 		protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
 		{
-			ApplyGroupAttributes(attrs);
 		}
 
 		protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
-		}
-
-		void ApplyGroupAttributes(IAttributeSet attrs)
-		{
-			var values = AttributeValues.Of(attrs);
-			string value;
-			if (values.TryGetValue("clipChildren", out value))
-				ClipChildren = AttributeValues.ParseBoolean(value, true);
-			if (values.TryGetValue("clipToPadding", out value))
-				ClipToPadding = AttributeValues.ParseBoolean(value, true);
 		}
 
 		public int ChildCount
@@ -67,17 +45,6 @@ namespace Android.Views
 		public View GetChildAt(int index)
 		{
 			return index >= 0 && index < children.Count ? children[index] : null;
-		}
-
-		public View FocusedChild
-		{
-			get
-			{
-				foreach (var child in children)
-					if (child.HasFocus || (child is ViewGroup group && group.FocusedChild != null))
-						return child;
-				return null;
-			}
 		}
 
 		public override bool HasFocus
@@ -105,8 +72,6 @@ namespace Android.Views
 		}
 
 		public virtual bool ClipChildren { get; set; } = true;
-
-		public virtual bool ClipToPadding { get; set; } = true;
 
 		public void SetClipChildren(bool clipChildren)
 		{
@@ -145,8 +110,6 @@ namespace Android.Views
 			children.Insert(index, child);
 			child.parent = this;
 			child.MergeTreeObserverInto(RootView);
-			OnViewAdded(child);
-			ChildViewAdded?.Invoke(this, new ChildViewAddedEventArgs(this, child));
 			if (IsAttachedToWindow)
 				child.DispatchAttachedToWindow();
 			RequestLayout();
@@ -194,8 +157,6 @@ namespace Android.Views
 			child.parent = null;
 			if (attached)
 				child.DispatchDetachedFromWindow();
-			OnViewRemoved(child);
-			ChildViewRemoved?.Invoke(this, new ChildViewRemovedEventArgs(this, child));
 			RequestLayout();
 		}
 
@@ -204,18 +165,6 @@ namespace Android.Views
 			for (int i = children.Count - 1; i >= 0; i--)
 				RemoveViewAt(i);
 		}
-
-		public virtual void OnViewAdded(View child)
-		{
-		}
-
-		public virtual void OnViewRemoved(View child)
-		{
-		}
-
-		public event EventHandler<ChildViewAddedEventArgs> ChildViewAdded;
-
-		public event EventHandler<ChildViewRemovedEventArgs> ChildViewRemoved;
 
 		internal override View FindViewTraversal(int id)
 		{
@@ -230,34 +179,15 @@ namespace Android.Views
 			return null;
 		}
 
-		internal override View FindViewWithTagTraversal(Java.Lang.Object tag)
-		{
-			if (tag.Equals(Tag))
-				return this;
-			foreach (var child in children.ToArray())
-			{
-				var found = child.FindViewWithTagTraversal(tag);
-				if (found != null)
-					return found;
-			}
-			return null;
-		}
-
 		internal override IEnumerable<View> ChildrenForDispatch()
 		{
 			return children.ToArray();
 		}
 
-		// The children in order, for a runner walking the tree.
+		// The children in order, for the containers built on this one.
 		public IReadOnlyList<View> Children
 		{
 			get { return children.ToArray(); }
-		}
-
-		public override bool Enabled
-		{
-			get { return base.Enabled; }
-			set { base.Enabled = value; }
 		}
 
 		// --- layout params ---
@@ -308,13 +238,6 @@ namespace Android.Views
 					continue;
 				child.Layout(PaddingLeft, PaddingTop, PaddingLeft + child.MeasuredWidth, PaddingTop + child.MeasuredHeight);
 			}
-		}
-
-		protected virtual void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec)
-		{
-			foreach (var child in children)
-				if (child.Visibility != ViewStates.Gone)
-					MeasureChild(child, widthMeasureSpec, heightMeasureSpec);
 		}
 
 		protected virtual void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec)
@@ -392,12 +315,6 @@ namespace Android.Views
 			return false;
 		}
 
-		public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
-		{
-			if (Parent != null)
-				Parent.RequestDisallowInterceptTouchEvent(disallowIntercept);
-		}
-
 		public override bool DispatchTouchEvent(MotionEvent e)
 		{
 			if (OnInterceptTouchEvent(e))
@@ -465,16 +382,12 @@ namespace Android.Views
 			{
 			}
 
+			// The margins are copied too when the source has them.
 			public MarginLayoutParams(LayoutParams source) : base(source)
 			{
-			}
-
-			public MarginLayoutParams(MarginLayoutParams source) : base(source)
-			{
-				LeftMargin = source.LeftMargin;
-				TopMargin = source.TopMargin;
-				RightMargin = source.RightMargin;
-				BottomMargin = source.BottomMargin;
+				var margins = source as MarginLayoutParams;
+				if (margins != null)
+					SetMargins(margins.LeftMargin, margins.TopMargin, margins.RightMargin, margins.BottomMargin);
 			}
 
 			public MarginLayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
@@ -518,32 +431,6 @@ namespace Android.Views
 				RightMargin = right;
 				BottomMargin = bottom;
 			}
-		}
-
-		public class ChildViewAddedEventArgs : EventArgs
-		{
-			public ChildViewAddedEventArgs(View parent, View child)
-			{
-				Parent = parent;
-				Child = child;
-			}
-
-			public View Parent { get; }
-
-			public View Child { get; }
-		}
-
-		public class ChildViewRemovedEventArgs : EventArgs
-		{
-			public ChildViewRemovedEventArgs(View parent, View child)
-			{
-				Parent = parent;
-				Child = child;
-			}
-
-			public View Parent { get; }
-
-			public View Child { get; }
 		}
 	}
 }

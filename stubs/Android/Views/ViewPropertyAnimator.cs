@@ -13,18 +13,12 @@ namespace Android.Views
 		readonly List<Action> pendingValues = new List<Action>();
 		long duration = 300;
 		Animator.IAnimatorListener listener;
-		Action withStart;
-		Action withEnd;
 		bool scheduled;
-		Action pendingEnd;
-		Handler handler;
 
 		internal ViewPropertyAnimator(View view)
 		{
 			this.view = view;
 		}
-
-		public long StartDelay { get; private set; }
 
 		ViewPropertyAnimator Queue(Action apply)
 		{
@@ -72,29 +66,20 @@ namespace Android.Views
 			return this;
 		}
 
-		// Starts what was queued: the listener hears the start now and the end, with the values set, after the delay and duration.
+		// Starts what was queued: the listener hears the start now and the end, with the values set, after the duration.
 		public void Start()
 		{
 			scheduled = false;
 			var values = pendingValues.ToArray();
 			pendingValues.Clear();
-			var startAction = withStart;
-			var endAction = withEnd;
-			withStart = null;
-			withEnd = null;
 			var currentListener = listener;
-			startAction?.Invoke();
 			currentListener?.OnAnimationStart(null);
-			handler = new Handler(Looper.MainLooper);
-			pendingEnd = () =>
+			new Handler(Looper.MainLooper).PostDelayed(() =>
 			{
-				pendingEnd = null;
 				foreach (var apply in values)
 					apply();
 				currentListener?.OnAnimationEnd(null);
-				endAction?.Invoke();
-			};
-			handler.PostDelayed(pendingEnd, StartDelay + duration);
+			}, duration);
 		}
 	}
 

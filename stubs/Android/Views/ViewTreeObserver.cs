@@ -7,13 +7,9 @@ namespace Android.Views
 {
 	public sealed class ViewTreeObserver : Java.Lang.Object
 	{
-		readonly List<IOnGlobalLayoutListener> globalLayout = new List<IOnGlobalLayoutListener>();
 		readonly List<IOnPreDrawListener> preDraw = new List<IOnPreDrawListener>();
 		readonly List<IOnScrollChangedListener> scrollChanged = new List<IOnScrollChangedListener>();
-		readonly List<IOnGlobalFocusChangeListener> globalFocus = new List<IOnGlobalFocusChangeListener>();
 		readonly List<EventHandler> globalLayoutHandlers = new List<EventHandler>();
-		readonly List<EventHandler<PreDrawEventArgs>> preDrawHandlers = new List<EventHandler<PreDrawEventArgs>>();
-		readonly List<EventHandler> scrollChangedHandlers = new List<EventHandler>();
 
 		internal ViewTreeObserver()
 		{
@@ -21,13 +17,9 @@ namespace Android.Views
 
 		internal void Merge(ViewTreeObserver other)
 		{
-			globalLayout.AddRange(other.globalLayout);
 			preDraw.AddRange(other.preDraw);
 			scrollChanged.AddRange(other.scrollChanged);
-			globalFocus.AddRange(other.globalFocus);
 			globalLayoutHandlers.AddRange(other.globalLayoutHandlers);
-			preDrawHandlers.AddRange(other.preDrawHandlers);
-			scrollChangedHandlers.AddRange(other.scrollChangedHandlers);
 		}
 
 		public void AddOnPreDrawListener(IOnPreDrawListener listener)
@@ -53,38 +45,20 @@ namespace Android.Views
 
 		public void DispatchOnGlobalLayout()
 		{
-			foreach (var listener in globalLayout.ToArray())
-				listener.OnGlobalLayout();
 			foreach (var handler in globalLayoutHandlers.ToArray())
 				handler(this, EventArgs.Empty);
 		}
 
-		// True when no listener cancels the drawing pass.
-		public bool DispatchOnPreDraw()
+		public void DispatchOnPreDraw()
 		{
-			bool cancel = false;
 			foreach (var listener in preDraw.ToArray())
-				cancel |= !listener.OnPreDraw();
-			foreach (var handler in preDrawHandlers.ToArray())
-			{
-				var args = new PreDrawEventArgs(true);
-				handler(this, args);
-				cancel |= !args.Handled;
-			}
-			return !cancel;
+				listener.OnPreDraw();
 		}
 
 		internal void DispatchOnScrollChanged()
 		{
 			foreach (var listener in scrollChanged.ToArray())
 				listener.OnScrollChanged();
-			foreach (var handler in scrollChangedHandlers.ToArray())
-				handler(this, EventArgs.Empty);
-		}
-
-		public interface IOnGlobalLayoutListener : IJavaObject
-		{
-			void OnGlobalLayout();
 		}
 
 		public interface IOnPreDrawListener : IJavaObject
@@ -95,20 +69,6 @@ namespace Android.Views
 		public interface IOnScrollChangedListener : IJavaObject
 		{
 			void OnScrollChanged();
-		}
-
-		public interface IOnGlobalFocusChangeListener : IJavaObject
-		{
-		}
-
-		public class PreDrawEventArgs : EventArgs
-		{
-			public PreDrawEventArgs(bool handled)
-			{
-				Handled = handled;
-			}
-
-			public bool Handled { get; set; }
 		}
 	}
 }

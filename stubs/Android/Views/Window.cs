@@ -157,7 +157,7 @@ namespace Android.Views
 		public GravityFlags Gravity { get; set; }
 	}
 
-	public interface IWindowManager : IViewManager
+	public interface IWindowManager : IJavaObject
 	{
 		Display DefaultDisplay { get; }
 	}
@@ -177,11 +177,10 @@ namespace Android.Views
 		}
 	}
 
-	// The window manager of a context: views added here (pop-ups) sit on their own decor.
+	// The window manager of a context: the display's size.
 	public class WindowManagerImpl : Java.Lang.Object, IWindowManager
 	{
 		readonly Context context;
-		readonly List<View> views = new List<View>();
 
 		public WindowManagerImpl(Context context)
 		{
@@ -191,17 +190,6 @@ namespace Android.Views
 		public Display DefaultDisplay
 		{
 			get { return new Display(context != null ? context.Resources.DisplayMetrics : new DisplayMetrics()); }
-		}
-
-		public void AddView(View view, ViewGroup.LayoutParams @params)
-		{
-			view.LayoutParameters = @params;
-			views.Add(view);
-		}
-
-		public void RemoveView(View view)
-		{
-			views.Remove(view);
 		}
 	}
 }

@@ -6,7 +6,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
-using Android.Views;
 using Android.Widget;
 
 namespace Android.Webkit
@@ -55,10 +54,6 @@ namespace Android.Webkit
 		{
 		}
 
-		public virtual void OnPageFinished(WebView view, string url)
-		{
-		}
-
 		public virtual void OnPageCommitVisible(WebView view, string url)
 		{
 		}
@@ -69,11 +64,7 @@ namespace Android.Webkit
 		WebViewClient client = new WebViewClient();
 		readonly List<string> history = new List<string>();
 
-		public WebView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
-		{
-		}
-
-		public WebView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs)
+		public WebView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			Settings = new WebSettings();
 		}
@@ -120,29 +111,10 @@ namespace Android.Webkit
 					if (Url != url)
 						return;
 					client.OnPageCommitVisible(this, url);
-					client.OnPageFinished(this, url);
 				});
 			});
 		}
 
-		// A link followed inside the page: the client may take it; otherwise the view loads it.
-		public bool FollowLink(string url)
-		{
-			if (client.ShouldOverrideUrlLoading(this, new Request(url)))
-				return true;
-			Load(url, null);
-			return false;
-		}
-
-		sealed class Request : Java.Lang.Object, IWebResourceRequest
-		{
-			public Request(string url)
-			{
-				Url = Android.Net.Uri.Parse(url);
-			}
-
-			public Android.Net.Uri Url { get; }
-		}
 	}
 
 	public class MimeTypeMap : Java.Lang.Object

@@ -73,18 +73,6 @@ namespace Android.Widget
 		public const int InvalidPosition = -1;
 		public const long InvalidRowId = long.MinValue;
 
-		protected AdapterView(Context context) : base(context)
-		{
-		}
-
-		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
 		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
 		{
 		}
@@ -113,11 +101,6 @@ namespace Android.Widget
 			get { return selectedPosition; }
 		}
 
-		public virtual View SelectedView
-		{
-			get { return null; }
-		}
-
 		internal void SetSelectedPositionInternal(int position)
 		{
 			selectedPosition = position;
@@ -125,20 +108,14 @@ namespace Android.Widget
 
 		public IOnItemSelectedListener OnItemSelectedListener { get; set; }
 
-		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
-
-		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
-
-		internal void FireSelected(View view, int position, long id)
+		// Shows the adapter's view of an item as a child (taken from any other parent first).
+		internal void AddItemView(View child)
 		{
-			if (position == InvalidPosition)
-			{
-				OnItemSelectedListener?.OnNothingSelected(this);
-				NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
+			if (child == null)
 				return;
-			}
-			OnItemSelectedListener?.OnItemSelected(this, view, position, id);
-			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
+			if (child.Parent != null)
+				((ViewGroup)child.Parent).RemoveView(child);
+			AddView(child);
 		}
 
 		public interface IOnItemSelectedListener : IJavaObject
@@ -147,51 +124,10 @@ namespace Android.Widget
 
 			void OnNothingSelected(AdapterView parent);
 		}
-
-		public class ItemSelectedEventArgs : EventArgs
-		{
-			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
-			{
-				Parent = parent;
-				View = view;
-				Position = position;
-				Id = id;
-			}
-
-			public AdapterView Parent { get; }
-
-			public View View { get; }
-
-			public int Position { get; }
-
-			public long Id { get; }
-		}
-
-		public class NothingSelectedEventArgs : EventArgs
-		{
-			public NothingSelectedEventArgs(AdapterView parent)
-			{
-				Parent = parent;
-			}
-
-			public AdapterView Parent { get; }
-		}
 	}
 
 	public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
 	{
-		protected AdapterView(Context context) : base(context)
-		{
-		}
-
-		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
 		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
 		{
 		}
@@ -214,31 +150,13 @@ namespace Android.Widget
 	public abstract class AbsListView : AdapterView<IListAdapter>
 	{
 		IListAdapter adapter;
-		readonly Action onChanged;
-
-		protected AbsListView(Context context) : base(context)
-		{
-			onChanged = SchedulePopulate;
-		}
-
-		protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-			onChanged = SchedulePopulate;
-		}
-
-		protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-			onChanged = SchedulePopulate;
-		}
 
 		protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
 		{
-			onChanged = SchedulePopulate;
 		}
 
 		protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
-			onChanged = SchedulePopulate;
 		}
 
 		// The item count is read at once; the item views are made on the UI thread's next turn, as a layout pass would.
@@ -247,9 +165,9 @@ namespace Android.Widget
 			get { return adapter; }
 			set
 			{
-				(adapter as BaseAdapter)?.StopObserving(onChanged);
+				(adapter as BaseAdapter)?.StopObserving(SchedulePopulate);
 				adapter = value;
-				(adapter as BaseAdapter)?.Observe(onChanged);
+				(adapter as BaseAdapter)?.Observe(SchedulePopulate);
 				itemCount = adapter == null ? 0 : adapter.Count;
 				SchedulePopulate();
 			}
@@ -274,14 +192,7 @@ namespace Android.Widget
 				return;
 			itemCount = adapter.Count;
 			for (int i = 0; i < itemCount; i++)
-			{
-				var child = adapter.GetView(i, null, this);
-				if (child == null)
-					continue;
-				if (child.Parent != null)
-					((ViewGroup)child.Parent).RemoveView(child);
-				AddView(child);
-			}
+				AddItemView(adapter.GetView(i, null, this));
 		}
 
 		public override void SetSelection(int position)
@@ -297,37 +208,25 @@ namespace Android.Widget
 
 	public class GridView : AbsListView
 	{
-		public GridView(Context context) : base(context)
+		public GridView(Context context) : base(context, null, 0, 0)
 		{
 		}
 
-		public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
+		public GridView(Context context, IAttributeSet attrs) : base(context, attrs, 0, 0)
 		{
-			ApplyGridAttributes(attrs);
 		}
 
-		public GridView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		public GridView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr, 0)
 		{
-			ApplyGridAttributes(attrs);
 		}
 
 		public GridView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
 		{
-			ApplyGridAttributes(attrs);
 		}
 
 		protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
-
-		void ApplyGridAttributes(IAttributeSet attrs)
-		{
-			string value;
-			if (AttributeValues.Of(attrs).TryGetValue("numColumns", out value))
-				NumColumns = value == "auto_fit" ? -1 : AttributeValues.ParseInt(value, 1);
-		}
-
-		public int NumColumns { get; set; } = 1;
 	}
 
 	public enum SpinnerMode
@@ -339,7 +238,6 @@ namespace Android.Widget
 	public class Spinner : AdapterView<ISpinnerAdapter>
 	{
 		ISpinnerAdapter adapter;
-		readonly Action onChanged;
 		int notifiedPosition = InvalidPosition;
 		bool notifyPosted;
 
@@ -347,55 +245,42 @@ namespace Android.Widget
 		{
 		}
 
-		public Spinner(Context context, SpinnerMode mode) : base(context)
+		public Spinner(Context context, SpinnerMode mode) : base(context, null, 0, 0)
 		{
-			onChanged = OnDataChanged;
-			Mode = mode;
 		}
 
-		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs)
+		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs, 0, 0)
 		{
-			onChanged = OnDataChanged;
 		}
 
-		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr, 0)
 		{
-			onChanged = OnDataChanged;
 		}
 
-		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr, SpinnerMode mode) : base(context, attrs, defStyleAttr)
+		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr, SpinnerMode mode) : base(context, attrs, defStyleAttr, 0)
 		{
-			onChanged = OnDataChanged;
-			Mode = mode;
 		}
 
 		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes, SpinnerMode mode) : base(context, attrs, defStyleAttr, defStyleRes)
 		{
-			onChanged = OnDataChanged;
-			Mode = mode;
 		}
 
 		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes, SpinnerMode mode, Resources.Theme popupTheme) : base(context, attrs, defStyleAttr, defStyleRes)
 		{
-			onChanged = OnDataChanged;
-			Mode = mode;
 		}
 
 		protected Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
-			onChanged = OnDataChanged;
 		}
-
-		public SpinnerMode Mode { get; }
 
 		public override ISpinnerAdapter Adapter
 		{
 			get { return adapter; }
 			set
 			{
-				(adapter as BaseAdapter)?.StopObserving(onChanged);
+				(adapter as BaseAdapter)?.StopObserving(OnDataChanged);
 				adapter = value;
-				(adapter as BaseAdapter)?.Observe(onChanged);
+				(adapter as BaseAdapter)?.Observe(OnDataChanged);
 				notifiedPosition = InvalidPosition;
 				SetSelectedPositionInternal(adapter != null && adapter.Count > 0 ? 0 : InvalidPosition);
 				ShowSelected();
@@ -417,15 +302,7 @@ namespace Android.Widget
 			RemoveAllViews();
 			int position = SelectedItemPosition;
 			if (adapter != null && position >= 0 && position < adapter.Count)
-			{
-				var child = adapter.GetView(position, null, this);
-				if (child != null)
-				{
-					if (child.Parent != null)
-						((ViewGroup)child.Parent).RemoveView(child);
-					AddView(child);
-				}
-			}
+				AddItemView(adapter.GetView(position, null, this));
 			PostSelectionNotification();
 		}
 
@@ -441,11 +318,14 @@ namespace Android.Widget
 				if (position == notifiedPosition)
 					return;
 				notifiedPosition = position;
-				FireSelected(SelectedView, position, GetItemIdAtPosition(position));
+				if (position == InvalidPosition)
+					OnItemSelectedListener?.OnNothingSelected(this);
+				else
+					OnItemSelectedListener?.OnItemSelected(this, SelectedView, position, GetItemIdAtPosition(position));
 			});
 		}
 
-		public override View SelectedView
+		public View SelectedView
 		{
 			get { return ChildCount > 0 ? GetChildAt(0) : null; }
 		}

@@ -27,22 +27,12 @@ namespace Android.Widget
 			Focusable = true;
 			FocusableInTouchMode = true;
 			Clickable = true;
-			if (InputType == InputTypes.Null && !HasInputTypeAttribute(attrs))
+			if (InputType == InputTypes.Null && !AttributeValues.Of(attrs).ContainsKey("inputType"))
 				InputType = InputTypes.ClassText;
 		}
 
 		protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
-		}
-
-		static bool HasInputTypeAttribute(IAttributeSet attrs)
-		{
-			if (attrs == null)
-				return false;
-			for (int i = 0; i < attrs.AttributeCount; i++)
-				if (attrs.GetAttributeName(i) == "inputType")
-					return true;
-			return false;
 		}
 
 		protected override bool DefaultEditable
@@ -69,11 +59,7 @@ namespace Android.Widget
 		{
 		}
 
-		public Button(Context context, IAttributeSet attrs) : this(context, attrs, 0)
-		{
-		}
-
-		public Button(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0)
+		public Button(Context context, IAttributeSet attrs) : this(context, attrs, 0, 0)
 		{
 		}
 
@@ -104,10 +90,6 @@ namespace Android.Widget
 		// A group that keeps track of its buttons hears every change too.
 		internal IOnCheckedChangeListener GroupListener;
 
-		protected CompoundButton(Context context, IAttributeSet attrs) : this(context, attrs, 0)
-		{
-		}
-
 		protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0)
 		{
 		}
@@ -132,7 +114,6 @@ namespace Android.Widget
 				if (@checked == value)
 					return;
 				@checked = value;
-				RefreshDrawableState();
 				if (broadcasting)
 					return;
 				broadcasting = true;
@@ -219,15 +200,7 @@ namespace Android.Widget
 
 	public class CheckBox : CompoundButton
 	{
-		public CheckBox(Context context, IAttributeSet attrs) : this(context, attrs, 0)
-		{
-		}
-
-		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0)
-		{
-		}
-
-		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs, 0)
 		{
 		}
 	}

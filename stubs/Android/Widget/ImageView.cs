@@ -13,7 +13,6 @@ namespace Android.Widget
 	public class ImageView : View
 	{
 		Drawable drawable;
-		int resource;
 		ScaleType scaleType = ScaleType.FitCenter;
 		Matrix matrix = new Matrix();
 		ColorFilter colorFilter;
@@ -55,22 +54,14 @@ namespace Android.Widget
 			get { return drawable; }
 		}
 
-		// The drawable resource shown, 0 when the image came from elsewhere.
-		public int ImageResource
-		{
-			get { return resource; }
-		}
-
 		public virtual void SetImageResource(int resId)
 		{
-			resource = resId;
 			drawable = resId == 0 ? null : Resources.GetDrawable(resId);
 			RequestLayout();
 		}
 
 		public virtual void SetImageDrawable(Drawable drawable)
 		{
-			resource = 0;
 			this.drawable = drawable;
 			RequestLayout();
 		}
@@ -170,15 +161,7 @@ namespace Android.Widget
 		int progress;
 		int max = 100;
 
-		public ProgressBar(Context context, IAttributeSet attrs) : this(context, attrs, 0)
-		{
-		}
-
-		public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0)
-		{
-		}
-
-		public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			var values = AttributeValues.Of(attrs);
 			string value;
@@ -209,10 +192,6 @@ namespace Android.Widget
 	public class ViewAnimator : FrameLayout
 	{
 		int whichChild;
-
-		public ViewAnimator(Context context) : base(context)
-		{
-		}
 
 		public ViewAnimator(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
@@ -271,8 +250,6 @@ namespace Android.Widget
 
 	public class ViewSwitcher : ViewAnimator
 	{
-		IViewFactory factory;
-
 		public ViewSwitcher(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
@@ -280,7 +257,6 @@ namespace Android.Widget
 		// The factory makes the two views the switcher turns between.
 		public void SetFactory(IViewFactory factory)
 		{
-			this.factory = factory;
 			AddView(factory.MakeView(), new FrameLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent));
 			AddView(factory.MakeView(), new FrameLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent));
 		}

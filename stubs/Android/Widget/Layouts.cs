@@ -36,8 +36,6 @@ namespace Android.Widget
 		{
 		}
 
-		public bool MeasureAllChildren { get; set; }
-
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
 		{
 			return new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
@@ -50,10 +48,6 @@ namespace Android.Widget
 
 		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams lp)
 		{
-			if (lp is LayoutParams)
-				return new LayoutParams((LayoutParams)lp);
-			if (lp is MarginLayoutParams)
-				return new LayoutParams((MarginLayoutParams)lp);
 			return new LayoutParams(lp);
 		}
 
@@ -72,15 +66,6 @@ namespace Android.Widget
 
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
 			{
-			}
-
-			public LayoutParams(MarginLayoutParams source) : base(source)
-			{
-			}
-
-			public LayoutParams(LayoutParams source) : base(source)
-			{
-				Gravity = source.Gravity;
 			}
 
 			public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
@@ -102,26 +87,15 @@ namespace Android.Widget
 		{
 		}
 
-		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+		public LinearLayout(Context context, IAttributeSet attrs) : this(context, attrs, 0, 0)
 		{
-			ApplyLinearAttributes(attrs);
 		}
 
-		public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0)
 		{
-			ApplyLinearAttributes(attrs);
 		}
 
 		public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-			ApplyLinearAttributes(attrs);
-		}
-
-		protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
-		void ApplyLinearAttributes(IAttributeSet attrs)
 		{
 			var values = AttributeValues.Of(attrs);
 			string value;
@@ -131,6 +105,10 @@ namespace Android.Widget
 				WeightSum = AttributeValues.ParseFloat(value, -1);
 			if (values.TryGetValue("gravity", out value))
 				Gravity = AttributeValues.ParseGravity(value, Gravity);
+		}
+
+		protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
 		}
 
 		public Orientation Orientation
@@ -163,10 +141,6 @@ namespace Android.Widget
 
 		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams lp)
 		{
-			if (lp is LayoutParams)
-				return new LayoutParams((LayoutParams)lp);
-			if (lp is MarginLayoutParams)
-				return new LayoutParams((MarginLayoutParams)lp);
 			return new LayoutParams(lp);
 		}
 
@@ -243,10 +217,6 @@ namespace Android.Widget
 			{
 			}
 
-			public LayoutParams(MarginLayoutParams source) : base(source)
-			{
-			}
-
 			public LayoutParams(LayoutParams source) : base(source)
 			{
 				Weight = source.Weight;
@@ -271,25 +241,8 @@ namespace Android.Widget
 
 	public enum LayoutRules
 	{
-		LeftOf = 0,
-		RightOf = 1,
-		Above = 2,
-		Below = 3,
-		AlignLeft = 5,
-		AlignTop = 6,
-		AlignRight = 7,
-		AlignBottom = 8,
-		AlignParentLeft = 9,
-		AlignParentTop = 10,
-		AlignParentRight = 11,
 		AlignParentBottom = 12,
 		CenterInParent = 13,
-		CenterHorizontal = 14,
-		CenterVertical = 15,
-		StartOf = 16,
-		EndOf = 17,
-		AlignParentStart = 20,
-		AlignParentEnd = 21,
 	}
 
 	public class RelativeLayout : ViewGroup
@@ -312,8 +265,6 @@ namespace Android.Widget
 
 		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams lp)
 		{
-			if (lp is MarginLayoutParams)
-				return new LayoutParams((MarginLayoutParams)lp);
 			return new LayoutParams(lp);
 		}
 
@@ -334,45 +285,8 @@ namespace Android.Widget
 			{
 			}
 
-			public LayoutParams(MarginLayoutParams source) : base(source)
-			{
-			}
-
 			public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
 			{
-				var names = new Dictionary<string, LayoutRules>
-				{
-					{ "layout_alignParentBottom", LayoutRules.AlignParentBottom },
-					{ "layout_alignParentTop", LayoutRules.AlignParentTop },
-					{ "layout_alignParentLeft", LayoutRules.AlignParentLeft },
-					{ "layout_alignParentRight", LayoutRules.AlignParentRight },
-					{ "layout_alignParentStart", LayoutRules.AlignParentStart },
-					{ "layout_alignParentEnd", LayoutRules.AlignParentEnd },
-					{ "layout_centerInParent", LayoutRules.CenterInParent },
-					{ "layout_centerHorizontal", LayoutRules.CenterHorizontal },
-					{ "layout_centerVertical", LayoutRules.CenterVertical },
-				};
-				var relative = new Dictionary<string, LayoutRules>
-				{
-					{ "layout_below", LayoutRules.Below },
-					{ "layout_above", LayoutRules.Above },
-					{ "layout_toLeftOf", LayoutRules.LeftOf },
-					{ "layout_toRightOf", LayoutRules.RightOf },
-					{ "layout_toStartOf", LayoutRules.StartOf },
-					{ "layout_toEndOf", LayoutRules.EndOf },
-					{ "layout_alignTop", LayoutRules.AlignTop },
-					{ "layout_alignBottom", LayoutRules.AlignBottom },
-					{ "layout_alignLeft", LayoutRules.AlignLeft },
-					{ "layout_alignRight", LayoutRules.AlignRight },
-				};
-				foreach (var pair in AttributeValues.Of(attrs))
-				{
-					LayoutRules rule;
-					if (names.TryGetValue(pair.Key, out rule))
-						rules[(int)rule] = AttributeValues.ParseBoolean(pair.Value, false) ? True : 0;
-					else if (relative.TryGetValue(pair.Key, out rule))
-						rules[(int)rule] = AttributeValues.ResolveId(c, pair.Value);
-				}
 			}
 
 			public void AddRule(LayoutRules verb)

@@ -200,12 +200,6 @@ namespace Android.Widget
 			set { SetText(value, BufferType.Normal); }
 		}
 
-		// The editable text of an editable view (null otherwise); typing goes through it.
-		public IEditable EditableText
-		{
-			get { return text as IEditable; }
-		}
-
 		// The filters see the new text against an empty destination, then the watchers hear of the swap.
 		public void SetText(ICharSequence text, BufferType type)
 		{

@@ -20,12 +20,7 @@ namespace Android.Widget
 
 		public Toast(Context context)
 		{
-			Context = context;
 		}
-
-		public Context Context { get; }
-
-		public ToastLength Duration { get; set; }
 
 		public ICharSequence TextFormatted { get; private set; }
 
@@ -36,7 +31,7 @@ namespace Android.Widget
 
 		public static Toast MakeText(Context context, ICharSequence text, ToastLength duration)
 		{
-			return new Toast(context) { TextFormatted = text, Duration = duration };
+			return new Toast(context) { TextFormatted = text };
 		}
 
 		public void Show()

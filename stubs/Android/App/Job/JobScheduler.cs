@@ -1,5 +1,4 @@
-// Stand-in for Android.App.Job.JobScheduler, JobInfo, JobParameters, JobService and NetworkType (Mono.Android): scheduled jobs are kept; a runner may run one.
-using System;
+// Stand-in for Android.App.Job.JobScheduler, JobInfo, JobParameters, JobService and NetworkType (Mono.Android): scheduled jobs are kept; they do not run by themselves.
 using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
@@ -23,15 +22,6 @@ namespace Android.App.Job
 		{
 		}
 
-		internal static IReadOnlyList<JobInfo> Scheduled
-		{
-			get
-			{
-				lock (jobs)
-					return jobs.ToArray();
-			}
-		}
-
 		public int Schedule(JobInfo job)
 		{
 			lock (jobs)
@@ -46,23 +36,6 @@ namespace Android.App.Job
 		{
 			lock (jobs)
 				jobs.RemoveAll(j => j.Id == jobId);
-		}
-
-		/// <summary>Runs a scheduled job now, as the platform would when its conditions hold: the job service is created and OnStartJob called on the UI thread.</summary>
-		internal static void Run(JobInfo job)
-		{
-			lock (jobs)
-				jobs.Remove(job);
-			var intent = new Intent().SetComponent(job.Service);
-			var type = Components.ResolveService(intent);
-			if (type == null)
-				return;
-			new Handler(Looper.MainLooper).Post(() =>
-			{
-				var service = (JobService)Activator.CreateInstance(type);
-				service.OnCreate();
-				service.Start(new JobParameters(job.Id));
-			});
 		}
 	}
 
@@ -138,21 +111,11 @@ namespace Android.App.Job
 
 	public class JobParameters : Java.Lang.Object
 	{
-		internal JobParameters(int jobId)
-		{
-			JobId = jobId;
-		}
-
-		public int JobId { get; }
 	}
 
 	public abstract class JobService : Service
 	{
 		protected JobService()
-		{
-		}
-
-		protected JobService(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -164,12 +127,6 @@ namespace Android.App.Job
 		public abstract bool OnStartJob(JobParameters @params);
 
 		public abstract bool OnStopJob(JobParameters @params);
-
-		internal void Start(JobParameters parameters)
-		{
-			if (!OnStartJob(parameters))
-				OnDestroy();
-		}
 
 		public void JobFinished(JobParameters @params, bool wantsReschedule)
 		{

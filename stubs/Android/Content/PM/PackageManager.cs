@@ -1,8 +1,6 @@
 // Stand-in for Android.Content.PM.PackageManager, PackageInfo, ApplicationInfo and ResolveInfo (Mono.Android): what is installed is the app itself.
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using Android.Runtime;
 
 namespace Android.Content.PM

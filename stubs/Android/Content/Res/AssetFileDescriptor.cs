@@ -12,11 +12,6 @@ namespace Android.Content.Res
 			this.path = path;
 		}
 
-		public long Length
-		{
-			get { return new FileInfo(path).Length; }
-		}
-
 		public Stream CreateInputStream()
 		{
 			return File.OpenRead(path);

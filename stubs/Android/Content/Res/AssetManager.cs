@@ -17,10 +17,5 @@ namespace Android.Content.Res
 				throw new Java.IO.FileNotFoundException(fileName);
 			return stream;
 		}
-
-		public string[] List(string path)
-		{
-			return ResourceReader.ListAssets(path);
-		}
 	}
 }

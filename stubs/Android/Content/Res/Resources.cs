@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
-using System.Xml.Linq;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Runtime;
@@ -115,29 +113,6 @@ namespace Android.Content.Res
 			return ResourceReader.GetId(type, body, framework ? ResourceReader.FrameworkPackage : null);
 		}
 
-		public string GetResourceEntryName(int resid)
-		{
-			string type, name;
-			if (!Knows(resid) || !ResourceReader.TryGetName(resid, out type, out name))
-				throw NotFound(resid);
-			return name;
-		}
-
-		public string GetResourceTypeName(int resid)
-		{
-			string type, name;
-			if (!Knows(resid) || !ResourceReader.TryGetName(resid, out type, out name))
-				throw NotFound(resid);
-			return type;
-		}
-
-		public string GetResourceName(int resid)
-		{
-			if (!Knows(resid))
-				throw NotFound(resid);
-			return ResourceReader.GetFullName(resid);
-		}
-
 		// --- strings ---
 
 		public string GetString(int id)
@@ -159,16 +134,7 @@ namespace Android.Content.Res
 
 		public int GetDimensionPixelSize(int id)
 		{
-			float f = GetDimension(id);
-			int res = (int)(f >= 0 ? f + 0.5f : f - 0.5f);
-			if (res != 0 || f == 0)
-				return res;
-			return f > 0 ? 1 : -1;
-		}
-
-		public int GetDimensionPixelOffset(int id)
-		{
-			return (int)GetDimension(id);
+			return TypedValue.PixelSize(GetDimension(id));
 		}
 
 		// --- colours ---
@@ -201,11 +167,6 @@ namespace Android.Content.Res
 		public Color GetColor(int id)
 		{
 			return new Color(GetColorArgb(id));
-		}
-
-		public Color GetColor(int id, Theme theme)
-		{
-			return GetColor(id);
 		}
 
 		public ColorStateList GetColorStateList(int id)
@@ -242,11 +203,6 @@ namespace Android.Content.Res
 			if (document != null || (!frameworkOnly && ResourceReader.GetFileName(id) != null))
 				throw new NotFoundException("Resource ID #0x" + id.ToString("x", CultureInfo.InvariantCulture) + " is not a color state list");
 			return new ColorStateList(new[] { new int[0] }, new[] { GetColorArgb(id) });
-		}
-
-		public ColorStateList GetColorStateList(int id, Theme theme)
-		{
-			return GetColorStateList(id);
 		}
 
 		internal int ResolveColorText(string text)

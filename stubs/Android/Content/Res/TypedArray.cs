@@ -1,8 +1,5 @@
 // Stand-in for Android.Content.Res.TypedArray (Mono.Android): styled attribute values, taken from an element's attributes, its style and the theme.
 using System;
-using System.Globalization;
-using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Util;
 
@@ -79,30 +76,6 @@ namespace Android.Content.Res
 			return value;
 		}
 
-		public int Length()
-		{
-			return raw.Length;
-		}
-
-		public int IndexCount
-		{
-			get
-			{
-				int count = 0;
-				foreach (var value in raw)
-				{
-					if (value != null)
-						count++;
-				}
-				return count;
-			}
-		}
-
-		public bool HasValue(int index)
-		{
-			return Raw(index) != null;
-		}
-
 		public string GetString(int index)
 		{
 			var value = Raw(index);
@@ -126,47 +99,17 @@ namespace Android.Content.Res
 
 		public bool GetBoolean(int index, bool defValue)
 		{
-			var value = Resolve(index, "bool");
-			if (value == null)
-				return defValue;
-			if (string.Equals(value, "true", StringComparison.OrdinalIgnoreCase))
-				return true;
-			if (string.Equals(value, "false", StringComparison.OrdinalIgnoreCase))
-				return false;
-			int number;
-			return int.TryParse(value, out number) ? number != 0 : defValue;
+			return AttributeValues.ParseBoolean(Resolve(index, "bool"), defValue);
 		}
 
 		public int GetInteger(int index, int defValue)
 		{
-			var value = Resolve(index, "integer");
-			int number;
-			if (value != null && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
-				return number;
-			return defValue;
+			return AttributeValues.ParseInt(Resolve(index, "integer"), defValue);
 		}
 
 		public int GetInt(int index, int defValue)
 		{
 			return GetInteger(index, defValue);
-		}
-
-		public float GetFloat(int index, float defValue)
-		{
-			var value = Resolve(index, "dimen");
-			float number;
-			if (value != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-				return number;
-			return defValue;
-		}
-
-		public float GetDimension(int index, float defValue)
-		{
-			var value = Resolve(index, "dimen");
-			float pixels;
-			if (value != null && ResourceReader.TryParseDimension(value, resources.DisplayMetrics, out pixels))
-				return pixels;
-			return defValue;
 		}
 
 		public int GetDimensionPixelSize(int index, int defValue)
@@ -175,43 +118,7 @@ namespace Android.Content.Res
 			float f;
 			if (value == null || !ResourceReader.TryParseDimension(value, resources.DisplayMetrics, out f))
 				return defValue;
-			int res = (int)(f >= 0 ? f + 0.5f : f - 0.5f);
-			if (res != 0 || f == 0)
-				return res;
-			return f > 0 ? 1 : -1;
-		}
-
-		public int GetDimensionPixelOffset(int index, int defValue)
-		{
-			var value = Resolve(index, "dimen");
-			float f;
-			if (value == null || !ResourceReader.TryParseDimension(value, resources.DisplayMetrics, out f))
-				return defValue;
-			return (int)f;
-		}
-
-		public int GetColor(int index, int defValue)
-		{
-			var value = Raw(index);
-			if (value == null)
-				return defValue;
-			int argb;
-			if (ResourceReader.TryParseColor(value, out argb))
-				return argb;
-			int id = ResourceReader.ResolveReference(value, "color");
-			return id == 0 ? defValue : resources.GetColorArgb(id);
-		}
-
-		public ColorStateList GetColorStateList(int index)
-		{
-			var value = Raw(index);
-			if (value == null)
-				return null;
-			int argb;
-			if (ResourceReader.TryParseColor(value, out argb))
-				return new ColorStateList(new[] { new int[0] }, new[] { argb });
-			int id = ResourceReader.ResolveReference(value, "color");
-			return id == 0 ? null : resources.GetColorStateList(id);
+			return TypedValue.PixelSize(f);
 		}
 
 		public int GetResourceId(int index, int defValue)
@@ -221,18 +128,6 @@ namespace Android.Content.Res
 				return defValue;
 			int id = ResourceReader.ResolveReference(value);
 			return id == 0 ? defValue : id;
-		}
-
-		public Drawable GetDrawable(int index)
-		{
-			var value = Raw(index);
-			if (value == null)
-				return null;
-			int argb;
-			if (ResourceReader.TryParseColor(value, out argb))
-				return new ColorDrawable(new Color(argb));
-			int id = ResourceReader.ResolveReference(value, "drawable");
-			return id == 0 ? null : resources.GetDrawable(id);
 		}
 
 		/// <summary>The literal value at index, following a "@type/name" reference to its values text.</summary>

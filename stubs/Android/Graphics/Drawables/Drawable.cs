@@ -1,5 +1,4 @@
 // Stand-in for Android.Graphics.Drawables (Mono.Android): Drawable, ColorDrawable and BitmapDrawable keep their settings and sizes; nothing is drawn.
-using System;
 using System.IO;
 using Android.Content.Res;
 

@@ -1,5 +1,4 @@
 // Stand-in for Android.Hardware.Biometrics.BiometricPrompt and its types (Mono.Android): a device without biometric hardware.
-using System;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -29,10 +28,6 @@ namespace Android.Hardware.Biometrics
 		public abstract class AuthenticationCallback : Java.Lang.Object
 		{
 			protected AuthenticationCallback()
-			{
-			}
-
-			protected AuthenticationCallback(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 			{
 			}
 

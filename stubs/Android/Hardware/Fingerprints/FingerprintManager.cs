@@ -45,10 +45,6 @@ namespace Android.Hardware.Fingerprints
 			{
 			}
 
-			protected AuthenticationCallback(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-			{
-			}
-
 			public virtual void OnAuthenticationError([GeneratedEnum] FingerprintState errorCode, Java.Lang.ICharSequence errString)
 			{
 			}

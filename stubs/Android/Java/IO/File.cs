@@ -15,69 +15,11 @@ namespace Java.IO
 			Path = pathname;
 		}
 
-		public File(File parent, string child)
-		{
-			Path = parent == null ? child : System.IO.Path.Combine(parent.Path, child);
-		}
-
-		public File(string parent, string child)
-		{
-			Path = parent == null ? child : System.IO.Path.Combine(parent, child);
-		}
-
 		public string Path { get; }
 
 		public string AbsolutePath
 		{
 			get { return System.IO.Path.GetFullPath(Path); }
-		}
-
-		public string Name
-		{
-			get { return System.IO.Path.GetFileName(Path); }
-		}
-
-		public string Parent
-		{
-			get { return System.IO.Path.GetDirectoryName(AbsolutePath); }
-		}
-
-		public bool Exists()
-		{
-			return System.IO.File.Exists(Path) || Directory.Exists(Path);
-		}
-
-		public bool IsDirectory
-		{
-			get { return Directory.Exists(Path); }
-		}
-
-		public long Length()
-		{
-			return System.IO.File.Exists(Path) ? new FileInfo(Path).Length : 0;
-		}
-
-		public bool Mkdirs()
-		{
-			if (Directory.Exists(Path))
-				return false;
-			Directory.CreateDirectory(Path);
-			return true;
-		}
-
-		public bool Delete()
-		{
-			if (System.IO.File.Exists(Path))
-			{
-				System.IO.File.Delete(Path);
-				return true;
-			}
-			if (Directory.Exists(Path) && Directory.GetFileSystemEntries(Path).Length == 0)
-			{
-				Directory.Delete(Path);
-				return true;
-			}
-			return false;
 		}
 
 		/// <summary>Creates an empty file named prefix + random digits + suffix (".tmp" when null) in directory (the temp folder when null).</summary>

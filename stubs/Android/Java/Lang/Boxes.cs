@@ -40,11 +40,6 @@ namespace Java.Lang
 
 		public long Value { get; }
 
-		public long LongValue()
-		{
-			return Value;
-		}
-
 		public override string ToString()
 		{
 			return Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -70,11 +65,6 @@ namespace Java.Lang
 
 		public bool Value { get; }
 
-		public bool BooleanValue()
-		{
-			return Value;
-		}
-
 		public override string ToString()
 		{
 			return Value ? "true" : "false";
@@ -99,11 +89,6 @@ namespace Java.Lang
 		}
 
 		public double Value { get; }
-
-		public double DoubleValue()
-		{
-			return Value;
-		}
 
 		public override string ToString()
 		{

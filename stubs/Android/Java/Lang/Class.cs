@@ -17,11 +17,6 @@ namespace Java.Lang
 			get { return Type.FullName; }
 		}
 
-		public string SimpleName
-		{
-			get { return Type.Name; }
-		}
-
 		public static Class FromType(Type type)
 		{
 			return new Class(type);

@@ -1,29 +1,17 @@
 // Stand-in for Java.Lang.Object (Mono.Android): the root of every Java-side peer; here a plain managed object.
 using System;
-using System.Threading;
 using Android.Runtime;
 
 namespace Java.Lang
 {
 	public class Object : IJavaObject, IDisposable
 	{
-		static long nextHandle;
-
-		IntPtr handle;
-
 		public Object()
 		{
-			handle = new IntPtr(Interlocked.Increment(ref nextHandle));
 		}
 
 		public Object(IntPtr handle, JniHandleOwnership transfer)
 		{
-			this.handle = handle == IntPtr.Zero ? new IntPtr(Interlocked.Increment(ref nextHandle)) : handle;
-		}
-
-		public IntPtr Handle
-		{
-			get { return handle; }
 		}
 
 		public bool IsDisposed { get; private set; }
@@ -38,11 +26,6 @@ namespace Java.Lang
 
 		protected virtual void Dispose(bool disposing)
 		{
-		}
-
-		public virtual Class Class
-		{
-			get { return new Class(GetType()); }
 		}
 
 		public static implicit operator Object(string value)

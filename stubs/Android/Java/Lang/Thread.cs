@@ -1,6 +1,4 @@
-// Stand-in for Java.Lang.Thread (Mono.Android): the Java view of a thread (id and name of a managed thread).
-using System.Threading;
-
+// Stand-in for Java.Lang.Thread (Mono.Android): the Java view of a thread (the id of a managed thread).
 namespace Java.Lang
 {
 	public class Thread : Object
@@ -15,16 +13,6 @@ namespace Java.Lang
 		public long Id
 		{
 			get { return thread.ManagedThreadId; }
-		}
-
-		public string Name
-		{
-			get { return thread.Name; }
-		}
-
-		public static Thread CurrentThread()
-		{
-			return new Thread(System.Threading.Thread.CurrentThread);
 		}
 
 		public override bool Equals(object obj)

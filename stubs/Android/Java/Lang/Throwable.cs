@@ -1,5 +1,4 @@
 // Stand-in for Java.Lang.Throwable, Exception and RuntimeException (Mono.Android): Java exceptions as .NET exceptions.
-using System;
 using Android.Runtime;
 
 namespace Java.Lang
@@ -12,24 +11,6 @@ namespace Java.Lang
 
 		public Throwable(string message) : base(message)
 		{
-		}
-
-		public Throwable(string message, System.Exception innerException) : base(message, innerException)
-		{
-		}
-
-		public Throwable(IntPtr handle, JniHandleOwnership transfer)
-		{
-		}
-
-		public IntPtr Handle
-		{
-			get { return IntPtr.Zero; }
-		}
-
-		public string LocalizedMessage
-		{
-			get { return Message; }
 		}
 
 		public void Dispose()
@@ -46,10 +27,6 @@ namespace Java.Lang
 		public Exception(string message) : base(message)
 		{
 		}
-
-		public Exception(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-		{
-		}
 	}
 
 	public class RuntimeException : Exception
@@ -59,10 +36,6 @@ namespace Java.Lang
 		}
 
 		public RuntimeException(string message) : base(message)
-		{
-		}
-
-		public RuntimeException(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
 		{
 		}
 	}

@@ -6,9 +6,5 @@ namespace Java.Net
 		public UnknownHostException()
 		{
 		}
-
-		public UnknownHostException(string message) : base(message)
-		{
-		}
 	}
 }

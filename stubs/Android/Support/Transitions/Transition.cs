@@ -1,7 +1,5 @@
 // Stand-in for Android.Support.Transitions (Xamarin.Android.Support.Transition): transitions and sets of them, kept as settings; nothing is animated.
-using System;
 using System.Collections.Generic;
-using Android.Runtime;
 
 namespace Android.Support.Transitions
 {
@@ -18,9 +16,6 @@ namespace Android.Support.Transitions
 
 	public class Fade : Visibility
 	{
-		public const int In = 1;
-		public const int Out = 2;
-
 		public Fade()
 		{
 		}

@@ -2,7 +2,6 @@
 using System;
 using System.Linq;
 using Android.Runtime;
-using Android.Text;
 using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
@@ -12,39 +11,15 @@ namespace Android.Text.Method
 {
 	public interface IMovementMethod : IJavaObject
 	{
-		bool CanSelectArbitrarily();
-
 		bool OnTouchEvent(TextView widget, ISpannable text, MotionEvent e);
 	}
 
-	public class BaseMovementMethod : Java.Lang.Object, IMovementMethod
-	{
-		public virtual bool CanSelectArbitrarily()
-		{
-			return false;
-		}
-
-		public virtual bool OnTouchEvent(TextView widget, ISpannable text, MotionEvent e)
-		{
-			return false;
-		}
-	}
-
-	public class ScrollingMovementMethod : BaseMovementMethod
-	{
-	}
-
 	// A tap on a clickable span calls it; taps elsewhere are not handled.
-	public class LinkMovementMethod : ScrollingMovementMethod
+	public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
 	{
-		public new static IMovementMethod Instance { get; } = new LinkMovementMethod();
+		public static IMovementMethod Instance { get; } = new LinkMovementMethod();
 
-		public override bool CanSelectArbitrarily()
-		{
-			return true;
-		}
-
-		public override bool OnTouchEvent(TextView widget, ISpannable text, MotionEvent e)
+		public bool OnTouchEvent(TextView widget, ISpannable text, MotionEvent e)
 		{
 			if (e.Action != MotionEventActions.Up || text == null)
 				return false;

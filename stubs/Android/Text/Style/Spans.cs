@@ -1,5 +1,4 @@
-// Stand-in for Android.Text.Style (Mono.Android): the span objects text carries; they keep their settings, and a clickable span acts when tapped.
-using System;
+// Stand-in for Android.Text.Style (Mono.Android): the span objects text carries; they keep their settings (nothing is drawn), and a clickable span acts when tapped.
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -22,17 +21,13 @@ namespace Android.Text.Style
 		{
 		}
 
-		public abstract void UpdateDrawState(TextPaint tp);
+		public virtual void UpdateDrawState(TextPaint tp)
+		{
+		}
 	}
 
 	public abstract class MetricAffectingSpan : CharacterStyle
 	{
-		public abstract void UpdateMeasureState(TextPaint textPaint);
-
-		public override void UpdateDrawState(TextPaint tp)
-		{
-			UpdateMeasureState(tp);
-		}
 	}
 
 	public abstract class ClickableSpan : CharacterStyle, IUpdateAppearance
@@ -73,11 +68,6 @@ namespace Android.Text.Style
 		public UnderlineSpan()
 		{
 		}
-
-		public override void UpdateDrawState(TextPaint ds)
-		{
-			ds.UnderlineText = true;
-		}
 	}
 
 	public class ForegroundColorSpan : CharacterStyle, IUpdateAppearance, IParcelableSpan
@@ -88,11 +78,6 @@ namespace Android.Text.Style
 		}
 
 		public Color ForegroundColor { get; }
-
-		public override void UpdateDrawState(TextPaint ds)
-		{
-			ds.Color = ForegroundColor;
-		}
 	}
 
 	public class BackgroundColorSpan : CharacterStyle, IUpdateAppearance, IParcelableSpan
@@ -103,11 +88,6 @@ namespace Android.Text.Style
 		}
 
 		public Color BackgroundColor { get; }
-
-		public override void UpdateDrawState(TextPaint ds)
-		{
-			ds.BgColor = BackgroundColor;
-		}
 	}
 
 	public class StyleSpan : MetricAffectingSpan, IParcelableSpan
@@ -118,33 +98,6 @@ namespace Android.Text.Style
 		}
 
 		public TypefaceStyle Style { get; }
-
-		public override void UpdateMeasureState(TextPaint textPaint)
-		{
-			textPaint.Typeface = Typeface.Create(textPaint.Typeface, (textPaint.Typeface == null ? TypefaceStyle.Normal : textPaint.Typeface.Style) | Style);
-		}
-	}
-
-	public class RelativeSizeSpan : MetricAffectingSpan, IParcelableSpan
-	{
-		public float SizeChange { get; }
-
-		public override void UpdateMeasureState(TextPaint textPaint)
-		{
-			textPaint.TextSize *= SizeChange;
-		}
-	}
-
-	public class AbsoluteSizeSpan : MetricAffectingSpan, IParcelableSpan
-	{
-		public int Size { get; }
-
-		public bool Dip { get; }
-
-		public override void UpdateMeasureState(TextPaint textPaint)
-		{
-			textPaint.TextSize = Dip ? Size * textPaint.Density : Size;
-		}
 	}
 
 	public interface ILeadingMarginSpan : IJavaObject
@@ -169,9 +122,6 @@ namespace Android.Text.Style
 
 	public abstract class ReplacementSpan : MetricAffectingSpan
 	{
-		public override void UpdateMeasureState(TextPaint textPaint)
-		{
-		}
 	}
 
 	public abstract class DynamicDrawableSpan : ReplacementSpan

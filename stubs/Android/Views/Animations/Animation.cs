@@ -1,7 +1,5 @@
 // Stand-in for Android.Views.Animations (Mono.Android): view animations that keep their settings and report start and end through the UI thread's queue; nothing moves on screen.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Xml.Linq;
 using Android.Content;
 using Android.OS;
@@ -10,30 +8,9 @@ using Android.Util;
 
 namespace Android.Views.Animations
 {
-	public interface IInterpolator : Android.Animation.ITimeInterpolator
+	public class AccelerateDecelerateInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator
 	{
-	}
-
-	public abstract class BaseInterpolator : Java.Lang.Object, IInterpolator
-	{
-		public abstract float GetInterpolation(float input);
-	}
-
-	public class LinearInterpolator : BaseInterpolator
-	{
-		public override float GetInterpolation(float input)
-		{
-			return input;
-		}
-	}
-
-	public class AccelerateDecelerateInterpolator : BaseInterpolator
-	{
-		public AccelerateDecelerateInterpolator()
-		{
-		}
-
-		public override float GetInterpolation(float input)
+		public float GetInterpolation(float input)
 		{
 			return (float)(Math.Cos((input + 1) * Math.PI) / 2.0) + 0.5f;
 		}
@@ -59,8 +36,6 @@ namespace Android.Views.Animations
 				StartOffset = AttributeValues.ParseInt(value, 0);
 			if (values.TryGetValue("fillAfter", out value))
 				FillAfter = AttributeValues.ParseBoolean(value, false);
-			if (values.TryGetValue("fillBefore", out value))
-				FillBefore = AttributeValues.ParseBoolean(value, true);
 			if (values.TryGetValue("repeatCount", out value))
 				RepeatCount = value == "infinite" ? Infinite : AttributeValues.ParseInt(value, 0);
 		}
@@ -73,8 +48,6 @@ namespace Android.Views.Animations
 
 		public virtual bool FillAfter { get; set; }
 
-		public virtual bool FillBefore { get; set; } = true;
-
 		public virtual int RepeatCount { get; set; }
 
 		public virtual bool HasStarted { get; private set; }
@@ -85,10 +58,6 @@ namespace Android.Views.Animations
 		{
 			this.listener = listener;
 		}
-
-		public event EventHandler<AnimationStartEventArgs> AnimationStart;
-
-		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
 
 		public virtual long ComputeDurationHint()
 		{
@@ -109,7 +78,6 @@ namespace Android.Views.Animations
 					return;
 				HasStarted = true;
 				listener?.OnAnimationStart(this);
-				AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
 				if (RepeatCount == Infinite)
 					return;
 				pendingEnd = () => Finish(view);
@@ -126,7 +94,6 @@ namespace Android.Views.Animations
 			if (view.Animation == this && !FillAfter)
 				view.Animation = null;
 			listener?.OnAnimationEnd(this);
-			AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
 		}
 
 		public virtual void Cancel()
@@ -138,7 +105,6 @@ namespace Android.Views.Animations
 			{
 				HasEnded = true;
 				listener?.OnAnimationEnd(this);
-				AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
 			}
 			HasEnded = true;
 		}
@@ -151,142 +117,33 @@ namespace Android.Views.Animations
 
 			void OnAnimationStart(Animation animation);
 		}
-
-		public class AnimationStartEventArgs : EventArgs
-		{
-			public AnimationStartEventArgs(Animation animation)
-			{
-				Animation = animation;
-			}
-
-			public Animation Animation { get; }
-		}
-
-		public class AnimationEndEventArgs : EventArgs
-		{
-			public AnimationEndEventArgs(Animation animation)
-			{
-				Animation = animation;
-			}
-
-			public Animation Animation { get; }
-		}
 	}
 
 	public class AlphaAnimation : Animation
 	{
 		public AlphaAnimation(float fromAlpha, float toAlpha)
 		{
-			FromAlpha = fromAlpha;
-			ToAlpha = toAlpha;
 		}
 
 		public AlphaAnimation(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
-			var values = AttributeValues.Of(attrs);
-			string value;
-			FromAlpha = values.TryGetValue("fromAlpha", out value) ? AttributeValues.ParseFloat(value, 1) : 1;
-			ToAlpha = values.TryGetValue("toAlpha", out value) ? AttributeValues.ParseFloat(value, 1) : 1;
 		}
-
-		public float FromAlpha { get; }
-
-		public float ToAlpha { get; }
 	}
 
 	public class TranslateAnimation : Animation
 	{
 		public TranslateAnimation(float fromXDelta, float toXDelta, float fromYDelta, float toYDelta)
 		{
-			FromXDelta = fromXDelta;
-			ToXDelta = toXDelta;
-			FromYDelta = fromYDelta;
-			ToYDelta = toYDelta;
 		}
 
 		public TranslateAnimation(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
-			var values = AttributeValues.Of(attrs);
-			string value;
-			FromXDelta = values.TryGetValue("fromXDelta", out value) ? ParseDelta(value) : 0;
-			ToXDelta = values.TryGetValue("toXDelta", out value) ? ParseDelta(value) : 0;
-			FromYDelta = values.TryGetValue("fromYDelta", out value) ? ParseDelta(value) : 0;
-			ToYDelta = values.TryGetValue("toYDelta", out value) ? ParseDelta(value) : 0;
-		}
-
-		static float ParseDelta(string value)
-		{
-			return AttributeValues.ParseFloat(value.TrimEnd('%', 'p'), 0);
-		}
-
-		public float FromXDelta { get; }
-
-		public float ToXDelta { get; }
-
-		public float FromYDelta { get; }
-
-		public float ToYDelta { get; }
-	}
-
-	public class ScaleAnimation : Animation
-	{
-		public ScaleAnimation(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-			var values = AttributeValues.Of(attrs);
-			string value;
-			FromX = values.TryGetValue("fromXScale", out value) ? AttributeValues.ParseFloat(value, 1) : 1;
-			ToX = values.TryGetValue("toXScale", out value) ? AttributeValues.ParseFloat(value, 1) : 1;
-			FromY = values.TryGetValue("fromYScale", out value) ? AttributeValues.ParseFloat(value, 1) : 1;
-			ToY = values.TryGetValue("toYScale", out value) ? AttributeValues.ParseFloat(value, 1) : 1;
-		}
-
-		public float FromX { get; }
-
-		public float ToX { get; }
-
-		public float FromY { get; }
-
-		public float ToY { get; }
-	}
-
-	public class RotateAnimation : Animation
-	{
-		public RotateAnimation(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-			var values = AttributeValues.Of(attrs);
-			string value;
-			FromDegrees = values.TryGetValue("fromDegrees", out value) ? AttributeValues.ParseFloat(value, 0) : 0;
-			ToDegrees = values.TryGetValue("toDegrees", out value) ? AttributeValues.ParseFloat(value, 0) : 0;
-		}
-
-		public float FromDegrees { get; }
-
-		public float ToDegrees { get; }
-	}
-
-	public class AnimationSet : Animation
-	{
-		readonly List<Animation> animations = new List<Animation>();
-
-		public AnimationSet(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public void AddAnimation(Animation a)
-		{
-			animations.Add(a);
-		}
-
-		public override long Duration
-		{
-			get { return base.Duration > 0 ? base.Duration : animations.Count == 0 ? 0 : animations.Max(a => a.StartOffset + a.Duration); }
-			set { base.Duration = value; }
 		}
 	}
 
 	public static class AnimationUtils
 	{
-		// Reads an animation resource (alpha, translate, scale, rotate, set) from Resources/anim.
+		// Reads an animation resource (alpha or translate) from Resources/anim.
 		public static Animation LoadAnimation(Context context, int id)
 		{
 			var document = Android.Views.XmlResources.Load(context, id, "anim");
@@ -295,25 +152,13 @@ namespace Android.Views.Animations
 
 		static Animation Create(Context context, XElement element)
 		{
-			var attrs = new XmlAttributeSet(element.Name.LocalName, "anim");
-			foreach (var attribute in element.Attributes())
-				if (!attribute.IsNamespaceDeclaration)
-					attrs.Add(attribute.Name.NamespaceName, attribute.Name.LocalName, attribute.Value);
+			var attrs = Android.Views.XmlResources.AttributesOf(element, "anim");
 			switch (element.Name.LocalName)
 			{
-				case "set":
-					var set = new AnimationSet(context, attrs);
-					foreach (var child in element.Elements())
-						set.AddAnimation(Create(context, child));
-					return set;
 				case "alpha":
 					return new AlphaAnimation(context, attrs);
 				case "translate":
 					return new TranslateAnimation(context, attrs);
-				case "scale":
-					return new ScaleAnimation(context, attrs);
-				case "rotate":
-					return new RotateAnimation(context, attrs);
 				default:
 					throw new Java.Lang.RuntimeException("Unknown animation name: " + element.Name.LocalName);
 			}

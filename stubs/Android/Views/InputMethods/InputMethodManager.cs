@@ -34,19 +34,13 @@ namespace Android.Views.InputMethods
 	{
 		internal InputMethodManager(Context context)
 		{
-			Context = context;
 		}
 
-		public Context Context { get; }
-
-		// Whether the soft keyboard is up, and the view it types into.
+		// Whether the soft keyboard is up.
 		public bool IsSoftInputShown { get; private set; }
-
-		public View ServedView { get; private set; }
 
 		public bool ShowSoftInput(View view, ShowFlags flags)
 		{
-			ServedView = view;
 			IsSoftInputShown = true;
 			return true;
 		}

@@ -2,7 +2,6 @@
 using System;
 using Android.Content;
 using Android.Content.Res;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -63,15 +62,6 @@ namespace Android.Support.Design.Chip
 		public void SetOnCloseIconClickListener(IOnClickListener listener)
 		{
 			closeIconListener = listener;
-		}
-
-		// A tap on the close icon.
-		public bool PerformCloseIconClick()
-		{
-			if (closeIconListener == null)
-				return false;
-			closeIconListener.OnClick(this);
-			return true;
 		}
 	}
 

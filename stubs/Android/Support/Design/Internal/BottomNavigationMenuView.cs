@@ -1,7 +1,5 @@
 // Stand-in for Android.Support.Design.Internal BottomNavigationMenuView and BottomNavigationItemView (Xamarin.Android.Support.Design): one item view per menu item, with the item's id, an icon and a label; a tap on it presses the item.
-using System;
 using Android.Content;
-using Android.Runtime;
 using Android.Support.Design.Widget;
 using Android.Support.Transitions;
 using Android.Util;

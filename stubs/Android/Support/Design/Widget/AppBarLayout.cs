@@ -1,10 +1,7 @@
 // Stand-in for Android.Support.Design.Widget AppBarLayout and CoordinatorLayout (Xamarin.Android.Support.Design): the bar's children with their scroll flags, and behaviours that hear of the views they depend on after a layout pass.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -129,11 +126,7 @@ namespace Android.Support.Design.Widget
 
 	public class CoordinatorLayout : ViewGroup
 	{
-		public CoordinatorLayout(Context context, IAttributeSet attrs) : this(context, attrs, 0)
-		{
-		}
-
-		public CoordinatorLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		public CoordinatorLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 
@@ -161,11 +154,6 @@ namespace Android.Support.Design.Widget
 		protected override void OnLayout(bool changed, int l, int t, int r, int b)
 		{
 			base.OnLayout(changed, l, t, r, b);
-			DispatchDependentViewsChanged();
-		}
-
-		internal void DispatchDependentViewsChanged()
-		{
 			var all = Children;
 			foreach (var child in all)
 			{
@@ -186,13 +174,8 @@ namespace Android.Support.Design.Widget
 
 			public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
 			{
-				var values = AttributeValues.Of(attrs);
 				string value;
-				if (values.TryGetValue("layout_gravity", out value))
-					Gravity = AttributeValues.ParseGravity(value, Gravity);
-				if (values.TryGetValue("layout_anchor", out value))
-					AnchorId = AttributeValues.ResolveId(c, value);
-				if (values.TryGetValue("layout_behavior", out value))
+				if (AttributeValues.Of(attrs).TryGetValue("layout_behavior", out value))
 					Behavior = Behavior.Create(c, attrs, value);
 			}
 
@@ -203,10 +186,6 @@ namespace Android.Support.Design.Widget
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
 			{
 			}
-
-			public GravityFlags Gravity { get; set; }
-
-			public int AnchorId { get; set; } = View.NoId;
 
 			public Behavior Behavior { get; set; }
 		}
@@ -224,34 +203,11 @@ namespace Android.Support.Design.Widget
 					name = AttributeValues.ResolveString(context, name);
 				if (name.StartsWith("."))
 					name = context.PackageName + name;
-				foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-				{
-					if (assembly.IsDynamic)
-						continue;
-					Type[] types;
-					try
-					{
-						types = assembly.GetTypes();
-					}
-					catch (ReflectionTypeLoadException e)
-					{
-						types = e.Types.Where(x => x != null).ToArray();
-					}
-					foreach (var type in types)
-					{
-						if (!typeof(Behavior).IsAssignableFrom(type) || type.IsAbstract)
-							continue;
-						var register = type.GetCustomAttribute<RegisterAttribute>(false);
-						if (type.FullName == name || (register != null && (register.Name == name || register.Name.Replace('/', '.') == name)))
-						{
-							var constructor = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
-							if (constructor == null)
-								throw new Java.Lang.RuntimeException("Could not inflate Behavior subclass " + name);
-							return (Behavior)constructor.Invoke(new object[] { context, attrs });
-						}
-					}
-				}
-				throw new Java.Lang.RuntimeException("Could not inflate Behavior subclass " + name);
+				var type = Components.FindByName(name, typeof(Behavior));
+				var constructor = type == null ? null : type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
+				if (constructor == null)
+					throw new Java.Lang.RuntimeException("Could not inflate Behavior subclass " + name);
+				return (Behavior)constructor.Invoke(new object[] { context, attrs });
 			}
 
 			public virtual bool LayoutDependsOn(CoordinatorLayout parent, Java.Lang.Object child, View dependency)

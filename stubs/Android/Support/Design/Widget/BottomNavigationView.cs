@@ -9,8 +9,6 @@ using Android.Widget;
 
 namespace Android.Support.Design.Widget
 {
-	using View = Android.Views.View;
-
 	public class BottomNavigationView : FrameLayout
 	{
 		readonly MenuBuilder menu;

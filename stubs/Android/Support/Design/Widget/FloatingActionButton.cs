@@ -1,17 +1,12 @@
 // Stand-in for Android.Support.Design.Widget.FloatingActionButton (Xamarin.Android.Support.Design): an image button that shows and hides itself and tells a listener afterwards.
-using System;
 using Android.Content;
-using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 
 namespace Android.Support.Design.Widget
 {
-	using View = Android.Views.View;
-
 	public class FloatingActionButton : ImageButton
 	{
 		public FloatingActionButton(Context context, IAttributeSet attrs) : this(context, attrs, 0)

@@ -1,6 +1,5 @@
 // Stand-in for Android.Support.V4.App.ActivityCompat (Xamarin.Android.Support.Compat): permission requests answered by the platform.
 using Android.App;
-using Android.Content;
 
 namespace Android.Support.V4.App
 {
@@ -9,14 +8,7 @@ namespace Android.Support.V4.App
 		/// <summary>Asks for permissions; the answer (see Platform.GrantRequestedPermissions) comes to the activity's OnRequestPermissionsResult.</summary>
 		public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
 		{
-			Android.Runtime.Platform.RequestPermissions(activity, permissions, requestCode, (code, p, results) =>
-			{
-				var host = activity as FragmentActivity;
-				if (host != null)
-					host.DeliverPermissionsResult(code, p, results);
-				else
-					activity.OnRequestPermissionsResult(code, p, results);
-			});
+			Android.Runtime.Platform.RequestPermissions(activity, permissions, requestCode);
 		}
 	}
 }

@@ -1,28 +1,19 @@
 // Stand-in for Android.Support.V4.App.DialogFragment (Xamarin.Android.Support.Fragment): a fragment shown in its own dialog.
-using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.App
 {
 	public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
 	{
-		public const int StyleNormal = 0;
 		public const int StyleNoTitle = 1;
-		public const int StyleNoFrame = 2;
-		public const int StyleNoInput = 3;
 
 		int theme;
 		bool dismissed;
 
 		public DialogFragment()
-		{
-		}
-
-		protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -62,11 +53,6 @@ namespace Android.Support.V4.App
 				Dialog.Dismiss();
 			if (FragmentManager != null && IsAdded)
 				FragmentManager.BeginTransaction().Remove(this).CommitAllowingStateLoss();
-		}
-
-		public void DismissAllowingStateLoss()
-		{
-			Dismiss();
 		}
 
 		public virtual void OnCancel(IDialogInterface dialog)

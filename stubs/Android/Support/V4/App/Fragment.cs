@@ -1,5 +1,4 @@
 // Stand-in for Android.Support.V4.App.Fragment (Xamarin.Android.Support.Fragment): a part of a screen with its own view and lifecycle, run by a FragmentManager.
-using System;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -25,15 +24,9 @@ namespace Android.Support.V4.App
 		{
 		}
 
-		protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		internal State LifecycleState { get; set; }
 
 		internal FragmentManager Manager { get; set; }
-
-		internal FragmentManager ChildManager { get; set; }
 
 		internal bool Removing { get; set; }
 
@@ -68,19 +61,7 @@ namespace Android.Support.V4.App
 			get { return Manager; }
 		}
 
-		public FragmentManager ChildFragmentManager
-		{
-			get { return ChildManager ?? (ChildManager = new FragmentManager(this)); }
-		}
-
-		public Fragment ParentFragment
-		{
-			get { return Manager == null ? null : Manager.ParentFragment; }
-		}
-
 		public Android.Views.View View { get; internal set; }
-
-		public Bundle Arguments { get; set; }
 
 		public string Tag { get; internal set; }
 
@@ -91,19 +72,7 @@ namespace Android.Support.V4.App
 			get { return Manager != null && !Removing; }
 		}
 
-		public bool IsHidden { get; internal set; }
-
 		public bool IsDetached { get; internal set; }
-
-		public bool IsVisible
-		{
-			get { return IsAdded && !IsHidden && View != null && View.Visibility == ViewStates.Visible; }
-		}
-
-		public bool IsResumed
-		{
-			get { return LifecycleState == State.Resumed; }
-		}
 
 		public bool RetainInstance { get; set; }
 
@@ -125,21 +94,6 @@ namespace Android.Support.V4.App
 			return Resources.GetString(resId);
 		}
 
-		public void StartActivity(Intent intent)
-		{
-			Activity.StartActivity(intent);
-		}
-
-		public void StartActivityForResult(Intent intent, int requestCode)
-		{
-			Activity.StartActivityFromFragment(this, intent, requestCode);
-		}
-
-		public void RequestPermissions(string[] permissions, int requestCode)
-		{
-			Activity.RequestPermissionsFromFragment(this, permissions, requestCode);
-		}
-
 		// --- lifecycle ---
 
 		public virtual void OnAttach(Context context)
@@ -159,10 +113,6 @@ namespace Android.Support.V4.App
 		{
 		}
 
-		public virtual void OnActivityCreated(Bundle savedInstanceState)
-		{
-		}
-
 		public virtual void OnStart()
 		{
 		}
@@ -179,19 +129,7 @@ namespace Android.Support.V4.App
 		{
 		}
 
-		public virtual void OnDestroyView()
-		{
-		}
-
 		public virtual void OnDestroy()
-		{
-		}
-
-		public virtual void OnDetach()
-		{
-		}
-
-		public virtual void OnHiddenChanged(bool hidden)
 		{
 		}
 
@@ -226,39 +164,28 @@ namespace Android.Support.V4.App
 		{
 			OnStart();
 			LifecycleState = State.Started;
-			if (ChildManager != null)
-				ChildManager.MoveAll(State.Started);
 		}
 
 		internal virtual void PerformResume()
 		{
 			OnResume();
 			LifecycleState = State.Resumed;
-			if (ChildManager != null)
-				ChildManager.MoveAll(State.Resumed);
 		}
 
 		internal virtual void PerformPause()
 		{
-			if (ChildManager != null)
-				ChildManager.MoveAll(State.Started);
 			OnPause();
 			LifecycleState = State.Started;
 		}
 
 		internal virtual void PerformStop()
 		{
-			if (ChildManager != null)
-				ChildManager.MoveAll(State.ActivityCreated);
 			OnStop();
 			LifecycleState = State.ActivityCreated;
 		}
 
 		internal virtual void PerformDestroyView()
 		{
-			if (ChildManager != null)
-				ChildManager.MoveAll(State.Created);
-			OnDestroyView();
 		}
 
 		public override string ToString()

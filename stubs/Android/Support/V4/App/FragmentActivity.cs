@@ -1,13 +1,6 @@
 // Stand-in for Android.Support.V4.App.FragmentActivity (Xamarin.Android.Support.Fragment): an activity that hosts support fragments.
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using Android.App;
-using Android.Content;
-using Android.Content.PM;
-using Android.Content.Res;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.App
@@ -15,14 +8,8 @@ namespace Android.Support.V4.App
 	public partial class FragmentActivity : Android.App.Activity
 	{
 		FragmentManager fragments;
-		readonly Dictionary<int, Fragment> requestOwners = new Dictionary<int, Fragment>();
-		int nextRequestIndex = 1;
 
 		public FragmentActivity()
-		{
-		}
-
-		protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -76,21 +63,14 @@ namespace Android.Support.V4.App
 				base.OnBackPressed();
 		}
 
-		public override void OnConfigurationChanged(Configuration newConfig)
-		{
-			base.OnConfigurationChanged(newConfig);
-			foreach (var fragment in SupportFragmentManager.Active.ToList())
-				fragment.OnConfigurationChanged(newConfig);
-		}
-
 		// --- options menu: the activity's items, then those of fragments with HasOptionsMenu ---
 
 		internal override bool CreateOptionsMenuCore(IMenu menu)
 		{
 			bool show = base.CreateOptionsMenuCore(menu);
-			foreach (var fragment in SupportFragmentManager.Active.ToList())
+			foreach (var fragment in SupportFragmentManager.Active)
 			{
-				if (fragment.HasOptionsMenu && !fragment.IsHidden)
+				if (fragment.HasOptionsMenu)
 				{
 					fragment.OnCreateOptionsMenu(menu, MenuInflater);
 					show = true;
@@ -103,68 +83,12 @@ namespace Android.Support.V4.App
 		{
 			if (base.PerformOptionsItemSelected(item))
 				return true;
-			foreach (var fragment in SupportFragmentManager.Active.ToList())
+			foreach (var fragment in SupportFragmentManager.Active)
 			{
-				if (fragment.HasOptionsMenu && !fragment.IsHidden && fragment.OnOptionsItemSelected(item))
+				if (fragment.HasOptionsMenu && fragment.OnOptionsItemSelected(item))
 					return true;
 			}
 			return false;
-		}
-
-		// --- results and permissions asked by fragments come back to them ---
-
-		int RequestIndexOf(Fragment fragment)
-		{
-			foreach (var pair in requestOwners)
-			{
-				if (pair.Value == fragment)
-					return pair.Key;
-			}
-			int index = nextRequestIndex++;
-			requestOwners[index] = fragment;
-			return index;
-		}
-
-		internal void StartActivityFromFragment(Fragment fragment, Intent intent, int requestCode)
-		{
-			if (requestCode == -1)
-			{
-				StartActivity(intent);
-				return;
-			}
-			if ((requestCode & 0xffff0000) != 0)
-				throw new Java.Lang.IllegalArgumentException("Can only use lower 16 bits for requestCode");
-			StartActivityForResult(intent, (RequestIndexOf(fragment) << 16) + (requestCode & 0xffff));
-		}
-
-		internal void RequestPermissionsFromFragment(Fragment fragment, string[] permissions, int requestCode)
-		{
-			int code = (RequestIndexOf(fragment) << 16) + (requestCode & 0xffff);
-			Android.Runtime.Platform.RequestPermissions(this, permissions, code, (c, p, g) => DeliverPermissionsResult(c, p, g));
-		}
-
-		internal void DeliverPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
-		{
-			int index = requestCode >> 16;
-			Fragment fragment;
-			if (index != 0 && requestOwners.TryGetValue(index, out fragment))
-			{
-				fragment.OnRequestPermissionsResult(requestCode & 0xffff, permissions, grantResults);
-				return;
-			}
-			OnRequestPermissionsResult(requestCode, permissions, grantResults);
-		}
-
-		internal override void DispatchActivityResult(int requestCode, Result resultCode, Intent data)
-		{
-			int index = requestCode >> 16;
-			Fragment fragment;
-			if (index != 0 && requestOwners.TryGetValue(index, out fragment))
-			{
-				fragment.OnActivityResult(requestCode & 0xffff, (int)resultCode, data);
-				return;
-			}
-			base.DispatchActivityResult(requestCode, resultCode, data);
 		}
 	}
 }

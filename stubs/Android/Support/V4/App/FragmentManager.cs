@@ -1,9 +1,8 @@
-// Stand-in for Android.Support.V4.App.FragmentManager and FragmentTransaction (Xamarin.Android.Support.Fragment): adds, removes, shows and hides fragments and keeps them in step with their host.
+// Stand-in for Android.Support.V4.App.FragmentManager and FragmentTransaction (Xamarin.Android.Support.Fragment): adds, removes, detaches and attaches fragments and keeps them in step with their host.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V4.App
@@ -11,7 +10,6 @@ namespace Android.Support.V4.App
 	public class FragmentManager : Java.Lang.Object
 	{
 		readonly FragmentActivity activity;
-		readonly Fragment parent;
 		readonly List<Fragment> added = new List<Fragment>();
 		readonly List<FragmentTransaction> backStack = new List<FragmentTransaction>();
 		readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
@@ -21,28 +19,16 @@ namespace Android.Support.V4.App
 			this.activity = activity;
 		}
 
-		internal FragmentManager(Fragment parent)
-		{
-			this.parent = parent;
-		}
-
 		internal FragmentActivity HostActivity
 		{
-			get { return activity ?? (parent == null ? null : parent.Activity); }
+			get { return activity; }
 		}
 
-		internal Fragment ParentFragment
-		{
-			get { return parent; }
-		}
-
-		/// <summary>The state the fragments follow: the host activity's, or the parent fragment's.</summary>
+		/// <summary>The state the fragments follow: the host activity's.</summary>
 		Fragment.State HostState
 		{
 			get
 			{
-				if (parent != null)
-					return parent.LifecycleState;
 				switch (activity.LifecycleState)
 				{
 					case Android.App.Activity.State.New:
@@ -61,16 +47,6 @@ namespace Android.Support.V4.App
 			}
 		}
 
-		public IList<Fragment> Fragments
-		{
-			get { return added.ToList(); }
-		}
-
-		public int BackStackEntryCount
-		{
-			get { return backStack.Count; }
-		}
-
 		public FragmentTransaction BeginTransaction()
 		{
 			return new FragmentTransaction(this);
@@ -79,11 +55,6 @@ namespace Android.Support.V4.App
 		public Fragment FindFragmentByTag(string tag)
 		{
 			return added.LastOrDefault(f => f.Tag == tag) ?? PendingAdds().LastOrDefault(f => f.Tag == tag);
-		}
-
-		public Fragment FindFragmentById(int id)
-		{
-			return added.LastOrDefault(f => f.Id == id) ?? PendingAdds().LastOrDefault(f => f.Id == id);
 		}
 
 		IEnumerable<Fragment> PendingAdds()
@@ -116,11 +87,6 @@ namespace Android.Support.V4.App
 			return any;
 		}
 
-		public void PopBackStack()
-		{
-			new Handler(Looper.MainLooper).Post(() => PopBackStackImmediate());
-		}
-
 		public bool PopBackStackImmediate()
 		{
 			ExecutePendingTransactions();
@@ -144,8 +110,6 @@ namespace Android.Support.V4.App
 					{
 						case FragmentTransaction.OpKind.Add: kind = FragmentTransaction.OpKind.Remove; break;
 						case FragmentTransaction.OpKind.Remove: kind = FragmentTransaction.OpKind.Add; break;
-						case FragmentTransaction.OpKind.Hide: kind = FragmentTransaction.OpKind.Show; break;
-						case FragmentTransaction.OpKind.Show: kind = FragmentTransaction.OpKind.Hide; break;
 						case FragmentTransaction.OpKind.Detach: kind = FragmentTransaction.OpKind.Attach; break;
 						case FragmentTransaction.OpKind.Attach: kind = FragmentTransaction.OpKind.Detach; break;
 					}
@@ -155,22 +119,8 @@ namespace Android.Support.V4.App
 					case FragmentTransaction.OpKind.Add:
 						Add(op.Fragment, op.ContainerId, op.Tag);
 						break;
-					case FragmentTransaction.OpKind.Replace:
-						foreach (var old in added.Where(f => f.Id == op.ContainerId).ToList())
-						{
-							op.Replaced.Add(old);
-							Remove(old);
-						}
-						Add(op.Fragment, op.ContainerId, op.Tag);
-						break;
 					case FragmentTransaction.OpKind.Remove:
 						Remove(op.Fragment);
-						break;
-					case FragmentTransaction.OpKind.Hide:
-						SetHidden(op.Fragment, true);
-						break;
-					case FragmentTransaction.OpKind.Show:
-						SetHidden(op.Fragment, false);
 						break;
 					case FragmentTransaction.OpKind.Detach:
 						if (added.Contains(op.Fragment) && !op.Fragment.IsDetached)
@@ -187,24 +137,17 @@ namespace Android.Support.V4.App
 						}
 						break;
 				}
-				if (reverse && op.Kind == FragmentTransaction.OpKind.Replace)
-				{
-					Remove(op.Fragment);
-					foreach (var old in op.Replaced)
-						Add(old, op.ContainerId, old.Tag);
-				}
 			}
 			if (!reverse && transaction.AddToStack)
 				backStack.Add(transaction);
-			if (HostActivity != null)
-				HostActivity.InvalidateOptionsMenu();
+			activity.InvalidateOptionsMenu();
 		}
 
 		ViewGroup Container(int containerId)
 		{
 			if (containerId == 0)
 				return null;
-			Android.Views.View container = parent != null ? (parent.View == null ? null : parent.View.FindViewById(containerId)) : activity.FindViewById(containerId);
+			var container = activity.FindViewById(containerId);
 			if (container == null)
 				throw new Java.Lang.IllegalArgumentException("No view found for id 0x" + containerId.ToString("x") + " for fragment");
 			return (ViewGroup)container;
@@ -236,16 +179,6 @@ namespace Android.Support.V4.App
 			fragment.Manager = null;
 		}
 
-		void SetHidden(Fragment fragment, bool hidden)
-		{
-			if (fragment.IsHidden == hidden)
-				return;
-			fragment.IsHidden = hidden;
-			if (fragment.View != null)
-				fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
-			fragment.OnHiddenChanged(hidden);
-		}
-
 		/// <summary>Moves every added fragment to the given state (the host moved).</summary>
 		internal void MoveAll(Fragment.State state)
 		{
@@ -260,7 +193,7 @@ namespace Android.Support.V4.App
 				switch (fragment.LifecycleState)
 				{
 					case Fragment.State.Initializing:
-						fragment.OnAttach(HostActivity);
+						fragment.OnAttach(activity);
 						fragment.OnCreate(null);
 						fragment.LifecycleState = Fragment.State.Created;
 						break;
@@ -272,14 +205,9 @@ namespace Android.Support.V4.App
 						{
 							if (container != null && view.Parent == null)
 								container.AddView(view);
-							if (fragment.IsHidden)
-								view.Visibility = ViewStates.Gone;
 							fragment.OnViewCreated(view, null);
 						}
-						fragment.OnActivityCreated(null);
 						fragment.LifecycleState = Fragment.State.ActivityCreated;
-						if (fragment.ChildManager != null)
-							fragment.ChildManager.MoveAll(Fragment.State.ActivityCreated);
 						break;
 					case Fragment.State.ActivityCreated:
 						fragment.PerformStart();
@@ -311,7 +239,6 @@ namespace Android.Support.V4.App
 						break;
 					case Fragment.State.Created:
 						fragment.OnDestroy();
-						fragment.OnDetach();
 						fragment.LifecycleState = Fragment.State.Initializing;
 						break;
 					default:
@@ -320,21 +247,10 @@ namespace Android.Support.V4.App
 			}
 		}
 
-		/// <summary>Fragments that take part in the options menu and results: the added ones, each followed by its children.</summary>
-		internal IEnumerable<Fragment> Active
+		/// <summary>Fragments that take part in the options menu: the added ones.</summary>
+		internal List<Fragment> Active
 		{
-			get
-			{
-				foreach (var fragment in added.ToList())
-				{
-					yield return fragment;
-					if (fragment.ChildManager != null)
-					{
-						foreach (var child in fragment.ChildManager.Active)
-							yield return child;
-					}
-				}
-			}
+			get { return added.ToList(); }
 		}
 	}
 
@@ -343,10 +259,7 @@ namespace Android.Support.V4.App
 		internal enum OpKind
 		{
 			Add,
-			Replace,
 			Remove,
-			Hide,
-			Show,
 			Detach,
 			Attach,
 		}
@@ -357,7 +270,6 @@ namespace Android.Support.V4.App
 			public Fragment Fragment;
 			public int ContainerId;
 			public string Tag;
-			public readonly List<Fragment> Replaced = new List<Fragment>();
 		}
 
 		readonly FragmentManager manager;
@@ -395,29 +307,9 @@ namespace Android.Support.V4.App
 			return With(OpKind.Add, fragment, containerViewId, tag);
 		}
 
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment)
-		{
-			return With(OpKind.Replace, fragment, containerViewId, null);
-		}
-
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
-		{
-			return With(OpKind.Replace, fragment, containerViewId, tag);
-		}
-
 		public FragmentTransaction Remove(Fragment fragment)
 		{
 			return With(OpKind.Remove, fragment, 0, null);
-		}
-
-		public FragmentTransaction Hide(Fragment fragment)
-		{
-			return With(OpKind.Hide, fragment, 0, null);
-		}
-
-		public FragmentTransaction Show(Fragment fragment)
-		{
-			return With(OpKind.Show, fragment, 0, null);
 		}
 
 		public FragmentTransaction Detach(Fragment fragment)
@@ -455,15 +347,10 @@ namespace Android.Support.V4.App
 			return Commit();
 		}
 
-		public void CommitNow()
+		public void CommitNowAllowingStateLoss()
 		{
 			CheckOnce();
 			manager.ExecuteNow(this);
-		}
-
-		public void CommitNowAllowingStateLoss()
-		{
-			CommitNow();
 		}
 	}
 }

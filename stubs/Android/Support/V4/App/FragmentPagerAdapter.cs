@@ -1,5 +1,4 @@
 // Stand-in for Android.Support.V4.App.FragmentPagerAdapter (Xamarin.Android.Support.Fragment): pages of a ViewPager that are fragments, kept in the fragment manager.
-using System;
 using Android.Runtime;
 using Android.Views;
 
@@ -13,10 +12,6 @@ namespace Android.Support.V4.App
 		protected FragmentPagerAdapter(FragmentManager fm)
 		{
 			manager = fm;
-		}
-
-		protected FragmentPagerAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
 		}
 
 		public abstract Fragment GetItem(int position);

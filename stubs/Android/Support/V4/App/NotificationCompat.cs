@@ -1,9 +1,7 @@
 // Stand-in for Android.Support.V4.App.NotificationCompat and NotificationManagerCompat (Xamarin.Android.Support.Compat): builds the platform's notifications.
 using System.Collections.Generic;
-using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.OS;
 
 namespace Android.Support.V4.App
 {

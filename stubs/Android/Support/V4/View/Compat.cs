@@ -1,5 +1,4 @@
 // Stand-in for Android.Support.V4.View MenuItemCompat and ViewCompat (Xamarin.Android.Support.Compat): the compatibility helpers, here calling the platform members directly.
-using System;
 using Android.Runtime;
 using Android.Views;
 

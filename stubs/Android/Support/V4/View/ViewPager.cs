@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Database;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
@@ -21,10 +20,6 @@ namespace Android.Support.V4.View
 		readonly List<Action> observers = new List<Action>();
 
 		protected PagerAdapter()
-		{
-		}
-
-		protected PagerAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -149,13 +144,6 @@ namespace Android.Support.V4.View
 				PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
 			}
 			SchedulePopulate();
-		}
-
-		// True when the view shows the current page (the others are off screen).
-		public bool IsCurrentPage(View child)
-		{
-			var info = items.FirstOrDefault(i => i.Position == currentItem);
-			return info != null && adapter != null && adapter.IsViewFromObject(child, info.Object);
 		}
 
 		void SchedulePopulate()

@@ -1,30 +1,18 @@
-// Stand-in for Android.Support.V4.Widget NestedScrollView, SwipeRefreshLayout and ImageViewCompat (Xamarin.Android.Support.Core.UI/Compat): a scrolling frame, a pull-to-refresh frame whose pull a runner triggers, and the image tint helper.
+// Stand-in for Android.Support.V4.Widget NestedScrollView, SwipeRefreshLayout and ImageViewCompat (Xamarin.Android.Support.Core.UI/Compat): a scrolling frame, a pull-to-refresh frame (nothing pulls it) and the image tint helper.
 using System;
 using Android.Content;
 using Android.Content.Res;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 
 namespace Android.Support.V4.Widget
 {
-	using View = Android.Views.View;
-
 	public class NestedScrollView : FrameLayout
 	{
-		public NestedScrollView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
+		public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public NestedScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-			string value;
-			if (AttributeValues.Of(attrs).TryGetValue("fillViewport", out value))
-				FillViewport = AttributeValues.ParseBoolean(value, false);
-		}
-
-		public bool FillViewport { get; set; }
 
 		int ScrollRange
 		{
@@ -49,19 +37,11 @@ namespace Android.Support.V4.Widget
 
 	public class SwipeRefreshLayout : ViewGroup
 	{
-		bool refreshing;
-		IOnRefreshListener listener;
-
 		public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 
-		// Setting it from code shows or hides the spinner without telling the listener.
-		public bool Refreshing
-		{
-			get { return refreshing; }
-			set { refreshing = value; }
-		}
+		public bool Refreshing { get; set; }
 
 		public int[] ColorScheme { get; private set; } = new int[0];
 
@@ -70,65 +50,12 @@ namespace Android.Support.V4.Widget
 			ColorScheme = colors ?? new int[0];
 		}
 
-		public void SetOnRefreshListener(IOnRefreshListener listener)
-		{
-			this.listener = listener;
-		}
-
-		RefreshRelay refreshRelay;
-
-		public event EventHandler Refresh
-		{
-			add
-			{
-				if (refreshRelay == null || listener != refreshRelay)
-				{
-					refreshRelay = new RefreshRelay(this);
-					SetOnRefreshListener(refreshRelay);
-				}
-				refreshRelay.Handler += value;
-			}
-			remove
-			{
-				if (refreshRelay != null)
-					refreshRelay.Handler -= value;
-			}
-		}
-
-		sealed class RefreshRelay : Java.Lang.Object, IOnRefreshListener
-		{
-			readonly object sender;
-			public EventHandler Handler;
-
-			public RefreshRelay(object sender)
-			{
-				this.sender = sender;
-			}
-
-			public void OnRefresh()
-			{
-				Handler?.Invoke(sender, EventArgs.Empty);
-			}
-		}
-
-		// The user's pull: when enabled and not already refreshing, the spinner shows and the listener is told.
-		public bool PerformPullToRefresh()
-		{
-			if (!Enabled || refreshing)
-				return false;
-			refreshing = true;
-			listener?.OnRefresh();
-			return true;
-		}
+		// Nothing pulls the frame, so the app's handlers are kept but never called.
+		public event EventHandler Refresh;
 
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
 		{
 			return new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
-		}
-
-		public interface IOnRefreshListener : IJavaObject
-		{
-			void OnRefresh();
 		}
 	}
 

@@ -1,6 +1,5 @@
 // Stand-in for Android.Support.V7.App.ActionBar (Xamarin.Android.Support.v7.AppCompat): the title, up button and custom view of a screen, shown on its Toolbar.
 using Android.App;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Support.V7.App
@@ -20,16 +19,7 @@ namespace Android.Support.V7.App
 			this.activity = activity;
 			this.toolbar = toolbar;
 			if (toolbar != null)
-			{
-				toolbar.SetNavigationOnClickListener(new UpListener(this));
 				TitleChanged(activity.Title);
-			}
-		}
-
-		/// <summary>The Toolbar that shows this bar, or null for the window's own bar.</summary>
-		internal Android.Support.V7.Widget.Toolbar Toolbar
-		{
-			get { return toolbar; }
 		}
 
 		public Android.Views.View CustomView
@@ -38,11 +28,6 @@ namespace Android.Support.V7.App
 		}
 
 		public bool IsShowing { get; private set; } = true;
-
-		internal bool HomeAsUp
-		{
-			get { return homeAsUp; }
-		}
 
 		/// <summary>Presses the up button: the activity gets OnOptionsItemSelected with Android.Resource.Id.Home.</summary>
 		internal void NavigateUp()
@@ -137,21 +122,6 @@ namespace Android.Support.V7.App
 			IsShowing = false;
 			if (toolbar != null)
 				toolbar.Visibility = ViewStates.Gone;
-		}
-
-		sealed class UpListener : Java.Lang.Object, Android.Views.View.IOnClickListener
-		{
-			readonly ActionBar bar;
-
-			public UpListener(ActionBar bar)
-			{
-				this.bar = bar;
-			}
-
-			public void OnClick(Android.Views.View v)
-			{
-				bar.NavigateUp();
-			}
 		}
 
 		public class LayoutParams : ViewGroup.MarginLayoutParams

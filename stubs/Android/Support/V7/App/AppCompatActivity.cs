@@ -1,10 +1,7 @@
 // Stand-in for Android.Support.V7.App.AppCompatActivity (Xamarin.Android.Support.v7.AppCompat): an activity with a support action bar (a Toolbar) and action modes.
-using System;
 using Android.App;
 using Android.OS;
-using Android.Runtime;
 using Android.Support.V4.App;
-using Android.Views;
 
 namespace Android.Support.V7.App
 {
@@ -13,10 +10,6 @@ namespace Android.Support.V7.App
 		ActionBar actionBar;
 
 		public AppCompatActivity()
-		{
-		}
-
-		protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

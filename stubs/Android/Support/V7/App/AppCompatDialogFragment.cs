@@ -1,19 +1,13 @@
 // Stand-in for Android.Support.V7.App.AppCompatDialogFragment and AppCompatDialog (Xamarin.Android.Support.v7.AppCompat): a dialog fragment whose dialog is an AppCompatDialog.
-using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 
 namespace Android.Support.V7.App
 {
 	public class AppCompatDialogFragment : Android.Support.V4.App.DialogFragment
 	{
 		public AppCompatDialogFragment()
-		{
-		}
-
-		protected AppCompatDialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

@@ -1,5 +1,4 @@
-// Stand-in for Android.Support.V7.View.ActionMode and StandaloneActionMode (Xamarin.Android.Support.v7.AppCompat): a contextual action bar with its own menu; the one open is kept so that a runner can press its items.
-using System;
+// Stand-in for Android.Support.V7.View.ActionMode and StandaloneActionMode (Xamarin.Android.Support.v7.AppCompat): a contextual action bar with its own menu; the one open is kept so that the back button finishes it.
 using Android.Content;
 using Android.Runtime;
 using Android.Views;
@@ -21,17 +20,9 @@ namespace Android.Support.V7.View
 			set { TitleFormatted = value == null ? null : new Java.Lang.String(value); }
 		}
 
-		public abstract ICharSequence SubtitleFormatted { get; set; }
-
-		public abstract IMenu Menu { get; }
-
 		public abstract MenuInflater MenuInflater { get; }
 
-		public abstract Android.Views.View CustomView { get; set; }
-
 		public abstract void Finish();
-
-		public abstract void Invalidate();
 
 		public interface ICallback : IJavaObject
 		{
@@ -82,23 +73,9 @@ namespace Android.Support.V7.View
 
 		public override ICharSequence TitleFormatted { get; set; }
 
-		public override ICharSequence SubtitleFormatted { get; set; }
-
-		public override IMenu Menu
-		{
-			get { return menu; }
-		}
-
 		public override MenuInflater MenuInflater
 		{
 			get { return new MenuInflater(context); }
-		}
-
-		public override Android.Views.View CustomView { get; set; }
-
-		public bool IsFinished
-		{
-			get { return finished; }
 		}
 
 		public override void Finish()
@@ -109,11 +86,6 @@ namespace Android.Support.V7.View
 			if (Current == this)
 				Current = null;
 			callback.OnDestroyActionMode(this);
-		}
-
-		public override void Invalidate()
-		{
-			callback.OnPrepareActionMode(this, menu);
 		}
 	}
 }

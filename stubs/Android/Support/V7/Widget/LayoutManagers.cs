@@ -157,7 +157,7 @@ namespace Android.Support.V7.Widget
 		}
 	}
 
-	public abstract class SnapHelper : RecyclerView.OnFlingListener
+	public abstract class SnapHelper : Java.Lang.Object
 	{
 		RecyclerView recyclerView;
 
@@ -170,51 +170,17 @@ namespace Android.Support.V7.Widget
 			this.recyclerView = recyclerView;
 		}
 
-		public abstract int[] CalculateDistanceToFinalSnap(RecyclerView.LayoutManager layoutManager, View targetView);
-
 		public abstract View FindSnapView(RecyclerView.LayoutManager layoutManager);
-
-		public abstract int FindTargetSnapPosition(RecyclerView.LayoutManager layoutManager, int velocityX, int velocityY);
-
-		public override bool OnFling(int velocityX, int velocityY)
-		{
-			return false;
-		}
 	}
 
-	// Snaps to the item at the scroll position, one page at a time.
+	// Snaps to the first visible item.
 	public class PagerSnapHelper : SnapHelper
 	{
-		public override int[] CalculateDistanceToFinalSnap(RecyclerView.LayoutManager layoutManager, View targetView)
-		{
-			return new int[2];
-		}
-
 		public override View FindSnapView(RecyclerView.LayoutManager layoutManager)
 		{
 			var linear = layoutManager as LinearLayoutManager;
 			int position = linear == null ? 0 : linear.FindFirstVisibleItemPosition();
 			return position == RecyclerView.NoPosition ? null : layoutManager.FindViewByPosition(position);
-		}
-
-		public override int FindTargetSnapPosition(RecyclerView.LayoutManager layoutManager, int velocityX, int velocityY)
-		{
-			var linear = layoutManager as LinearLayoutManager;
-			int position = linear == null ? 0 : linear.FindFirstVisibleItemPosition();
-			int step = (linear != null && linear.Orientation == LinearLayoutManager.Horizontal ? velocityX : velocityY) > 0 ? 1 : -1;
-			return Math.Max(0, Math.Min(layoutManager.ItemCount - 1, position + step));
-		}
-	}
-
-	public partial class RecyclerView
-	{
-		public abstract class OnFlingListener : Java.Lang.Object
-		{
-			protected OnFlingListener()
-			{
-			}
-
-			public abstract bool OnFling(int velocityX, int velocityY);
 		}
 	}
 }

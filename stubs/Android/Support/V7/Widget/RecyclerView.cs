@@ -1,11 +1,9 @@
 // Stand-in for Android.Support.V7.Widget.RecyclerView (Xamarin.Android.Support.v7.RecyclerView): adapters, view holders and layout managers; every item is laid out (one child per item) on the UI thread's next turn after a change.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 

@@ -1,7 +1,6 @@
-// Stand-in for Android.Support.V7.Widget Toolbar, SearchView, SwitchCompat and AppCompatTextView (Xamarin.Android.Support.v7.AppCompat): titles, query text and the switch state.
+// Stand-in for Android.Support.V7.Widget Toolbar, SearchView, SwitchCompat and AppCompatTextView (Xamarin.Android.Support.v7.AppCompat): titles, the search box and the switch state.
 using System;
 using Android.Content;
-using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Util;
@@ -11,13 +10,10 @@ using Java.Lang;
 
 namespace Android.Support.V7.Widget
 {
-	using View = Android.Views.View;
-
 	public class Toolbar : ViewGroup
 	{
 		ICharSequence title;
 		ICharSequence subtitle;
-		IOnClickListener navigationListener;
 
 		public Toolbar(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
@@ -59,64 +55,11 @@ namespace Android.Support.V7.Widget
 
 		public Drawable NavigationIcon { get; set; }
 
-		public void SetNavigationOnClickListener(IOnClickListener listener)
-		{
-			navigationListener = listener;
-		}
-
-		// A tap on the navigation (up) button.
-		public bool PerformNavigationClick()
-		{
-			if (navigationListener == null)
-				return false;
-			navigationListener.OnClick(this);
-			return true;
-		}
-
-		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
-		{
-			return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
-		}
-
-		public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs)
-		{
-			return new LayoutParams(Context, attrs);
-		}
-
-		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p)
-		{
-			return p is MarginLayoutParams ? new LayoutParams((MarginLayoutParams)p) : new LayoutParams(p);
-		}
-
-		protected override bool CheckLayoutParams(ViewGroup.LayoutParams p)
-		{
-			return p is LayoutParams;
-		}
-
-		public new class LayoutParams : MarginLayoutParams
-		{
-			public LayoutParams(int width, int height) : base(width, height)
-			{
-			}
-
-			public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
-			{
-			}
-
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
-			{
-			}
-
-			public LayoutParams(MarginLayoutParams source) : base(source)
-			{
-			}
-		}
 	}
 
-	// A search box: typing into it (SetQuery) tells the query listener, submitting calls OnQueryTextSubmit.
+	// A search box: nothing types into it, so its query stays empty and the query listener is kept but never told.
 	public class SearchView : LinearLayout, ICollapsibleActionView
 	{
-		ICharSequence query = new Java.Lang.String("");
 		IOnQueryTextListener queryListener;
 
 		public SearchView(Context context) : this(context, null)
@@ -131,27 +74,6 @@ namespace Android.Support.V7.Widget
 		{
 		}
 
-		public string Query
-		{
-			get { return query.ToString(); }
-		}
-
-		public void SetQuery(ICharSequence query, bool submit)
-		{
-			var newText = query ?? new Java.Lang.String("");
-			bool changed = newText.ToString() != this.query.ToString();
-			this.query = newText;
-			if (changed)
-				queryListener?.OnQueryTextChange(this.query.ToString());
-			if (submit)
-				queryListener?.OnQueryTextSubmit(this.query.ToString());
-		}
-
-		public void SetQuery(string query, bool submit)
-		{
-			SetQuery(new Java.Lang.String(query ?? ""), submit);
-		}
-
 		public void SetOnQueryTextListener(IOnQueryTextListener listener)
 		{
 			queryListener = listener;
@@ -163,15 +85,11 @@ namespace Android.Support.V7.Widget
 
 		public void OnActionViewCollapsed()
 		{
-			SetQuery("", false);
 			ClearFocus();
 		}
 
 		public interface IOnQueryTextListener : IJavaObject
 		{
-			bool OnQueryTextChange(string newText);
-
-			bool OnQueryTextSubmit(string query);
 		}
 	}
 

@@ -1,6 +1,5 @@
 // Stand-in for Android.Support.V4.Content.Res.ResourcesCompat (Xamarin.Android.Support.Compat): resource lookups through the platform's Resources.
 using Android.Content.Res;
-using Android.Graphics;
 using Android.Graphics.Drawables;
 
 namespace Android.Support.V4.Content.Res

@@ -1,8 +1,6 @@
 // Stand-in for Android.Support.V7.Widget.Helper.ItemTouchHelper (Xamarin.Android.Support.v7.RecyclerView): drag and swipe settings of a list; with no touch stream, a drag starts only when asked for.
-using System;
 using Android.Graphics;
 using Android.Runtime;
-using Android.Views;
 
 namespace Android.Support.V7.Widget.Helper
 {
