@@ -49,7 +49,7 @@ namespace DeviceRunner
 	/// the Android stand-in and the app keep static state, so a launch resets them and a second launch waits for Dispose.
 	/// Call it from one thread: the thread that launches becomes the UI thread.
 	/// </summary>
-	public sealed class Device : IDisposable
+	public sealed partial class Device : IDisposable
 	{
 		public const string AppAssemblyName = "Kontur.Elba.Mobile.AndroidElba";
 		public const string MessagingEventAction = "com.google.firebase.MESSAGING_EVENT";

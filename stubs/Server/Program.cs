@@ -48,7 +48,7 @@ namespace StubServer
 	/// the app's transport builds them; test-only calls go to /stub/... and have the same C#
 	/// methods here.
 	/// </summary>
-	public sealed class BackendServer : IDisposable
+	public sealed partial class BackendServer : IDisposable
 	{
 		public const string MobilePrefix = "/PublicInterface/Mobile/";
 		public const string AdminPrefix = "/stub/";
@@ -56,6 +56,8 @@ namespace StubServer
 		private readonly WebApplication app;
 		private readonly TextWriter log;
 		private readonly Dictionary<string, Func<Call, object>> routes = new Dictionary<string, Func<Call, object>>(StringComparer.OrdinalIgnoreCase);
+		/// <summary>Test-only calls of the other areas, by the first segment after /stub/.</summary>
+		private readonly Dictionary<string, Func<string, string[], Call, object>> adminRoutes = new Dictionary<string, Func<string, string[], Call, object>>(StringComparer.OrdinalIgnoreCase);
 		private readonly ConcurrentDictionary<string, TaskCompletionSource<bool>> held = new ConcurrentDictionary<string, TaskCompletionSource<bool>>(StringComparer.OrdinalIgnoreCase);
 
 		public ServerState State { get; } = new ServerState();
@@ -337,6 +339,8 @@ namespace StubServer
 					paidTill == default(DateTime) ? (DateTime?)null : paidTill, call.Query("name"));
 				return null;
 			}
+			if (adminRoutes.TryGetValue(segments[0], out var admin))
+				return admin(method, segments, call);
 			throw new ApiException(404, null);
 		}
 

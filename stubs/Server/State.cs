@@ -11,7 +11,7 @@ namespace StubServer
 	/// <summary>
 	/// All state of one server. Requests and test-only calls lock it while they run.
 	/// </summary>
-	public class ServerState
+	public partial class ServerState
 	{
 		public Accounts Accounts { get; } = new Accounts();
 		public Organizations Organizations { get; } = new Organizations();
