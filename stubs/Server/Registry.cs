@@ -49,7 +49,10 @@ namespace StubServer
 				RepresentativePost = IsEntrepreneur ? null : BossPost,
 				RepresentativeName = IsEntrepreneur ? null : BossFullName,
 				Comments = new MobileContractorComment[0],
-				Contacts = new MobileContractorContact[0]
+				// An organization's boss is its first contact.
+				Contacts = IsEntrepreneur || BossFullName.Length == 0
+					? new MobileContractorContact[0]
+					: new[] { new MobileContractorContact { Id = Guid.NewGuid(), Name = BossFullName, RepresentativePost = BossPost } }
 			};
 		}
 	}
