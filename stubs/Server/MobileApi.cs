@@ -111,11 +111,7 @@ namespace StubServer
 			Post("MobileEditPayment/Save", c => Save(c, c.State.Entities.KdrLines));
 			Post("MobileEditPayment/Delete", c => Delete(c, c.State.Entities.KdrLines, "id"));
 			Post("MobileEditContractor/Save", c => Save(c, c.State.Entities.Contractors));
-			Get("MobileEditContractor/Delete", c =>
-			{
-				Delete(c, c.State.Entities.Contractors, "id");
-				return true;
-			});
+			Get("MobileEditContractor/Delete", ContractorsApi.Delete);
 			Post("MobileEditBankAccount/Save", c => Save(c, c.State.Entities.BankAccounts));
 			Post("MobileEditBankAccount/DeleteById", c =>
 			{

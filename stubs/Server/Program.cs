@@ -371,6 +371,9 @@ namespace StubServer
 
 		public ServerState State { get; }
 
+		/// <summary>The address the caller reached the server at (scheme, host and port).</summary>
+		public string BaseUrl => context.Request.Scheme + "://" + context.Request.Host;
+
 		public string Query(string name)
 		{
 			var values = context.Request.Query[name];

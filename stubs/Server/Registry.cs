@@ -102,11 +102,14 @@ namespace StubServer
 				return State.Registry.All.ToArray();
 		}
 
-		/// <summary>GET /stub/registry lists it; POST /stub/registry with a RegistryOrganization as JSON adds one.</summary>
+		/// <summary>GET /stub/registry lists it, GET /stub/registry/{inn} the organizations of that INN; POST /stub/registry with a RegistryOrganization as JSON adds one.</summary>
 		private object RegistryAdmin(string method, string[] segments, Call call)
 		{
 			if (segments.Length == 1 && method == "GET")
 				return GetRegistry();
+			if (segments.Length == 2 && method == "GET")
+				lock (State)
+					return State.Registry.FindByInn(segments[1]);
 			if (segments.Length == 1 && method == "POST")
 			{
 				AddToRegistry(call.Body<RegistryOrganization>());
