@@ -103,7 +103,8 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// Saves the act (#27): the app gets it back by MobileGetUpdates; its rows stay for printing.
+		/// Saves the act (#27) with its closing balance: the app gets it back by MobileGetUpdates, and
+		/// the print calls render it.
 		/// </summary>
 		private static object SaveAct(Call c)
 		{
@@ -120,7 +121,6 @@ namespace StubServer
 				TotalSum = data.InitialSum + items.Sum(x => x.Income ?? 0) - items.Sum(x => x.Outcome ?? 0)
 			};
 			c.State.Entities.ReconciliationActs.Save(organizationId, act);
-			c.State.ReconciliationActRows[act.Id] = data;
 			return act.Id;
 		}
 
@@ -176,11 +176,5 @@ namespace StubServer
 		{
 			return rows.Where(x => x.Type == type).Sum(x => sum(x) ?? 0);
 		}
-	}
-
-	public partial class ServerState
-	{
-		/// <summary>What each saved reconciliation act holds (its period, opening balance and rows), by act id.</summary>
-		public Dictionary<Guid, MobileReconciliationSaveData> ReconciliationActRows { get; } = new Dictionary<Guid, MobileReconciliationSaveData>();
 	}
 }
