@@ -28,8 +28,10 @@ namespace Kontur.Elba.Mobile.Core.UI
 
         public T GetByNumber(int number)
         {
-            // An out-of-range number returns the first item, or default when the list is empty.
-            // Negative numbers are not handled here.
+            // An out-of-range number returns the first item, or default when the list is empty;
+            // a negative one (no row on screen: an emptied list) returns default.
+            if (number < 0)
+                return default(T);
             if (number >= Items.Count)
             {
                 return Items.FirstOrDefault();
