@@ -1,0 +1,370 @@
+using System;
+using System.Linq;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
+using StubServer;
+using Xunit;
+using static Tests.Device.Steps;
+
+namespace Tests.Device
+{
+    /// <summary>
+    /// Contractors (J19–J22) and reconciliation acts (J23), each from the program's start through the runner, against
+    /// what the backend stand-in holds: contractors saved earlier, the registry and the bank directory.
+    /// </summary>
+    [Collection(DeviceCollection.Name)]
+    public class ContractorsTests
+    {
+        private static readonly Guid Romashka = Guid.NewGuid(), Lyutik = Guid.NewGuid(), Petrov = Guid.NewGuid();
+
+        /// <summary>
+        /// J19: three contractors are listed; the search finds one by a part of its name and one by its INN; the
+        /// group filter leaves the two suppliers.
+        /// </summary>
+        [Fact]
+        public void ContractorsAreSearchedByNameAndInnAndFilteredByGroup()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                AddAccountWithContractors(device.Server, "j19@test.ru", withLinks: false);
+
+                var screen = OpenContractors(device, "j19@test.ru");
+                Shows(screen, "RecyclerView RecyclerView (3 items)");
+
+                device.Do("menu search");
+                device.Do("type search лют");
+                screen = device.Do("wait");
+                Shows(screen, "RecyclerView RecyclerView (1 items)\n    #0 - LinearLayout\n      contractorName TextView \"ООО Лютик\"");
+                device.Do("type search 667012345670");
+                screen = device.Do("wait");
+                Shows(screen, "RecyclerView RecyclerView (1 items)\n    #0 - LinearLayout\n      contractorName TextView \"ИП Петров П. П.\"");
+
+                device.Do("back");
+                Shows(device.Do("tap Группы"), "\"Поставщики\"");
+                screen = device.Do("item listViewMain 3");
+
+                Shows(screen, "filterTextView TextView \"Группа: Поставщики\"");
+                Shows(screen, "RecyclerView RecyclerView (2 items)");
+                Shows(screen, "\"ООО Ромашка\"");
+                Shows(screen, "\"ИП Петров П. П.\"");
+            }
+        }
+
+        /// <summary>
+        /// J20: an INN the registry does not know is not found; a known one fills the editor and saves; a contractor
+        /// added by hand goes through the INN's length and checksum, then its edit through the KPP an entrepreneur
+        /// must not have; its INN cannot be added twice.
+        /// </summary>
+        [Fact]
+        public void ContractorsAreAddedFromTheRegistryAndByHandAndEdited()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddAccountWithContractors(server, "j20@test.ru", withLinks: false, withContractors: false);
+                server.AddToRegistry(new RegistryOrganization
+                {
+                    Inn = "7707083893", Kpp = "773601001", Ogrn = "1027700132195", FullName = "Публичное акционерное общество «Сбербанк России»",
+                    ShortName = "ПАО Сбербанк", Address = "117312, г. Москва, ул. Вавилова, д. 19", BossPost = "Президент",
+                    BossSurname = "Греф", BossName = "Герман", BossPatronymic = "Оскарович"
+                });
+                OpenContractors(device, "j20@test.ru");
+
+                device.Do("tap FloatActionButton");
+                device.Do("type inn_edit_text 6670123457");
+                Shows(device.Do("tap save_button"), "\"Мы не нашли контрагента\"");
+                device.Do("dialog positive");
+                device.Do("type inn_edit_text 7707083893");
+                var screen = device.Do("tap save_button");
+                Shows(screen, "Screen: EditContractorActivity \"Новый контрагент\"");
+                Shows(screen, "- SpecialEditText \"Публичное акционерное общество «Сбербанк России»\"");
+                Shows(screen, "- NumberEditText \"773601001\"");
+                Shows(screen, "- SpecialEditText \"Греф Герман Оскарович\"");
+                Shows(device.Do("menu save"), "Screen: DetailContractorActivity \"ПАО Сбербанк\"");
+                device.Do("back");
+
+                device.Do("tap FloatActionButton");
+                device.Do("tap create_manually_button");
+                device.Do("type nameLabeledEditText ИП Петров Пётр Петрович");
+                device.Do("type innLabeledEditText 12345");
+                Shows(device.Do("menu save"), "\"ИНН должен состоять из 10 или 12 цифр\"");
+                device.Do("type innLabeledEditText 667012345671");
+                Shows(device.Do("menu save"), "\"ИНН указан неверно, исправьте его\"");
+                device.Do("type innLabeledEditText 667012345670");
+                Shows(device.Do("menu save"), "Screen: DetailContractorActivity \"ИП Петров Пётр Петрович\"");
+
+                device.Do("menu editContractorButton");
+                device.Do("type kppLabeledEditText 667001001");
+                Shows(device.Do("menu save"), "\"Указан ИНН физического лица из 12 цифр, поэтому КПП не должен быть заполнен\"");
+                device.Do("type kppLabeledEditText");
+                device.Do("type addressLabeledEditText г. Екатеринбург, ул. Ленина, д. 1");
+                Shows(device.Do("menu save"), "\"г. Екатеринбург, ул. Ленина, д. 1\"");
+                Shows(device.Do("back"), "RecyclerView RecyclerView (2 items)");
+
+                device.Do("tap FloatActionButton");
+                device.Do("type inn_edit_text 667012345670");
+                Shows(device.Do("tap save_button"), "\"Контрагент с таким ИНН уже есть в Эльбе\"");
+
+                device.Do("wait");
+                lock (server.State)
+                {
+                    var saved = server.State.Entities.Contractors.All(organizationId).ToArray();
+                    Assert.Equal(new[] { "667012345670", "7707083893" }, saved.Select(x => x.Inn).OrderBy(x => x));
+                    Assert.Equal("г. Екатеринбург, ул. Ленина, д. 1", saved.Single(x => x.Inn == "667012345670").Address);
+                }
+            }
+        }
+
+        /// <summary>
+        /// J21: the card of a contractor with a document and money gets a contact (after a wrong e-mail) and a
+        /// comment, goes into a new group (after a taken name), opens its documents; its registry check is refused
+        /// while unpaid and links to the registry once paid; it cannot be deleted, the contractor without links can.
+        /// </summary>
+        [Fact]
+        public void ContractorCardKeepsContactsCommentsGroupChecksTheRegistryAndDeletes()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddAccountWithContractors(server, "j21@test.ru", withLinks: true);
+                OpenContractors(device, "j21@test.ru");
+                device.Do("item RecyclerView 2");
+
+                device.Do("tap contractor_add_contact_button");
+                device.Do("type nameLabeledEditText Иванов Иван");
+                device.Do("type emailLabeledEditText ivanov@romashka");
+                Shows(device.Do("menu menuSave"), "Проверьте, что ввели почту правильно");
+                device.Do("type emailLabeledEditText ivanov@romashka.ru");
+                var screen = device.Do("menu menuSave");
+                Shows(screen, "ContractorContactListItemMail TextView \"ivanov@romashka.ru\"");
+                device.Do("item contractor_contacts_list 0");
+                device.Do("menu menuEdit");
+                device.Do("type phoneLabeledEditText +7 900 000-00-00");
+                device.Do("menu menuSave");
+                Shows(device.Do("back"), "ContractorContactListItemPhone TextView \"+7 900 000-00-00\"");
+
+                device.Do("tap contractor_group_textview");
+                device.Do("tap StaticFab");
+                device.Do("type \"Название новой группы\" Поставщики");
+                Shows(device.Do("dialog positive"), "\"Группа с таким названием уже существует\"");
+                device.Do("dialog positive");
+                device.Do("tap StaticFab");
+                device.Do("type \"Название новой группы\" Партнёры");
+                Shows(device.Do("dialog positive"), "text_button_title_text SpecialTextView \"Партнёры\"");
+
+                Shows(device.Do("tap contractor_documents_focus_button"), "\"Оплатите тариф «Бизнес» или «Премиум», чтобы проверить контрагента.\"");
+                device.Do("dialog positive");
+                server.SetBilling(organizationId, true, MobileTariffLevel.Business);
+                // The comment's save syncs, and the app learns of the paid tariff.
+                device.Do("tap contractor_add_comment_button");
+                device.Do("type input_management_comment_text Звонить после обеда");
+                Shows(device.Do("menu action_save"), "ContractorCommentsText TextView \"Звонить после обеда\"");
+                device.Do("wait");
+                Shows(device.Do("tap contractor_documents_focus_button"), "Screen: BrowserActivity");
+                Shows(device.Do("menu view_in_browser"), "Left the app: android.intent.action.VIEW " + server.BaseUrl + "/stub/registry/6670123457");
+
+                Shows(device.Do("tap contractor_delete_button"), "\"У вас многое связано с этим контрагентом. Чтобы удалить его, перейдите в веб-версию Эльбы.\"");
+                device.Do("dialog positive");
+                screen = device.Do("tap contractor_outcoming_documents_list_button");
+                Shows(screen, "- Chip \"ООО Ромашка\"");
+                Shows(screen, "descriptionTextView TextView \"Консультация\"");
+                device.Do("back");
+                device.Do("back");
+                device.Do("back");
+
+                device.Do("item RecyclerView 1");
+                Shows(device.Do("tap contractor_delete_button"), "\"Удалить контрагента?\"");
+                Shows(device.Do("dialog Удалить"), "RecyclerView RecyclerView (2 items)");
+                device.Do("wait");
+                lock (server.State)
+                {
+                    Assert.True(server.State.Entities.Contractors.Find(organizationId, Lyutik).Deleted);
+                    var romashka = server.State.Entities.Contractors.Find(organizationId, Romashka);
+                    Assert.False(romashka.Deleted);
+                    Assert.Equal("Звонить после обеда", romashka.Comments.Single().Text);
+                    Assert.Equal("+7 900 000-00-00", romashka.Contacts.Single().Phone);
+                }
+            }
+        }
+
+        /// <summary>
+        /// J22: a bank account is added with a bank found by name, then by BIK, after the account number's mistakes
+        /// (empty, not in roubles, not 20 digits, not matching the BIK, a second time); another is added, one is
+        /// edited and one deleted.
+        /// </summary>
+        [Fact]
+        public void ContractorBankAccountsAreAddedWithTheBankDirectoryEditedAndDeleted()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddAccountWithContractors(server, "j22@test.ru", withLinks: false);
+                OpenContractors(device, "j22@test.ru");
+                device.Do("item RecyclerView 2");
+
+                device.Do("tap contractor_add_bank_account_button");
+                Shows(device.Do("menu action_save_bank_account"), "\"1. Необходимо ввести номер счёта\\n2. Выберите банк\"");
+                device.Do("tap bankQuasiEditLabeledArrowButton");
+                device.Do("type \"Название или БИК банка\" сбер");
+                Shows(device.Do("wait"), "selectComboboxItemRecyclerView RecyclerView (4 items)");
+                device.Do("type \"Название или БИК банка\" 0445251");
+                Shows(device.Do("wait"), "SimpleAutocompleteListItemTextView TextView \"Банк ВТБ (ПАО)\"");
+                device.Do("item selectComboboxItemRecyclerView 0");
+                device.Do("type accountNumber 40702840000000001234");
+                Shows(device.Do("menu action_save_bank_account"), "\"Из мобильного приложения можно заводить только рублёвые счета\"");
+                device.Do("type accountNumber 4070281000000000123");
+                Shows(device.Do("menu action_save_bank_account"), "\"Номер расчётного счёта состоит из 20 цифр\"");
+                device.Do("type accountNumber 40702810100000001234");
+                Shows(device.Do("menu action_save_bank_account"), "\"Расчетный счёт не соответствует БИК банка. Вы уверены, что хотите сохранить его?\"");
+                device.Do("dialog negative");
+                device.Do("type accountNumber 40702810000000001234");
+                Shows(device.Do("menu action_save_bank_account"), "BankAccountsListAccountNumber TextView \"₽ 4070 2810 0000 0000 1234\"");
+
+                device.Do("tap contractor_add_bank_account_button");
+                device.Do("tap bankQuasiEditLabeledArrowButton");
+                device.Do("type \"Название или БИК банка\" 0445251");
+                device.Do("wait");
+                device.Do("item selectComboboxItemRecyclerView 0");
+                device.Do("type accountNumber 40702810000000001234");
+                Shows(device.Do("menu action_save_bank_account"), "\"Такой счёт уже создан\"");
+                device.Do("type accountNumber 40702810400000005678");
+                var screen = device.Do("menu action_save_bank_account");
+                Shows(screen, "BankAccountsListAccountNumber TextView \"₽ 4070 2810 4000 0000 5678\"");
+
+                device.Do("item contractor_bankaccounts_list 1");
+                device.Do("type commentInput Для оплаты актов");
+                Shows(device.Do("menu action_save_bank_account"), "Для оплаты актов\\n\"");
+                // The account just saved is the default one and comes first.
+                device.Do("item contractor_bankaccounts_list 1");
+                Shows(device.Do("tap deleteButton"), "\"Удалить счёт?\"");
+                screen = device.Do("dialog Удалить");
+                Assert.DoesNotContain("5678", screen);
+                Shows(screen, "\"₽ 4070 2810 0000 0000 1234\"");
+
+                device.Do("wait");
+                lock (server.State)
+                {
+                    var kept = server.State.Entities.ContractorBankAccounts.All(organizationId).Where(x => !x.Deleted).ToArray();
+                    Assert.Equal("40702810000000001234", kept.Single().Account.Account);
+                    Assert.Equal("044525187", kept.Single().Account.BankInfo.Bik);
+                }
+            }
+        }
+
+        /// <summary>
+        /// J23: last year holds nothing to reconcile, so no act can be made for it; for all time the act sums the
+        /// contractor's act and payment, takes an opening balance typed in, and is saved, opened and previewed; a
+        /// second act without it is made, and of the two listed one is deleted.
+        /// </summary>
+        [Fact]
+        public void ReconciliationActsAreCalculatedSavedPreviewedListedAndDeleted()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddAccountWithContractors(server, "j23@test.ru", withLinks: true);
+                OpenContractors(device, "j23@test.ru");
+                device.Do("item RecyclerView 2");
+
+                device.Do("tap contractor_documents_reconciliation_act_button");
+                var screen = device.Do("item listViewMain 1");
+                Shows(screen, "completeButton Button disabled");
+                Shows(screen, "noItemsTextView TextView");
+                device.Do("tap dateLabeledEditText");
+                screen = device.Do("item listViewMain 0");
+                Shows(screen, "totalIncomeTextButtonWithSumAndArrow TextButtonWithSumAndArrow\n    text_button_title_text SpecialTextView\n    sum_text MoneyTextView \"5 000,00 ₽\"");
+                Shows(screen, "sum_text MoneyTextView \"12 000,00 ₽\"");
+                Shows(screen, "text_button_title_text SpecialTextView \"Вам должны\"\n    bottom_additional_text SpecialTextView\n    sum_text MoneyTextView \"7 000,00 ₽\"");
+
+                device.Do("tap initialSumTextButtonWithSumAndArrow");
+                device.Do("tap modeQuasiEditLabeledArrowButton");
+                device.Do("item listViewMain 0");
+                device.Do("type sumDecimalEditText 1500");
+                Shows(device.Do("menu save"), "sum_text MoneyTextView \"5 500,00 ₽\"");
+                screen = device.Do("tap completeButton");
+                Shows(screen, "Screen: DetailReconciliationActsActivity");
+                Shows(screen, "stateTextView SpecialTextView \"Вам должны\"\n  sumTextView SpecialTextView \"5 500 ₽\"");
+                Shows(device.Do("tap docPreviewImageSwitcher"), "Screen: ReconciliationPreviewViewModelActivity \"Акт сверки\"");
+                Shows(device.Do("wait"), "touchImageView TouchImageView");
+                device.Do("back");
+                device.Do("back");
+
+                device.Do("tap contractor_documents_reconciliation_act_button");
+                device.Do("item listViewMain 0");
+                device.Do("tap completeButton");
+                device.Do("back");
+                screen = device.Do("tap contractor_documents_button_all_reconciliation");
+                Shows(screen, "RecyclerView RecyclerView (2 items)");
+                Shows(screen, "sumTextView MoneyTextView \"7 000,00 ₽\"");
+                device.Do("item RecyclerView 0");
+                device.Do("tap deleteButton");
+                screen = device.Do("dialog Удалить");
+                Shows(screen, "RecyclerView RecyclerView (1 items)");
+
+                device.Do("wait");
+                lock (server.State)
+                {
+                    var acts = server.State.Entities.ReconciliationActs.All(organizationId).ToArray();
+                    Assert.Equal(2, acts.Length);
+                    Assert.Equal(new[] { -5500m }, acts.Where(x => !x.Deleted).Select(x => x.TotalSum));
+                }
+            }
+        }
+
+        /// <summary>
+        /// An account with one company and, unless told otherwise, the contractors saved from another device before:
+        /// Ромашка (a supplier), Лютик (a buyer) and the entrepreneur Петров (a supplier); with links, Ромашка paid us
+        /// 5 000 and got an act of 12 000, both on the first day of the year. Returns the organization's id.
+        /// </summary>
+        private static Guid AddAccountWithContractors(BackendServer server, string email, bool withLinks, bool withContractors = true)
+        {
+            lock (server.State)
+            {
+                var account = server.State.Accounts.Create(email, Password, demo: false);
+                var id = server.State.Organizations.Create(account, MobileLegalFormType.UL).Id;
+                if (!withContractors)
+                    return id;
+                var entities = server.State.Entities;
+                entities.Contractors.Save(id, new MobileContractor { Id = Romashka, OrganizationId = id, Name = "ООО «Ромашка»", ShortName = "ООО Ромашка", Inn = "6670123457", Kpp = "667001001", EqualAddresses = true });
+                entities.Contractors.Save(id, new MobileContractor { Id = Lyutik, OrganizationId = id, Name = "ООО «Лютик»", ShortName = "ООО Лютик", Inn = "6671987650", EqualAddresses = true });
+                entities.Contractors.Save(id, new MobileContractor { Id = Petrov, OrganizationId = id, Name = "ИП Петров Пётр Петрович", ShortName = "ИП Петров П. П.", Inn = "667012345670", EqualAddresses = true });
+                var suppliers = new MobileGroup { Id = Guid.NewGuid(), OrganizationId = id, Name = "Поставщики", Type = MobileGroupType.Contractor };
+                var buyers = new MobileGroup { Id = Guid.NewGuid(), OrganizationId = id, Name = "Покупатели", Type = MobileGroupType.Contractor };
+                entities.Groups.Save(id, suppliers);
+                entities.Groups.Save(id, buyers);
+                entities.SaveContractorGroupMapping(id, Romashka, suppliers.Id);
+                entities.SaveContractorGroupMapping(id, Petrov, suppliers.Id);
+                entities.SaveContractorGroupMapping(id, Lyutik, buyers.Id);
+                if (withLinks)
+                {
+                    var newYear = new DateTime(DateTime.Today.Year, 1, 1);
+                    entities.KdrLines.Save(id, new MobilePayment { Id = Guid.NewGuid(), OrganizationId = id, ContractorId = Romashka, Date = newYear, Sum = 5000, DocumentNumber = "17", CurrencyCharCode = "RUB" });
+                    entities.SaveDocument(id, new MobileDocument { Id = Guid.NewGuid(), ContractorId = Romashka, Type = MobileDocumentType.Act, Number = "5", Date = newYear },
+                        new[] { new MobileDocumentItem { Id = Guid.NewGuid(), ProductName = "Консультация", Quantity = 2, Price = 6000, Sum = 12000 } });
+                }
+                return id;
+            }
+        }
+
+        /// <summary>Fails with the whole screen when it does not show the text.</summary>
+        private static void Shows(string screen, string text)
+        {
+            // Sums are written with thin or non-breaking spaces between thousands and before the currency.
+            Assert.True(screen.Replace('\u2009', ' ').Replace('\u00A0', ' ').Contains(text), "Not on the screen: " + text + "\n" + screen);
+        }
+
+        /// <summary>Logs in, skips the first run's offers and opens More → Контрагенты; returns the list's screen.</summary>
+        private static string OpenContractors(DeviceRunner.Device device, string email)
+        {
+            LogIn(device, email);
+            device.Do("tap skipStepButton");
+            device.Do("tap FirstLoginComplete_NextButton");
+            device.Do("wait");
+            device.Do("tap skipTurnOnPushButton");
+            device.Do("tap rlMorePagesFragment");
+            return device.Do("tap ContractorsButton");
+        }
+    }
+}
