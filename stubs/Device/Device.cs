@@ -56,11 +56,12 @@ namespace DeviceRunner
 
 		public const string Commands =
 			"show                 print the screen\n" +
-			"tap ID               touch a view (by id name, else by its exact text)\n" +
+			"tap ID               touch a view (by id name, else by its exact text, else a field by its hint)\n" +
 			"longtap ID           long-press a view\n" +
 			"type ID TEXT         put TEXT into a text field (empty TEXT clears it)\n" +
 			"item ID N            touch item N (as numbered on screen) of a list, recycler, spinner or layout\n" +
 			"menu ID              press an options-menu item (by id name or title); 'menu up' presses the toolbar's back arrow\n" +
+			"context ITEM         pick an item (by title or id name) of the context menu a long press opened\n" +
 			"dialog BUTTON        press a dialog button: positive, negative, neutral or the button's text (or a list row's text); 'dialog outside' touches outside it\n" +
 			"back                 press the back button\n" +
 			"home                 press the home button (the app goes to the background)\n" +
@@ -371,6 +372,13 @@ namespace DeviceRunner
 		static string Split(string text, out string rest)
 		{
 			text = text.Trim();
+			// An ID with spaces (a text or a hint) is given in double quotes.
+			int quote = text.StartsWith("\"") ? text.IndexOf('"', 1) : -1;
+			if (quote > 0)
+			{
+				rest = text.Substring(quote + 1).TrimStart();
+				return text.Substring(1, quote - 1);
+			}
 			int space = text.IndexOf(' ');
 			if (space < 0)
 			{
@@ -419,6 +427,9 @@ namespace DeviceRunner
 					return true;
 				case "dialog":
 					DialogButton(Required(rest, "dialog BUTTON"));
+					return true;
+				case "context":
+					PickContextMenuItem(Required(rest, "context ITEM"));
 					return true;
 				case "back":
 					Platform.PressBack();
@@ -485,13 +496,14 @@ namespace DeviceRunner
 					yield return view;
 		}
 
-		/// <summary>The first shown view (of the top dialog, else of the top activity) with that id name, else the first whose text is exactly that; CommandException when there is none.</summary>
+		/// <summary>The first shown view (of the top dialog, else of the top activity) with that id name, else the first whose text is exactly that, else a text field with that hint; CommandException when there is none.</summary>
 		public View FindView(string idOrText)
 		{
 			var views = ShownViews(TouchRoot()).ToList();
 			var found = views.FirstOrDefault(v => ScreenText.IdName(v.Id) == idOrText)
 				?? views.FirstOrDefault(v => string.Equals(ScreenText.IdName(v.Id), idOrText, StringComparison.OrdinalIgnoreCase))
-				?? views.FirstOrDefault(v => v is TextView && ((TextView)v).Text == idOrText);
+				?? views.FirstOrDefault(v => v is TextView && ((TextView)v).Text == idOrText)
+				?? views.FirstOrDefault(v => (v as Android.Support.Design.Widget.TextInputLayout)?.Hint == idOrText || (v as EditText)?.Hint == idOrText);
 			if (found == null)
 				throw new CommandException("no view '" + idOrText + "' on the screen");
 			return found;

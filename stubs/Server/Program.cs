@@ -71,6 +71,9 @@ namespace StubServer
 		{
 			this.log = log;
 			MobileApi.Map(routes);
+			ContractorsApi.Map(routes);
+			adminRoutes["registry"] = RegistryAdmin;
+			PrintingApi.Map(routes);
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
@@ -158,7 +161,9 @@ namespace StubServer
 			context.Response.StatusCode = status;
 			if (mobileException != null)
 				context.Response.Headers["X-Mobile-Exception"] = Uri.EscapeDataString(mobileException);
-			if (status == 200 && result != null)
+			if (status == 200 && result is ServerFile file)
+				await file.WriteTo(context.Response);
+			else if (status == 200 && result != null)
 			{
 				var bytes = Encoding.UTF8.GetBytes(Json.Serialize(result));
 				context.Response.ContentType = "application/json; charset=utf-8";
@@ -368,6 +373,9 @@ namespace StubServer
 		}
 
 		public ServerState State { get; }
+
+		/// <summary>The address the caller reached the server at (scheme, host and port).</summary>
+		public string BaseUrl => context.Request.Scheme + "://" + context.Request.Host;
 
 		public string Query(string name)
 		{

@@ -63,6 +63,7 @@ namespace Android.Runtime
 		{
 			ActivityStack.Reset();
 			Dialog.Reset();
+			Android.Views.ContextMenuBuilder.Shown = null;
 			Android.Widget.Toast.TakeShown();
 			Android.Support.V7.View.StandaloneActionMode.Reset();
 			ServiceManager.Reset();
@@ -167,6 +168,11 @@ namespace Android.Runtime
 				dialog.OnBackPressed();
 				return;
 			}
+			if (Android.Views.ContextMenuBuilder.Shown != null)
+			{
+				Android.Views.ContextMenuBuilder.Shown = null;
+				return;
+			}
 			var mode = Android.Support.V7.View.StandaloneActionMode.Current;
 			if (mode != null)
 			{
@@ -174,6 +180,10 @@ namespace Android.Runtime
 				return;
 			}
 			var activity = TopActivity;
+			var menu = activity?.OptionsMenu;
+			for (int i = 0; menu != null && i < menu.Size(); i++)
+				if (menu.GetItem(i).CollapseActionView())
+					return;
 			if (activity != null && !activity.OnKeyDown(Android.Views.Keycode.Back, new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Back)))
 				activity.OnBackPressed();
 		}
@@ -207,10 +217,17 @@ namespace Android.Runtime
 			return activity == null ? null : activity.OptionsMenu;
 		}
 
-		/// <summary>Presses an options-menu item of the activity (Android.Resource.Id.Home for the toolbar's up button).</summary>
+		/// <summary>The context menu a long press opened (null when none is open).</summary>
+		public static Android.Views.IContextMenu ContextMenu
+		{
+			get { return Android.Views.ContextMenuBuilder.Shown; }
+		}
+
+		/// <summary>Presses an options-menu item of the activity (Android.Resource.Id.Home for the toolbar's up button): the activity hears of it, and a collapsible action view (a search box) expands.</summary>
 		public static bool SelectOptionsItem(Activity activity, Android.Views.IMenuItem item)
 		{
-			return activity.PerformOptionsItemSelected(item);
+			var impl = item as Android.Views.MenuItemImpl;
+			return impl != null ? impl.Invoke() : activity.PerformOptionsItemSelected(item);
 		}
 
 		/// <summary>Presses the up (back arrow) button of the activity's support action bar: OnOptionsItemSelected with Android.Resource.Id.Home.</summary>
