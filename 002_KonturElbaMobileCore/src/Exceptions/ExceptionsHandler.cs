@@ -201,7 +201,7 @@ namespace Kontur.Elba.Mobile.Core.Exceptions
         {
             // Only invoices get a sign-up prompt; every other document type gets the
             // pay-for-a-plan message.
-            if (freeDocumentsCountLimitReachedException.DocumentType == MobileDocumentType.Invoice)
+            if (freeDocumentsCountLimitReachedException.DocumentType == MobileDocumentType.Bill || freeDocumentsCountLimitReachedException.DocumentType == MobileDocumentType.Invoice)
             {
                 this.dialogs.NewAlert()
                     .SetMessage("Зарегистрируйтесь, чтобы создать более 5 счетов")

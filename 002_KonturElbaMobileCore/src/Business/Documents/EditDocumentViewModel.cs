@@ -114,6 +114,91 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 		private readonly DeadlineValidator deadlineValidator;
 		private readonly bool isManager;
 
+		public EditDocumentViewModel(
+			IOrganizationContext organizationContext,
+			DocumentMissingRequisites missingRequisites,
+			OrganizationScope organizationScope,
+			IDatabase database,
+			IInstallationHistory installationHistory,
+			IDocumentsQueries documentsQueries,
+			IDocumentService documentService,
+			IDialogs dialogs,
+			PaymentBillRelationRepository paymentBillRelationRepository,
+			IScreenNavigator screenNavigator,
+			OfflineAnalytics offlineAnalitics,
+			IGoToComboboxHelper comboboxHelper,
+			OrganizationRepository organizationRepository,
+			ContractorAutocompleteSource contractorAutocompleteSource,
+			DocumentUpdatedMarker documentUpdatedMarker,
+			DocumentNumberGenerator documentNumberGenerator,
+			IDocumentPreviewCacheManager previewCacheManager,
+			INetworkAvailability networkAvailability,
+			IServer server,
+			ExceptionsHandler exceptionsHandler,
+			DocumentTemplateIndex documentTemplateIndex,
+			ICurrentDateService currentDateService,
+			IDocumentsImagesApi documentsImagesApi,
+			DeadlineService deadlineService,
+			IDocumentRecognitionManager documentRecognitionManager,
+			ContractorRepository contractorRepository,
+			DocumentViewBuilder documentViewBuilder,
+			ElbaWebLinkHelper elbaWebLinkHelper,
+			WaitWindowHelper waitWindowHelper,
+			ICurrentPlatformDetector currentPlatformDetector,
+			IDeviceInfo deviceInfo,
+			ElbaEndpoint elbaEndpoint,
+			ActionResultExecutor actionResultExecutor,
+			ILog log,
+			IAbonentContext abonentContext)
+		{
+			this.organizationContext = organizationContext;
+			this.missingRequisites = missingRequisites;
+			this.organizationScope = organizationScope;
+			this.database = database;
+			this.installationHistory = installationHistory;
+			this.documentsQueries = documentsQueries;
+			this.documentService = documentService;
+			this.dialogs = dialogs;
+			this.paymentBillRelationRepository = paymentBillRelationRepository;
+			this.screenNavigator = screenNavigator;
+			this.offlineAnalitics = offlineAnalitics;
+			this.comboboxHelper = comboboxHelper;
+			this.organizationRepository = organizationRepository;
+			this.contractorAutocompleteSource = contractorAutocompleteSource;
+			this.documentUpdatedMarker = documentUpdatedMarker;
+			this.documentNumberGenerator = documentNumberGenerator;
+			this.previewCacheManager = previewCacheManager;
+			this.networkAvailability = networkAvailability;
+			this.server = server;
+			this.exceptionsHandler = exceptionsHandler;
+			this.documentTemplateIndex = documentTemplateIndex;
+			this.currentDateService = currentDateService;
+			this.documentsImagesApi = documentsImagesApi;
+			this.deadlineService = deadlineService;
+			this.documentRecognitionManager = documentRecognitionManager;
+			this.contractorRepository = contractorRepository;
+			this.documentViewBuilder = documentViewBuilder;
+			this.elbaWebLinkHelper = elbaWebLinkHelper;
+			this.waitWindowHelper = waitWindowHelper;
+			this.currentPlatformDetector = currentPlatformDetector;
+			this.deviceInfo = deviceInfo;
+			this.elbaEndpoint = elbaEndpoint;
+			this.actionResultExecutor = actionResultExecutor;
+			this.log = log;
+			isManager = abonentContext.IsManager();
+			// The earliest date the app's period pickers offer; an earlier (recognized) date counts as none.
+			MinimalDate = new DateTime(1940, 1, 1);
+			dateValidator = new MinimumDateValidator("Укажите дату документа", MinimalDate);
+			deadlineValidator = new DeadlineValidator();
+			// The outgoing documents a user creates carry the organization's requisites.
+			MissingRequisitesForManagerDocumentTypes = MobileDocumentTypesCanCreate.OutcomingTypes;
+			Items = new List<DocumentItem>();
+			documentItems = new DocumentFactureListItem[0];
+			DocumentItemRecognitionInfo = new Dictionary<Guid, string[]>();
+			deletedFilesIds = new HashSet<Guid>();
+			currentLoadedImages = new List<ServerFileStream>();
+		}
+
 		public bool GoToWeb { get; set; }
 
 		/// <summary> Нужно ли обновить список счетов после выхода с экрана редактирования счёта </summary>
@@ -316,7 +401,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 
 		public bool ShowDeadline
 		{
-			get { return Document.Type == MobileDocumentType.Outcoming; }
+			get { return Document.Type == MobileDocumentType.Bill; }
 		}
 
 		private bool deadlineOn { get; set; }
@@ -1355,7 +1440,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 			{
 				if(inputData.Duplicate)
 				{
-					if(inputData.Type == null || inputData.Type == MobileDocumentType.Outcoming)
+					if(inputData.Type == null || inputData.Type == MobileDocumentType.Bill)
 					{
 						if(Document.Deadline != null)
 						{
@@ -1381,7 +1466,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 						}
 					}
 				}
-				else if(Document.Type == MobileDocumentType.Outcoming)
+				else if(Document.Type == MobileDocumentType.Bill)
 				{
 					if(Document.Deadline != null)
 					{
@@ -1400,7 +1485,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 						deadlineOn = true;
 					}
 				}
-				if(Document.Type != MobileDocumentType.Outcoming)
+				if(Document.Type != MobileDocumentType.Bill)
 				{
 					deadlineOn = false;
 					deadline = null;
@@ -1535,7 +1620,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 				Document.Comment = "";
 			}
 
-			if (Document.Type != MobileDocumentType.Outcoming)
+			if (Document.Type != MobileDocumentType.Bill)
 			{
 				Document.ExpirationDate = null;
 				Document.WasMarkedAsExpired = false;
@@ -2544,7 +2629,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 	
 		private void UpdateDeadlineComment()
 		{
-			if(Document.Type != MobileDocumentType.Outcoming)
+			if(Document.Type != MobileDocumentType.Bill)
 			{
 				return;
 			}

@@ -55,6 +55,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
         {
             switch (document.Type)
             {
+                case MobileDocumentType.Bill:
                 case MobileDocumentType.Invoice:
                     return document.WasMarkedAsExpired ? billStatusesExpired : billStatuses;
                 case MobileDocumentType.Act:
@@ -71,6 +72,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
                     return new MobileDocumentStatus?[] { MobileDocumentStatus.NotSigned, MobileDocumentStatus.SignedBySeller };
                 case MobileDocumentType.Other:
                     return new MobileDocumentStatus?[] { MobileDocumentStatus.InProgress, MobileDocumentStatus.Completed };
+                case MobileDocumentType.SimplifiedDocument:
                 case MobileDocumentType.DocumentsPackage:
                     return new MobileDocumentStatus?[] { MobileDocumentStatus.NotSigned, MobileDocumentStatus.SignedBySeller };
             }
@@ -92,6 +94,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
         {
             switch (type)
             {
+                case MobileDocumentType.Bill:
                 case MobileDocumentType.Invoice:
                     return MobileDocumentStatus.Draft;
                 case MobileDocumentType.Act:
@@ -102,6 +105,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
                     return MobileDocumentStatus.NotSigned;
                 case MobileDocumentType.Other:
                     return MobileDocumentStatus.InProgress;
+                case MobileDocumentType.SimplifiedDocument:
                 case MobileDocumentType.DocumentsPackage:
                     return MobileDocumentStatus.NotSigned;
                 case MobileDocumentType.ConsignmentAct:
@@ -243,6 +247,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
         {
             switch (type)
             {
+                case MobileDocumentType.Bill:
                 case MobileDocumentType.Invoice:
                     return "Новый счёт";
                 case MobileDocumentType.Act:
@@ -277,6 +282,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
                     return "Новый другой документ";
                 case MobileDocumentType.ConvertReadyTechOrderToBill:
                     return "Новый счёт";
+                case MobileDocumentType.SimplifiedDocument:
                 case MobileDocumentType.DocumentsPackage:
                     return "Новый УПД";
                 case MobileDocumentType.BuyersTitle:
@@ -346,6 +352,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
         private static readonly HashSet<MobileDocumentType> printableDocumentTypes = new HashSet<MobileDocumentType>
         {
             MobileDocumentType.Act,
+            MobileDocumentType.Bill,
             MobileDocumentType.Invoice,
             MobileDocumentType.WayBill,
             MobileDocumentType.Contract,
@@ -353,6 +360,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
             MobileDocumentType.Other,
             MobileDocumentType.ProvideServicesAccepted,
             MobileDocumentType.DocumentsPackage,
+            MobileDocumentType.SimplifiedDocument,
         };
     }
 }

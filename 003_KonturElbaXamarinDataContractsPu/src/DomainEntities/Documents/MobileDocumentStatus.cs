@@ -38,13 +38,21 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         [EnumMemberDesc("Не подписана")]
         DeliveryNoteUnsigned = 12,
 
+        [EnumMemberDesc("Черновик")]
         Draft = 14,
+        [EnumMemberDesc("Готов")]
         Ready = 15,
+        [EnumMemberDesc("Отправлен")]
         Sent = 16,
+        [EnumMemberDesc("В работе")]
         InProgress = 17,
+        [EnumMemberDesc("Завершён")]
         Completed = 18,
+        [EnumMemberDesc("Отгружена")]
         Shipped = 19,
+        [EnumMemberDesc("Возвращена покупателем")]
         ReturnedByCustomer = 20,
+        [EnumMemberDesc("Нет оплаты и отгрузки")]
         NoPaymentNoShipping = 21,
         New = 22,
         AtRouting = 23,

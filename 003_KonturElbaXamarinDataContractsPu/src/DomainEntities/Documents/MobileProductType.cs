@@ -8,7 +8,7 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         Product = 0,
         [EnumMemberDesc("Услуга")]
         Service = 1,
-
+        [EnumMemberDesc("Материал")]
         Material = 2,
     }
 }

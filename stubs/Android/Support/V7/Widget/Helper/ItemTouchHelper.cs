@@ -23,6 +23,11 @@ namespace Android.Support.V7.Widget.Helper
 			this.callback = callback;
 		}
 
+		/// <summary>Takes the list whose rows it moves; with no touch stream nothing follows until a drag is asked for.</summary>
+		public void AttachToRecyclerView(RecyclerView recyclerView)
+		{
+		}
+
 		public void StartDrag(RecyclerView.ViewHolder viewHolder)
 		{
 			callback.OnSelectedChanged(viewHolder, ActionStateDrag);
