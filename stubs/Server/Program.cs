@@ -75,6 +75,7 @@ namespace StubServer
 			ReportingApi.Map(routes);
 			adminRoutes["reporting"] = ReportingAdmin;
 			OneTimeTokenApi.Map(routes);
+			DocumentsApi.Map(routes);
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
@@ -399,6 +400,9 @@ namespace StubServer
 		{
 			return context.Request.Query.Select(x => new KeyValuePair<string, string>(x.Key, x.Value.ToString()));
 		}
+
+		/// <summary>The body as sent (a multipart upload's parts).</summary>
+		public byte[] RawBody => body;
 
 		public T Body<T>()
 		{

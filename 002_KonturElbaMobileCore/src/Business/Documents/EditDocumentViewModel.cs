@@ -1064,9 +1064,9 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 			// The selector is also shown for one hidden template, so the user can leave it.
 			ShowTemplatesSelector = !IsIncoming && (DocumentTemplates.Length > 1 || (DocumentTemplate != null && DocumentTemplate.Hidden));
 
-			// For OutcomingWithoutTemplates the passed template always wins. Otherwise, with
+			// For another document the passed template always wins. Otherwise, with
 			// several templates and none found, the first sorted one is applied.
-			if(inputData.Type == MobileDocumentType.OutcomingWithoutTemplates)
+			if(inputData.Type == MobileDocumentType.OtherDocuments)
 			{
 				Document.CustomTemplateId = inputData.DocumentTemplate.Id;
 				Document.Title = inputData.DocumentTemplate.Name;
