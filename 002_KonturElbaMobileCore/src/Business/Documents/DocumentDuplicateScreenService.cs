@@ -75,56 +75,56 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
                 .SetTitle("Создать документ на основе этого");
             switch (document.Type)
             {
-                case MobileDocumentType.OrganizationsPayment:
+                case MobileDocumentType.Bill:
                     return await dialog.AddButtons(
                         GetDuplicateMenuItem(document),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.CustomerPayment),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.BillFromOrganization),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.DeliveryNote),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Invoice),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Upd),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Act),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.User)).ShowAsync();
-                case MobileDocumentType.CustomerPayment:
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OtherDocuments)).ShowAsync();
+                case MobileDocumentType.DeliveryNote:
                     return await dialog.AddButtons(
                         GetDuplicateMenuItem(document),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OrganizationsPayment),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.BillFromOrganization),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Bill),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Invoice),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Upd),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Act),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.User)).ShowAsync();
-                case MobileDocumentType.BillFromOrganization:
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OtherDocuments)).ShowAsync();
+                case MobileDocumentType.Invoice:
                     return await dialog.AddButtons(
                         GetDuplicateMenuItem(document),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Upd),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OrganizationsPayment),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.CustomerPayment),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Bill),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.DeliveryNote),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Act),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.User)).ShowAsync();
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OtherDocuments)).ShowAsync();
                 case MobileDocumentType.Act:
                     return await dialog.AddButtons(
                         GetDuplicateMenuItem(document),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OrganizationsPayment),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.CustomerPayment),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.BillFromOrganization),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Bill),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.DeliveryNote),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Invoice),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Upd),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.User)).ShowAsync();
-                // From an Upd, only payment, act and user documents are offered, not another Upd.
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OtherDocuments)).ShowAsync();
+                // From an Upd, only a bill, an act and other documents are offered, not another Upd.
                 case MobileDocumentType.Upd:
                     return await dialog.AddButtons(
                         GetDuplicateMenuItem(document),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OrganizationsPayment),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Bill),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Act),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.User)).ShowAsync();
-                // From a cash expense order, only a duplicate or an outgoing payment is offered.
-                case MobileDocumentType.CashExpenseOrder:
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OtherDocuments)).ShowAsync();
+                // From a contract, only a duplicate or a bill is offered.
+                case MobileDocumentType.Contract:
                     return await dialog.AddButtons(
                         GetDuplicateMenuItem(document),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OrganizationsPayment)).ShowAsync();
-                case MobileDocumentType.User:
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Bill)).ShowAsync();
+                case MobileDocumentType.OtherDocuments:
                     return await dialog.AddButtons(
                         GetDuplicateMenuItem(document),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.OrganizationsPayment),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.CustomerPayment),
-                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.BillFromOrganization),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Bill),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.DeliveryNote),
+                        GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Invoice),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Upd),
                         GetDocumentBaseOnMenuItem(document.Id, MobileDocumentType.Act)).ShowAsync();
                 default:
@@ -181,9 +181,9 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
                 if (!documentService.CanCreateDocumentWithoutPaid(type))
                     throw new NotPaidDocumentCreationLimitedException(type);
 
-                // User documents open a template picker instead of the editor, and the source
+                // Other documents open a template picker instead of the editor, and the source
                 // document is not reloaded on this path.
-                if (type == MobileDocumentType.User)
+                if (type == MobileDocumentType.OtherDocuments)
                 {
                     // Shows templates that are not hidden and are either for every legal form
                     // (null) or for the organization's form. Standard template types come first,
@@ -191,7 +191,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
                     var organizationLegalForm = organizationRepository.Get().LegalForm;
                     var baseOnDocument = await dialogs.CreateOtherDocument(documentTemplateIndex
                         .Select()
-                        .Where(x => !x.Hidden && x.DocumentType == MobileDocumentType.User &&
+                        .Where(x => !x.Hidden && x.DocumentType == MobileDocumentType.OtherDocuments &&
                                     (x.LegalForm == null || x.LegalForm == organizationLegalForm))
                         .OrderBy(x => x.TemplateType)
                         .ThenBy(x => x.Name)
