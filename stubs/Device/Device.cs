@@ -489,7 +489,7 @@ namespace DeviceRunner
 
 		static IEnumerable<View> ShownViews(View root)
 		{
-			if (root == null || root.Visibility != ViewStates.Visible)
+			if (root == null || root.Visibility != ViewStates.Visible || Platform.IsOffScreen(root))
 				yield break;
 			yield return root;
 			var group = root as ViewGroup;

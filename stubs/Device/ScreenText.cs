@@ -97,7 +97,7 @@ namespace DeviceRunner
 
 		public static void WriteTree(StringBuilder output, View view, int depth, string prefix = null)
 		{
-			if (view == null || !IsShown(view))
+			if (view == null || !IsShown(view) || Platform.IsOffScreen(view))
 				return;
 			var id = IdName(view.Id);
 			var state = State(view);

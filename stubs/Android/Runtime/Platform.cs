@@ -211,6 +211,13 @@ namespace Android.Runtime
 				LaunchMainActivity();
 		}
 
+		/// <summary>True for a view the user cannot see although it is visible: a pager's page beside the current one.</summary>
+		public static bool IsOffScreen(Android.Views.View view)
+		{
+			var pager = view.Parent as Android.Support.V4.View.ViewPager;
+			return pager != null && pager.IsOffScreenPage(view);
+		}
+
 		/// <summary>The options menu the activity built (null when it shows none).</summary>
 		public static Android.Views.IMenu GetOptionsMenu(Activity activity)
 		{

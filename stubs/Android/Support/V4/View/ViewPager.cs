@@ -121,6 +121,14 @@ namespace Android.Support.V4.View
 			}
 		}
 
+		/// <summary>True for a page the pager holds around the current one (off the screen, beside it); false for the current page and any other child.</summary>
+		internal bool IsOffScreenPage(View child)
+		{
+			var current = items.FirstOrDefault(i => i.Position == currentItem);
+			return adapter != null && items.Any(i => i != current && adapter.IsViewFromObject(child, i.Object))
+				&& (current == null || !adapter.IsViewFromObject(child, current.Object));
+		}
+
 		public int CurrentItem
 		{
 			get { return currentItem; }
