@@ -1,4 +1,4 @@
-// Stand-in for the phone's other apps that answer the app: the file picker, the gallery and the camera (pick), and what the screen tells of an intent that left the app (a share, a chooser).
+// Stand-in for the phone's other apps that answer the app (the file picker, the gallery and the camera: pick), what the screen tells of an intent that left the app (a share, a chooser), and the pull-to-refresh gesture.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -47,6 +47,13 @@ namespace DeviceRunner
 			if (!offered.Any(x => x == "*/*" || x == type || x.EndsWith("/*", StringComparison.Ordinal) && type.StartsWith(x.Substring(0, x.Length - 1), StringComparison.Ordinal)))
 				throw new CommandException("the picker offers " + string.Join(", ", offered) + ", not " + type);
 			Platform.AnswerExternalIntent(request, Result.Ok, new Intent().SetData(uri));
+		}
+
+		/// <summary>Pull-to-refresh: a finger pulls down the refresh frame the view stands in.</summary>
+		void Pull(string id)
+		{
+			if (!Platform.PullToRefresh(FindView(id)))
+				throw new CommandException("'" + id + "' is in no frame that refreshes when pulled");
 		}
 
 		/// <summary>A blank JPEG in the phone's photo folder.</summary>

@@ -8,6 +8,7 @@ using System.Text;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Net.Http.Headers;
@@ -46,6 +47,8 @@ namespace StubServer
 		public Dictionary<string, SharedLink> SharedLinks { get; } = new Dictionary<string, SharedLink>();
 		public EntityTable<MobileSentDocument> SentDocuments { get; } = new EntityTable<MobileSentDocument>();
 		public EntityTable<MobileDocumentRecognitionResult> Recognitions { get; } = new EntityTable<MobileDocumentRecognitionResult>();
+		/// <summary>Organizations whose stamp and signature were uploaded (on the web: a test-only call here).</summary>
+		public HashSet<Guid> StampsUploaded { get; } = new HashSet<Guid>();
 		private readonly EntityTable<MobileDocumentTemplate> templates = new EntityTable<MobileDocumentTemplate>();
 
 		private static readonly MobileDocumentTemplate[] ElbaTemplates = ReadTemplates();
@@ -73,6 +76,122 @@ namespace StubServer
 		}
 	}
 
+	/// <summary>What a recognition read from the photos: the document, its items and the contractor (any may be missing), and the fields it is unsure of.</summary>
+	public class RecognizedData
+	{
+		public MobileDocument Document { get; set; }
+		public MobileDocumentItem[] Items { get; set; }
+		public MobileContractor Contractor { get; set; }
+		/// <summary>Names of the document's properties the recognition is unsure of (Number, Date, Comment).</summary>
+		public string[] Uncertain { get; set; }
+	}
+
+	/// <summary>A recognition as tests see it.</summary>
+	public class RecognitionSummary
+	{
+		public Guid Id { get; set; }
+		public MobileDocumentType DocumentType { get; set; }
+		public MobileDocumentRecognitionUiState UiState { get; set; }
+		public MobileDocumentRecognitionResultState? ResultState { get; set; }
+		public bool Ended { get; set; }
+		public int Images { get; set; }
+	}
+
+	/// <summary>Test-only calls of the documents: what only the real server makes (a stamp uploaded on the web, a recognition's result) and what it keeps (letters).</summary>
+	public sealed partial class BackendServer
+	{
+		/// <summary>The organization's stamp and signature are uploaded (or removed), as on the web.</summary>
+		public void SetStampAndSignature(Guid organizationId, bool uploaded)
+		{
+			lock (State)
+			{
+				if (State.Organizations.Find(organizationId) == null)
+					throw new ApiException(404, null);
+				if (uploaded)
+					State.Documents.StampsUploaded.Add(organizationId);
+				else
+					State.Documents.StampsUploaded.Remove(organizationId);
+			}
+		}
+
+		/// <summary>The letters the organization sent with documents, oldest first.</summary>
+		public SentLetter[] GetSentLetters(Guid organizationId)
+		{
+			lock (State)
+				return State.Documents.Letters.Where(x => x.OrganizationId == organizationId).ToArray();
+		}
+
+		/// <summary>The organization's recognitions, ended ones included, oldest first.</summary>
+		public RecognitionSummary[] GetRecognitions(Guid organizationId)
+		{
+			lock (State)
+				return State.Documents.Recognitions.All(organizationId).OrderBy(x => x.Created).Select(x => new RecognitionSummary
+				{
+					Id = x.Id,
+					DocumentType = x.Info.DocumentType,
+					UiState = x.Info.UiState,
+					ResultState = x.Info.ResultState,
+					Ended = x.Deleted,
+					Images = x.Info.Images?.Length ?? 0
+				}).ToArray();
+		}
+
+		/// <summary>
+		/// The recognition in progress reads the data: the document of the recognition's type (its id the recognition's),
+		/// the items, the contractor, and the sum of the items; the app gets it by sync. False when it is not in progress.
+		/// </summary>
+		public bool RecognizeDocument(Guid recognitionId, RecognizedData data)
+		{
+			lock (State)
+			{
+				var recognition = State.Accounts.All.SelectMany(x => x.OrganizationIds).Select(x => State.Documents.Recognitions.Find(x, recognitionId)).FirstOrDefault(x => x != null);
+				if (recognition == null || recognition.Deleted || recognition.Info.UiState != MobileDocumentRecognitionUiState.Recognizing)
+					return false;
+				var document = Json.Copy(data.Document ?? new MobileDocument());
+				document.Id = recognitionId;
+				document.OrganizationId = recognition.OrganizationId;
+				document.Type = recognition.Info.DocumentType;
+				var items = (data.Items ?? new MobileDocumentItem[0]).Select(Json.Copy).ToArray();
+				foreach (var item in items)
+				{
+					item.DocumentId = recognitionId;
+					item.OrganizationId = recognition.OrganizationId;
+					item.Sum = item.Sum ?? item.Price * item.Quantity;
+				}
+				recognition.Document = new RecognitionResult<MobileDocument> { Entity = document, UncertaintyPropertiesNames = (data.Uncertain ?? new string[0]).ToList() };
+				recognition.DocumentItems = items.Select(x => new RecognitionResult<MobileDocumentItem> { Entity = x, UncertaintyPropertiesNames = new List<string>() }).ToArray();
+				recognition.Contractor = data.Contractor == null ? null : new RecognitionResult<MobileContractor> { Entity = Json.Copy(data.Contractor), UncertaintyPropertiesNames = new List<string>() };
+				recognition.Sum = items.Sum(x => x.Sum);
+				recognition.Info.UiState = MobileDocumentRecognitionUiState.CompleteRecognition;
+				recognition.Info.ResultState = MobileDocumentRecognitionResultState.Success;
+				State.Documents.Recognitions.Save(recognition.OrganizationId, recognition);
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// /stub/documents/{organizationId}/stamp?uploaded=true (POST), /stub/documents/{organizationId}/letters (GET),
+		/// /stub/documents/{organizationId}/recognitions (GET), /stub/documents/recognitions/{id} (POST, RecognizedData as JSON).
+		/// </summary>
+		private object DocumentsAdmin(string method, string[] segments, Call call)
+		{
+			if (segments.Length == 3 && method == "POST" && segments[1] == "recognitions" && Guid.TryParse(segments[2], out var recognitionId))
+				return RecognizeDocument(recognitionId, call.Body<RecognizedData>() ?? new RecognizedData());
+			if (segments.Length != 3 || !Guid.TryParse(segments[1], out var organizationId))
+				throw new ApiException(404, null);
+			if (method == "POST" && segments[2] == "stamp")
+			{
+				SetStampAndSignature(organizationId, call.QueryBool("uploaded"));
+				return null;
+			}
+			if (method == "GET" && segments[2] == "letters")
+				return GetSentLetters(organizationId);
+			if (method == "GET" && segments[2] == "recognitions")
+				return GetRecognitions(organizationId);
+			throw new ApiException(404, null);
+		}
+	}
+
 	/// <summary>The document calls of the editor, the detail, the share and e-mail screens and the recognition.</summary>
 	public static class DocumentsApi
 	{
@@ -91,6 +210,48 @@ namespace StubServer
 			Get("MobileEditDocument/PatchItemsForSimpleDocument", PatchItemsForSimpleDocument);
 			Post("MobileWebDocumentSharing/Share", Share);
 			Post("MobileSendDocument/Send", Send);
+			Post("MobileDocumentRecognition/StartRecognition", StartRecognition);
+			Get("MobileDocumentRecognition/CancelRecognition", c => EndRecognition(c, MobileDocumentRecognitionResultState.Cancel));
+			Get("MobileDocumentRecognition/Complete", c => EndRecognition(c, MobileDocumentRecognitionResultState.Success));
+		}
+
+		/// <summary>
+		/// Takes the photos or files of a document to recognize: a recognition in progress, which the app sees by sync; a
+		/// test-only call finishes it (BackendServer.RecognizeDocument).
+		/// </summary>
+		private static object StartRecognition(Call c)
+		{
+			var organizationId = c.Organization().Id;
+			if (!Enum.TryParse<MobileDocumentType>(c.Query("documentType"), out var type))
+				throw new ApiException(400, null);
+			var files = Files(c);
+			if (files.Count == 0 || files.Any(x => x.Bytes.Length == 0))
+				throw new ApiException(400, "Не получается прикрепить файл");
+			var recognition = new MobileDocumentRecognitionResult
+			{
+				Id = Guid.NewGuid(),
+				OrganizationId = organizationId,
+				Info = new MobileDocumentRecognitionInfo
+				{
+					UiState = MobileDocumentRecognitionUiState.Recognizing,
+					DocumentType = type,
+					Images = files.Select(x => c.State.Printing.Store(x.Name, x.Bytes)).ToArray()
+				}
+			};
+			c.State.Documents.Recognitions.Save(organizationId, recognition);
+			return recognition.Id;
+		}
+
+		/// <summary>A cancelled or completed recognition ends: its row goes, and sync tells the app so.</summary>
+		private static object EndRecognition(Call c, MobileDocumentRecognitionResultState state)
+		{
+			var organizationId = c.Organization().Id;
+			var recognition = c.State.Documents.Recognitions.Find(organizationId, c.QueryGuid("sagaId"));
+			if (recognition == null || recognition.Deleted)
+				return null;
+			recognition.Info.ResultState = state;
+			c.State.Documents.Recognitions.Delete(organizationId, recognition.Id);
+			return null;
 		}
 
 		/// <summary>Hints from the names of the organization's own items of outgoing (or incoming) documents; hidden ones left out.</summary>

@@ -162,9 +162,6 @@ namespace StubServer
 				Entities.AddTo(c.State.Entities.HiddenUnitNames, c.Organization().Id, c.Query("name"));
 				return null;
 			});
-			// No recognition is ever started here, so there is none to cancel or complete.
-			Get("MobileDocumentRecognition/CancelRecognition", c => Checked(c.Organization()));
-			Get("MobileDocumentRecognition/Complete", c => Checked(c.Organization()));
 			Post("MobileSelfInsurance/SaveManualTotalSumToPay", c =>
 			{
 				var organization = c.Organization();
@@ -415,6 +412,7 @@ namespace StubServer
 				DocumentsCountWithDeleted = entities.Documents.All(id).Count(),
 				BalanceDelta = new MobileBalanceDelta { CashBalanceDelta = 0, BanksBalanceDelta = new Dictionary<Guid, decimal>() },
 				HasEmployees = organization.HasEmployees,
+				IsStampOrSignsUploaded = c.State.Documents.StampsUploaded.Contains(id),
 				ShowTasks = c.State.Reporting.ShowTasks(id),
 				SelectedCertificateType = c.State.Reporting.CertificateOf(id),
 				Contractors = entities.Contractors.Since(id, request.ContractorRevision),
@@ -432,7 +430,7 @@ namespace StubServer
 				WhatsNewItemStates = entities.WhatsNewItemStates.Since(account.UserId, request.WhatsNewItemStateRevision),
 				Deals = new MobileDeal[0],
 				DocumentTemplates = c.State.Documents.Templates(id, request.DocumentTemplateRevision),
-				RecognizedDocuments = new MobileDocumentRecognitionResult[0],
+				RecognizedDocuments = c.State.Documents.Recognitions.Since(id, request.WarehouseDocumentRecognitionSagaRevision),
 				Reminders = new MobileReminder[0],
 				SentDocuments = c.State.Documents.SentDocuments.Since(id, request.SentDocumentRevision),
 				DiadocStatuses = new MobileDocumentDiadocStatus[0],

@@ -76,6 +76,7 @@ namespace StubServer
 			adminRoutes["reporting"] = ReportingAdmin;
 			OneTimeTokenApi.Map(routes);
 			DocumentsApi.Map(routes);
+			adminRoutes["documents"] = DocumentsAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();

@@ -211,6 +211,21 @@ namespace Android.Runtime
 				LaunchMainActivity();
 		}
 
+		/// <summary>Pulls down the refresh frame around the view (or the view itself, when it is one); false when there is none.</summary>
+		public static bool PullToRefresh(Android.Views.View view)
+		{
+			for (; view != null; view = view.Parent as Android.Views.View)
+			{
+				var frame = view as Android.Support.V4.Widget.SwipeRefreshLayout;
+				if (frame != null && frame.Enabled)
+				{
+					frame.Pull();
+					return true;
+				}
+			}
+			return false;
+		}
+
 		/// <summary>True for a view the user cannot see although it is visible: a pager's page beside the current one.</summary>
 		public static bool IsOffScreen(Android.Views.View view)
 		{

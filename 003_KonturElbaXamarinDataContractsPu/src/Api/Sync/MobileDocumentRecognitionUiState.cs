@@ -12,7 +12,7 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync
 
         Recognition = Recognizing,
         InProgress = Recognizing,
-        Recognized = Success,
+        Recognized = CompleteRecognition,
         Done = Success,
     }
 }

@@ -50,8 +50,14 @@ namespace Android.Support.V4.Widget
 			ColorScheme = colors ?? new int[0];
 		}
 
-		// Nothing pulls the frame, so the app's handlers are kept but never called.
 		public event EventHandler Refresh;
+
+		/// <summary>A finger pulls the frame down: it shows its spinner and tells the app to refresh.</summary>
+		internal void Pull()
+		{
+			Refreshing = true;
+			Refresh?.Invoke(this, EventArgs.Empty);
+		}
 
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
 		{
