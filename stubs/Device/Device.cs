@@ -640,7 +640,8 @@ namespace DeviceRunner
 				Platform.PressUp(activity);
 				return;
 			}
-			var menu = Platform.GetOptionsMenu(activity);
+			// An action mode's bar (a list's selection) stands over the toolbar: its items are the ones to press.
+			var menu = Android.Support.V7.View.StandaloneActionMode.Current?.Menu ?? Platform.GetOptionsMenu(activity);
 			if (menu != null)
 			{
 				for (int i = 0; i < menu.Size(); i++)

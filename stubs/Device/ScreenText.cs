@@ -195,7 +195,10 @@ namespace DeviceRunner
 				if (stack.Length > 1)
 					output.Append("Back stack: ").Append(string.Join(" > ", stack)).Append('\n');
 				WriteTree(output, activity.Window.DecorView, 1);
-				var menu = Platform.GetOptionsMenu(activity);
+				var mode = Android.Support.V7.View.StandaloneActionMode.Current;
+				if (mode != null)
+					output.Append("Action mode: ").Append(Quote(mode.Title ?? "")).Append('\n');
+				var menu = mode?.Menu ?? Platform.GetOptionsMenu(activity);
 				if (menu != null)
 				{
 					var items = new List<string>();

@@ -22,6 +22,8 @@ namespace Android.Support.V7.View
 
 		public abstract MenuInflater MenuInflater { get; }
 
+		public abstract IMenu Menu { get; }
+
 		public abstract void Finish();
 
 		public interface ICallback : IJavaObject
@@ -76,6 +78,11 @@ namespace Android.Support.V7.View
 		public override MenuInflater MenuInflater
 		{
 			get { return new MenuInflater(context); }
+		}
+
+		public override IMenu Menu
+		{
+			get { return menu; }
 		}
 
 		public override void Finish()
