@@ -478,7 +478,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            if (item.ItemId == Resource.Id.menu_multiselect)
+            if (item.ItemId == Resource.Id.btnMultiselect)
             {
                 StartMultiselectMode();
                 return true;
