@@ -4,6 +4,7 @@ using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
+using Kontur.Elba.Mobile.Core.Business.Helpers;
 using StubServer;
 using Xunit;
 using static Tests.Device.DocumentsSteps;
@@ -47,6 +48,69 @@ namespace Tests.Device
                 device.Do("tap FloatActionButton2");
                 screen = device.Do("tap other_doc_clickable_fab");
                 Assert.Contains("Dialog: AlertDialog\n  - TextView \"Шаблон\"\n  - TextView \"Доверенность\"\n  - TextView \"Спецификация\"", screen);
+            }
+        }
+
+        /// <summary>
+        /// J13: documents made on the web come by sync into the outgoing and incoming tabs; a search by the contractor's
+        /// name and the filter screen (type, contractor, period) narrow the list; in the selection two documents of
+        /// different contractors cannot be shared together, two of one contractor are shared, then deleted (the
+        /// stand-in marks them deleted).
+        /// </summary>
+        [Fact]
+        public void DocumentListsAreSearchedFilteredSharedAndDeletedBySelection()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var organizationId = LogInToDashboard(device, "lists@test.ru");
+                AddListsData(device.Server, organizationId);
+                device.Do("pull have_not_anything_arrow");
+
+                var screen = device.Do("tap rlListDocumentsFragment");
+                Assert.Contains("baseListView RecyclerView (3 items)", screen);
+                device.Do("tap Входящие");
+                screen = device.Do("pull noItemsTextView");
+                Assert.Contains("numberAndDateTextView TextView \"№А-1 от", screen);
+                device.Do("tap Исходящие");
+
+                device.Do("menu search");
+                device.Do("type search Ромашка");
+                screen = device.Do("wait");
+                Assert.Contains("baseListView RecyclerView (2 items)", screen);
+                Assert.DoesNotContain("ИП Лютиков", screen);
+                device.Do("back");
+
+                device.Do("menu filterItem");
+                device.Do("tap счета");
+                device.Do("tap Выбрать...");
+                device.Do("item selectComboboxItemRecyclerView 1");
+                device.Do("tap Сегодня");
+                screen = device.Do("tap apply_filters");
+                Assert.Contains("baseListView RecyclerView (1 items)", screen);
+                Assert.Contains("numberAndDateTextView TextView \"№15 от", screen);
+                device.Do("menu filterItem");
+                device.Do("menu menu_reset");
+
+                device.Do("menu btnMultiselect");
+                device.Do("item baseListView 0");
+                screen = device.Do("item baseListView 2");
+                Assert.Contains("Action mode: \"Выбрано 2\"\nMenu: multiselect_menu_share \"\" disabled", screen);
+                device.Do("item baseListView 0");
+                screen = device.Do("item baseListView 1");
+                Assert.Contains("Menu: multiselect_menu_share \"\", multiselect_menu_delete", screen);
+                Assert.StartsWith("Screen: DocumentShareActivity \"2 документа\"", device.Do("menu multiselect_menu_share"));
+                device.Do("back");
+
+                device.Do("menu btnMultiselect");
+                device.Do("item baseListView 1");
+                device.Do("item baseListView 2");
+                Assert.Contains("- SpecialTextView \"Удалить 2 документа?\"", device.Do("menu multiselect_menu_delete"));
+                screen = device.Do("dialog Удалить");
+                device.Do("wait");
+
+                Assert.Contains("baseListView RecyclerView (1 items)", screen);
+                lock (device.Server.State)
+                    Assert.Equal(new[] { "15", "3" }, device.Server.State.Entities.Documents.All(organizationId).Where(x => x.Deleted).Select(x => x.Number).OrderBy(x => x));
             }
         }
 
@@ -134,11 +198,30 @@ namespace Tests.Device
                 });
                 foreach (var number in new[] { "15", "16" })
                 {
-                    var document = new MobileDocument { Id = Guid.NewGuid(), Number = number, Date = DateTime.Today, Type = MobileDocumentType.Bill, Status = MobileDocumentStatus.Draft, WithFacture = true };
+                    var document = new MobileDocument { Id = Guid.NewGuid(), Number = number, Date = DateTime.Today, Type = MobileDocumentType.Bill, Status = MobileDocumentStatus.Draft, WithFacture = true, CustomPlaceholders = new MobileCustomPlaceholder[0], DocumentImages = new Guid[0] };
                     entities.SaveDocument(organizationId, document, new[] { new MobileDocumentItem { Id = Guid.NewGuid(), ProductName = "Услуги", UnitName = "шт", Quantity = 1, Price = 1000, Sum = 1000 } });
                 }
             }
             server.AddReportingTask(organizationId, new ReportingTaskSpec { Kind = ReportingTaskKind.Other, Year = 2025, State = ReportingTaskState.Actual });
+        }
+    
+        /// <summary>Documents made on the web: three outgoing ones of two contractors (one last month) and an incoming bill.</summary>
+        private static void AddListsData(BackendServer server, Guid organizationId)
+        {
+            var romashka = AddContractor(server, organizationId, "ООО Ромашка", "buh@romashka.ru");
+            var lyutik = AddContractor(server, organizationId, "ИП Лютиков");
+            lock (server.State)
+            {
+                void Add(MobileDocumentType type, string number, Guid contractorId, DateTime date, string item)
+                {
+                    var document = new MobileDocument { Id = Guid.NewGuid(), Number = number, Date = date, Type = type, ContractorId = contractorId, Status = type == MobileDocumentType.IncomingBill ? null : type.GetDefaultStatus(), WithFacture = true, CustomPlaceholders = new MobileCustomPlaceholder[0], DocumentImages = new Guid[0] };
+                    server.State.Entities.SaveDocument(organizationId, document, new[] { new MobileDocumentItem { Id = Guid.NewGuid(), ProductName = item, UnitName = "шт", Quantity = 2, Price = 700, Sum = 1400 } });
+                }
+                Add(MobileDocumentType.Bill, "15", romashka, DateTime.Today, "Доставка");
+                Add(MobileDocumentType.Bill, "16", lyutik, DateTime.Today, "Монтаж");
+                Add(MobileDocumentType.Act, "3", romashka, DateTime.Today.AddMonths(-1), "Доставка");
+                Add(MobileDocumentType.IncomingBill, "А-1", lyutik, DateTime.Today, "Аренда");
+            }
         }
     }
 }
