@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
@@ -111,6 +112,90 @@ namespace Tests.Device
                 Assert.Contains("baseListView RecyclerView (1 items)", screen);
                 lock (device.Server.State)
                     Assert.Equal(new[] { "15", "3" }, device.Server.State.Entities.Documents.All(organizationId).Where(x => x.Deleted).Select(x => x.Number).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// J14: a bill with two items, a deadline and a photo, an act, a contract, an other document from a template and a
+        /// UPD are created and reach the stand-in; the mistakes the editor checks (no deadline days, no number) are shown;
+        /// unpaid, a sixth document is refused, and once billing is paid it is made, where a used number is refused; the
+        /// first bill is edited.
+        /// </summary>
+        [Fact]
+        public void DocumentsAreCreatedUpToTheFreeLimitThenAfterPayingAndEdited()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var organizationId = LogInToDashboard(device, "docs@test.ru");
+                device.Do("tap FloatActionButton2");
+                device.Do("tap bill_clickable_fab");
+                AddItem(device, "Консультация", "2", "час", "1500");
+                var screen = AddItem(device, "Договор поставки", "1", "шт", "2000");
+                Assert.Contains("value_text MoneyTextView \"5\u2009000,00", screen);
+                device.Do("tap edit_document_deadline_switch");
+                Assert.Contains("\"Укажите количество рабочих дней или отключите срок оплаты\"", device.Do("menu menu_save"));
+                device.Do("tap edit_document_deadline");
+                device.Do("type deadlineLabeledNumberEditText 10");
+                device.Do("menu saveNavigation");
+                device.Do("tap edit_document_attach_image_button");
+                device.Do("tap gallery_button");
+                Assert.Contains("- AsyncImageView", device.Do("pick"));
+                device.Do("type edit_document_number ");
+                Assert.Contains("errorlist_error_text TextView \"Укажите номер документа\"", device.Do("menu menu_save"));
+                device.Do("type edit_document_number 1");
+                Assert.StartsWith("Screen: DetailDocumentActivity", device.Do("menu menu_save"));
+                device.Do("back");
+
+                foreach (var fab in new[] { "act_clickable_fab", "contract_clickable_fab", "simplified_document_clickable_fab" })
+                {
+                    device.Do("tap FloatActionButton2");
+                    device.Do("tap " + fab);
+                    Assert.StartsWith("Screen: DetailDocumentActivity", device.Do("menu menu_save"));
+                    device.Do("back");
+                }
+                device.Do("tap FloatActionButton2");
+                device.Do("tap other_doc_clickable_fab");
+                device.Do("dialog Доверенность");
+                device.Do("type \"Доверенное лицо\" Иванов Иван");
+                Assert.StartsWith("Screen: DetailDocumentActivity", device.Do("menu menu_save"));
+                device.Do("back");
+
+                device.Do("tap FloatActionButton2");
+                screen = device.Do("tap bill_clickable_fab");
+                Assert.Contains("Оплатите тариф «Бизнес» или «Премиум»", screen);
+                device.Do("dialog positive");
+
+                device.Server.SetBilling(organizationId, true, MobileTariffLevel.Business, DateTime.Today.AddYears(1));
+                device.Do("pull documents");
+                device.Do("tap FloatActionButton2");
+                device.Do("tap bill_clickable_fab");
+                AddItem(device, "Монтаж", "1", "шт", "900");
+                device.Do("type edit_document_number 1");
+                Assert.Contains("\"Счёт с таким номером в этом году уже создан\"", device.Do("menu menu_save"));
+                device.Do("type edit_document_number 2");
+                Assert.StartsWith("Screen: DetailDocumentActivity", device.Do("menu menu_save"));
+                device.Do("back");
+
+                device.Do("tap rlListDocumentsFragment");
+                device.Do("item baseListView 5");
+                device.Do("menu actionEdit");
+                device.Do("type edit_document_comment Оплата в течение 10 дней");
+                Assert.StartsWith("Screen: DetailDocumentActivity", device.Do("menu menu_save"));
+                device.Do("wait");
+
+                lock (device.Server.State)
+                {
+                    var documents = device.Server.State.Entities.Documents.All(organizationId).ToArray();
+                    Assert.Equal(
+                        new[] { MobileDocumentType.Bill, MobileDocumentType.Act, MobileDocumentType.Contract, MobileDocumentType.SimplifiedDocument, MobileDocumentType.OtherDocuments, MobileDocumentType.Bill },
+                        documents.OrderBy(x => x.Created).Select(x => x.Type));
+                    var bill = documents.Single(x => x.Type == MobileDocumentType.Bill && x.Number == "1");
+                    Assert.Equal("Оплата в течение 10 дней", bill.Comment);
+                    Assert.NotNull(bill.ExpirationDate);
+                    Assert.Single(bill.DocumentImages);
+                    Assert.Equal(new[] { "Консультация", "Договор поставки" }, device.Server.State.Entities.DocumentItems.All(organizationId).Where(x => x.DocumentId == bill.Id).OrderBy(x => x.Position).Select(x => x.ProductName));
+                    Assert.Equal("Иванов Иван", documents.Single(x => x.Type == MobileDocumentType.OtherDocuments).CustomPlaceholders.Single(x => x.Name == "ДоверенноеЛицо").Value);
+                }
             }
         }
 
