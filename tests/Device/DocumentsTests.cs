@@ -34,7 +34,6 @@ namespace Tests.Device
                 AddWebData(device.Server, organizationId);
 
                 var screen = device.Do("pull have_not_anything_arrow");
-                System.IO.File.WriteAllText("/tmp/w9out/t.txt", screen);
 
                 Assert.Contains("text_button_title_text SpecialTextView \"Документы\"", screen);
                 Assert.Contains("numberAndDateTextView TextView \"№15 от", screen);
@@ -200,6 +199,59 @@ namespace Tests.Device
         }
 
         /// <summary>
+        /// J15: a bill's detail changes its status, previews its page and has an act made on it with its items; the act
+        /// is duplicated (the copy takes the next number; the act's own is refused) and the copy is deleted; the stand-in holds each change.
+        /// </summary>
+        [Fact]
+        public void BillChangesStatusPreviewsAndHasAnActMadeOnItWhichIsDuplicatedAndDeleted()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var organizationId = LogInToDashboard(device, "detail@test.ru");
+                CreateBill(device);
+                device.Do("tap statusButton");
+                var screen = device.Do("item listViewMain 2");
+                Assert.Contains("captionTextView TextView \"Отправлен\"", screen);
+
+                screen = device.Do("tap docPreviewImageSwitcher");
+                Assert.StartsWith("Screen: DocumentPreviewActivity \"Счёт №1\"", screen);
+                Assert.Contains("touchImageView TouchImageView", screen);
+                device.Do("back");
+
+                device.Do("tap createBaseOnButton");
+                screen = device.Do("dialog Акт");
+                Assert.StartsWith("Screen: EditDocumentActivity \"Новый акт\"", screen);
+                Assert.Contains("Caption TextView \"Консультация\"", screen);
+                Assert.Contains("title TextView \"Акт №1\"", device.Do("menu menu_save"));
+
+                device.Do("tap createBaseOnButton");
+                screen = device.Do("dialog Акт");
+                Assert.StartsWith("Screen: EditDocumentActivity \"Новый акт\"", screen);
+                Assert.Contains("Caption TextView \"Договор поставки\"", screen);
+                Assert.Contains("edit_document_number LabeledEditText\n    - SpecialEditText \"2\"", screen);
+                device.Do("type edit_document_number 1");
+                Assert.Contains("\"Акт с таким номером в этом году уже создан\"", device.Do("menu menu_save"));
+                device.Do("type edit_document_number 2");
+                Assert.Contains("title TextView \"Акт №2\"", device.Do("menu menu_save"));
+                device.Do("wait");
+
+                device.Do("tap deleteButton");
+                device.Do("dialog Удалить");
+                device.Do("wait");
+                Assert.Contains("baseListView RecyclerView (2 items)", device.Do("tap rlListDocumentsFragment"));
+
+                lock (device.Server.State)
+                {
+                    var documents = device.Server.State.Entities.Documents.All(organizationId).ToArray();
+                    Assert.Equal(MobileDocumentStatus.Sent, documents.Single(x => x.Number == "1" && x.Type == MobileDocumentType.Bill).Status);
+                    Assert.True(documents.Single(x => x.Type == MobileDocumentType.Act && x.Number == "2").Deleted);
+                    var act = documents.Single(x => x.Type == MobileDocumentType.Act && x.Number == "1");
+                    Assert.Equal(2, device.Server.State.Entities.DocumentItems.All(organizationId).Count(x => x.DocumentId == act.Id));
+                }
+            }
+        }
+
+        /// <summary>
         /// J18: an incoming bill from two photos (one from the gallery, one from the camera) is recognized while the
         /// incoming tab shows it in progress; its result comes by sync, opens in the editor and is saved (the
         /// recognition completes on the stand-in); another recognition is cancelled from the list.
@@ -212,7 +264,6 @@ namespace Tests.Device
                 var organizationId = LogInToDashboard(device, "scan@test.ru");
                 StartRecognition(device);
                 var screen = device.Do("dialog Закрыть");
-                System.IO.File.WriteAllText("/tmp/w9out/t.txt", screen);
                 Assert.Contains("statusTextView TextView \"Идёт распознавание\"", screen);
                 var recognition = Assert.Single(device.Server.GetRecognitions(organizationId));
                 Assert.Equal(2, recognition.Images);

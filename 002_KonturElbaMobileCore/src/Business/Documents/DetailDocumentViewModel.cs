@@ -39,9 +39,9 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 		{
 			MobileDocumentType.Bill,
 			MobileDocumentType.Invoice,
-			MobileDocumentType.ActCommonNds,
+			MobileDocumentType.Act,
 			MobileDocumentType.ActCommonNotNds,
-			MobileDocumentType.ContractOsn,
+			MobileDocumentType.Contract,
 			MobileDocumentType.Waybill,
 			MobileDocumentType.WayBillDefault,
 			MobileDocumentType.ReceiptWaybillDefault
