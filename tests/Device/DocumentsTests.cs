@@ -34,7 +34,6 @@ namespace Tests.Device
                 AddWebData(device.Server, organizationId);
 
                 var screen = device.Do("pull have_not_anything_arrow");
-
                 Assert.Contains("text_button_title_text SpecialTextView \"Документы\"", screen);
                 Assert.Contains("numberAndDateTextView TextView \"№15 от", screen);
                 Assert.Contains("numberAndDateTextView TextView \"№16 от", screen);
