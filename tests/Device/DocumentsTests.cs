@@ -251,6 +251,58 @@ namespace Tests.Device
         }
 
         /// <summary>
+        /// J16: a bill of an organization with its name, a bank account and an uploaded stamp is shared as a link without
+        /// and with a QR code, as a PDF without the stamp and as a DOCX with it: each leaves the app in a chooser, the link
+        /// names what the stand-in keeps, the DOCX handed over is the one printed with the stamp.
+        /// </summary>
+        [Fact]
+        public void BillIsSharedAsLinkWithAndWithoutQrAndAsPdfAndDocx()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var organizationId = LogInToDashboard(device, "share@test.ru");
+                lock (device.Server.State)
+                {
+                    var organization = device.Server.State.Organizations.Find(organizationId).Data;
+                    organization.Surname = "Петров";
+                    organization.Name = "Пётр";
+                    organization.Patronymic = "Петрович";
+                    device.Server.State.Entities.BankAccounts.Save(organizationId, new MobileBankAccount
+                    {
+                        Id = Guid.NewGuid(), OrganizationId = organizationId, IsDefault = true, CurrencyCharCode = "RUB",
+                        Account = new MobileAccountInfo { Account = "40802810900000000001", BankInfo = new MobileBankInfo { Bik = "044525225", Name = "Банк" } }
+                    });
+                }
+                device.Server.SetStampAndSignature(organizationId, true);
+                device.Do("pull have_not_anything_arrow");
+                CreateBill(device);
+
+                var screen = device.Do("tap shareFAB");
+                Assert.Contains("with_qr_code_switch SwitchCompat \"С QR-кодом\" [ ]\n", screen);
+                Assert.Contains("with_stamps_and_signs_switch SwitchCompat \"С печатью и подписью\" [ ]", screen);
+                screen = device.Do("tap button_send_via_link");
+                Assert.Contains("Left the app: chooser \"Отправить\": android.intent.action.SEND text/plain subject=\"Счёт №1 от", screen);
+                device.Do("tap with_qr_code_switch");
+                screen = device.Do("tap button_send_via_link");
+                var link = screen.Substring(screen.IndexOf("/Share/", StringComparison.Ordinal) + 7, 32);
+                lock (device.Server.State)
+                    Assert.Equal(new[] { false, true }, device.Server.State.Documents.SharedLinks.Values.Select(x => x.WithQrCode));
+                Assert.True(device.Server.State.Documents.SharedLinks[link].WithQrCode);
+
+                screen = device.Do("tap button_send_via_pdf");
+                Assert.Contains("android.intent.action.SEND application/pdf subject=\"Счёт №1 от", screen);
+                Assert.Contains(" file \"Счёт_№1_от_", screen);
+                device.Do("tap with_stamps_and_signs_switch");
+                screen = device.Do("tap button_send_via_doc");
+                Assert.Contains("android.intent.action.SEND application/vnd.openxmlformats-officedocument.wordprocessingml.document", screen);
+                var docx = System.IO.Directory.GetFiles(device.DataDirectory, "*.docx", System.IO.SearchOption.AllDirectories).Single();
+                using (var zip = System.IO.Compression.ZipFile.OpenRead(docx))
+                using (var reader = new System.IO.StreamReader(zip.GetEntry("word/document.xml").Open()))
+                    Assert.Contains("С печатью и подписью, с QR-кодом", reader.ReadToEnd());
+            }
+        }
+
+        /// <summary>
         /// J18: an incoming bill from two photos (one from the gallery, one from the camera) is recognized while the
         /// incoming tab shows it in progress; its result comes by sync, opens in the editor and is saved (the
         /// recognition completes on the stand-in); another recognition is cancelled from the list.
