@@ -303,6 +303,45 @@ namespace Tests.Device
         }
 
         /// <summary>
+        /// J17: a bill is e-mailed from its share screen: the recipient editor refuses a bad address, the letter without a
+        /// subject is not sent, then it goes; the stand-in holds the letter with the bill printed as its attachment.
+        /// </summary>
+        [Fact]
+        public void BillIsEmailedAfterTheRecipientAndSubjectAreCorrected()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var organizationId = LogInToDashboard(device, "mail@test.ru");
+                CreateBill(device);
+                device.Do("tap shareFAB");
+                var screen = device.Do("tap button_send_via_email");
+                Assert.Contains("sendViaEmailSubjectLabeledEditText LabeledEditText hint=\"Тема письма\"\n    - SpecialEditText \"Счёт №1 от", screen);
+
+                device.Do("tap sendViaEmailAddRecipientFakeButton");
+                device.Do("type email_labeled_edittext client@");
+                Assert.Contains("error=\"Проверьте, что ввели почту правильно\"", device.Do("menu item_select"));
+                device.Do("type email_labeled_edittext client@romashka.ru");
+                screen = device.Do("menu item_select");
+                Assert.Contains("RecipientValue SpecialEditText \"client@romashka.ru\"", screen);
+
+                device.Do("type sendViaEmailSubjectLabeledEditText ");
+                screen = device.Do("tap sendViaEmailSendButton");
+                Assert.Contains("sendViaEmailSubjectLabeledEditText LabeledEditText hint=\"Тема письма\" error=", screen);
+                Assert.Empty(device.Server.GetSentLetters(organizationId));
+                device.Do("type sendViaEmailSubjectLabeledEditText Счёт за консультации");
+                device.Do("tap sendViaEmailSendButton");
+                device.Do("wait");
+                screen = device.Do("wait");
+
+                Assert.Contains("- SpecialTextView \"Документ отправлен\"", screen);
+                var letter = Assert.Single(device.Server.GetSentLetters(organizationId));
+                Assert.Equal("client@romashka.ru", letter.Request.RecipientEmail);
+                Assert.Equal("Счёт за консультации", letter.Request.Subject);
+                Assert.StartsWith("Счёт № 1 от ", Assert.Single(letter.Attachments));
+            }
+        }
+
+        /// <summary>
         /// J18: an incoming bill from two photos (one from the gallery, one from the camera) is recognized while the
         /// incoming tab shows it in progress; its result comes by sync, opens in the editor and is saved (the
         /// recognition completes on the stand-in); another recognition is cancelled from the list.
