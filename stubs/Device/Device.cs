@@ -68,6 +68,8 @@ namespace DeviceRunner
 			"open                 touch the app's launcher icon (the app comes back from the background, or starts)\n" +
 			"push TYPE DATA       deliver a push message (TYPE: MobilePushNotificationType name or number; DATA: the rest of the line)\n" +
 			"notification ID [ACTION]  tap a notification (or its action button by title)\n" +
+			"pull ID              pull down the refresh frame around a view (pull-to-refresh)\n" +
+			"pick [PATH|cancel]   answer the app's request for a file or photo: pick the file at PATH (none: a blank photo), or cancel\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -450,6 +452,12 @@ namespace DeviceRunner
 				case "notification":
 					TapNotification(Required(rest, "notification ID [ACTION]"));
 					return true;
+				case "pull":
+					Pull(Required(rest, "pull ID"));
+					return true;
+				case "pick":
+					Pick(rest);
+					return true;
 				case "wait":
 					if (!Settle(WaitTimeout, TimeSpan.FromSeconds(1), 3000))
 						output.Append(BusyNote());
@@ -485,7 +493,7 @@ namespace DeviceRunner
 
 		static IEnumerable<View> ShownViews(View root)
 		{
-			if (root == null || root.Visibility != ViewStates.Visible)
+			if (root == null || root.Visibility != ViewStates.Visible || Platform.IsOffScreen(root))
 				yield break;
 			yield return root;
 			var group = root as ViewGroup;
@@ -632,7 +640,8 @@ namespace DeviceRunner
 				Platform.PressUp(activity);
 				return;
 			}
-			var menu = Platform.GetOptionsMenu(activity);
+			// An action mode's bar (a list's selection) stands over the toolbar: its items are the ones to press.
+			var menu = Android.Support.V7.View.StandaloneActionMode.Current?.Menu ?? Platform.GetOptionsMenu(activity);
 			if (menu != null)
 			{
 				for (int i = 0; i < menu.Size(); i++)

@@ -77,6 +77,9 @@ namespace DeviceRunner
 			var checkable = view as ICheckable;
 			if (checkable != null)
 				parts.Add(checkable.Checked ? "[x]" : "[ ]");
+			var web = view as Android.Webkit.WebView;
+			if (web != null && web.Url != null)
+				parts.Add("url=" + Quote(web.Url));
 			var spinner = view as Spinner;
 			if (spinner != null)
 				parts.Add("selected=#" + spinner.SelectedItemPosition.ToString(CultureInfo.InvariantCulture));
@@ -94,7 +97,7 @@ namespace DeviceRunner
 
 		public static void WriteTree(StringBuilder output, View view, int depth, string prefix = null)
 		{
-			if (view == null || !IsShown(view))
+			if (view == null || !IsShown(view) || Platform.IsOffScreen(view))
 				return;
 			var id = IdName(view.Id);
 			var state = State(view);
@@ -192,7 +195,10 @@ namespace DeviceRunner
 				if (stack.Length > 1)
 					output.Append("Back stack: ").Append(string.Join(" > ", stack)).Append('\n');
 				WriteTree(output, activity.Window.DecorView, 1);
-				var menu = Platform.GetOptionsMenu(activity);
+				var mode = Android.Support.V7.View.StandaloneActionMode.Current;
+				if (mode != null)
+					output.Append("Action mode: ").Append(Quote(mode.Title ?? "")).Append('\n');
+				var menu = mode?.Menu ?? Platform.GetOptionsMenu(activity);
 				if (menu != null)
 				{
 					var items = new List<string>();
@@ -226,12 +232,9 @@ namespace DeviceRunner
 				output.Append('\n');
 			}
 			foreach (var intent in device.RecentExternalIntents)
-			{
-				output.Append("Left the app: ").Append(intent.Intent.Action ?? "(no action)");
-				if (intent.Intent.Data != null)
-					output.Append(' ').Append(intent.Intent.Data.ToString());
-				output.Append('\n');
-			}
+				output.Append("Left the app: ").Append(Device.Describe(intent.Intent)).Append('\n');
+			if (Device.PendingPick() != null)
+				output.Append("Waiting for a pick: ").Append(Device.PendingPick()).Append('\n');
 			return output.ToString();
 		}
 	}

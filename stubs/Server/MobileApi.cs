@@ -158,9 +158,6 @@ namespace StubServer
 				Entities.AddTo(c.State.Entities.HiddenUnitNames, c.Organization().Id, c.Query("name"));
 				return null;
 			});
-			// No recognition is ever started here, so there is none to cancel or complete.
-			Get("MobileDocumentRecognition/CancelRecognition", c => Checked(c.Organization()));
-			Get("MobileDocumentRecognition/Complete", c => Checked(c.Organization()));
 			Post("MobileSelfInsurance/SaveManualTotalSumToPay", c =>
 			{
 				var organization = c.Organization();
@@ -411,6 +408,9 @@ namespace StubServer
 				DocumentsCountWithDeleted = entities.Documents.All(id).Count(),
 				BalanceDelta = new MobileBalanceDelta { CashBalanceDelta = 0, BanksBalanceDelta = new Dictionary<Guid, decimal>() },
 				HasEmployees = organization.HasEmployees,
+				IsStampOrSignsUploaded = c.State.Documents.StampsUploaded.Contains(id),
+				ShowTasks = c.State.Reporting.ShowTasks(id),
+				SelectedCertificateType = c.State.Reporting.CertificateOf(id),
 				Contractors = entities.Contractors.Since(id, request.ContractorRevision),
 				Documents = entities.Documents.Since(id, request.DocumentRevision),
 				DocumentItems = entities.DocumentItems.Since(id, request.DocumentItemRevision),
@@ -425,15 +425,15 @@ namespace StubServer
 				Letters = entities.Letters.Since(id, request.LetterRevision),
 				WhatsNewItemStates = entities.WhatsNewItemStates.Since(account.UserId, request.WhatsNewItemStateRevision),
 				Deals = new MobileDeal[0],
-				DocumentTemplates = new MobileDocumentTemplate[0],
-				RecognizedDocuments = new MobileDocumentRecognitionResult[0],
+				DocumentTemplates = c.State.Documents.Templates(id, request.DocumentTemplateRevision),
+				RecognizedDocuments = c.State.Documents.Recognitions.Since(id, request.WarehouseDocumentRecognitionSagaRevision),
 				Reminders = new MobileReminder[0],
-				SentDocuments = new MobileSentDocument[0],
+				SentDocuments = c.State.Documents.SentDocuments.Since(id, request.SentDocumentRevision),
 				DiadocStatuses = new MobileDocumentDiadocStatus[0],
 				ChosenOnes = new MobileChosenOne[0],
 				ApplicationOption = new MobileKeyValueApplicationOption[0],
 				Debtors = new MobileDebtor[0],
-				TurnedOnFeatures = new MobileToggledFeature[0],
+				TurnedOnFeatures = c.State.Reporting.Features(id),
 				BankSyncData = new MobileBankSyncData[0],
 				CashSyncData = new MobileCashSyncData[0],
 				PaymentPurposes = new MobileOperationTypeHint[0],

@@ -74,6 +74,11 @@ namespace StubServer
 			ContractorsApi.Map(routes);
 			adminRoutes["registry"] = RegistryAdmin;
 			PrintingApi.Map(routes);
+			ReportingApi.Map(routes);
+			adminRoutes["reporting"] = ReportingAdmin;
+			OneTimeTokenApi.Map(routes);
+			DocumentsApi.Map(routes);
+			adminRoutes["documents"] = DocumentsAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
@@ -374,7 +379,7 @@ namespace StubServer
 
 		public ServerState State { get; }
 
-		/// <summary>The address the caller reached the server at (scheme, host and port).</summary>
+		/// <summary>The address the caller reached the server on, e.g. http://127.0.0.1:5380.</summary>
 		public string BaseUrl => context.Request.Scheme + "://" + context.Request.Host;
 
 		public string Query(string name)
@@ -398,6 +403,9 @@ namespace StubServer
 		{
 			return context.Request.Query.Select(x => new KeyValuePair<string, string>(x.Key, x.Value.ToString()));
 		}
+
+		/// <summary>The body as sent (a multipart upload's parts).</summary>
+		public byte[] RawBody => body;
 
 		public T Body<T>()
 		{
