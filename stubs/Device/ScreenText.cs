@@ -77,6 +77,9 @@ namespace DeviceRunner
 			var checkable = view as ICheckable;
 			if (checkable != null)
 				parts.Add(checkable.Checked ? "[x]" : "[ ]");
+			var web = view as Android.Webkit.WebView;
+			if (web != null && web.Url != null)
+				parts.Add("url=" + Quote(web.Url));
 			var spinner = view as Spinner;
 			if (spinner != null)
 				parts.Add("selected=#" + spinner.SelectedItemPosition.ToString(CultureInfo.InvariantCulture));

@@ -71,6 +71,7 @@ namespace StubServer
 		{
 			this.log = log;
 			MobileApi.Map(routes);
+			OneTimeTokenApi.Map(routes);
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
@@ -368,6 +369,9 @@ namespace StubServer
 		}
 
 		public ServerState State { get; }
+
+		/// <summary>The address the caller reached the server on, e.g. http://127.0.0.1:5380.</summary>
+		public string BaseUrl => context.Request.Scheme + "://" + context.Request.Host;
 
 		public string Query(string name)
 		{
