@@ -507,11 +507,13 @@ namespace Android.Widget
 
 		public bool LinksClickable { get; set; } = true;
 
+		// As Android's: the view's own touch handling (a click) first, then the movement method's (a link).
 		public override bool OnTouchEvent(MotionEvent e)
 		{
+			var handled = base.OnTouchEvent(e);
 			if (Enabled && movementMethod != null && text is ISpannable spannable && movementMethod.OnTouchEvent(this, spannable, e))
 				return true;
-			return base.OnTouchEvent(e);
+			return handled;
 		}
 
 		public void SetTextIsSelectable(bool selectable)

@@ -54,9 +54,12 @@ namespace Android.Text.Style
 
 		public string URL { get; }
 
-		// Opens the address, as the platform does: a view intent started from the widget's context.
+		// Opens the address, as the platform does: a view intent started from the widget's context; an address without a
+		// scheme (href='#') no activity handles, and the platform goes on.
 		public override void OnClick(View widget)
 		{
+			if (string.IsNullOrEmpty(Android.Net.Uri.Parse(URL).Scheme))
+				return;
 			var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(URL));
 			intent.PutExtra("com.android.browser.application_id", widget.Context.PackageName);
 			widget.Context.StartActivity(intent);
