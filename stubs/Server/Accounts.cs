@@ -131,6 +131,14 @@ namespace StubServer
 			};
 		}
 
+		/// <summary>The account is gone, as deleting it on the web leaves it: its sessions answer 403 from now on.</summary>
+		public void Delete(Account account)
+		{
+			accounts.Remove(account);
+			foreach (var token in sessions.Where(x => x.Value == account).Select(x => x.Key).ToArray())
+				sessions.Remove(token);
+		}
+
 		public Account BySession(string rememberToken)
 		{
 			if (string.IsNullOrEmpty(rememberToken))

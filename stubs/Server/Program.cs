@@ -72,6 +72,7 @@ namespace StubServer
 			this.log = log;
 			MobileApi.Map(routes);
 			OneTimeTokenApi.Map(routes);
+			adminRoutes["account-deletion"] = MoneySettingsAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();

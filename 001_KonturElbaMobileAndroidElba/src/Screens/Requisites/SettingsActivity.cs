@@ -61,6 +61,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Requisites
         protected override void OnResume()
         {
             Model.Init();
+            Model.AfterDeleteAccountIfNeed();
             base.OnResume();
         }
 
@@ -125,6 +126,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Requisites
             binder.BindAction(pincodeButton.OnClick(), Model.GoToPincodeSettings);
             
             binder.BindAction(browserLoginButton.OnClick(), Model.GoToBrowserSettings);
+            binder.BindAction(FindViewById<Button>(Resource.Id.delete_account_button).OnClick(), Model.DeleteAccount);
             // The browser login button and the push authorisation hint are both shown only when
             // the user is not a manager.
             binder.Bind(() => browserLoginButton.Visibility, () => Model.IsNotManager.ToVisible());
