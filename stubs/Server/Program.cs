@@ -73,6 +73,8 @@ namespace StubServer
 			MobileApi.Map(routes);
 			OneTimeTokenApi.Map(routes);
 			adminRoutes["account-deletion"] = MoneySettingsAdmin;
+			ContractorsApi.Map(routes);
+			adminRoutes["registry"] = RegistryAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
