@@ -17,6 +17,12 @@ namespace StubServer
 				c.RequireAccount();
 				return c.State.Registry.FindByInn(c.Query("inn")).Select(x => x.ToContractor()).ToArray();
 			});
+			// The bank directory by BIK or name (#114).
+			Post("MobileReference/FindBankAccounts", c =>
+			{
+				c.RequireAccount();
+				return c.State.Banks.Find(c.Query("pattern"));
+			});
 		}
 	}
 }
