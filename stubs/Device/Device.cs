@@ -61,6 +61,7 @@ namespace DeviceRunner
 			"type ID TEXT         put TEXT into a text field (empty TEXT clears it)\n" +
 			"item ID N            touch item N (as numbered on screen) of a list, recycler, spinner or layout\n" +
 			"menu ID              press an options-menu item (by id name or title); 'menu up' presses the toolbar's back arrow\n" +
+			"context ITEM         pick an item (by title or id name) of the context menu a long press opened\n" +
 			"dialog BUTTON        press a dialog button: positive, negative, neutral or the button's text (or a list row's text); 'dialog outside' touches outside it\n" +
 			"back                 press the back button\n" +
 			"home                 press the home button (the app goes to the background)\n" +
@@ -419,6 +420,9 @@ namespace DeviceRunner
 					return true;
 				case "dialog":
 					DialogButton(Required(rest, "dialog BUTTON"));
+					return true;
+				case "context":
+					PickContextMenuItem(Required(rest, "context ITEM"));
 					return true;
 				case "back":
 					Platform.PressBack();

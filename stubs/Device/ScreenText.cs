@@ -33,7 +33,7 @@ namespace DeviceRunner
 			return ResourceReader.IsFrameworkId(id) ? "android:" + name : name;
 		}
 
-		static string Quote(string text)
+		internal static string Quote(string text)
 		{
 			return "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "").Replace("\n", "\\n") + "\"";
 		}
@@ -211,6 +211,7 @@ namespace DeviceRunner
 						output.Append("Menu: ").Append(string.Join(", ", items)).Append('\n');
 				}
 			}
+			output.Append(device.ContextMenuText());
 			foreach (var dialog in Platform.Dialogs)
 			{
 				output.Append("Dialog: ").Append(dialog.GetType().Name).Append('\n');

@@ -63,6 +63,7 @@ namespace Android.Runtime
 		{
 			ActivityStack.Reset();
 			Dialog.Reset();
+			Android.Views.ContextMenuBuilder.Shown = null;
 			Android.Widget.Toast.TakeShown();
 			Android.Support.V7.View.StandaloneActionMode.Reset();
 			ServiceManager.Reset();
@@ -167,6 +168,11 @@ namespace Android.Runtime
 				dialog.OnBackPressed();
 				return;
 			}
+			if (Android.Views.ContextMenuBuilder.Shown != null)
+			{
+				Android.Views.ContextMenuBuilder.Shown = null;
+				return;
+			}
 			var mode = Android.Support.V7.View.StandaloneActionMode.Current;
 			if (mode != null)
 			{
@@ -205,6 +211,12 @@ namespace Android.Runtime
 		public static Android.Views.IMenu GetOptionsMenu(Activity activity)
 		{
 			return activity == null ? null : activity.OptionsMenu;
+		}
+
+		/// <summary>The context menu a long press opened (null when none is open).</summary>
+		public static Android.Views.IContextMenu ContextMenu
+		{
+			get { return Android.Views.ContextMenuBuilder.Shown; }
 		}
 
 		/// <summary>Presses an options-menu item of the activity (Android.Resource.Id.Home for the toolbar's up button).</summary>

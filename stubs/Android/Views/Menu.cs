@@ -168,6 +168,16 @@ namespace Android.Views
 		public ContextMenuBuilder(Context context) : base(context)
 		{
 		}
+
+		// The context menu on screen, or null.
+		public static ContextMenuBuilder Shown { get; internal set; }
+
+		// Picks an item: the menu closes and the activity hears of it.
+		public bool Pick(IMenuItem item)
+		{
+			Shown = null;
+			return ((MenuItemImpl)item).Invoke();
+		}
 	}
 
 	public class MenuItemImpl : Java.Lang.Object, IMenuItem

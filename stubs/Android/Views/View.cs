@@ -937,7 +937,12 @@ namespace Android.Views
 				return false;
 			var menu = new ContextMenuBuilder(context);
 			CreateContextMenu(menu);
-			return menu.Size() > 0;
+			if (menu.Size() == 0)
+				return false;
+			// Shown until an item is picked or back is pressed; a picked item goes to the activity, as on a phone.
+			menu.ItemSelected = item => (context as Android.App.Activity)?.OnContextItemSelected(item) == true;
+			ContextMenuBuilder.Shown = menu;
+			return true;
 		}
 
 		public void CreateContextMenu(IContextMenu menu)
