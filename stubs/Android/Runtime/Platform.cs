@@ -180,6 +180,10 @@ namespace Android.Runtime
 				return;
 			}
 			var activity = TopActivity;
+			var menu = activity?.OptionsMenu;
+			for (int i = 0; menu != null && i < menu.Size(); i++)
+				if (menu.GetItem(i).CollapseActionView())
+					return;
 			if (activity != null && !activity.OnKeyDown(Android.Views.Keycode.Back, new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Back)))
 				activity.OnBackPressed();
 		}
@@ -219,10 +223,11 @@ namespace Android.Runtime
 			get { return Android.Views.ContextMenuBuilder.Shown; }
 		}
 
-		/// <summary>Presses an options-menu item of the activity (Android.Resource.Id.Home for the toolbar's up button).</summary>
+		/// <summary>Presses an options-menu item of the activity (Android.Resource.Id.Home for the toolbar's up button): the activity hears of it, and a collapsible action view (a search box) expands.</summary>
 		public static bool SelectOptionsItem(Activity activity, Android.Views.IMenuItem item)
 		{
-			return activity.PerformOptionsItemSelected(item);
+			var impl = item as Android.Views.MenuItemImpl;
+			return impl != null ? impl.Invoke() : activity.PerformOptionsItemSelected(item);
 		}
 
 		/// <summary>Presses the up (back arrow) button of the activity's support action bar: OnOptionsItemSelected with Android.Resource.Id.Home.</summary>

@@ -288,6 +288,7 @@ namespace Android.Views
 				return false;
 			actionViewExpanded = true;
 			(actionView as ICollapsibleActionView)?.OnActionViewExpanded();
+			Android.Support.V7.App.ActionBar.ShowActionView(menu.Context, this, true);
 			return true;
 		}
 
@@ -299,6 +300,7 @@ namespace Android.Views
 				return false;
 			actionViewExpanded = false;
 			(actionView as ICollapsibleActionView)?.OnActionViewCollapsed();
+			Android.Support.V7.App.ActionBar.ShowActionView(menu.Context, this, false);
 			return true;
 		}
 
@@ -308,16 +310,15 @@ namespace Android.Views
 			return this;
 		}
 
-		// A tap on the item: the menu's owner hears of it; otherwise a collapsible action view expands.
+		// A tap on the item: the menu's owner hears of it, and a collapsible action view expands.
 		public bool Invoke()
 		{
 			if (!enabled || !visible)
 				return false;
-			if (menu.Dispatch(this))
-				return true;
+			bool handled = menu.Dispatch(this);
 			if (actionView != null && (ShowAsAction & ShowAsAction.CollapseActionView) != 0)
-				return ExpandActionView();
-			return false;
+				handled |= ExpandActionView();
+			return handled;
 		}
 
 		public override string ToString()

@@ -45,6 +45,21 @@ namespace Android.Support.V7.App
 				toolbar.Title = showTitle ? title : null;
 		}
 
+		/// <summary>An expanded action view (a search box) stands on the activity's toolbar under its item's id until it collapses.</summary>
+		internal static void ShowActionView(Android.Content.Context context, IMenuItem item, bool shown)
+		{
+			var toolbar = (context as AppCompatActivity)?.SupportActionBar.toolbar;
+			var view = item.ActionView;
+			if (toolbar == null)
+				return;
+			if (view.Id == Android.Views.View.NoId)
+				view.Id = item.ItemId;
+			if (shown && view.Parent == null)
+				toolbar.AddView(view);
+			else if (!shown && view.Parent == toolbar)
+				toolbar.RemoveView(view);
+		}
+
 		public void SetCustomView(int resId)
 		{
 			var parent = (ViewGroup)toolbar;

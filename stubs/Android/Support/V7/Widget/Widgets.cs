@@ -1,4 +1,4 @@
-// Stand-in for Android.Support.V7.Widget Toolbar, SearchView, SwitchCompat and AppCompatTextView (Xamarin.Android.Support.v7.AppCompat): titles, the search box and the switch state.
+// Stand-in for Android.Support.V7.Widget Toolbar, SearchView, SwitchCompat and AppCompatTextView (Xamarin.Android.Support.v7.AppCompat): titles, the search box with its text field, and the switch state.
 using System;
 using Android.Content;
 using Android.Graphics.Drawables;
@@ -57,10 +57,11 @@ namespace Android.Support.V7.Widget
 
 	}
 
-	// A search box: nothing types into it, so its query stays empty and the query listener is kept but never told.
+	// A search box: what is typed into its text field goes to the query listener.
 	public class SearchView : LinearLayout, ICollapsibleActionView
 	{
 		IOnQueryTextListener queryListener;
+		readonly EditText queryText;
 
 		public SearchView(Context context) : this(context, null)
 		{
@@ -72,6 +73,9 @@ namespace Android.Support.V7.Widget
 
 		public SearchView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
 		{
+			queryText = new EditText(context);
+			queryText.TextChanged += (sender, e) => queryListener?.OnQueryTextChange(queryText.Text);
+			AddView(queryText);
 		}
 
 		public void SetOnQueryTextListener(IOnQueryTextListener listener)
@@ -81,15 +85,20 @@ namespace Android.Support.V7.Widget
 
 		public void OnActionViewExpanded()
 		{
+			queryText.RequestFocus();
 		}
 
 		public void OnActionViewCollapsed()
 		{
+			queryText.Text = "";
 			ClearFocus();
 		}
 
 		public interface IOnQueryTextListener : IJavaObject
 		{
+			bool OnQueryTextChange(string newText);
+
+			bool OnQueryTextSubmit(string query);
 		}
 	}
 
