@@ -56,7 +56,7 @@ namespace DeviceRunner
 
 		public const string Commands =
 			"show                 print the screen\n" +
-			"tap ID               touch a view (by id name, else by its exact text)\n" +
+			"tap ID               touch a view (by id name, else by its exact text, else a field by its hint)\n" +
 			"longtap ID           long-press a view\n" +
 			"type ID TEXT         put TEXT into a text field (empty TEXT clears it)\n" +
 			"item ID N            touch item N (as numbered on screen) of a list, recycler, spinner or layout\n" +
@@ -372,6 +372,13 @@ namespace DeviceRunner
 		static string Split(string text, out string rest)
 		{
 			text = text.Trim();
+			// An ID with spaces (a text or a hint) is given in double quotes.
+			int quote = text.StartsWith("\"") ? text.IndexOf('"', 1) : -1;
+			if (quote > 0)
+			{
+				rest = text.Substring(quote + 1).TrimStart();
+				return text.Substring(1, quote - 1);
+			}
 			int space = text.IndexOf(' ');
 			if (space < 0)
 			{
@@ -489,13 +496,14 @@ namespace DeviceRunner
 					yield return view;
 		}
 
-		/// <summary>The first shown view (of the top dialog, else of the top activity) with that id name, else the first whose text is exactly that; CommandException when there is none.</summary>
+		/// <summary>The first shown view (of the top dialog, else of the top activity) with that id name, else the first whose text is exactly that, else a text field with that hint; CommandException when there is none.</summary>
 		public View FindView(string idOrText)
 		{
 			var views = ShownViews(TouchRoot()).ToList();
 			var found = views.FirstOrDefault(v => ScreenText.IdName(v.Id) == idOrText)
 				?? views.FirstOrDefault(v => string.Equals(ScreenText.IdName(v.Id), idOrText, StringComparison.OrdinalIgnoreCase))
-				?? views.FirstOrDefault(v => v is TextView && ((TextView)v).Text == idOrText);
+				?? views.FirstOrDefault(v => v is TextView && ((TextView)v).Text == idOrText)
+				?? views.FirstOrDefault(v => (v as Android.Support.Design.Widget.TextInputLayout)?.Hint == idOrText || (v as EditText)?.Hint == idOrText);
 			if (found == null)
 				throw new CommandException("no view '" + idOrText + "' on the screen");
 			return found;
