@@ -74,11 +74,6 @@ namespace StubServer
 
 			// Organizations and their requisites.
 			Get("MobileOrganizations/List", OrganizationsList);
-			Post("MobileFindOrganizationRequisites/FindOrganization", c =>
-			{
-				c.RequireAccount();
-				return c.State.Organizations.FindByInn(c.Query("inn"));
-			});
 			Post("MobileEditOrganization/Save", c =>
 			{
 				var organization = c.Organization();

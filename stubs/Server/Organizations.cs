@@ -91,27 +91,6 @@ namespace StubServer
 			record.CurrentTariff = paid ? (string.IsNullOrEmpty(tariffName) ? tariffLevel.ToString() : tariffName) : UnpaidTariff;
 		}
 
-		/// <summary>
-		/// Requisites of the organizations saved with this INN, without their ids, for the
-		/// requisites lookup.
-		/// </summary>
-		public MobileOrganization[] FindByInn(string inn)
-		{
-			if (string.IsNullOrWhiteSpace(inn))
-				return new MobileOrganization[0];
-			return organizations.Values
-				.Where(x => x.Data.Inn == inn.Trim())
-				.Select(x => Json.Copy(x.Data))
-				.Select(x =>
-				{
-					x.Id = Guid.Empty;
-					x.AbonentId = Guid.Empty;
-					x.Revision = 0;
-					return x;
-				})
-				.ToArray();
-		}
-
 		public MobileOrganizationMini ToMini(OrganizationRecord record)
 		{
 			var data = record.Data;

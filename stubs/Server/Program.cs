@@ -72,6 +72,7 @@ namespace StubServer
 			this.log = log;
 			MobileApi.Map(routes);
 			OneTimeTokenApi.Map(routes);
+			RequisitesApi.Map(routes);
 			adminRoutes["account-deletion"] = MoneySettingsAdmin;
 			ContractorsApi.Map(routes);
 			adminRoutes["registry"] = RegistryAdmin;
