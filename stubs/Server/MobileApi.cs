@@ -99,19 +99,11 @@ namespace StubServer
 				c.State.Entities.DeleteDocument(c.Organization().Id, c.QueryGuid("id"));
 				return null;
 			});
-			Post("MobileEditPayment/Save", c => Save(c, c.State.Entities.KdrLines));
-			Post("MobileEditPayment/Delete", c => Delete(c, c.State.Entities.KdrLines, "id"));
 			Post("MobileEditContractor/Save", c => Save(c, c.State.Entities.Contractors));
 			Get("MobileEditContractor/Delete", c =>
 			{
 				Delete(c, c.State.Entities.Contractors, "id");
 				return true;
-			});
-			Post("MobileEditBankAccount/Save", c => Save(c, c.State.Entities.BankAccounts));
-			Post("MobileEditBankAccount/DeleteById", c =>
-			{
-				Delete(c, c.State.Entities.BankAccounts, "bankAccountId");
-				return BankAccountDeleteResult.Success;
 			});
 			Post("MobileEditContractorBankAccount/Save", c => Save(c, c.State.Entities.ContractorBankAccounts));
 			Post("MobileEditContractorBankAccount/DeleteById", c =>

@@ -73,6 +73,7 @@ namespace StubServer
 			MobileApi.Map(routes);
 			OneTimeTokenApi.Map(routes);
 			RequisitesApi.Map(routes);
+			MoneyApi.Map(routes);
 			adminRoutes["account-deletion"] = MoneySettingsAdmin;
 			ContractorsApi.Map(routes);
 			adminRoutes["registry"] = RegistryAdmin;

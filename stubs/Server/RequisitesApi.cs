@@ -16,6 +16,15 @@ namespace StubServer
 				c.RequireAccount();
 				return c.State.Registry.FindByInn(c.Query("inn")).Select(ToOrganization).ToArray();
 			};
+			// The code of the organization's public requisites card (#106); the app puts it after {server}/card/.
+			routes["GET MobileEditOrganization/GetRequisitesLink"] = c =>
+			{
+				var links = c.State.RequisitesLinks;
+				var id = c.Organization().Id;
+				if (!links.TryGetValue(id, out var code))
+					links[id] = code = Guid.NewGuid().ToString("N").Substring(0, 12);
+				return code;
+			};
 		}
 
 		/// <summary>
@@ -47,5 +56,11 @@ namespace StubServer
 				PostOfTheBoss = ip ? null : x.BossPost
 			};
 		}
+	}
+
+	public partial class ServerState
+	{
+		/// <summary>The code of each organization's requisites card, made when it is first asked for.</summary>
+		public Dictionary<Guid, string> RequisitesLinks { get; } = new Dictionary<Guid, string>();
 	}
 }
