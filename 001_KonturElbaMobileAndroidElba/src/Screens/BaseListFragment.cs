@@ -33,7 +33,7 @@ using Android.Support.Design.Chip;
 namespace Kontur.Elba.Mobile.AndroidElba.Screens
 {
     [InnerListStyle]
-    public abstract class BaseListFragment<TModel, TViewModel> : BaseElbaFragment<TModel>, IBaseListFragment
+    public abstract class BaseListFragment<TModel, TViewModel> : BaseElbaFragment<TModel>, IBaseListFragment, IBaseElbaFragment
         where TModel : MainListElbaViewModel<TViewModel>
     {
         [Inject] readonly PullToRefreshDataLoadingInProgress pullToRefreshDataLoadingInProgress;
