@@ -28,8 +28,8 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// An entrepreneur's own name stands in Surname/Name/Patronymic; an organization's boss in the boss fields, with no
-		/// id and no owner.
+		/// An entrepreneur's own name stands in Surname/Name/Patronymic (an entrepreneur has no organization name); an
+		/// organization's boss in the boss fields, with no id and no owner.
 		/// </summary>
 		public static MobileOrganization ToOrganization(RegistryOrganization x)
 		{
@@ -37,8 +37,8 @@ namespace StubServer
 			return new MobileOrganization
 			{
 				LegalForm = ip ? MobileLegalFormType.IP : MobileLegalFormType.UL,
-				OrganizationFullName = x.FullName,
-				OrganizationShortName = x.ShortName,
+				OrganizationFullName = ip ? null : x.FullName,
+				OrganizationShortName = ip ? null : x.ShortName,
 				Inn = x.Inn,
 				Kpp = ip ? null : x.Kpp,
 				Ogrn = x.Ogrn,
