@@ -68,6 +68,7 @@ namespace DeviceRunner
 			"open                 touch the app's launcher icon (the app comes back from the background, or starts)\n" +
 			"push TYPE DATA       deliver a push message (TYPE: MobilePushNotificationType name or number; DATA: the rest of the line)\n" +
 			"notification ID [ACTION]  tap a notification (or its action button by title)\n" +
+			"pick [PATH|cancel]   answer the app's request for a file or photo: pick the file at PATH (none: a blank photo), or cancel\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -449,6 +450,9 @@ namespace DeviceRunner
 				}
 				case "notification":
 					TapNotification(Required(rest, "notification ID [ACTION]"));
+					return true;
+				case "pick":
+					Pick(rest);
 					return true;
 				case "wait":
 					if (!Settle(WaitTimeout, TimeSpan.FromSeconds(1), 3000))
