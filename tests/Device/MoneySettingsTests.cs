@@ -1,0 +1,257 @@
+using System;
+using System.Linq;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
+using StubServer;
+using Xunit;
+using static Tests.Device.Steps;
+
+namespace Tests.Device
+{
+    /// <summary>
+    /// Money (J24–J26), own requisites and bank accounts (J27, J28), settings and the tariff (J29, J30), each from the
+    /// program's start through the runner against the backend stand-in.
+    /// </summary>
+    [Collection(DeviceCollection.Name)]
+    public class MoneySettingsTests
+    {
+        private const string Sberbank = "044525225";
+        /// <summary>An account number that matches Sberbank's BIK, and one that does not.</summary>
+        private const string GoodAccount = "40702810200000000001";
+        private const string WrongAccount = "40702810000000000001";
+
+        /// <summary>
+        /// J24: the lines the server holds show in the money tab; the filter by direction and form of money leaves the
+        /// cash incomes and shows their turnover, the filter by contractor the lines without one.
+        /// </summary>
+        [Fact]
+        public void MoneyTabListsTheLinesAndFiltersThemWithTurnovers()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var organization = AddAccount(device.Server, "money-list@test.ru", paid: false);
+                var contractor = AddContractor(device.Server, organization, "ООО Ромашка");
+                var account = AddBankAccount(device.Server, organization, GoodAccount);
+                AddPayment(device.Server, organization, MobileFormOfMoney.Cash, false, 2500, "к_оплатаКлиентами", contractor);
+                AddPayment(device.Server, organization, MobileFormOfMoney.Cash, false, 300, "к_оплатаКлиентами", null);
+                AddPayment(device.Server, organization, MobileFormOfMoney.Bank, false, 10000, "б_ОплатаКлиентамиТоваров", contractor, account);
+                AddPayment(device.Server, organization, MobileFormOfMoney.Bank, true, 700, "б_ОплатаТоваров", contractor, account);
+                LogInToMainScreen(device, "money-list@test.ru");
+
+                var screen = device.Do("tap rlMoneyFragment");
+                Shows("baseListView RecyclerView (5 items)", screen);
+                Shows("sum_text MoneyTextView \"10 000,00 ₽\"", screen);
+                Shows("sum_text MoneyTextView \"-700,00 ₽\"", screen);
+
+                Assert.StartsWith("Screen: KdrLineListFilterActivity", device.Do("menu filterItem"));
+                device.Do("tap Поступления");
+                device.Do("tap По кассе");
+                screen = device.Do("tap apply_filters");
+
+                Shows("baseListView RecyclerView (3 items)", screen);
+                Shows("turnoversIncome MoneyTextView \"2 800,00 ₽\"", screen);
+                Shows("turnoversOutcome MoneyTextView \"0,00 ₽\"", screen);
+                NotShown("10 000,00", screen);
+
+                device.Do("menu filterItem");
+                device.Do("menu menu_reset");
+                device.Do("menu filterItem");
+                device.Do("tap Без контрагента");
+                screen = device.Do("tap apply_filters");
+
+                Shows("turnoversIncome MoneyTextView \"300,00 ₽\"", screen);
+                Shows("baseListView RecyclerView (2 items)", screen);
+                NotShown("ООО Ромашка", screen);
+            }
+        }
+
+        /// <summary>
+        /// J25: while unpaid a new income is refused; once paid (the next start syncs the tariff), an income without a sum
+        /// on the bank without an account says both, the cash income and a bank expense on a new account are saved, the
+        /// income is edited and copied, the expense deleted: the stand-in holds what the app sent.
+        /// </summary>
+        [Fact]
+        public void IncomeAndExpenseAreRecordedEditedCopiedAndDeleted()
+        {
+            var data = NewDataFolder();
+            using (var server = BackendServer.Start(StubServer.Program.DefaultPort))
+            {
+                var organization = AddAccount(server, "money-edit@test.ru", paid: false);
+                using (var device = DeviceRunner.Device.Launch(data, startServer: false))
+                {
+                    LogInToMainScreen(device, "money-edit@test.ru");
+                    device.Do("tap rlMoneyFragment");
+                    device.Do("tap FloatActionButton");
+                    var refused = device.Do("tap incomingCashControl");
+                    Shows("\"Оплатите любой тариф, чтобы создавать новые поступления\"", refused);
+                    device.Do("dialog positive");
+                }
+                server.SetBilling(organization, true, MobileTariffLevel.Business);
+                using (var device = DeviceRunner.Device.Launch(data, startServer: false))
+                {
+                    device.Do("tap rlMoneyFragment");
+                    device.Do("tap FloatActionButton");
+                    Assert.StartsWith("Screen: EditKdrLineActivity \"Поступление\"", device.Do("tap incomingCashControl"));
+                    var screen = device.Do("menu menu_save");
+                    Shows("\"1. Укажите расчётный счёт\\n2. Укажите сумму поступления\"", screen);
+
+                    device.Do("tap form_of_money");
+                    device.Do("item listViewMain 1");
+                    device.Do("type sum 1500");
+                    screen = device.Do("menu menu_save");
+                    Assert.StartsWith("Screen: MainPageTabbedActivity \"Деньги\"", screen);
+                    Shows("document_information TextView \"ПКО № 1\"", screen);
+
+                    device.Do("tap FloatActionButton");
+                    device.Do("tap outcomingMoneyContainer");
+                    device.Do("type sum 700");
+                    AddBankAccountInEditor(device, GoodAccount);
+                    screen = device.Do("menu menu_save");
+                    Shows("sum_text MoneyTextView \"-700,00 ₽\"", screen);
+
+                    device.Do("item baseListView " + ItemWith(screen, "1 500,00 ₽"));
+                    device.Do("type sum 2000");
+                    screen = device.Do("menu menu_save");
+                    Shows("sum_text MoneyTextView \"2 000,00 ₽\"", screen);
+
+                    device.Do("item baseListView " + ItemWith(screen, "2 000,00 ₽"));
+                    screen = device.Do("tap copy_button");
+                    Assert.StartsWith("Screen: EditKdrLineActivity \"Поступление\"", screen);
+                    screen = device.Do("menu menu_save");
+                    Shows("baseListView RecyclerView (4 items)", screen);
+
+                    device.Do("item baseListView " + ItemWith(screen, "-700,00 ₽"));
+                    device.Do("tap delete_button");
+                    screen = device.Do("dialog positive");
+                    Shows("baseListView RecyclerView (3 items)", screen);
+                    NotShown("-700,00 ₽", screen);
+                    device.Do("wait");
+                }
+                lock (server.State)
+                {
+                    var lines = server.State.Entities.KdrLines.All(organization).Where(x => !x.Deleted);
+                    Assert.Equal(new[] { "2000 к_оплатаКлиентами", "2000 к_оплатаКлиентами" },
+                        lines.Select(x => decimal.ToInt32(x.Sum) + " " + x.OperationTypeCode));
+                    Assert.Single(server.State.Entities.KdrLines.All(organization), x => x.Deleted && x.Sum == 700);
+                    Assert.Equal("RUB", server.State.Entities.BankAccounts.All(organization).Single().CurrencyCharCode);
+                }
+            }
+        }
+
+        // ---- helpers ----
+
+        /// <summary>Assert.Contains that prints the whole screen when the text is not on it.</summary>
+        private static void Shows(string expected, string screen)
+        {
+            if (!Spaced(screen).Contains(expected))
+                throw new Xunit.Sdk.XunitException("Not on the screen: " + expected + "\n" + screen);
+        }
+
+        private static void NotShown(string unexpected, string screen)
+        {
+            if (Spaced(screen).Contains(unexpected))
+                throw new Xunit.Sdk.XunitException("On the screen: " + unexpected + "\n" + screen);
+        }
+
+        /// <summary>The screen with the money amounts' non-breaking and thin spaces as plain ones.</summary>
+        private static string Spaced(string screen)
+        {
+            return screen.Replace('\u00A0', ' ').Replace('\u2009', ' ');
+        }
+
+        /// <summary>The number of the first list item (as numbered on the screen) that shows the text.</summary>
+        private static int ItemWith(string screen, string text)
+        {
+            var item = -1;
+            foreach (var line in Spaced(screen).Split('\n'))
+            {
+                var trimmed = line.TrimStart();
+                if (trimmed.StartsWith("#"))
+                    item = int.Parse(trimmed.Substring(1, trimmed.IndexOf(' ') - 1));
+                else if (line.Contains(text) && item >= 0)
+                    return item;
+            }
+            throw new Xunit.Sdk.XunitException("No item shows " + text + "\n" + screen);
+        }
+
+        /// <summary>An account with one ИП on the stand-in, paid on the Business tariff or not; its organization's id.</summary>
+        private static Guid AddAccount(BackendServer server, string email, bool paid)
+        {
+            Steps.AddAccount(server, email);
+            var organization = server.GetAccount(email).Organizations.Single().Id;
+            if (paid)
+                server.SetBilling(organization, true, MobileTariffLevel.Business);
+            return organization;
+        }
+
+        /// <summary>Logs in and passes the first run (no PIN, no pushes) to the main screen.</summary>
+        private static string LogInToMainScreen(DeviceRunner.Device device, string email)
+        {
+            LogIn(device, email);
+            device.Do("tap skipStepButton");
+            device.Do("tap FirstLoginComplete_NextButton");
+            var screen = device.Do("tap skipTurnOnPushButton");
+            Assert.StartsWith("Screen: MainPageTabbedActivity", screen);
+            return screen;
+        }
+
+        private static Guid AddContractor(BackendServer server, Guid organization, string name)
+        {
+            lock (server.State)
+                return server.State.Entities.Contractors.Save(organization, new MobileContractor
+                {
+                    Id = Guid.NewGuid(), OrganizationId = organization, Name = name,
+                    Comments = new MobileContractorComment[0], Contacts = new MobileContractorContact[0]
+                }).Id;
+        }
+
+        private static Guid AddBankAccount(BackendServer server, Guid organization, string number)
+        {
+            lock (server.State)
+                return server.State.Entities.BankAccounts.Save(organization, new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankAccount
+                {
+                    Id = Guid.NewGuid(), OrganizationId = organization, CurrencyCharCode = "RUB",
+                    Account = new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileAccountInfo
+                    {
+                        Account = number,
+                        BankInfo = new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankInfo { Bik = Sberbank, Name = "ПАО Сбербанк" }
+                    }
+                }).Id;
+        }
+
+        /// <summary>A money line the server holds (as a bank's statement would bring it), linkable as the stand-in decides.</summary>
+        private static Guid AddPayment(BackendServer server, Guid organization, MobileFormOfMoney form, bool expense, decimal sum,
+            string operationType, Guid? contractor, Guid? bankAccount = null)
+        {
+            var payment = new MobilePayment
+            {
+                Id = Guid.NewGuid(), OrganizationId = organization, FormOfMoney = form, IsCredit = expense, Sum = sum, TaxSum = sum,
+                Date = DateTime.Today, OperationTypeCode = operationType, ContractorId = contractor, BankAccountId = bankAccount,
+                OperationTypeDescription = PaymentReferences.Load().OperationTypeReference.First(x => x.Key == operationType).Caption,
+                KdrDocumentTypeCode = form == MobileFormOfMoney.Cash ? (expense ? "РКО" : "ПКО") : "ПП", CurrencyCharCode = "RUB"
+            };
+            payment.CanGetRelations = MoneyApi.CanGetRelations(payment);
+            lock (server.State)
+                return server.State.Entities.KdrLines.Save(organization, payment).Id;
+        }
+
+        /// <summary>From the money editor: "add account", a number, Sberbank found by its BIK, save.</summary>
+        private static string AddBankAccountInEditor(DeviceRunner.Device device, string number)
+        {
+            Assert.StartsWith("Screen: EditBankAccountActivity", device.Do("tap add_bank_account_button"));
+            device.Do("type accountNumber " + number);
+            ChooseSberbank(device);
+            return device.Do("menu action_save_bank_account");
+        }
+
+        private static void ChooseSberbank(DeviceRunner.Device device)
+        {
+            device.Do("tap bankQuasiEditLabeledArrowButton");
+            device.Do("type \"Название или БИК банка\" " + Sberbank);
+            device.Do("wait");
+            Shows("\"ПАО Сбербанк\"", device.Do("item selectComboboxItemRecyclerView 0"));
+        }
+    }
+}
