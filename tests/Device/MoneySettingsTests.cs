@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
@@ -136,6 +137,114 @@ namespace Tests.Device
                         lines.Select(x => decimal.ToInt32(x.Sum) + " " + x.OperationTypeCode));
                     Assert.Single(server.State.Entities.KdrLines.All(organization), x => x.Deleted && x.Sum == 700);
                     Assert.Equal("RUB", server.State.Entities.BankAccounts.All(organization).Single().CurrencyCharCode);
+                }
+            }
+        }
+
+        /// <summary>
+        /// J29: push types on and off reach the stand-in for this device; the background mode is changed; the browser
+        /// login's SMS second factor (set on the web) is turned off through the app; "delete account" opens the one-time
+        /// web link, and once the account is gone the return to the settings ends on the pre-login screen.
+        /// </summary>
+        [Fact]
+        public void SettingsChangePushesBackgroundModeBrowserLoginAndDeleteTheAccount()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                AddAccount(server, "settings@test.ru", paid: false);
+                LogInToMainScreen(device, "settings@test.ru");
+                server.SetSecondFactor("settings@test.ru", MobileTwoFactorAuthenticationType.SMS);
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap SettingsButton");
+
+                device.Do("tap push_pay_switch");
+                var screen = device.Do("tap push_task_and_reports_switch");
+                Shows("push_pay_switch SwitchCompat [x]", screen);
+                screen = device.Do("tap push_pay_switch");
+                Shows("push_pay_switch SwitchCompat [ ]", screen);
+                Shows("push_task_and_reports_switch SwitchCompat [x]", screen);
+                device.Do("wait");
+                lock (server.State)
+                    Assert.Equal(MobilePushNotificationType.Task | MobilePushNotificationType.ReportStatusChanged | MobilePushNotificationType.LetterReceived,
+                        server.State.Accounts.Find("settings@test.ru").Devices.Values.Single().TypesToSend);
+
+                device.Do("tap background_loading_mode_arrow_button");
+                screen = device.Do("dialog Отключена");
+                Shows("captionTextView TextView \"Отключена\"", screen);
+
+                screen = device.Do("tap browser_login_button");
+                Assert.StartsWith("Screen: OpenInBrowserSettingsActivity", screen);
+                Shows("по паролю и СМС", screen);
+                device.Do("tap disable_push_button");
+                screen = device.Do("dialog Да, входить");
+                Shows("\"Вход по паролю включён\"", screen);
+                Assert.Equal(MobileTwoFactorAuthenticationType.None, server.GetAccount("settings@test.ru").SecondFactor);
+                device.Do("dialog positive");
+                device.Do("back");
+
+                screen = device.Do("tap delete_account_button");
+                Assert.StartsWith("Screen: BrowserActivity", screen);
+                Shows("/AccessControl/OneTimeLogin?token=", screen);
+                Shows("&name=AccountDelete\"", screen);
+                server.DeleteAccount("settings@test.ru");
+                device.Do("back");
+                screen = device.Do("wait");
+                Assert.StartsWith("Screen: PreloginActivity", screen);
+                NotShown("Back stack:", screen);
+            }
+        }
+
+        /// <summary>J29: in demo the PIN and background settings say they are not there.</summary>
+        [Fact]
+        public void DemoSettingsSayTheyAreBlocked()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                device.Do("tap registrationDemoButton");
+                device.Do("tap ip_button");
+                device.Do("tap FirstLoginComplete_NextButton");
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap SettingsButton");
+
+                Shows("\"В демоверсии нельзя установить код на вход\"", device.Do("tap pincode_button"));
+                device.Do("dialog positive");
+                Shows("\"Возможность недоступна в демоверсии\"", device.Do("tap background_loading_mode_arrow_button"));
+            }
+        }
+
+        /// <summary>
+        /// J30: an unpaid organization reads "free mode" and its pay link opens the one-time web link to the tariff
+        /// choice, which the browser menu hands on to another app; once paid (the next start syncs it) the tariff and
+        /// its end date show, and the pay link is gone.
+        /// </summary>
+        [Fact]
+        public void TariffReadsFreeUntilPaidAndThePayLinkLeavesTheApp()
+        {
+            var data = NewDataFolder();
+            using (var server = BackendServer.Start(StubServer.Program.DefaultPort))
+            {
+                var organization = AddAccount(server, "tariff@test.ru", paid: false);
+                using (var device = DeviceRunner.Device.Launch(data, startServer: false))
+                {
+                    LogInToMainScreen(device, "tariff@test.ru");
+                    device.Do("tap rlMorePagesFragment");
+                    var screen = device.Do("tap SettingsButton");
+                    Shows("tariff_text_view SpecialTextView \"Бесплатный режим\"", screen);
+
+                    screen = device.Do("tap tariff_ended_text_view");
+                    Assert.StartsWith("Screen: BrowserActivity", screen);
+                    Shows("returnUrl=http%3A%2F%2F127.0.0.1%3A5380%2F%2FBilling%2FTariffs%2FChooseTariff\"", screen);
+                    screen = device.Do("menu view_in_browser");
+                    Shows("Left the app: android.intent.action.VIEW http://127.0.0.1:5380/AccessControl/OneTimeLogin?token=", screen);
+                }
+                server.SetBilling(organization, true, MobileTariffLevel.Business, new DateTime(2030, 12, 31), "Бизнес");
+                using (var device = DeviceRunner.Device.Launch(data, startServer: false))
+                {
+                    device.Do("tap rlMorePagesFragment");
+                    var screen = device.Do("tap SettingsButton");
+                    Shows("tariff_text_view SpecialTextView \"Тариф «Бизнес» до 31.12.2030\"", screen);
+                    NotShown("tariff_ended_text_view", screen);
                 }
             }
         }
