@@ -22,6 +22,8 @@ namespace Tests.Device
         /// <summary>An account number that matches Sberbank's BIK, and one that does not.</summary>
         private const string GoodAccount = "40702810200000000001";
         private const string WrongAccount = "40702810000000000001";
+        /// <summary>An entrepreneur's INN with the right check digits.</summary>
+        private const string IpInn = "770708389324";
 
         /// <summary>
         /// J24: the lines the server holds show in the money tab; the filter by direction and form of money leaves the
@@ -245,6 +247,124 @@ namespace Tests.Device
                     var screen = device.Do("tap SettingsButton");
                     Shows("tariff_text_view SpecialTextView \"Тариф «Бизнес» до 31.12.2030\"", screen);
                     NotShown("tariff_ended_text_view", screen);
+                }
+            }
+        }
+
+        /// <summary>
+        /// J27: a wrong INN says so, the right one fills the requisites from the registry; a name in Latin letters is
+        /// refused, the fixed one with USN 6% and a phone typed by hand is saved to the stand-in; the INN is copied from
+        /// its context menu and the requisites card's link is shared to another app.
+        /// </summary>
+        [Fact]
+        public void RequisitesAreFilledByInnFromTheRegistryCheckedSavedAndShared()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organization = AddAccount(server, "requisites@test.ru", paid: false);
+                server.AddToRegistry(new RegistryOrganization
+                {
+                    Inn = IpInn, Ogrn = "316774600000011", FullName = "ИП Петров Иван Сергеевич", Address = "г. Москва, ул. Ленина, 1",
+                    BossSurname = "Петров", BossName = "Иван", BossPatronymic = "Сергеевич", RegistrationDate = new DateTime(2016, 3, 1)
+                });
+                LogInToMainScreen(device, "requisites@test.ru");
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap RequisitesButton");
+
+                var screen = device.Do("type InnNumberEditText 770708389325");
+                Shows("\"ИНН указан неверно, исправьте его\"", screen);
+                screen = device.Do("type InnNumberEditText " + IpInn);
+                Assert.StartsWith("Screen: EditRequisitesActivity", screen);
+                Shows("surnameEditText LabeledEditText\n    - SpecialEditText \"Петров\"", screen);
+                Shows("ogrnEditText LabeledNumberEditText hint=\"ОГРНИП\"\n    - NumberEditText \"316774600000011\"", screen);
+                NotShown("bossSurnameEditText", screen);
+
+                device.Do("type nameEditText Ivan");
+                Shows("\"Имя должно состоять из букв русского алфавита\"", device.Do("menu actionSave"));
+                device.Do("type nameEditText Иван");
+                device.Do("type phoneEditText +7 900 000-00-00");
+                device.Do("tap usnCheckbox");
+                screen = device.Do("menu actionSave");
+                Assert.StartsWith("Screen: RequisitesActivity", screen);
+                Shows("FullNameTextView TextView \"ИП Петров Иван Сергеевич\"", screen);
+                Shows("TaxesTextView SpecialTextView \"— УСН, «Доходы»\"", screen);
+                device.Do("wait");
+                lock (server.State)
+                {
+                    var saved = server.State.Organizations.Find(organization).Data;
+                    Assert.Equal(IpInn, saved.Inn);
+                    Assert.Equal("Иван", saved.Name);
+                    Assert.Equal("+7 900 000-00-00", saved.Phone);
+                }
+
+                Shows("Context menu: \"Скопировать\"", device.Do("longtap InnWithIconLabel"));
+                Shows("Toast: \"Скопированный текст: " + IpInn + "\"", device.Do("context Скопировать"));
+                device.Do("tap FloatActionButton");
+                screen = device.Do("dialog Отправить реквизитку");
+                string code;
+                lock (server.State)
+                    code = server.State.RequisitesLinks[organization];
+                Shows("Left the app: chooser \"Отправить\": android.intent.action.SEND text/plain", screen);
+                Shows("/card/" + code + "\"", screen);
+            }
+        }
+
+        /// <summary>
+        /// J28: on the requisites screen an empty account says what is missing, a number that does not match the bank's
+        /// BIK asks first, two accounts are added, one gets a comment and the other is deleted.
+        /// </summary>
+        [Fact]
+        public void OwnBankAccountsAreAddedEditedAndDeleted()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organization = AddAccount(server, "accounts@test.ru", paid: false);
+                lock (server.State)
+                {
+                    var data = server.State.Organizations.Find(organization).Data;
+                    data.Inn = IpInn;
+                    data.Surname = "Петров";
+                    data.Name = "Иван";
+                }
+                LogInToMainScreen(device, "accounts@test.ru");
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap RequisitesButton");
+
+                Assert.StartsWith("Screen: EditBankAccountActivity \"Новый расчётный счёт\"", device.Do("tap AddBankAccountButton"));
+                Shows("\"1. Необходимо ввести номер счёта\\n2. Выберите банк\"", device.Do("menu action_save_bank_account"));
+                device.Do("type accountNumber " + WrongAccount);
+                ChooseSberbank(device);
+                Shows("\"Расчетный счёт не соответствует БИК банка. Вы уверены, что хотите сохранить его?\"", device.Do("menu action_save_bank_account"));
+                device.Do("dialog Отредактировать");
+                device.Do("type accountNumber " + GoodAccount);
+                var screen = device.Do("menu action_save_bank_account");
+                Assert.StartsWith("Screen: RequisitesActivity", screen);
+
+                device.Do("tap AddBankAccountButton");
+                device.Do("type accountNumber 40702810500000000002");
+                ChooseSberbank(device);
+                screen = device.Do("menu action_save_bank_account");
+                Shows("0002", screen);
+
+                device.Do("item BankAccountsQuasiList 0");
+                device.Do("type commentInput Основной");
+                device.Do("menu action_save_bank_account");
+                device.Do("item BankAccountsQuasiList 1");
+                device.Do("tap deleteButton");
+                screen = device.Do("dialog positive");
+                Assert.StartsWith("Screen: RequisitesActivity", screen);
+                Assert.Single(Spaced(screen).Split('\n'), x => x.Contains("BankAccountsListAccountNumber"));
+                Shows("\\nОсновной\\n", screen);
+                device.Do("wait");
+                lock (server.State)
+                {
+                    var accounts = server.State.Entities.BankAccounts.All(organization).ToArray();
+                    var kept = accounts.Single(x => !x.Deleted);
+                    Assert.Equal("Основной", kept.Comment);
+                    Shows(string.Join(" ", Enumerable.Range(0, 5).Select(i => kept.Account.Account.Substring(4 * i, 4))), screen);
+                    Assert.Single(accounts, x => x.Deleted);
                 }
             }
         }
