@@ -132,7 +132,8 @@ namespace Android.Views
 			}, FrameMillis);
 		}
 
-		// One layout pass over the window: measure and place every view at the screen size, then tell the tree's observers.
+		// One layout pass over the window: measure and place every view at the screen size, tell the tree's observers, then
+		// draw the frame on an inert canvas (what views and item decorations draw themselves is kept by nothing).
 		public void PerformLayoutPass()
 		{
 			EnsureDecor();
@@ -141,6 +142,7 @@ namespace Android.Views
 			decor.Layout(0, 0, metrics.WidthPixels, metrics.HeightPixels);
 			decor.ViewTreeObserver.DispatchOnGlobalLayout();
 			decor.ViewTreeObserver.DispatchOnPreDraw();
+			decor.Draw(new Canvas(null));
 		}
 	}
 

@@ -53,11 +53,14 @@ namespace Java.Lang
 			return new Double(value);
 		}
 
+		// As Mono.Android's conversion (Convert.ToInt32): no object gives 0, so a click listener reading an unset tag goes on.
 		public static explicit operator int(Object value)
 		{
+			if (value == null)
+				return 0;
 			var integer = value as Integer;
 			if (integer == null)
-				throw new InvalidCastException("Unable to convert instance of type '" + (value == null ? "null" : value.GetType().FullName) + "' to type 'java.lang.Integer'.");
+				throw new InvalidCastException("Unable to convert instance of type '" + value.GetType().FullName + "' to type 'java.lang.Integer'.");
 			return integer.Value;
 		}
 
