@@ -369,6 +369,55 @@ namespace Tests.Device
             }
         }
 
+        /// <summary>
+        /// J26: an income of 1 500 ₽ from a contractor is linked to the contractor's two bills (1 000 and 600 ₽): more
+        /// than a bill's sum is refused, 1 000 and 500 are linked; then the second link is changed and the first removed,
+        /// and the stand-in holds what is left.
+        /// </summary>
+        [Fact]
+        public void PaymentIsLinkedToTwoBillsThenChangedAndUnlinked()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organization = AddAccount(server, "relations@test.ru", paid: true);
+                var contractor = AddContractor(server, organization, "ООО Ромашка");
+                AddBill(server, organization, contractor, "11", 1000);
+                AddBill(server, organization, contractor, "12", 600);
+                var payment = AddPayment(server, organization, MobileFormOfMoney.Cash, false, 1500, "к_оплатаКлиентами", contractor);
+                LogInToMainScreen(device, "relations@test.ru");
+                device.Do("tap rlMoneyFragment");
+                device.Do("item baseListView 1");
+                var screen = device.Do("tap edit_relation_button");
+                Assert.StartsWith("Screen: PaymentRelationsActivity", screen);
+                Assert.Equal(0, ItemWith(screen, "Счёт №12"));
+
+                device.Do("item recyclerView 1");
+                screen = device.Do("item recyclerView 0");
+                Shows("DecimalEditText \"500,00\"", screen);
+                Shows("DecimalEditText \"1000,00\"", screen);
+                device.Do("type paymentBillRelationDecimalEditText 700");
+                screen = device.Do("menu save");
+                Shows("error=\"Можно связать не больше 600 ₽\"", screen);
+                Shows("\"Связываемая сумма больше суммы поступления\"", screen);
+                device.Do("type paymentBillRelationDecimalEditText 500");
+                screen = device.Do("menu save");
+                Assert.StartsWith("Screen: EditKdrLineActivity", screen);
+                Shows("Счёт №11", screen);
+                Shows("Счёт №12", screen);
+                device.Do("wait");
+                Assert.Equal(new[] { "11 1000", "12 500" }, Relations(server, organization, payment));
+
+                device.Do("tap edit_relation_button");
+                device.Do("type paymentBillRelationDecimalEditText 400");
+                device.Do("item recyclerView 1");
+                device.Do("menu save");
+                device.Do("wait");
+                Assert.Equal(new[] { "12 400" }, Relations(server, organization, payment));
+
+            }
+        }
+
         // ---- helpers ----
 
         /// <summary>Assert.Contains that prints the whole screen when the text is not on it.</summary>
@@ -448,6 +497,34 @@ namespace Tests.Device
                         BankInfo = new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankInfo { Bik = Sberbank, Name = "ПАО Сбербанк" }
                     }
                 }).Id;
+        }
+
+        /// <summary>A bill to the contractor with one item of that sum, as the server holds it.</summary>
+        private static Guid AddBill(BackendServer server, Guid organization, Guid contractor, string number, decimal sum)
+        {
+            var bill = new MobileDocument
+            {
+                Id = Guid.NewGuid(), OrganizationId = organization, Type = MobileDocumentType.Bill, Number = number,
+                Date = DateTime.Today, ContractorId = contractor, Status = MobileDocumentStatus.WaitingForPayment
+            };
+            var item = new MobileDocumentItem { Id = Guid.NewGuid(), ProductName = "Услуги", Quantity = 1, Price = sum, Sum = sum };
+            lock (server.State)
+                server.State.Entities.SaveDocument(organization, bill, new[] { item });
+            return bill.Id;
+        }
+
+        /// <summary>The payment's live links on the stand-in, as "bill number, sum", by bill number.</summary>
+        private static string[] Relations(BackendServer server, Guid organization, Guid payment)
+        {
+            lock (server.State)
+            {
+                var entities = server.State.Entities;
+                return entities.PaymentBillRelations.All(organization)
+                    .Where(x => x.PaymentId == payment && !x.Deleted)
+                    .Select(x => entities.Documents.Find(organization, x.BillId).Number + " " + decimal.ToInt32(x.UsedSum))
+                    .OrderBy(x => x)
+                    .ToArray();
+            }
         }
 
         /// <summary>A money line the server holds (as a bank's statement would bring it), linkable as the stand-in decides.</summary>
