@@ -100,11 +100,7 @@ namespace StubServer
 				return null;
 			});
 			Post("MobileEditContractor/Save", c => Save(c, c.State.Entities.Contractors));
-			Get("MobileEditContractor/Delete", c =>
-			{
-				Delete(c, c.State.Entities.Contractors, "id");
-				return true;
-			});
+			Get("MobileEditContractor/Delete", ContractorsApi.Delete);
 			Post("MobileEditContractorBankAccount/Save", c => Save(c, c.State.Entities.ContractorBankAccounts));
 			Post("MobileEditContractorBankAccount/DeleteById", c =>
 			{
