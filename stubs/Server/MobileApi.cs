@@ -74,11 +74,6 @@ namespace StubServer
 
 			// Organizations and their requisites.
 			Get("MobileOrganizations/List", OrganizationsList);
-			Post("MobileFindOrganizationRequisites/FindOrganization", c =>
-			{
-				c.RequireAccount();
-				return c.State.Organizations.FindByInn(c.Query("inn"));
-			});
 			Post("MobileEditOrganization/Save", c =>
 			{
 				var organization = c.Organization();
@@ -88,11 +83,7 @@ namespace StubServer
 			Get("MobilePaymentReference/Get", c =>
 			{
 				c.RequireAccount();
-				return new MobilePaymentReferences
-				{
-					OperationTypeReference = new MobileOperationType[0],
-					KdrDocumentTypeReference = new MobileKdrDocumentType[0]
-				};
+				return PaymentReferences.Load();
 			});
 
 			// Sync: the download, and the save and delete calls of the app's sync commands.
@@ -108,16 +99,8 @@ namespace StubServer
 				c.State.Entities.DeleteDocument(c.Organization().Id, c.QueryGuid("id"));
 				return null;
 			});
-			Post("MobileEditPayment/Save", c => Save(c, c.State.Entities.KdrLines));
-			Post("MobileEditPayment/Delete", c => Delete(c, c.State.Entities.KdrLines, "id"));
 			Post("MobileEditContractor/Save", c => Save(c, c.State.Entities.Contractors));
 			Get("MobileEditContractor/Delete", ContractorsApi.Delete);
-			Post("MobileEditBankAccount/Save", c => Save(c, c.State.Entities.BankAccounts));
-			Post("MobileEditBankAccount/DeleteById", c =>
-			{
-				Delete(c, c.State.Entities.BankAccounts, "bankAccountId");
-				return BankAccountDeleteResult.Success;
-			});
 			Post("MobileEditContractorBankAccount/Save", c => Save(c, c.State.Entities.ContractorBankAccounts));
 			Post("MobileEditContractorBankAccount/DeleteById", c =>
 			{

@@ -71,6 +71,10 @@ namespace StubServer
 		{
 			this.log = log;
 			MobileApi.Map(routes);
+			OneTimeTokenApi.Map(routes);
+			RequisitesApi.Map(routes);
+			MoneyApi.Map(routes);
+			adminRoutes["account-deletion"] = MoneySettingsAdmin;
 			ContractorsApi.Map(routes);
 			adminRoutes["registry"] = RegistryAdmin;
 			PrintingApi.Map(routes);
