@@ -71,6 +71,8 @@ namespace StubServer
 		{
 			this.log = log;
 			MobileApi.Map(routes);
+			ReportingApi.Map(routes);
+			adminRoutes["reporting"] = ReportingAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
