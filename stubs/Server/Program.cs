@@ -73,6 +73,7 @@ namespace StubServer
 			MobileApi.Map(routes);
 			ReportingApi.Map(routes);
 			adminRoutes["reporting"] = ReportingAdmin;
+			adminRoutes["dss-sagas"] = DssSagasAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
