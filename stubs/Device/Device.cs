@@ -67,6 +67,8 @@ namespace DeviceRunner
 			"open                 touch the app's launcher icon (the app comes back from the background, or starts)\n" +
 			"push TYPE DATA       deliver a push message (TYPE: MobilePushNotificationType name or number; DATA: the rest of the line)\n" +
 			"notification ID [ACTION]  tap a notification (or its action button by title)\n" +
+			"link URL             follow a link: the web page on the screen goes to URL (a redirect); else another app opens URL in the app\n" +
+			"install PACKAGE [SCHEME ...]  install another app on the phone (that opens links of these schemes)\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -438,6 +440,12 @@ namespace DeviceRunner
 				}
 				case "notification":
 					TapNotification(Required(rest, "notification ID [ACTION]"));
+					return true;
+				case "link":
+					OpenLink(Required(rest, "link URL"));
+					return true;
+				case "install":
+					InstallApp(Required(rest, "install PACKAGE [SCHEME ...]"));
 					return true;
 				case "wait":
 					if (!Settle(WaitTimeout, TimeSpan.FromSeconds(1), 3000))
