@@ -48,7 +48,7 @@ namespace StubServer
 		public int Year { get; set; }
 		public int Month { get; set; }
 		public ReportingTaskState State { get; set; }
-		/// <summary>Null gives the kind's usual caption.</summary>
+		/// <summary>Null gives the kind's usual caption; the app adds the period to it.</summary>
 		public string Caption { get; set; }
 		/// <summary>Self-insurance: the sums, overpayments, incomes and status as the server computed them.</summary>
 		public MobileSelfInsuranceTaskInfo SelfInsurance { get; set; }
@@ -85,9 +85,8 @@ namespace StubServer
 			if (tasks.Any(x => x.OrganizationId == organizationId && x.Task.Identity.Name == name && x.Task.Identity.Year == spec.Year && x.Task.Identity.Month == spec.Month))
 				throw new ApiException(409, null, "the organization has this task already");
 			var period = spec.Month > 0 ? Months[spec.Month - 1].ToLowerInvariant() + " " + spec.Year : spec.Year + " год";
-			var caption = spec.Caption ?? (spec.Kind == ReportingTaskKind.SelfInsurance ? "Страховые взносы за " + period
-				: spec.Kind == ReportingTaskKind.Szvm ? "СЗВ-М за " + period
-				: "Декларация по УСН за " + period);
+			var caption = spec.Caption ?? (spec.Kind == ReportingTaskKind.SelfInsurance ? "Страховые взносы"
+				: spec.Kind == ReportingTaskKind.Szvm ? "СЗВ-М" : "Декларация по УСН");
 			var today = DateTime.Today;
 			var record = new ReportingTaskRecord
 			{
