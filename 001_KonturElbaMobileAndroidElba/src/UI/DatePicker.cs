@@ -79,6 +79,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
                 }
             }
 
+            public override Dialog OnCreateDialog(Android.OS.Bundle savedInstanceState)
+            {
+                // The picker opens on the old date; its month is zero-based.
+                return new DatePickerDialog(Activity, this, oldDate.Year, oldDate.Month - 1, oldDate.Day);
+            }
+
             public void OnDateSet(global::Android.Widget.DatePicker view, int year, int monthOfYear, int dayOfMonth)
             {
                 // monthOfYear is zero-based as well, e.g. 11 gives December.

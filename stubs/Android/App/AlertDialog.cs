@@ -47,6 +47,13 @@ namespace Android.App
 			customView = view;
 		}
 
+		/// <summary>Sets a button (a DialogButtonType value) and what pressing it does before the dialog closes.</summary>
+		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
+		{
+			buttonTexts[whichButton] = text;
+			buttonClicks[whichButton] = w => handler?.Invoke(this, new DialogClickEventArgs(w));
+		}
+
 		public void SetCustomTitle(View view)
 		{
 			customTitle = view;

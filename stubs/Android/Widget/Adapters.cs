@@ -344,10 +344,38 @@ namespace Android.Widget
 		}
 	}
 
+	/// <summary>A date picker: its date stands in a text field (dd.MM.yyyy) that the user types over; a date it cannot read keeps the one it opened on.</summary>
 	public class DatePicker : FrameLayout
 	{
+		readonly System.DateTime initial = System.DateTime.Today;
+		readonly EditText field;
+
 		public DatePicker(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
+			field = new EditText(context);
+			AddView(field);
 		}
+
+		internal DatePicker(Context context, int year, int month, int dayOfMonth) : this(context, null)
+		{
+			initial = new System.DateTime(year, month + 1, dayOfMonth);
+			field.Text = initial.ToString("dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		System.DateTime Date
+		{
+			get
+			{
+				System.DateTime date;
+				return System.DateTime.TryParseExact(field.Text, "dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date) ? date : initial;
+			}
+		}
+
+		public int Year => Date.Year;
+
+		/// <summary>Zero-based, as on Android.</summary>
+		public int Month => Date.Month - 1;
+
+		public int DayOfMonth => Date.Day;
 	}
 }
