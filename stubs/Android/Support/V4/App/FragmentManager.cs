@@ -140,7 +140,9 @@ namespace Android.Support.V4.App
 			}
 			if (!reverse && transaction.AddToStack)
 				backStack.Add(transaction);
-			activity.InvalidateOptionsMenu();
+			// As on Android, only a fragment with a menu of its own changes the options menu (a dialog fragment does not).
+			if (transaction.Ops.Any(op => op.Fragment.HasOptionsMenu))
+				activity.InvalidateOptionsMenu();
 		}
 
 		ViewGroup Container(int containerId)
