@@ -60,6 +60,7 @@ namespace DeviceRunner
 			"longtap ID           long-press a view\n" +
 			"type ID TEXT         put TEXT into a text field (empty TEXT clears it)\n" +
 			"item ID N            touch item N (as numbered on screen) of a list, recycler, spinner or layout\n" +
+			"scroll ID N          swipe a list or pager until item N shows first, and let go\n" +
 			"menu ID              press an options-menu item (by id name or title); 'menu up' presses the toolbar's back arrow\n" +
 			"dialog BUTTON        press a dialog button: positive, negative, neutral or the button's text (or a list row's text); 'dialog outside' touches outside it\n" +
 			"back                 press the back button\n" +
@@ -416,6 +417,9 @@ namespace DeviceRunner
 					Item(FindView(id), n);
 					return true;
 				}
+				case "scroll":
+					Scroll(Required(rest, "scroll ID N"));
+					return true;
 				case "menu":
 					Menu(Required(rest, "menu ID"));
 					return true;
