@@ -84,9 +84,6 @@ namespace StubServer
 		public Dictionary<Guid, HashSet<string>> HiddenProductNames { get; } = new Dictionary<Guid, HashSet<string>>();
 		public Dictionary<Guid, HashSet<string>> HiddenUnitNames { get; } = new Dictionary<Guid, HashSet<string>>();
 
-		/// <summary>Manually entered sums to pay, by organization and task query.</summary>
-		public Dictionary<(Guid Organization, string Task), string> SelfInsuranceTotalSums { get; } = new Dictionary<(Guid, string), string>();
-
 		/// <summary>
 		/// Stores the document and its items; items the document had before and no longer has are
 		/// deleted.

@@ -165,13 +165,6 @@ namespace StubServer
 			// No recognition is ever started here, so there is none to cancel or complete.
 			Get("MobileDocumentRecognition/CancelRecognition", c => Checked(c.Organization()));
 			Get("MobileDocumentRecognition/Complete", c => Checked(c.Organization()));
-			Post("MobileSelfInsurance/SaveManualTotalSumToPay", c =>
-			{
-				var organization = c.Organization();
-				var task = string.Join("&", c.QueryPairs().Where(x => x.Key != "totalSum").Select(x => x.Key + "=" + x.Value));
-				c.State.Entities.SelfInsuranceTotalSums[(organization.Id, task)] = c.Query("totalSum");
-				return null;
-			});
 		}
 
 		/// <summary>An empty 200 once the caller has passed the check made for the argument.</summary>

@@ -74,6 +74,7 @@ namespace StubServer
 			ReportingApi.Map(routes);
 			adminRoutes["reporting"] = ReportingAdmin;
 			adminRoutes["dss-sagas"] = DssSagasAdmin;
+			adminRoutes["planned-payments"] = PlannedPaymentsAdmin;
 			PrintingApi.Map(routes);
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
@@ -396,6 +397,11 @@ namespace StubServer
 		{
 			return context.Request.Query.Select(x => new KeyValuePair<string, string>(x.Key, x.Value.ToString()));
 		}
+
+		public string BodyText() => Encoding.UTF8.GetString(body);
+
+		/// <summary>The address the caller reached the server at (scheme, host and port).</summary>
+		public string BaseUrl => context.Request.Scheme + "://" + context.Request.Host;
 
 		public T Body<T>()
 		{

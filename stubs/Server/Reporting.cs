@@ -66,6 +66,16 @@ namespace StubServer
 		public List<ReportingEmployee> Employees { get; set; } = new List<ReportingEmployee>();
 		/// <summary>The link of the report once sent.</summary>
 		public string SentReportUrl { get; set; }
+		/// <summary>Self-insurance: the step the test made the task wait at (a COVID answer, promised contributions ...).</summary>
+		public MobileSelfInsuranceTaskInfo.TaskStatus SelfInsuranceStep { get; set; }
+		public bool PromisesSaved { get; set; }
+		/// <summary>SZV-M by SMS: the sending that waits for its code, and the code sent.</summary>
+		public string SzvmSaga { get; set; }
+		public string SzvmCode { get; set; }
+
+		/// <summary>The query the app sends for the task (task, year, month).</summary>
+		[Newtonsoft.Json.JsonIgnore]
+		public string Subject => "task=" + Task.Identity.Name + "&year=" + Task.Identity.Year + "&month=" + Task.Identity.Month;
 	}
 
 	/// <summary>
@@ -78,6 +88,9 @@ namespace StubServer
 		private static readonly string[] Months = CultureInfo.GetCultureInfo("ru-RU").DateTimeFormat.MonthNames;
 		private readonly List<ReportingTaskRecord> tasks = new List<ReportingTaskRecord>();
 		private readonly Dictionary<Guid, MobileCertificateType> certificates = new Dictionary<Guid, MobileCertificateType>();
+
+		/// <summary>The patents (cards) of each organization: name, period and tax base.</summary>
+		public Dictionary<Guid, List<MobilePatentEntry>> PatentEntries { get; } = new Dictionary<Guid, List<MobilePatentEntry>>();
 
 		public ReportingTaskRecord Add(Guid organizationId, ReportingTaskSpec spec)
 		{
@@ -92,7 +105,8 @@ namespace StubServer
 			{
 				OrganizationId = organizationId,
 				Kind = spec.Kind,
-				SelfInsurance = spec.SelfInsurance,
+				SelfInsurance = spec.Kind == ReportingTaskKind.SelfInsurance ? SelfInsuranceInfo.Complete(spec.SelfInsurance) : null,
+				SelfInsuranceStep = spec.SelfInsurance?.Status ?? MobileSelfInsuranceTaskInfo.TaskStatus.Pay,
 				Employees = (spec.Employees ?? new ReportingEmployee[0]).ToList(),
 				Task = new MobileTask
 				{
@@ -117,7 +131,7 @@ namespace StubServer
 						Year = spec.Year,
 						Month = spec.Month,
 						TaskKey = name + "-" + spec.Year + "-" + spec.Month,
-						LongDescription = caption,
+						LongDescription = period,
 						MobileTaskIdentityUrlParts = new[]
 						{
 							new MobileTaskIdentityUrlPart { Name = "task", Value = name },
@@ -242,7 +256,14 @@ namespace StubServer
 				State.Reporting.SetCertificate((State.Organizations.Find(organizationId) ?? throw new ApiException(404, null)).Id, type);
 		}
 
-		/// <summary>/stub/reporting/{organizationId}/tasks (GET, or POST with the spec as JSON) and /certificate?type=Dss (POST).</summary>
+		/// <summary>The code of the SZV-M sending that waits for it (sent by SMS to the organization's phone), or null.</summary>
+		public string GetSzvmSmsCode(Guid organizationId)
+		{
+			lock (State)
+				return State.Reporting.Of(organizationId).Select(x => x.SzvmCode).LastOrDefault(x => x != null);
+		}
+
+		/// <summary>/stub/reporting/{organizationId}/tasks (GET, or POST with the spec as JSON), /certificate?type=Dss (POST), /sms-code (GET).</summary>
 		private object ReportingAdmin(string method, string[] segments, Call call)
 		{
 			if (segments.Length == 3 && Guid.TryParse(segments[1], out var organizationId))
@@ -251,6 +272,8 @@ namespace StubServer
 					return GetReportingTasks(organizationId);
 				if (segments[2] == "tasks" && method == "POST")
 					return AddReportingTask(organizationId, call.Body<ReportingTaskSpec>() ?? new ReportingTaskSpec());
+				if (segments[2] == "sms-code" && method == "GET")
+					return GetSzvmSmsCode(organizationId) ?? throw new ApiException(404, null);
 				if (segments[2] == "certificate" && method == "POST")
 				{
 					SetCertificate(organizationId, Parse<MobileCertificateType>(call.Query("type")));
