@@ -5,7 +5,8 @@ using Java.Lang;
 namespace Kontur.Elba.Mobile.AndroidElba.UI
 {
     /// <summary>
-    /// Passes the view's Tag, which must hold a boxed int, to the callback.
+    /// Passes the view's Tag, a boxed int, to the callback; a view without a Tag (a day cell, a
+    /// delete button, whose callbacks ignore it) passes -1.
     /// </summary>
     public class OnClickListener : Java.Lang.Object, View.IOnClickListener
     {
@@ -18,7 +19,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
         public void OnClick(View v)
         {
-            onClick((int) v.Tag);
+            onClick(v.Tag == null ? -1 : (int) v.Tag);
         }
     }
 }
