@@ -141,8 +141,10 @@ namespace Android.App
 				BringUp(activity);
 			StopIfNotFinishing(previous);
 			DestroyAll(cleared);
+			// An activity that finished in OnCreate goes on the UI queue, as on Android: what the one below posted while
+			// pausing runs before it comes back.
 			if (activity.IsFinishing && activity.LifecycleState != Activity.State.Destroyed)
-				FinishNow(activity);
+				Post(() => FinishNow(activity));
 		}
 
 		static void PauseIfResumed(Activity activity)
