@@ -142,7 +142,7 @@ namespace StubServer
 				if (task.SzvmCode != (c.Query("code") ?? "").Trim())
 					return new MobileEndSendReportResult { Result = MobileEndSendReportResult.ResultType.WrongCode };
 				task.SzvmSaga = task.SzvmCode = null;
-				Sent(c.State, task);
+				Sent(c.State, task, c.BaseUrl);
 				return new MobileEndSendReportResult { Result = MobileEndSendReportResult.ResultType.Success, SentReportUrl = task.SentReportUrl };
 			});
 			Post("MobileSzvm/ResendCode", c =>
@@ -183,8 +183,9 @@ namespace StubServer
 				if (running != null)
 					return running.BeginResult();
 				var organization = c.Organization().Data;
+				var baseUrl = c.BaseUrl;
 				var owner = string.Join(" ", new[] { organization.Surname, organization.Name, organization.Patronymic }.Where(x => !string.IsNullOrEmpty(x)));
-				return c.State.DssSagas.Start(task.OrganizationId, DcType(c), task.Subject, owner.Length > 0 ? owner : organization.OrganizationShortName, saga => Sent(c.State, task)).BeginResult();
+				return c.State.DssSagas.Start(task.OrganizationId, DcType(c), task.Subject, owner.Length > 0 ? owner : organization.OrganizationShortName, saga => Sent(c.State, task, baseUrl)).BeginResult();
 			});
 			Post("MobileDssSendReport/CancelSaga", c => c.State.DssSagas.Cancel(c.State.DssSagas.Find(c.Organization().Id, c.QueryGuid("dssSagaId"))));
 			Get("MobileDssSendReport/GetSendingStatus", c => c.State.DssSagas.Find(c.Organization().Id, c.QueryGuid("dssSagaId")).Status());
@@ -213,9 +214,9 @@ namespace StubServer
 		}
 
 		/// <summary>The report is sent: it gets its link and its task is done.</summary>
-		private static void Sent(ServerState state, ReportingTaskRecord task)
+		private static void Sent(ServerState state, ReportingTaskRecord task, string baseUrl)
 		{
-			task.SentReportUrl = "/Reports/Sent?" + task.Subject;
+			task.SentReportUrl = baseUrl + "/Reports/Sent?" + task.Subject;
 			task.Task.ReportStatus = MobileSentReportStatus.Sent;
 			task.Task.ReportStatusDescription = "Отчёт отправлен";
 			state.Reporting.Complete(task);
@@ -228,10 +229,7 @@ namespace StubServer
 
 		private static List<MobilePatentEntry> PatentEntries(Call c)
 		{
-			var organizationId = c.Organization().Id;
-			if (!c.State.Reporting.PatentEntries.TryGetValue(organizationId, out var entries))
-				c.State.Reporting.PatentEntries[organizationId] = entries = new List<MobilePatentEntry>();
-			return entries;
+			return c.State.Reporting.PatentsOf(c.Organization().Id);
 		}
 
 		private static object SavePatentEntry(Call c, bool create)
