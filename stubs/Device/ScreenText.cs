@@ -74,12 +74,12 @@ namespace DeviceRunner
 				if (!string.IsNullOrEmpty(text.Error))
 					parts.Add("error=" + Quote(text.Error));
 			}
-			var web = view as Android.Webkit.WebView;
-			if (web != null && web.Url != null)
-				parts.Add("url=" + Quote(web.Url));
 			var checkable = view as ICheckable;
 			if (checkable != null)
 				parts.Add(checkable.Checked ? "[x]" : "[ ]");
+			var web = view as Android.Webkit.WebView;
+			if (web != null && web.Url != null)
+				parts.Add("url=" + Quote(web.Url));
 			var spinner = view as Spinner;
 			if (spinner != null)
 				parts.Add("selected=#" + spinner.SelectedItemPosition.ToString(CultureInfo.InvariantCulture));

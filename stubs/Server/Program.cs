@@ -76,6 +76,7 @@ namespace StubServer
 			adminRoutes["dss-sagas"] = DssSagasAdmin;
 			adminRoutes["planned-payments"] = PlannedPaymentsAdmin;
 			PrintingApi.Map(routes);
+			OneTimeTokenApi.Map(routes);
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
@@ -375,6 +376,9 @@ namespace StubServer
 		}
 
 		public ServerState State { get; }
+
+		/// <summary>The address the caller reached the server on, e.g. http://127.0.0.1:5380.</summary>
+		public string BaseUrl => context.Request.Scheme + "://" + context.Request.Host;
 
 		public string Query(string name)
 		{
