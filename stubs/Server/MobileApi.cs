@@ -88,11 +88,7 @@ namespace StubServer
 			Get("MobilePaymentReference/Get", c =>
 			{
 				c.RequireAccount();
-				return new MobilePaymentReferences
-				{
-					OperationTypeReference = new MobileOperationType[0],
-					KdrDocumentTypeReference = new MobileKdrDocumentType[0]
-				};
+				return PaymentReferences.Load();
 			});
 
 			// Sync: the download, and the save and delete calls of the app's sync commands.
