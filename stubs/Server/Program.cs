@@ -404,9 +404,6 @@ namespace StubServer
 
 		public string BodyText() => Encoding.UTF8.GetString(body);
 
-		/// <summary>The address the caller reached the server at (scheme, host and port).</summary>
-		public string BaseUrl => context.Request.Scheme + "://" + context.Request.Host;
-
 		public T Body<T>()
 		{
 			return Json.Deserialize<T>(Encoding.UTF8.GetString(body));
