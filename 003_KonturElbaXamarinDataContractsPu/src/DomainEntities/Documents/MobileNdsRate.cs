@@ -12,8 +12,7 @@ namespace Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntitie
         Nds18 = 3,
         Nds20 = 4,
 
-        _1_more = 5,
-
+        _1_more = WithoutNds,
         Without = WithoutNds,
         HasNoNds = WithoutNds,
         NoNds = WithoutNds,
