@@ -143,9 +143,19 @@ namespace StubServer
 			};
 			record.Task.Url = "/Reports/Task?task=" + name + "&year=" + spec.Year + "&month=" + spec.Month;
 			tasks.Add(record);
+			// The patents the task's info names are the organization's, as the web keeps them.
+			foreach (var card in spec.SelfInsurance?.MobilePatents?.Cards ?? new MobilePatentEntry[0])
+				PatentsOf(organizationId).Add(card);
 			if (spec.State == ReportingTaskState.Completed)
 				Complete(record);
 			return record;
+		}
+
+		public List<MobilePatentEntry> PatentsOf(Guid organizationId)
+		{
+			if (!PatentEntries.TryGetValue(organizationId, out var entries))
+				PatentEntries[organizationId] = entries = new List<MobilePatentEntry>();
+			return entries;
 		}
 
 		public IEnumerable<ReportingTaskRecord> Of(Guid organizationId)
