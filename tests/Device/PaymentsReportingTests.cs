@@ -1,0 +1,292 @@
+using System;
+using System.Linq;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.DSS;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SelfInsurance;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
+using StubServer;
+using Xunit;
+using static Tests.Device.PaymentsReportingSteps;
+using static Tests.Device.Steps;
+
+namespace Tests.Device
+{
+    /// <summary>
+    /// Payment orders and reporting (J31–J38) from the program's start, through the runner, against the backend stand-in:
+    /// the reporting tasks, self-insurance contributions, patents and the SZV-M report by SMS and by the cloud signature.
+    /// </summary>
+    [Collection(DeviceCollection.Name)]
+    public class PaymentsReportingTests
+    {
+        /// <summary>
+        /// J34: an entrepreneur without requisites sees the inline requisites block; a wrong INN is refused, the right
+        /// one with USN and a registration date is saved, and the tasks the server then has appear: the current ones
+        /// (a task the app can't do opens its own screen, a future one does not open), the completed one in its tab.
+        /// </summary>
+        [Fact]
+        public void TaskListAsksForRequisitesThenShowsCurrentFutureAndCompletedTasks()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                AddAccount(server, "tasks@test.ru");
+                var organizationId = server.GetAccount("tasks@test.ru").Organizations[0].Id;
+                server.AddReportingTask(organizationId, new ReportingTaskSpec { Kind = ReportingTaskKind.Other, Year = 2023, State = ReportingTaskState.Completed });
+                var screen = OpenTasks(device, "tasks@test.ru");
+                Assert.Contains("Menu: ActionSave", screen);
+                Assert.DoesNotContain("RecyclerView RecyclerView", screen);
+
+                screen = device.Do("type inn 500100732250");
+                Assert.Contains("errorlist_error_text TextView \"ИНН указан неверно, исправьте его\"", screen);
+
+                device.Do("type inn " + Inn);
+                device.Do("tap UsnSwitch");
+                device.Do("tap onExistingInn");
+                device.Do("type " + DateTime.Today.ToString("dd.MM.yyyy") + " 01.03.2020");
+                Assert.Contains("onExistingInn LabeledEditText\n    - SpecialEditText \"01.03.2020\"", device.Do("dialog positive"));
+                server.AddReportingTask(organizationId, new ReportingTaskSpec { Kind = ReportingTaskKind.Other, Year = 2024, Month = 3, State = ReportingTaskState.Actual });
+                server.AddReportingTask(organizationId, new ReportingTaskSpec { Kind = ReportingTaskKind.Other, Year = 2024, State = ReportingTaskState.Future });
+                screen = device.Do("menu ActionSave");
+
+                Assert.Equal(Inn, server.GetAccount("tasks@test.ru").Organizations[0].Inn);
+                Assert.DoesNotContain("inn LabeledNumberEditText", screen);
+                Assert.Contains("#0 - LinearLayout\n      title TextView \"Декларация по УСН за\u00A0март\u00A02024\"", screen);
+                Assert.Contains("#1 - LinearLayout\n      title TextView \"Декларация по УСН за\u00A02024\u00A0год\"", screen);
+                Assert.StartsWith("Screen: TasksListActivity", device.Do("item RecyclerView 1"));
+                screen = device.Do("item RecyclerView 0");
+                Assert.StartsWith("Screen: TaskCantBeDoneInMobileActivity", screen);
+                Assert.Contains("\"Эльба пока не умеет выполнять задачу в приложении\"", screen);
+
+                device.Do("back");
+                screen = device.Do("tap Завершённые");
+                Assert.Contains("RecyclerView RecyclerView (1 items)\n    #0 - LinearLayout\n      title TextView \"Декларация по УСН за\u00A02023\u00A0год\"", screen);
+            }
+        }
+
+        /// <summary>
+        /// J35: a self-insurance task asks the COVID question first (its button stays disabled without an answer), then
+        /// shows the fixed sums and 1% of the income; the manual income, an overpayment and the USN excess each change
+        /// the sum on the stand-in. Unpaid, the task can't be paid; once billing is paid it is paid by receipts and
+        /// completed, and leaves the current tasks.
+        /// </summary>
+        [Fact]
+        public void SelfInsuranceTaskComputesTheSumThenIsPaidByReceiptsAndCompleted()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddEntrepreneur(server, "contributions@test.ru");
+                server.AddReportingTask(organizationId, SelfInsuranceTask(MobileSelfInsuranceTaskInfo.TaskStatus.COVID));
+                OpenTasks(device, "contributions@test.ru");
+
+                var screen = device.Do("item RecyclerView 0");
+                Assert.StartsWith("Screen: CovidTaskActivity", screen);
+                Assert.Contains("completeButton Button disabled", screen);
+                device.Do("tap noSuffreRadioButton");
+                screen = device.Do("tap completeButton");
+                Assert.StartsWith("Screen: SelfInsuranceActivity \"Страховые взносы\"", screen);
+                Assert.Contains("\"Оплатите Эльбу, чтобы выполнить задачу.", screen);
+                Assert.Contains("sumTextView MoneyTextView \"51\u2009842,00\u2009₽\"", screen);
+                Assert.DoesNotContain("completeButton", screen);
+                Assert.Contains("sum2 QuasiEditLabeledArrowButton\n    labeledEditText LabeledEditText hint=\"Медицинское страхование\"\n      - SpecialEditText \"9\u00A0119,00\"", device.Do("tap fixedContributionsButton"));
+                device.Do("back");
+
+                device.Do("tap pfrInsuranceFloatButton");
+                device.Do("type Sum1PercentDecimalEditText 1000000");
+                Assert.Contains("\"52\u2009842,00\u2009₽\"", device.Do("menu up"));
+                device.Do("tap showOverpaymentsButton");
+                device.Do("type pfrInsuranceFixedLabeledDecimalEditText 2000");
+                Assert.Contains("\"50\u2009842,00\u2009₽\"", device.Do("menu action_complete"));
+                device.Do("tap pfrInsuranceFloatButton");
+                device.Do("tap UsnExcessButton");
+                device.Do("type SelfInsuranceUsnExcessInput 50000");
+                device.Do("menu OkMenuItem");
+                Assert.Contains("\"50\u2009342,00\u2009₽\"", device.Do("menu up"));
+
+                server.SetBilling(organizationId, true, MobileTariffLevel.Business);
+                device.Do("back");
+                Assert.StartsWith("Screen: TasksListActivity", device.Do("back"));
+                screen = device.Do("item RecyclerView 0");
+                Assert.Contains("completeButton Button \"Выбрать способ оплаты\"", screen);
+                device.Do("tap completeButton");
+                Assert.Contains("completeButton Button \"Скачать 2 квитанции\"", device.Do("scroll recyclerView 1"));
+                screen = device.Do("tap completeButton");
+                Assert.StartsWith("Screen: SelfInsuranceAndPlannedPaymentCompleteActivity", screen);
+                Assert.Contains("Left the app: android.intent.action.CHOOSER", screen);
+                Assert.StartsWith("Screen: MainPageTabbedActivity", device.Do("tap firstButton"));
+                Assert.True(server.GetReportingTasks(organizationId).Single().Task.Completed);
+            }
+        }
+
+        /// <summary>
+        /// J36: from the contributions' income screen the entrepreneur adds a patent (a tax base above 60 000 000 is
+        /// refused), edits its tax base and deletes it; the stand-in keeps each change and the income follows it.
+        /// </summary>
+        [Fact]
+        public void PatentsAreAddedEditedAndDeleted()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddEntrepreneur(server, "patents@test.ru");
+                lock (server.State)
+                    server.State.Organizations.Find(organizationId).Data.TaxScheme.Patent = true;
+                server.AddReportingTask(organizationId, SelfInsuranceTask(MobileSelfInsuranceTaskInfo.TaskStatus.NORMAL));
+                OpenTasks(device, "patents@test.ru");
+                device.Do("item RecyclerView 0");
+                device.Do("tap pfrInsuranceFloatButton");
+                device.Do("tap patentQuasiEditLabeledArrowButton");
+
+                device.Do("item includeRecyclerView_rvContainer 0");
+                device.Do("tap activityPatentEditing_etqSelectPeriod");
+                device.Do("tap 1");
+                device.Do("tap 31");
+                Assert.Contains("\"01.01.2024 – 31.01.2024\"", device.Do("tap apply_period_button"));
+                device.Do("type activityPatentEditing_let_name Розничная торговля");
+                device.Do("type activityPatentEditing_let_taxBase 70000000");
+                Assert.Contains("\"Налоговая база не может превышать\\n60\u00A0000\u00A0000\"", device.Do("menu menu_save"));
+                device.Do("type activityPatentEditing_let_taxBase 600000");
+                var screen = device.Do("menu menu_save");
+                Assert.Contains("labeledEditText LabeledEditText hint=\"Розничная торговля\"\n          - SpecialEditText \"50\u00A0000,00\"", screen);
+                Assert.Equal(600000m, server.State.Reporting.PatentsOf(organizationId).Single().TaxBase);
+
+                device.Do("item includeRecyclerView_rvContainer 0");
+                device.Do("type activityPatentEditing_let_taxBase 1200000");
+                Assert.Contains("\"100\u00A0000,00\"", device.Do("menu menu_save"));
+
+                device.Do("item includeRecyclerView_rvContainer 0");
+                device.Do("tap activityNewOrganization_btn_delete");
+                screen = device.Do("dialog Удалить");
+                Assert.Contains("button_add Button \"Добавить патент\"", screen);
+                Assert.Empty(server.State.Reporting.PatentsOf(organizationId));
+            }
+        }
+
+        /// <summary>
+        /// J37: the SZV-M report lists the employees and is sent with the code the SMS brings: a wrong code shows the
+        /// error, the right one sends it; the sent report opens in the app's browser and the task is completed.
+        /// </summary>
+        [Fact]
+        public void SzvmIsSentWithTheSmsCode()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddEntrepreneur(server, "szvm@test.ru");
+                server.AddReportingTask(organizationId, SzvmTask(5));
+                OpenTasks(device, "szvm@test.ru");
+
+                var screen = device.Do("item RecyclerView 0");
+                Assert.StartsWith("Screen: SzvmProcessingViewStep1Activity", screen);
+                Assert.Contains("textViewFios TextView \"Петров П.П.\\nСидорова А.\"", screen);
+                Assert.Contains("phoneLabel TextView", device.Do("tap buttonGo"));
+                var code = server.GetSzvmSmsCode(organizationId);
+                Assert.Matches("^[0-9]{6}$", code);
+
+                screen = device.Do("type editTextSmsCode " + (code == "000000" ? "111111" : "000000"));
+                Assert.Contains("viewError TextView", screen);
+                Assert.StartsWith("Screen: SzvmProcessingViewStep3Activity", device.Do("type editTextSmsCode " + code));
+                screen = device.Do("tap viewGoToReportStatus");
+                Assert.Contains("url=\"" + server.BaseUrl + "/Reports/Sent?task=Szvm&year=2024&month=5\"", screen);
+                var task = server.GetReportingTasks(organizationId).Single();
+                Assert.True(task.Task.Completed);
+                Assert.NotNull(task.SentReportUrl);
+            }
+        }
+
+        /// <summary>
+        /// J38: with the cloud signature the SZV-M lists the employees (one without SNILS), starts the sending and asks
+        /// for the myDSS app: not installed, the app says so and its help screens tell what to do; installed, the app
+        /// opens it, its answer link comes back, and the status moves to sent as the signature goes on. Another
+        /// report's sending is cancelled.
+        /// </summary>
+        [Fact]
+        public void SzvmIsSignedInTheDssAppOrCancelled()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddEntrepreneur(server, "dss@test.ru");
+                server.SetCertificate(organizationId, MobileCertificateType.Dss);
+                server.AddReportingTask(organizationId, SzvmTask(5));
+                server.AddReportingTask(organizationId, SzvmTask(6));
+                OpenTasks(device, "dss@test.ru");
+
+                var screen = device.Do("item RecyclerView 0");
+                Assert.Contains("itemSzvmList_tvPolicyNumber SpecialTextView \"СНИЛС не указан\"", screen);
+                screen = device.Do("tap itemSzvmListFooter_btnSend");
+                Assert.Contains("dssTitleTextView SpecialTextView \"Подтвердите отправку\"", screen);
+                Assert.Contains("\"У вас не установлено приложение myDSS\"", device.Do("tap dssCompleteButton"));
+                device.Do("dialog Закрыть");
+                device.Do("tap dssNeedHelpButton");
+                Assert.Contains("buttonDownloadApplication Button \"Перейти в Play Market\"", device.Do("tap button_no_application"));
+                device.Do("back");
+                Assert.Contains("label_cert_name SpecialTextView \"Иванов\u00A0Иван\u00A0Иванович\"", device.Do("tap button_no_operation"));
+                device.Do("back");
+                device.Do("back");
+
+                device.Do("install ru.cryptopro.mydss mydss");
+                Assert.Contains("Left the app: android.intent.action.VIEW mydss://start_confirmation?callback=konturelbadss%3A%2F%2Fmydss_callback", device.Do("tap dssCompleteButton"));
+                device.Do("link konturelbadss://mydss_callback?mydss_result=success");
+                var saga = server.GetDssSagas(organizationId).Single();
+                server.MoveDssSaga(saga.Id);
+                WaitFor(device, "\"Отправляем отчёт\"");
+                server.MoveDssSaga(saga.Id);
+                WaitFor(device, "dssTitleTextView SpecialTextView \"Отчёт отправлен\"");
+                Assert.True(server.GetReportingTasks(organizationId).First().Task.Completed);
+
+                device.Do("tap dssCompleteButton");
+                device.Do("item RecyclerView 1");
+                device.Do("tap itemSzvmListFooter_btnSend");
+                Assert.Contains("\"Отмена отправки\"", device.Do("back"));
+                Assert.StartsWith("Screen: TasksListActivity", device.Do("dialog Отменить отправку"));
+                Assert.Equal(MobileDssSagaStep.Canceled, server.GetDssSagas(organizationId).Last().Step);
+            }
+        }
+
+        private static string OpenTasks(DeviceRunner.Device device, string email)
+        {
+            LogInToMainScreen(device, email);
+            device.Do("tap rlMorePagesFragment");
+            return device.Do("tap TasksButton");
+        }
+
+        /// <summary>The year 2024's contributions: the fixed sums and 1% of 900 000 above 300 000.</summary>
+        private static ReportingTaskSpec SelfInsuranceTask(MobileSelfInsuranceTaskInfo.TaskStatus status)
+        {
+            return new ReportingTaskSpec
+            {
+                Kind = ReportingTaskKind.SelfInsurance,
+                Year = 2024,
+                State = ReportingTaskState.Actual,
+                SelfInsurance = new MobileSelfInsuranceTaskInfo
+                {
+                    Status = status,
+                    FixedContributions = new[]
+                    {
+                        new MobileContributionFixedPayment { Type = Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums.MobileTaxReceiver.Pfr, Sum = 36723 },
+                        new MobileContributionFixedPayment { Type = Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums.MobileTaxReceiver.Ffoms, Sum = 9119 }
+                    },
+                    PfrInsuranceFloatLimit = 257061,
+                    AutoYearIncome = 900000,
+                    ShowUsnExcessBlock = true
+                }
+            };
+        }
+
+        private static ReportingTaskSpec SzvmTask(int month)
+        {
+            return new ReportingTaskSpec
+            {
+                Kind = ReportingTaskKind.Szvm,
+                Year = 2024,
+                Month = month,
+                State = ReportingTaskState.Actual,
+                Employees = new[]
+                {
+                    new ReportingEmployee { Surname = "Петров", Name = "Пётр", Patronymic = "Петрович", Snils = "112-233-445 95" },
+                    new ReportingEmployee { Surname = "Сидорова", Name = "Анна" }
+                }
+            };
+        }
+    }
+}
