@@ -329,6 +329,20 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
             return base.OnOptionsItemSelected(item);
         }
 
+        /// <summary>
+        /// Search, filters and multiselect; subclasses hide what they do not offer after this call.
+        /// </summary>
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            MenuInflater.Inflate(Resource.Menu.list_search_menu, menu);
+            searchMenuItem = menu.FindItem(Resource.Id.search).SetVisible(searchViewVisibilityValue);
+            ((Android.Support.V7.Widget.SearchView)searchMenuItem.ActionView).SetOnQueryTextListener(this);
+            MenuItemCompat.SetOnActionExpandListener(searchMenuItem, this);
+            filterMenuItem = menu.FindItem(Resource.Id.searchFilters).SetVisible(ShowFilterMenu);
+            menu.FindItem(Resource.Id.multiselect).SetVisible(ShowMultiselectMenu);
+            return true;
+        }
+
         protected abstract void setAdapterForFilterOrNormal(bool forFilter);
 
         /// <summary>
