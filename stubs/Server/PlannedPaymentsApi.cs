@@ -94,6 +94,8 @@ namespace StubServer
 						Sum = payment.Sum,
 						TaxSum = payment.TaxSum,
 						Description = payment.Purpose,
+						// The write-off of a paid order is made by the payment order (ПП) of the reference list.
+						KdrDocumentTypeCode = "ПП",
 						DocumentNumber = request.DocumentNumber,
 						OperationTypeCode = payment.OperationTypeCode
 					};
