@@ -80,28 +80,7 @@ namespace StubServer
 				if (int.TryParse(request.DocumentNumber, out var number))
 					payment.PaymentNumber = number;
 				if (request.CreateKdrLine)
-				{
-					var line = new MobilePayment
-					{
-						Id = Guid.NewGuid(),
-						OrganizationId = payment.OrganizationId,
-						ContractorId = payment.ContractorId,
-						ContractorBankAccountId = payment.ContractorBankAccountId,
-						BankAccountId = payment.BankAccountId,
-						FormOfMoney = MobileFormOfMoney.Bank,
-						IsCredit = true,
-						Date = request.PaidDate ?? DateTime.Today,
-						Sum = payment.Sum,
-						TaxSum = payment.TaxSum,
-						Description = payment.Purpose,
-						// The write-off of a paid order is made by the payment order (ПП) of the reference list.
-						KdrDocumentTypeCode = "ПП",
-						DocumentNumber = request.DocumentNumber,
-						OperationTypeCode = payment.OperationTypeCode
-					};
-					c.State.Entities.KdrLines.Save(payment.OrganizationId, line);
-					payment.KDRLineId = line.Id;
-				}
+					WriteOff(c, payment, request.PaidDate ?? DateTime.Today, request.DocumentNumber);
 				c.State.Entities.PlannedPayments.Save(payment.OrganizationId, payment);
 				return null;
 			});
@@ -165,7 +144,7 @@ namespace StubServer
 
 		/// <summary>
 		/// The bank's page sent the user back to the server (ResultUrl): the orders it names in ids are signed and
-		/// paid; an error or no ids signs none. Returns how many of the request's orders were signed.
+		/// paid (the bank's write-off comes into the money lines); an error or no ids signs none. Returns how many of the request's orders were signed.
 		/// </summary>
 		public static object HandlePaymentsSignature(Call c)
 		{
@@ -185,6 +164,7 @@ namespace StubServer
 				{
 					var row = Find(c, planned.Value);
 					row.Status = MobilePlannedPaymentStatus.Paid;
+					WriteOff(c, row, DateTime.Today, row.PaymentNumber?.ToString());
 					c.State.Entities.PlannedPayments.Save(row.OrganizationId, row);
 				}
 			}
@@ -241,6 +221,31 @@ namespace StubServer
 				text.Append("СекцияДокумент=Платежное поручение\r\nНомер=" + (firstNumber + i) + "\r\nНазначениеПлатежа=" + orders[i] + "\r\nКонецДокумента\r\n");
 			text.Append("КонецФайла\r\n");
 			return new ServerFile("1c_to_kl.txt", "text/plain; charset=utf-8", Encoding.UTF8.GetBytes(text.ToString()));
+		}
+
+		/// <summary>The money line (a write-off by payment order) a paid order makes, linked to it.</summary>
+		private static void WriteOff(Call c, MobilePlannedPayment payment, DateTime date, string number)
+		{
+			var line = new MobilePayment
+			{
+				Id = Guid.NewGuid(),
+				OrganizationId = payment.OrganizationId,
+				ContractorId = payment.ContractorId,
+				ContractorBankAccountId = payment.ContractorBankAccountId,
+				BankAccountId = payment.BankAccountId,
+				FormOfMoney = MobileFormOfMoney.Bank,
+				IsCredit = true,
+				Date = date,
+				Sum = payment.Sum,
+				TaxSum = payment.TaxSum,
+				Description = payment.Purpose,
+				// The write-off of a paid order is made by the payment order (ПП) of the reference list.
+				KdrDocumentTypeCode = "ПП",
+				DocumentNumber = number,
+				OperationTypeCode = payment.OperationTypeCode
+			};
+			c.State.Entities.KdrLines.Save(payment.OrganizationId, line);
+			payment.KDRLineId = line.Id;
 		}
 
 		private static MobilePlannedPayment Find(Call c, Guid id)
