@@ -3,6 +3,8 @@ using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
 using StubServer;
 using static Tests.Device.Steps;
 
@@ -54,18 +56,49 @@ namespace Tests.Device
             }
         }
 
-        /// <summary>The organization's own ruble account; returns its id.</summary>
-        public static Guid AddBankAccount(BackendServer server, Guid organizationId)
+        /// <summary>An unpaid payment order to the contractor (to its account), due in a week, as the app would have saved it; returns its id.</summary>
+        public static Guid AddPlannedPayment(BackendServer server, Guid organizationId, Guid contractorId, decimal sum, string purpose)
+        {
+            lock (server.State)
+            {
+                var account = System.Linq.Enumerable.First(server.State.Entities.ContractorBankAccounts.All(organizationId), x => x.ContractorId == contractorId);
+                return server.State.Entities.PlannedPayments.Save(organizationId, new MobilePlannedPayment
+                {
+                    Id = Guid.NewGuid(),
+                    OrganizationId = organizationId,
+                    ContractorId = contractorId,
+                    ContractorBankAccountId = account.Id,
+                    Sum = sum,
+                    Purpose = purpose,
+                    OperationTypeCode = "б_ОплатаТоваров",
+                    NdsRate = MobileNdsRate.Without,
+                    Date = DateTime.Today.AddDays(7),
+                    PlannedPaymentType = MobilePlannedPaymentType.Data
+                }).Id;
+            }
+        }
+
+        /// <summary>An incoming bill from the contractor with one line of the given sum.</summary>
+        public static void AddIncomingBill(BackendServer server, Guid organizationId, Guid contractorId, string number, decimal sum)
+        {
+            lock (server.State)
+                server.State.Entities.SaveDocument(organizationId,
+                    new MobileDocument { Id = Guid.NewGuid(), Type = MobileDocumentType.IncomingBill, Number = number, Date = DateTime.Today.AddDays(-2), ContractorId = contractorId },
+                    new[] { new MobileDocumentItem { Id = Guid.NewGuid(), ProductName = "Бумага", UnitName = "шт", Quantity = 1, Price = sum, Sum = sum, NdsRate = MobileNdsRate.Without } });
+        }
+
+        /// <summary>An own ruble account of the organization; returns its id.</summary>
+        public static Guid AddBankAccount(BackendServer server, Guid organizationId, string number = "40802810900000000001", bool isDefault = true)
         {
             lock (server.State)
                 return server.State.Entities.BankAccounts.Save(organizationId, new MobileBankAccount
                 {
                     Id = Guid.NewGuid(),
                     OrganizationId = organizationId,
-                    Account = Account("40802810900000000001"),
+                    Account = Account(number),
                     Type = MobileBankAccountType.Ruble,
                     CurrencyCharCode = "RUB",
-                    IsDefault = true
+                    IsDefault = isDefault
                 }).Id;
         }
 

@@ -18,6 +18,192 @@ namespace Tests.Device
     public class PaymentsReportingTests
     {
         /// <summary>
+        /// J31: while the tariff is unpaid the dashboard's + refuses a payment order; after a test's SetBilling at the
+        /// «Бизнес» tariff (Profi) a fresh login makes one by hand (the mistakes: no contractor, no sum, a past date)
+        /// and one from an incoming bill, and edits one; the stand-in holds each.
+        /// </summary>
+        [Fact]
+        public void PaymentOrdersAreRefusedUnpaidThenMadeByHandAndFromABillAndEdited()
+        {
+            using (var server = BackendServer.Start(StubServer.Program.DefaultPort))
+            {
+                var organizationId = AddEntrepreneur(server, "orders@test.ru");
+                var contractorId = AddContractor(server, organizationId, "ООО Ромашка", "7707083893");
+                AddContractor(server, organizationId, "ООО Лютик", "7736207543");
+                AddIncomingBill(server, organizationId, contractorId, "15", 4800);
+                using (var device = DeviceRunner.Device.Launch(startServer: false))
+                {
+                    LogInToMainScreen(device, "orders@test.ru");
+                    device.Do("tap FloatActionButton2");
+                    Assert.Contains("\"Для создания платёжных поручений перейдите на тариф «Бизнес»\"", device.Do("tap planned_payment_clickable_fab"));
+                }
+
+                server.SetBilling(organizationId, true, MobileTariffLevel.Profi, tariffName: "Бизнес");
+                using (var device = DeviceRunner.Device.Launch(startServer: false))
+                {
+                    LogInToMainScreen(device, "orders@test.ru");
+                    device.Do("tap FloatActionButton2");
+                    Assert.StartsWith("Screen: PlannedPaymentCreatingOfferActivity", device.Do("tap planned_payment_clickable_fab"));
+                    device.Do("tap PlannedPaymentCreatingOfferButtonManual");
+                    var screen = device.Do("menu Menu_Main_Save");
+                    Assert.Contains("Укажите контрагента", screen);
+                    Assert.Contains("Укажите сумму", screen);
+                    device.Do("tap Screen_PlannedPayment_Edit_Contractor_QuasiEditLabeledEditText");
+                    device.Do("item selectComboboxItemRecyclerView 1");
+                    device.Do("type Screen_PlannedPayment_Edit_Sum_LabeledDecimalEditText 15000");
+                    device.Do("tap Screen_PlannedPayment_Edit_Nds_QuasiEditLabeledEditText");
+                    device.Do("item listViewMain 4");
+                    PickDate(device, "Screen_PlannedPayment_Edit_Date_LabeledEditText", new DateTime(2020, 3, 1));
+                    Assert.Contains("errorlist_error_text TextView \"Укажите дату не из прошлого\"", device.Do("menu Menu_Main_Save"));
+                    PickDate(device, "Screen_PlannedPayment_Edit_Date_LabeledEditText", DateTime.Today.AddDays(3));
+                    screen = device.Do("menu Menu_Main_Save");
+                    Assert.StartsWith("Screen: PlannedPaymentDetailActivity", screen);
+                    Assert.Contains("valueTextView SpecialTextView \"ООО Ромашка\"", screen);
+
+                    device.Do("menu action_planned_payment_detail_edit");
+                    device.Do("type Screen_PlannedPayment_Edit_Sum_LabeledDecimalEditText 16000");
+                    Assert.Contains("valueTextView SpecialTextView \"16\u00A0000\"", device.Do("menu Menu_Main_Save"));
+
+                    device.Do("back");
+                    device.Do("tap FloatActionButton2");
+                    device.Do("tap planned_payment_clickable_fab");
+                    screen = device.Do("tap PlannedPaymentCreatingOfferButtonSelect");
+                    Assert.StartsWith("Screen: DocumentsForCreatingPlannedPaymentListActivity", screen);
+                    screen = device.Do("item RecyclerView 0");
+                    Assert.Contains("\"Оплата по счёту №15", screen);
+                    screen = device.Do("menu Menu_Main_Save");
+                    Assert.StartsWith("Screen: PlannedPaymentDetailActivity", screen);
+                }
+                var payments = server.State.Entities.PlannedPayments.All(organizationId).OrderBy(x => x.Sum).ToArray();
+                Assert.Equal(new[] { 4800m, 16000m }, payments.Select(x => x.Sum));
+                Assert.All(payments, x => Assert.Equal(contractorId, x.ContractorId));
+            }
+        }
+
+        /// <summary>
+        /// J32: the unpaid payment orders are listed and filtered by contractor; one is marked paid with a money line
+        /// (the detail shows the write-off), then unpaid with the line deleted; another is marked paid without a line,
+        /// and a third is deleted. The stand-in holds each change.
+        /// </summary>
+        [Fact]
+        public void PaymentOrdersAreListedFilteredMarkedPaidAndUnpaidAndDeleted()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddEntrepreneur(server, "list@test.ru");
+                AddBankAccount(server, organizationId);
+                var romashka = AddContractor(server, organizationId, "ООО Ромашка", "7707083893");
+                var lutik = AddContractor(server, organizationId, "ООО Лютик", "7736207543");
+                var first = AddPlannedPayment(server, organizationId, romashka, 1000, "Оплата по счёту № 1");
+                var second = AddPlannedPayment(server, organizationId, lutik, 2000, "Оплата по счёту № 2");
+                var third = AddPlannedPayment(server, organizationId, romashka, 3000, "Оплата по счёту № 3");
+                server.SetBilling(organizationId, true, MobileTariffLevel.Business);
+                LogInToMainScreen(device, "list@test.ru");
+                device.Do("tap rlMorePagesFragment");
+                var screen = device.Do("tap PlannedPaymentsButton");
+                Assert.Contains("RecyclerView RecyclerView (4 items)", screen);
+
+                device.Do("menu searchFilters");
+                device.Do("tap Выбрать...");
+                device.Do("item selectComboboxItemRecyclerView 1");
+                screen = device.Do("tap apply_filters");
+                Assert.Contains("RecyclerView RecyclerView (4 items)", screen);
+                Assert.DoesNotContain("ООО Лютик", screen);
+                Assert.Contains("screen_planned_payment_cell_description SpecialTextView \"Оплата по счёту № 3\"", screen);
+
+                OpenItem(device, screen, "Оплата по счёту № 1");
+                device.Do("tap PlannedPaymentPaymentDetailStatusLabeledArrowButton");
+                device.Do("tap PlannedPaymentStatusChangeActivityPaidCell");
+                device.Do("type PlannedPaymentStatusChangeActivityNumberForKdrLabeledEditText 7");
+                screen = device.Do("menu PlannedPaymentStatusChangeActivityMenuItemSaveButton");
+                Assert.Contains("captionTextView TextView \"Оплачена\"", screen);
+                Assert.Contains("captionTextView TextView \"Платёжное поручение\\nот ", screen);
+                var line = server.State.Entities.PlannedPayments.Find(organizationId, first).KDRLineId.Value;
+                Assert.Equal("7", server.State.Entities.KdrLines.Find(organizationId, line).DocumentNumber);
+
+                device.Do("tap PlannedPaymentPaymentDetailStatusLabeledArrowButton");
+                device.Do("tap PlannedPaymentStatusChangeActivityUnpaidCell");
+                screen = device.Do("dialog Удалить списание");
+                Assert.Contains("captionTextView TextView \"Не оплачена\"", screen);
+                Assert.True(server.State.Entities.KdrLines.Find(organizationId, line).Deleted);
+
+                Assert.Contains("\"Оплата по счёту № 3\"", OpenItem(device, device.Do("back"), "Оплата по счёту № 3"));
+                device.Do("tap PlannedPaymentPaymentDetailButtonDelete");
+                Assert.True(server.State.Entities.PlannedPayments.Find(organizationId, third).Deleted);
+
+                device.Do("tap filtersChipsBlock");
+                device.Do("menu searchFilters");
+                device.Do("menu menu_reset");
+                screen = OpenItem(device, device.Do("tap apply_filters"), "Оплата по счёту № 2");
+                Assert.Contains("\"Оплата по счёту № 2\"", screen);
+                device.Do("tap PlannedPaymentPaymentDetailStatusLabeledArrowButton");
+                device.Do("tap PlannedPaymentStatusChangeActivityPaidCell");
+                device.Do("tap PlannedPaymentStatusChangeActivityKdrCheckbox");
+                Assert.Contains("captionTextView TextView \"Оплачена\"", device.Do("menu PlannedPaymentStatusChangeActivityMenuItemSaveButton"));
+                var paid = server.State.Entities.PlannedPayments.Find(organizationId, second);
+                Assert.Equal(Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments.MobilePlannedPaymentStatus.Paid, paid.Status);
+                Assert.Null(paid.KDRLineId);
+            }
+        }
+
+        /// <summary>
+        /// J33: payment orders are paid from the organization's accounts: through the integrated bank, signed on its page
+        /// in the app's browser (the runner plays its redirect back); a taken order number is warned of and the orders go
+        /// down as a file for the internet bank; from the account whose bank takes no signature they are added to the
+        /// internet bank.
+        /// </summary>
+        [Fact]
+        public void PaymentOrdersArePaidInTheBankPageDownloadedAndSentToTheInternetBank()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddEntrepreneur(server, "pay@test.ru");
+                var signing = AddBankAccount(server, organizationId);
+                var internetBank = AddBankAccount(server, organizationId, "40802810900000000003", false);
+                server.SetBankIntegration(organizationId, signing, true);
+                server.SetBankIntegration(organizationId, internetBank, false);
+                server.SetBilling(organizationId, true, MobileTariffLevel.Profi, tariffName: "Бизнес");
+                var contractorId = AddContractor(server, organizationId, "ООО Ромашка", "7707083893");
+                var first = AddPlannedPayment(server, organizationId, contractorId, 1000, "Оплата по счёту № 1");
+                AddPlannedPayment(server, organizationId, contractorId, 2000, "Оплата по счёту № 2");
+                AddPlannedPayment(server, organizationId, contractorId, 3000, "Оплата по счёту № 3");
+                LogInToMainScreen(device, "pay@test.ru");
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap PlannedPaymentsButton");
+
+                device.Do("item RecyclerView 1");
+                var screen = device.Do("tap PlannedPaymentPaymentDetailBlueButtonPayment");
+                Assert.Contains("completeButton Button \"Оплатить\"", screen);
+                device.Do("tap completeButton");
+                screen = WaitFor(device, "Screen: PlannedPaymentPayInIntegratedBankBrowserActivity");
+                var back = Uri.UnescapeDataString(System.Text.RegularExpressions.Regex.Match(screen, "url=\"" + PlannedPaymentsApi.BankSite + "[^\"]*return=([^\"]*)\"").Groups[1].Value);
+                Assert.StartsWith(server.BaseUrl + "/BankSignature/Done?ids=", back);
+                screen = device.Do("link " + back);
+                Assert.Contains("titleSpecialTextView SpecialTextView \"Платёжка оплачена\"", screen);
+                Assert.Equal(Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments.MobilePlannedPaymentStatus.Paid, server.State.Entities.PlannedPayments.Find(organizationId, first).Status);
+
+                device.Do("tap firstButton");
+                device.Do("item RecyclerView 1");
+                Assert.Contains("NumberEditText \"2\"", device.Do("tap PlannedPaymentPaymentDetailBlueButtonPayment"));
+                Assert.Contains("error=\"Вы уже создавали в текущем году списание с номером 1\"", device.Do("type numberEditText 1"));
+                device.Do("type numberEditText 2");
+                device.Do("tap downloadButton");
+                screen = device.Do("dialog Файл для интернет-банка");
+                Assert.StartsWith("Screen: SelfInsuranceAndPlannedPaymentCompleteActivity", screen);
+                Assert.Contains("Left the app:", screen);
+
+                device.Do("tap firstButton");
+                device.Do("item RecyclerView 2");
+                device.Do("tap PlannedPaymentPaymentDetailBlueButtonPayment");
+                Assert.Contains("completeButton Button \"Добавить в интернет-банк\"", device.Do("scroll recyclerView 1"));
+                device.Do("tap completeButton");
+                WaitFor(device, "Screen: SelfInsuranceAndPlannedPaymentCompleteActivity");
+            }
+        }
+
+        /// <summary>
         /// J34: an entrepreneur without requisites sees the inline requisites block; a wrong INN is refused, the right
         /// one with USN and a registration date is saved, and the tasks the server then has appear: the current ones
         /// (a task the app can't do opens its own screen, a future one does not open), the completed one in its tab.
@@ -241,6 +427,23 @@ namespace Tests.Device
                 Assert.StartsWith("Screen: TasksListActivity", device.Do("dialog Отменить отправку"));
                 Assert.Equal(MobileDssSagaStep.Canceled, server.GetDssSagas(organizationId).Last().Step);
             }
+        }
+
+        /// <summary>Touches the item of the list (RecyclerView) that shows the text; returns the screen after it.</summary>
+        private static string OpenItem(DeviceRunner.Device device, string screen, string text)
+        {
+            var items = System.Text.RegularExpressions.Regex.Matches(screen, "\n    #([0-9]+) [^\n]*((\n      [^\n]*)*)");
+            var item = items.Cast<System.Text.RegularExpressions.Match>().First(x => x.Groups[2].Value.Contains(text));
+            return device.Do("item RecyclerView " + item.Groups[1].Value);
+        }
+
+        /// <summary>Opens the date field's picker and types the date over the one it shows.</summary>
+        private static void PickDate(DeviceRunner.Device device, string field, DateTime date)
+        {
+            var screen = device.Do("tap " + field);
+            var shown = System.Text.RegularExpressions.Regex.Match(screen, "Dialog: DatePickerDialog\n  - EditText \"([0-9.]+)\"").Groups[1].Value;
+            device.Do("type " + shown + " " + date.ToString("dd.MM.yyyy"));
+            device.Do("dialog positive");
         }
 
         private static string OpenTasks(DeviceRunner.Device device, string email)
