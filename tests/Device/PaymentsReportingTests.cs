@@ -252,7 +252,8 @@ namespace Tests.Device
         /// J35: a self-insurance task asks the COVID question first (its button stays disabled without an answer), then
         /// shows the fixed sums and 1% of the income; the manual income, an overpayment and the USN excess each change
         /// the sum on the stand-in. Unpaid, the task can't be paid; once billing is paid it is paid by receipts and
-        /// completed, and leaves the current tasks.
+        /// completed, and leaves the current tasks. The year before asks for the contributions promised: without their
+        /// documents and dates they are refused; one paid, one not, the sum counts the paid one.
         /// </summary>
         [Fact]
         public void SelfInsuranceTaskComputesTheSumThenIsPaidByReceiptsAndCompleted()
@@ -300,6 +301,26 @@ namespace Tests.Device
                 Assert.Contains("Left the app: android.intent.action.CHOOSER", screen);
                 Assert.StartsWith("Screen: MainPageTabbedActivity", device.Do("tap firstButton"));
                 Assert.True(server.GetReportingTasks(organizationId).Single().Task.Completed);
+
+                // The year before waits for the contributions the entrepreneur promised to pay: one was paid, with
+                // its document and date; the other was not.
+                var promised = SelfInsuranceTask(MobileSelfInsuranceTaskInfo.TaskStatus.HAS_PROMISES);
+                promised.Year = 2023;
+                promised.SelfInsurance.SelfFfoms = new MobilePromisedContribution { Id = Guid.NewGuid(), Date = new DateTime(2023, 3, 1), Type = Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums.MobilePromiseType.SelfFfoms, Year = 2023, Sum = 9119 };
+                promised.SelfInsurance.PfrInsuranceFixed = new MobilePromisedContribution { Id = Guid.NewGuid(), Date = new DateTime(2023, 3, 1), Type = Kontur.Elba.Xamarin.DataContracts.CrossplatformEnums.MobilePromiseType.SelfPfrInsuranceFixed, Year = 2023, Sum = 36723 };
+                server.AddReportingTask(organizationId, promised);
+                AddBankAccount(server, organizationId);
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap TasksButton");
+                Assert.StartsWith("Screen: SelfInsurancePromisedContributionsWelcomeActivity", device.Do("item RecyclerView 0"));
+                device.Do("tap CreatePaymentsButton");
+                Assert.Contains("Укажите номер документа взноса за медицинское страхование", device.Do("tap CompleteButton"));
+                device.Do("tap Я не платил пенсионные взносы");
+                device.Do("type documentLabeledEditText 12");
+                PickDate(device, "dateLabeledEditText", DateTime.Today.AddDays(-1));
+                screen = device.Do("tap CompleteButton");
+                Assert.StartsWith("Screen: SelfInsuranceActivity", screen);
+                Assert.Contains("sumTextView MoneyTextView \"42\u2009723,00\u2009₽\"", screen);
             }
         }
 
