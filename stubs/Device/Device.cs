@@ -60,6 +60,7 @@ namespace DeviceRunner
 			"longtap ID           long-press a view\n" +
 			"type ID TEXT         put TEXT into a text field (empty TEXT clears it)\n" +
 			"item ID N            touch item N (as numbered on screen) of a list, recycler, spinner or layout\n" +
+			"scroll ID N          swipe a list or pager until item N shows first, and let go\n" +
 			"menu ID              press an options-menu item (by id name or title); 'menu up' presses the toolbar's back arrow\n" +
 			"context ITEM         pick an item (by title or id name) of the context menu a long press opened\n" +
 			"dialog BUTTON        press a dialog button: positive, negative, neutral or the button's text (or a list row's text); 'dialog outside' touches outside it\n" +
@@ -70,6 +71,8 @@ namespace DeviceRunner
 			"notification ID [ACTION]  tap a notification (or its action button by title)\n" +
 			"pull ID              pull down the refresh frame around a view (pull-to-refresh)\n" +
 			"pick [PATH|cancel]   answer the app's request for a file or photo: pick the file at PATH (none: a blank photo), or cancel\n" +
+			"link URL             follow a link: the web page on the screen goes to URL (a redirect); else another app opens URL in the app\n" +
+			"install PACKAGE [SCHEME ...]  install another app on the phone (that opens links of these schemes)\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -424,6 +427,9 @@ namespace DeviceRunner
 					Item(FindView(id), n);
 					return true;
 				}
+				case "scroll":
+					Scroll(Required(rest, "scroll ID N"));
+					return true;
 				case "menu":
 					Menu(Required(rest, "menu ID"));
 					return true;
@@ -457,6 +463,12 @@ namespace DeviceRunner
 					return true;
 				case "pick":
 					Pick(rest);
+					return true;
+				case "link":
+					OpenLink(Required(rest, "link URL"));
+					return true;
+				case "install":
+					InstallApp(Required(rest, "install PACKAGE [SCHEME ...]"));
 					return true;
 				case "wait":
 					if (!Settle(WaitTimeout, TimeSpan.FromSeconds(1), 3000))

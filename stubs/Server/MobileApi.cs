@@ -141,13 +141,6 @@ namespace StubServer
 				Entities.AddTo(c.State.Entities.HiddenUnitNames, c.Organization().Id, c.Query("name"));
 				return null;
 			});
-			Post("MobileSelfInsurance/SaveManualTotalSumToPay", c =>
-			{
-				var organization = c.Organization();
-				var task = string.Join("&", c.QueryPairs().Where(x => x.Key != "totalSum").Select(x => x.Key + "=" + x.Value));
-				c.State.Entities.SelfInsuranceTotalSums[(organization.Id, task)] = c.Query("totalSum");
-				return null;
-			});
 		}
 
 		/// <summary>An empty 200 once the caller has passed the check made for the argument.</summary>

@@ -80,9 +80,10 @@ namespace StubServer
 			PrintingApi.Map(routes);
 			ReportingApi.Map(routes);
 			adminRoutes["reporting"] = ReportingAdmin;
-			OneTimeTokenApi.Map(routes);
 			DocumentsApi.Map(routes);
 			adminRoutes["documents"] = DocumentsAdmin;
+			adminRoutes["dss-sagas"] = DssSagasAdmin;
+			adminRoutes["planned-payments"] = PlannedPaymentsAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
@@ -410,6 +411,7 @@ namespace StubServer
 
 		/// <summary>The body as sent (a multipart upload's parts).</summary>
 		public byte[] RawBody => body;
+		public string BodyText() => Encoding.UTF8.GetString(body);
 
 		public T Body<T>()
 		{

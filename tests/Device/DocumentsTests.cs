@@ -39,7 +39,7 @@ namespace Tests.Device
                 Assert.Contains("numberAndDateTextView TextView \"№16 от", screen);
                 Assert.Contains("Title SpecialTextView \"Остаток по банкам на сегодня\"", screen);
                 Assert.Contains("SumTextView MoneyTextView \"12\u2009500,00", screen);
-                Assert.Contains("title TextView \"Декларация по УСН за 2025 год", screen);
+                Assert.Contains("title TextView \"Декларация по УСН за\u00a02025\u00a0год\"", screen);
                 Assert.DoesNotContain("have_not_anything_arrow", screen);
                 device.Do("tap FloatActionButton2");
                 Assert.StartsWith("Screen: EditDocumentActivity \"Новый счёт\"", device.Do("tap bill_clickable_fab"));

@@ -382,8 +382,8 @@ namespace Tests.Device
                 var server = device.Server;
                 var organization = AddAccount(server, "relations@test.ru", paid: true);
                 var contractor = AddContractor(server, organization, "ООО Ромашка");
-                AddBill(server, organization, contractor, "11", 1000);
-                AddBill(server, organization, contractor, "12", 600);
+                AddBill(server, organization, contractor, "11", 1000, DateTime.Now.AddMinutes(-1));
+                AddBill(server, organization, contractor, "12", 600, DateTime.Now);
                 var payment = AddPayment(server, organization, MobileFormOfMoney.Cash, false, 1500, "к_оплатаКлиентами", contractor);
                 LogInToMainScreen(device, "relations@test.ru");
                 device.Do("tap rlMoneyFragment");
@@ -500,12 +500,12 @@ namespace Tests.Device
         }
 
         /// <summary>A bill to the contractor with one item of that sum, as the server holds it.</summary>
-        private static Guid AddBill(BackendServer server, Guid organization, Guid contractor, string number, decimal sum)
+        private static Guid AddBill(BackendServer server, Guid organization, Guid contractor, string number, decimal sum, DateTime created)
         {
             var bill = new MobileDocument
             {
                 Id = Guid.NewGuid(), OrganizationId = organization, Type = MobileDocumentType.Bill, Number = number,
-                Date = DateTime.Today, ContractorId = contractor, Status = MobileDocumentStatus.WaitingForPayment
+                Date = DateTime.Today, Created = created, ContractorId = contractor, Status = MobileDocumentStatus.WaitingForPayment
             };
             var item = new MobileDocumentItem { Id = Guid.NewGuid(), ProductName = "Услуги", Quantity = 1, Price = sum, Sum = sum };
             lock (server.State)
