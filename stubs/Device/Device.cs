@@ -159,10 +159,6 @@ namespace DeviceRunner
 
 		void Start(bool startServer, TextWriter serverLog)
 		{
-			var app = Assembly.Load(AppAssemblyName);
-			Platform.Reset();
-			Platform.DataDirectory = DataDirectory;
-
 			Endpoint = ResourceSettingsLoader.Instance.Get<ElbaEndpointSettings>();
 			int port = Endpoint.Port ?? (Endpoint.Protocol == "https" ? 443 : 80);
 			if (!startServer)
@@ -177,14 +173,24 @@ namespace DeviceRunner
 				ServerNote = "backend stand-in on " + Server.BaseUrl;
 			}
 
+			StartProcess();
+			OnUiThread(Platform.LaunchMainActivity);
+			Settle(CommandTimeout, TimeSpan.FromMilliseconds(150), 1000);
+			ThrowIfCrashed();
+		}
+
+		/// <summary>The app's process starts afresh: the platform forgets the one before, the app's static state is as a new process has it, and its Application is created.</summary>
+		void StartProcess()
+		{
+			var app = Assembly.Load(AppAssemblyName);
+			Platform.Reset();
+			Platform.DataDirectory = DataDirectory;
+			MapHosts();
 			var applicationType = app.GetTypes().FirstOrDefault(t => !t.IsAbstract && typeof(Application).IsAssignableFrom(t));
 			AppProcess.Restart(app);
 			var caller = SynchronizationContext.Current;
 			Platform.Start(app, applicationType);
 			SynchronizationContext.SetSynchronizationContext(caller);
-			OnUiThread(Platform.LaunchMainActivity);
-			Settle(CommandTimeout, TimeSpan.FromMilliseconds(150), 1000);
-			ThrowIfCrashed();
 		}
 
 		static bool ListeningWithoutUiContext(int port)

@@ -17,7 +17,7 @@ namespace Android.Runtime
 	/// press back, read the activity stack, dialogs, notifications and intents that left the app.
 	/// Views are read from each activity's <c>Window.DecorView</c> (and each dialog's).
 	/// </summary>
-	public static class Platform
+	public static partial class Platform
 	{
 		static string dataDirectory;
 		static readonly HashSet<string> granted = new HashSet<string>();

@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Android.Net.AndroidClientHandler (Mono.Android): the platform HTTP handler; here .NET's own, with the requests in flight counted for a runner.
+// Stand-in for Xamarin.Android.Net.AndroidClientHandler (Mono.Android): the platform HTTP handler; here .NET's own, with the requests in flight counted for a runner, and the device's host entries (Platform.Hosts) applied.
+using System;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,6 +13,13 @@ namespace Xamarin.Android.Net
 			global::Android.Runtime.Platform.HttpRequestStarted();
 			try
 			{
+				// A host the device's host entries name goes to the address there; the request keeps its Host header.
+				var address = global::Android.Runtime.Platform.HostAddress(request.RequestUri.Host);
+				if (address != null)
+				{
+					request.Headers.Host = request.RequestUri.Authority;
+					request.RequestUri = new Uri(address, request.RequestUri.PathAndQuery);
+				}
 				return await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
 			}
 			finally
