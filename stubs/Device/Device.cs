@@ -67,6 +67,10 @@ namespace DeviceRunner
 			"open                 touch the app's launcher icon (the app comes back from the background, or starts)\n" +
 			"push TYPE DATA       deliver a push message (TYPE: MobilePushNotificationType name or number; DATA: the rest of the line)\n" +
 			"notification ID [ACTION]  tap a notification (or its action button by title)\n" +
+			"alarm                the alarms the app set go off (as if their time had come)\n" +
+			"job                  the jobs the app scheduled run (as if their time had come)\n" +
+			"boot                 the phone restarts: the app's process ends, then BOOT_COMPLETED reaches its receivers\n" +
+			"network wifi|mobile  the phone moves to Wi-Fi or to mobile data\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -444,6 +448,18 @@ namespace DeviceRunner
 				}
 				case "notification":
 					TapNotification(Required(rest, "notification ID [ACTION]"));
+					return true;
+				case "alarm":
+					FireAlarms(output);
+					return true;
+				case "job":
+					RunJobs(output);
+					return true;
+				case "boot":
+					Boot(output);
+					return true;
+				case "network":
+					SetNetwork(Required(rest, "network wifi|mobile"));
 					return true;
 				case "wait":
 					if (!Settle(WaitTimeout, TimeSpan.FromSeconds(1), 3000))

@@ -1,5 +1,8 @@
-// Stand-in for the phone around the app: the hosts file that points the content service's host at this machine.
+// Stand-in for the phone around the app: the alarm clock, the job scheduler, a restart, the network, and the hosts file that points the content service's host at this machine.
 using System;
+using System.Text;
+using Android.Content;
+using Android.Net;
 using Android.Runtime;
 
 namespace DeviceRunner
@@ -17,6 +20,50 @@ namespace DeviceRunner
 			var port = Endpoint.Port ?? (Endpoint.Protocol == "https" ? 443 : 80);
 			foreach (var host in StandInHosts)
 				Platform.MapHost(host, new System.Uri(Endpoint.Protocol + "://" + Endpoint.Host + ":" + port + "/"));
+		}
+
+		void FireAlarms(StringBuilder output)
+		{
+			var fired = Platform.FireAlarms();
+			if (fired.Count == 0)
+				throw new CommandException("the app has set no alarm");
+			foreach (var alarm in fired)
+				output.Append("Alarm: ").Append(alarm).Append('\n');
+		}
+
+		void RunJobs(StringBuilder output)
+		{
+			var ran = Platform.RunScheduledJobs();
+			if (ran.Count == 0)
+				throw new CommandException("the app has scheduled no job");
+			foreach (var job in ran)
+				output.Append("Job: ").Append(job).Append('\n');
+		}
+
+		/// <summary>The phone restarts: the app's process ends (screens, alarms, jobs, notifications go; files stay), then the boot broadcast.</summary>
+		void Boot(StringBuilder output)
+		{
+			var network = Platform.Network;
+			StartProcess();
+			if (network != Platform.Network)
+				Platform.Network = network;
+			int receivers = Platform.SendBroadcast(new Intent(Intent.ActionBootCompleted));
+			output.Append("Broadcast: ").Append(Intent.ActionBootCompleted).Append(" (").Append(receivers).Append(" receiver(s))\n");
+		}
+
+		void SetNetwork(string name)
+		{
+			switch (name.ToLowerInvariant())
+			{
+				case "wifi":
+					Platform.Network = ConnectivityType.Wifi;
+					return;
+				case "mobile":
+					Platform.Network = ConnectivityType.Mobile;
+					return;
+				default:
+					throw new CommandException("usage: network wifi|mobile");
+			}
 		}
 	}
 }

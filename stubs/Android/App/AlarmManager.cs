@@ -1,4 +1,4 @@
-// Stand-in for Android.App.AlarmManager and AlarmType (Mono.Android): alarms the app sets are kept; they do not fire by themselves.
+// Stand-in for Android.App.AlarmManager and AlarmType (Mono.Android): alarms the app sets are kept; they go off when a runner lets their time come (Fire).
 using System.Collections.Generic;
 using Android.Content;
 
@@ -60,6 +60,20 @@ namespace Android.App
 				alarms.RemoveAll(a => a.Operation == alarm.Operation);
 				alarms.Add(alarm);
 			}
+		}
+
+		/// <summary>Every alarm set goes off, as if its time had come: its intent is sent; a one-time alarm is then gone, a repeating one stays. Returns those that went off.</summary>
+		internal static Alarm[] Fire()
+		{
+			Alarm[] due;
+			lock (alarms)
+			{
+				due = alarms.ToArray();
+				alarms.RemoveAll(a => a.IntervalMillis == 0);
+			}
+			foreach (var alarm in due)
+				alarm.Operation.Send();
+			return due;
 		}
 
 		public void Cancel(PendingIntent operation)

@@ -21,5 +21,10 @@ namespace Android.Content
 			if (action != null && !actions.Contains(action))
 				actions.Add(action);
 		}
+
+		internal bool HasAction(string action)
+		{
+			return actions.Contains(action);
+		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android.Net.ConnectivityManager, NetworkInfo and ConnectivityType (Mono.Android): the device's network, always connected over Wi-Fi.
+// Stand-in for Android.Net.ConnectivityManager, NetworkInfo and ConnectivityType (Mono.Android): the device's network, always connected, over Wi-Fi unless a runner switches it to mobile data.
 using Android.Content;
 
 namespace Android.Net
@@ -11,7 +11,8 @@ namespace Android.Net
 		{
 		}
 
-		static readonly NetworkInfo wifi = new NetworkInfo(ConnectivityType.Wifi);
+		/// <summary>The network the device is on (Wi-Fi after a reset).</summary>
+		internal static ConnectivityType Current = ConnectivityType.Wifi;
 
 		public static ConnectivityManager FromContext(Context context)
 		{
@@ -20,7 +21,7 @@ namespace Android.Net
 
 		public NetworkInfo ActiveNetworkInfo
 		{
-			get { return wifi; }
+			get { return new NetworkInfo(Current); }
 		}
 	}
 

@@ -56,7 +56,7 @@ namespace Android.Runtime
 
 		/// <summary>
 		/// Takes the app process down as if the device were restarted, before a new Start: activities, dialogs, toasts, the UI queue,
-		/// services, receivers, notifications, alarms, jobs, pending intents, open preferences, permissions, intents that left the app
+		/// services, receivers, notifications, alarms, jobs, pending intents, open preferences, permissions, the network (Wi-Fi again), intents that left the app
 		/// and the data folder setting are forgotten. Nothing of the app runs; files on disk stay.
 		/// </summary>
 		public static void Reset()
@@ -83,6 +83,7 @@ namespace Android.Runtime
 			lock (external)
 				external.Clear();
 			GrantRequestedPermissions = true;
+			Android.Net.ConnectivityManager.Current = Android.Net.ConnectivityType.Wifi;
 			dataDirectory = null;
 		}
 
@@ -125,6 +126,16 @@ namespace Android.Runtime
 		internal static void HttpRequestEnded()
 		{
 			Interlocked.Decrement(ref httpRequests);
+		}
+
+		internal static void BackgroundWorkStarted()
+		{
+			Interlocked.Increment(ref backgroundWork);
+		}
+
+		internal static void BackgroundWorkEnded()
+		{
+			Interlocked.Decrement(ref backgroundWork);
 		}
 
 		/// <summary>Runs platform-started work (intent services, async tasks, messaging) on the thread pool, counted in BackgroundWorkCount.</summary>

@@ -1,6 +1,9 @@
-// Stand-in for the phone around the app (its hosts file): the entry points a device runner drives.
+// Stand-in for the phone around the app (its hosts file, its network, the alarm clock, the job scheduler, system broadcasts): the entry points a device runner drives.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
 
 namespace Android.Runtime
 {
@@ -27,6 +30,35 @@ namespace Android.Runtime
 		{
 			lock (hosts)
 				return hosts.TryGetValue(host, out var address) ? address : null;
+		}
+
+		/// <summary>The network the device is on; a change sends the connectivity broadcast.</summary>
+		public static Android.Net.ConnectivityType Network
+		{
+			get { return Android.Net.ConnectivityManager.Current; }
+			set
+			{
+				Android.Net.ConnectivityManager.Current = value;
+				SendBroadcast(new Intent(Android.Net.ConnectivityManager.ConnectivityAction));
+			}
+		}
+
+		/// <summary>Sends a system broadcast (e.g. BOOT_COMPLETED) to the app's manifest and registered receivers; returns how many received it.</summary>
+		public static int SendBroadcast(Intent intent)
+		{
+			return Broadcasts.Send(Application.Context, intent);
+		}
+
+		/// <summary>Every alarm the app set goes off as if its time had come (one-time alarms are then gone); returns what each one sent.</summary>
+		public static IReadOnlyList<string> FireAlarms()
+		{
+			return AlarmManager.Fire().Select(a => a.Operation.ToString()).ToArray();
+		}
+
+		/// <summary>Every job the app scheduled runs as if its time had come; returns the job services started.</summary>
+		public static IReadOnlyList<string> RunScheduledJobs()
+		{
+			return Android.App.Job.JobScheduler.RunScheduled().Select(j => j.Service.ClassName).ToArray();
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android.App.Job.JobScheduler, JobInfo, JobParameters, JobService and NetworkType (Mono.Android): scheduled jobs are kept; they do not run by themselves.
+// Stand-in for Android.App.Job.JobScheduler, JobInfo, JobParameters, JobService and NetworkType (Mono.Android): scheduled jobs are kept; they run when a runner lets their time come (RunScheduled).
 using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
@@ -30,6 +30,30 @@ namespace Android.App.Job
 				jobs.Add(job);
 			}
 			return ResultSuccess;
+		}
+
+		/// <summary>
+		/// Runs every scheduled job, as if its time had come: the job leaves the schedule, its service is created and started
+		/// (OnCreate, OnStartJob) and counts as background work until it calls JobFinished. Returns the jobs that ran.
+		/// </summary>
+		internal static JobInfo[] RunScheduled()
+		{
+			JobInfo[] due;
+			lock (jobs)
+			{
+				due = jobs.ToArray();
+				jobs.Clear();
+			}
+			foreach (var job in due)
+			{
+				var type = job.Service.Type ?? Components.FindByName(job.Service.ClassName, typeof(JobService));
+				var service = (JobService)System.Activator.CreateInstance(type);
+				service.OnCreate();
+				Platform.BackgroundWorkStarted();
+				if (!service.OnStartJob(new JobParameters()))
+					service.JobFinished(null, false);
+			}
+			return due;
 		}
 
 		public void Cancel(int jobId)
@@ -130,6 +154,7 @@ namespace Android.App.Job
 
 		public void JobFinished(JobParameters @params, bool wantsReschedule)
 		{
+			Platform.BackgroundWorkEnded();
 			new Handler(Looper.MainLooper).Post(OnDestroy);
 		}
 	}
