@@ -67,6 +67,7 @@ namespace DeviceRunner
 			"open                 touch the app's launcher icon (the app comes back from the background, or starts)\n" +
 			"push TYPE DATA       deliver a push message (TYPE: MobilePushNotificationType name or number; DATA: the rest of the line)\n" +
 			"notification ID [ACTION]  tap a notification (or its action button by title)\n" +
+			"share FILE [TYPE]    another app shares FILE (a path on this machine) into the app (ACTION_SEND)\n" +
 			"alarm                the alarms the app set go off (as if their time had come)\n" +
 			"job                  the jobs the app scheduled run (as if their time had come)\n" +
 			"boot                 the phone restarts: the app's process ends, then BOOT_COMPLETED reaches its receivers\n" +
@@ -448,6 +449,9 @@ namespace DeviceRunner
 				}
 				case "notification":
 					TapNotification(Required(rest, "notification ID [ACTION]"));
+					return true;
+				case "share":
+					Share(Required(rest, "share FILE [TYPE]"));
 					return true;
 				case "alarm":
 					FireAlarms(output);

@@ -1,5 +1,6 @@
-// Stand-in for the phone around the app: the alarm clock, the job scheduler, a restart, the network, and the hosts file that points the content service's host at this machine.
+// Stand-in for the phone around the app: other apps sharing into it, the alarm clock, the job scheduler, a restart, the network, and the hosts file that points the content service's host at this machine.
 using System;
+using System.IO;
 using System.Text;
 using Android.Content;
 using Android.Net;
@@ -20,6 +21,22 @@ namespace DeviceRunner
 			var port = Endpoint.Port ?? (Endpoint.Protocol == "https" ? 443 : 80);
 			foreach (var host in StandInHosts)
 				Platform.MapHost(host, new System.Uri(Endpoint.Protocol + "://" + Endpoint.Host + ":" + port + "/"));
+		}
+
+		/// <summary>Another app shares a file into this one: "FILE" or "FILE TYPE" (the type from the extension when not given).</summary>
+		void Share(string argument)
+		{
+			string path = argument, type = null;
+			int space = argument.LastIndexOf(' ');
+			if (!File.Exists(path) && space > 0)
+			{
+				path = argument.Substring(0, space);
+				type = argument.Substring(space + 1);
+			}
+			if (!File.Exists(path))
+				throw new CommandException("no file " + path);
+			if (!Platform.ShareIntoApp(path, type))
+				throw new CommandException("no screen of the app takes " + (type ?? "this file") + " (the share sheet does not list the app)");
 		}
 
 		void FireAlarms(StringBuilder output)

@@ -1,6 +1,7 @@
-// Stand-in for the phone around the app (its hosts file, its network, the alarm clock, the job scheduler, system broadcasts): the entry points a device runner drives.
+// Stand-in for the phone around the app (its hosts file, its network, the alarm clock, the job scheduler, system broadcasts, other apps sharing into the app): the entry points a device runner drives.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Android.App;
 using Android.Content;
@@ -10,6 +11,7 @@ namespace Android.Runtime
 	public static partial class Platform
 	{
 		static readonly Dictionary<string, System.Uri> hosts = new Dictionary<string, System.Uri>(StringComparer.OrdinalIgnoreCase);
+		static int shared;
 
 		/// <summary>
 		/// A host entry of the device, as in a phone's hosts file: the app's requests to that host name go to the address
@@ -59,6 +61,22 @@ namespace Android.Runtime
 		public static IReadOnlyList<string> RunScheduledJobs()
 		{
 			return Android.App.Job.JobScheduler.RunScheduled().Select(j => j.Service.ClassName).ToArray();
+		}
+
+		/// <summary>
+		/// Another app shares a local file into the app (ACTION_SEND, its type from the file's extension unless given, the
+		/// file as a content:// stream): the app's activity whose filter takes it starts; false when none does.
+		/// </summary>
+		public static bool ShareIntoApp(string path, string mimeType = null)
+		{
+			var uri = Android.Net.Uri.Parse("content://com.android.shared/" + System.Threading.Interlocked.Increment(ref shared) + "/" + Uri.EscapeDataString(Path.GetFileName(path)));
+			ContentResolver.MapContent(uri, Path.GetFullPath(path));
+			var intent = new Intent(Intent.ActionSend).SetType(mimeType ?? MimeTypes.Of(path)).AddFlags(ActivityFlags.NewTask);
+			intent.PutExtra(Intent.ExtraStream, uri);
+			if (Components.ResolveActivity(intent) == null)
+				return false;
+			ActivityStack.Start(Application.Context, intent, -1, null);
+			return true;
 		}
 	}
 }
