@@ -270,7 +270,7 @@ namespace DeviceRunner
 
 		/// <summary>
 		/// Runs the UI queue until the app is idle: no UI message due (nor one due within delayHorizonMillis), no background work
-		/// the platform started, no HTTP call in flight and no queued thread-pool work, for the quiet time in a row; false when the
+		/// the platform started, no HTTP call in flight (but those the backend stand-in holds for news) and no queued thread-pool work, for the quiet time in a row; false when the
 		/// timeout came first.
 		/// </summary>
 		public bool Settle(TimeSpan timeout, TimeSpan quiet, long delayHorizonMillis = 1000)
@@ -283,7 +283,7 @@ namespace DeviceRunner
 				CollectOutputs();
 				long next = Looper.MainLooper.NextDueIn;
 				bool soon = next >= 0 && next <= delayHorizonMillis;
-				bool busy = soon || Platform.BackgroundWorkCount > 0 || Platform.HttpRequestsInFlight > 0 || ThreadPool.PendingWorkItemCount > 0;
+				bool busy = soon || Platform.BackgroundWorkCount > 0 || Platform.HttpRequestsInFlight > CallsWaitingForNews || ThreadPool.PendingWorkItemCount > 0;
 				if (busy)
 					quietSince = -1;
 				else if (quietSince < 0)

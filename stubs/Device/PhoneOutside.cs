@@ -16,6 +16,9 @@ namespace DeviceRunner
 		/// </summary>
 		public static readonly string[] StandInHosts = { "content-service.example" };
 
+		/// <summary>Calls the backend stand-in holds until something changes (the chat's polls): the app waits on them as on any server, so they do not keep it busy.</summary>
+		int CallsWaitingForNews => Server == null ? 0 : Server.WaitingPolls;
+
 		void MapHosts()
 		{
 			var port = Endpoint.Port ?? (Endpoint.Protocol == "https" ? 443 : 80);

@@ -71,9 +71,12 @@ namespace StubServer
 		{
 			this.log = log;
 			MobileApi.Map(routes);
+			CommunicationsApi.Map(routes);
+			adminRoutes["chat"] = ChatAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
+			app.Use(ServeOutsideServicesAsync);
 			app.Run(HandleAsync);
 		}
 

@@ -128,16 +128,6 @@ namespace Android.Runtime
 			Interlocked.Decrement(ref httpRequests);
 		}
 
-		internal static void BackgroundWorkStarted()
-		{
-			Interlocked.Increment(ref backgroundWork);
-		}
-
-		internal static void BackgroundWorkEnded()
-		{
-			Interlocked.Decrement(ref backgroundWork);
-		}
-
 		/// <summary>Runs platform-started work (intent services, async tasks, messaging) on the thread pool, counted in BackgroundWorkCount.</summary>
 		public static void RunInBackground(Action work)
 		{

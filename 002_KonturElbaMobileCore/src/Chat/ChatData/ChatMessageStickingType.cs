@@ -1,8 +1,8 @@
 namespace Kontur.Elba.Mobile.Core.Chat.ChatData
 {
 	/// <summary>
-	/// How a message joins its neighbours: alone, first, inside or last of a group. Full marks the
-	/// Android loader row; the other Android names are aliases.
+	/// How a message joins its neighbours: alone, first, inside or last of a group. The Android
+	/// names are aliases; Full, the loader row's, stands alone as None does.
 	/// </summary>
 	public enum ChatMessageStickingType
 	{
@@ -10,7 +10,7 @@ namespace Kontur.Elba.Mobile.Core.Chat.ChatData
 		Top,
 		Middle,
 		Bottom,
-		Full,
+		Full = None,
 
 		NotStrick = None,
 		TopStrick = Top,

@@ -34,7 +34,7 @@ namespace Android.App.Job
 
 		/// <summary>
 		/// Runs every scheduled job, as if its time had come: the job leaves the schedule, its service is created and started
-		/// (OnCreate, OnStartJob) and counts as background work until it calls JobFinished. Returns the jobs that ran.
+		/// (OnCreate, OnStartJob); work it leaves running goes on in the background. Returns the jobs that ran.
 		/// </summary>
 		internal static JobInfo[] RunScheduled()
 		{
@@ -49,7 +49,6 @@ namespace Android.App.Job
 				var type = job.Service.Type ?? Components.FindByName(job.Service.ClassName, typeof(JobService));
 				var service = (JobService)System.Activator.CreateInstance(type);
 				service.OnCreate();
-				Platform.BackgroundWorkStarted();
 				if (!service.OnStartJob(new JobParameters()))
 					service.JobFinished(null, false);
 			}
@@ -154,7 +153,6 @@ namespace Android.App.Job
 
 		public void JobFinished(JobParameters @params, bool wantsReschedule)
 		{
-			Platform.BackgroundWorkEnded();
 			new Handler(Looper.MainLooper).Post(OnDestroy);
 		}
 	}
