@@ -74,6 +74,9 @@ namespace DeviceRunner
 				if (!string.IsNullOrEmpty(text.Error))
 					parts.Add("error=" + Quote(text.Error));
 			}
+			var web = view as Android.Webkit.WebView;
+			if (web != null && web.Url != null)
+				parts.Add("url=" + Quote(web.Url));
 			var checkable = view as ICheckable;
 			if (checkable != null)
 				parts.Add(checkable.Checked ? "[x]" : "[ ]");

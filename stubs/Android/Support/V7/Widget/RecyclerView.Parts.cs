@@ -364,7 +364,8 @@ namespace Android.Support.V7.Widget
 				if (position < 0 || position >= adapter.ItemCount)
 					throw new Java.Lang.IndexOutOfBoundsException("Invalid item position " + position + "(" + position + "). Item count:" + adapter.ItemCount);
 				int type = adapter.GetItemViewType(position);
-				var holder = attached.FirstOrDefault(h => h.Position == position && !h.Invalid && !h.Removed && h.ItemViewType == type)
+				// Outside a layout pass (a layout manager measuring items) the shown children are not handed out: a new or pooled view is.
+				var holder = (owner.computingLayout ? attached.FirstOrDefault(h => h.Position == position && !h.Invalid && !h.Removed && h.ItemViewType == type) : null)
 					?? scrap.FirstOrDefault(h => h.Position == position && !h.Invalid && !h.Removed && h.ItemViewType == type);
 				bool bind = holder == null || holder.Updated;
 				if (holder == null)
