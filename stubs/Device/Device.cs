@@ -72,6 +72,7 @@ namespace DeviceRunner
 			"job                  the jobs the app scheduled run (as if their time had come)\n" +
 			"boot                 the phone restarts: the app's process ends, then BOOT_COMPLETED reaches its receivers\n" +
 			"network wifi|mobile  the phone moves to Wi-Fi or to mobile data\n" +
+			"token                the push service gives the app a new push token (the token refresh event)\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -464,6 +465,9 @@ namespace DeviceRunner
 					return true;
 				case "network":
 					SetNetwork(Required(rest, "network wifi|mobile"));
+					return true;
+				case "token":
+					RefreshPushToken();
 					return true;
 				case "wait":
 					if (!Settle(WaitTimeout, TimeSpan.FromSeconds(1), 3000))

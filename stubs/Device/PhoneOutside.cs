@@ -1,7 +1,8 @@
-// Stand-in for the phone around the app: other apps sharing into it, the alarm clock, the job scheduler, a restart, the network, and the hosts file that points the content service's host at this machine.
+// Stand-in for the phone around the app: other apps sharing into it, the alarm clock, the job scheduler, a restart, the network, the push service's token, and the hosts file that points the content service's host at this machine.
 using System;
 using System.IO;
 using System.Text;
+using Android.App;
 using Android.Content;
 using Android.Net;
 using Android.Runtime;
@@ -69,6 +70,14 @@ namespace DeviceRunner
 				Platform.Network = network;
 			int receivers = Platform.SendBroadcast(new Intent(Intent.ActionBootCompleted));
 			output.Append("Broadcast: ").Append(Intent.ActionBootCompleted).Append(" (").Append(receivers).Append(" receiver(s))\n");
+		}
+
+		/// <summary>The push service drops the app's push token and tells the app's token service, which reads the new one.</summary>
+		void RefreshPushToken()
+		{
+			Firebase.Iid.FirebaseInstanceId.Instance.DeleteInstanceId();
+			if (Application.Context.StartService(new Intent(Firebase.Iid.FirebaseInstanceIdService.TokenRefreshAction)) == null)
+				throw new CommandException("the app has no service for " + Firebase.Iid.FirebaseInstanceIdService.TokenRefreshAction);
 		}
 
 		void SetNetwork(string name)
