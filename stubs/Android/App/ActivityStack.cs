@@ -91,9 +91,13 @@ namespace Android.App
 					existing = stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
 				if (existing != null && (flags & ActivityFlags.ReorderToFront) != 0 && (flags & ActivityFlags.ClearTop) == 0)
 				{
-					if (existing == previous)
-						return;
+					// The new intent reaches the top activity as on Android: paused, then resumed.
 					PauseIfResumed(previous);
+					if (existing == previous)
+					{
+						BringUp(existing);
+						return;
+					}
 					lock (sync)
 					{
 						stack.Remove(existing);
