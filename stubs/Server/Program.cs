@@ -73,6 +73,7 @@ namespace StubServer
 			MobileApi.Map(routes);
 			CommunicationsApi.Map(routes);
 			adminRoutes["chat"] = ChatAdmin;
+			PrintingApi.Map(routes);
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
@@ -161,7 +162,9 @@ namespace StubServer
 			context.Response.StatusCode = status;
 			if (mobileException != null)
 				context.Response.Headers["X-Mobile-Exception"] = Uri.EscapeDataString(mobileException);
-			if (status == 200 && result != null)
+			if (status == 200 && result is ServerFile file)
+				await file.WriteTo(context.Response);
+			else if (status == 200 && result != null)
 			{
 				var bytes = Encoding.UTF8.GetBytes(Json.Serialize(result));
 				context.Response.ContentType = "application/json; charset=utf-8";
