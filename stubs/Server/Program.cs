@@ -74,6 +74,8 @@ namespace StubServer
 			CommunicationsApi.Map(routes);
 			adminRoutes["chat"] = ChatAdmin;
 			PrintingApi.Map(routes);
+			ReportingApi.Map(routes);
+			adminRoutes["reporting"] = ReportingAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
