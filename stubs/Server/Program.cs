@@ -76,6 +76,7 @@ namespace StubServer
 			PrintingApi.Map(routes);
 			ReportingApi.Map(routes);
 			adminRoutes["reporting"] = ReportingAdmin;
+			adminRoutes["dss-sagas"] = DssSagasAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
