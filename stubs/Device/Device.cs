@@ -73,6 +73,8 @@ namespace DeviceRunner
 			"boot                 the phone restarts: the app's process ends, then BOOT_COMPLETED reaches its receivers\n" +
 			"network wifi|mobile  the phone moves to Wi-Fi or to mobile data\n" +
 			"token                the push service gives the app a new push token (the token refresh event)\n" +
+			"link URL             follow a link: the web page on the screen goes to URL (a redirect); else another app opens URL in the app\n" +
+			"install PACKAGE [SCHEME ...]  install another app on the phone (that opens links of these schemes)\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -468,6 +470,12 @@ namespace DeviceRunner
 					return true;
 				case "token":
 					RefreshPushToken();
+					return true;
+				case "link":
+					OpenLink(Required(rest, "link URL"));
+					return true;
+				case "install":
+					InstallApp(Required(rest, "install PACKAGE [SCHEME ...]"));
 					return true;
 				case "wait":
 					if (!Settle(WaitTimeout, TimeSpan.FromSeconds(1), 3000))

@@ -74,6 +74,7 @@ namespace Android.Runtime
 			SharedPreferences.Reset();
 			SystemServices.Reset();
 			ContentResolver.Reset();
+			Android.Content.PM.PackageManager.Reset();
 			Android.Content.Res.Resources.Reset();
 			Android.Provider.Settings.Secure.Reset();
 			Looper.ResetMain();
@@ -270,6 +271,28 @@ namespace Android.Runtime
 		{
 			lock (external)
 				external.Add(new ExternalIntent(intent));
+		}
+
+		/// <summary>Installs another app on the device (say the signing app): the app sees its package, and links of the given schemes open in it (they leave the app).</summary>
+		public static void InstallApp(string packageName, params string[] schemes)
+		{
+			Android.Content.PM.PackageManager.Install(packageName, schemes);
+		}
+
+		/// <summary>
+		/// Follows a link as the phone would: the page the web view shows goes to it (a redirect: the view's client may take it
+		/// over, else the page loads); without a web view another app opens it (ACTION_VIEW), so the app's activity whose
+		/// intent filter takes it starts, or it goes on to another app.
+		/// </summary>
+		public static void OpenLink(string url, Android.Webkit.WebView webView = null)
+		{
+			if (webView != null)
+			{
+				webView.FollowLink(url);
+				return;
+			}
+			var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url)).AddFlags(ActivityFlags.NewTask);
+			ActivityStack.Start(Application.Context, intent, -1, null);
 		}
 
 		// --- permissions ---

@@ -92,6 +92,23 @@ namespace Android.Webkit
 			Load(url, postData);
 		}
 
+		/// <summary>The page goes to the link (a redirect or a tap in it): the client may take it over, else it loads.</summary>
+		internal void FollowLink(string url)
+		{
+			if (!client.ShouldOverrideUrlLoading(this, new WebResourceRequest(Android.Net.Uri.Parse(url))))
+				Load(url, null);
+		}
+
+		sealed class WebResourceRequest : Java.Lang.Object, IWebResourceRequest
+		{
+			public WebResourceRequest(Android.Net.Uri url)
+			{
+				Url = url;
+			}
+
+			public Android.Net.Uri Url { get; }
+		}
+
 		// The page starts and becomes visible on the UI thread's next turns, as a loaded page would.
 		void Load(string url, byte[] postData)
 		{

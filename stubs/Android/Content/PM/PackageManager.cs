@@ -1,4 +1,4 @@
-// Stand-in for Android.Content.PM.PackageManager, PackageInfo, ApplicationInfo and ResolveInfo (Mono.Android): what is installed is the app itself.
+// Stand-in for Android.Content.PM.PackageManager, PackageInfo, ApplicationInfo and ResolveInfo (Mono.Android): what is installed is the app itself, and the other apps a runner installed (by package name and the link schemes they open).
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -9,13 +9,51 @@ namespace Android.Content.PM
 	{
 		internal static readonly PackageManager Instance = new PackageManager();
 
+		static readonly Dictionary<string, string[]> otherApps = new Dictionary<string, string[]>();
+
 		internal PackageManager()
 		{
 		}
 
-		/// <summary>The app's own package (version from the manifest, else the app assembly's version); any other package is not installed.</summary>
+		/// <summary>Installs another app on the device: its package and the link schemes its activities open.</summary>
+		internal static void Install(string packageName, string[] schemes)
+		{
+			lock (otherApps)
+				otherApps[packageName] = schemes ?? new string[0];
+		}
+
+		internal static void Reset()
+		{
+			lock (otherApps)
+				otherApps.Clear();
+		}
+
+		static bool IsOtherApp(string packageName)
+		{
+			lock (otherApps)
+				return packageName != null && otherApps.ContainsKey(packageName);
+		}
+
+		/// <summary>The installed other app whose activities take the intent: the package it names, else the one that opens its link's scheme.</summary>
+		static string OtherAppFor(Intent intent)
+		{
+			lock (otherApps)
+			{
+				if (intent.Package != null)
+					return otherApps.ContainsKey(intent.Package) ? intent.Package : null;
+				var scheme = intent.Data == null ? null : intent.Data.Scheme;
+				foreach (var app in otherApps)
+					if (scheme != null && Array.IndexOf(app.Value, scheme) >= 0)
+						return app.Key;
+			}
+			return null;
+		}
+
+		/// <summary>The app's own package (version from the manifest, else the app assembly's version), or another app a runner installed; any other package is not installed.</summary>
 		public PackageInfo GetPackageInfo(string packageName, [GeneratedEnum] PackageInfoFlags flags)
 		{
+			if (IsOtherApp(packageName))
+				return new PackageInfo(packageName, "1.0", 1, GetApplicationInfo(packageName, 0));
 			if (packageName != ResourceReader.PackageName)
 				throw new NameNotFoundException(packageName);
 			var manifest = ResourceReader.Manifest;
@@ -33,18 +71,21 @@ namespace Android.Content.PM
 
 		public ApplicationInfo GetApplicationInfo(string packageName, [GeneratedEnum] PackageInfoFlags flags)
 		{
-			if (packageName != ResourceReader.PackageName)
+			if (packageName != ResourceReader.PackageName && !IsOtherApp(packageName))
 				throw new NameNotFoundException(packageName);
 			return new ApplicationInfo(packageName);
 		}
 
-		/// <summary>The app's activities that take the intent (none for intents meant for other apps).</summary>
+		/// <summary>The app's activities that take the intent, then the installed other app's that does.</summary>
 		public IList<ResolveInfo> QueryIntentActivities(Intent intent, [GeneratedEnum] PackageInfoFlags flags)
 		{
 			var type = Components.ResolveActivity(intent);
 			var result = new List<ResolveInfo>();
 			if (type != null)
 				result.Add(new ResolveInfo(type.FullName));
+			var other = OtherAppFor(intent);
+			if (other != null)
+				result.Add(new ResolveInfo(other));
 			return result;
 		}
 
