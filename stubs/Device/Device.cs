@@ -75,6 +75,7 @@ namespace DeviceRunner
 			"token                the push service gives the app a new push token (the token refresh event)\n" +
 			"link URL             follow a link: the web page on the screen goes to URL (a redirect); else another app opens URL in the app\n" +
 			"install PACKAGE [SCHEME ...]  install another app on the phone (that opens links of these schemes)\n" +
+			"pick [PATH|cancel]   answer the app's request for a file or photo: pick the file at PATH (none: a blank photo), or cancel\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -476,6 +477,9 @@ namespace DeviceRunner
 					return true;
 				case "install":
 					InstallApp(Required(rest, "install PACKAGE [SCHEME ...]"));
+					return true;
+				case "pick":
+					Pick(rest);
 					return true;
 				case "wait":
 					if (!Settle(WaitTimeout, TimeSpan.FromSeconds(1), 3000))

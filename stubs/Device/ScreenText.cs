@@ -228,12 +228,9 @@ namespace DeviceRunner
 				output.Append('\n');
 			}
 			foreach (var intent in device.RecentExternalIntents)
-			{
-				output.Append("Left the app: ").Append(intent.Intent.Action ?? "(no action)");
-				if (intent.Intent.Data != null)
-					output.Append(' ').Append(intent.Intent.Data.ToString());
-				output.Append('\n');
-			}
+				output.Append("Left the app: ").Append(Device.Describe(intent.Intent)).Append('\n');
+			if (Device.PendingPick() != null)
+				output.Append("Waiting for a pick: ").Append(Device.PendingPick()).Append('\n');
 			return output.ToString();
 		}
 	}

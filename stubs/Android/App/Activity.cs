@@ -179,10 +179,10 @@ namespace Android.App
 		{
 		}
 
-		// The finished activity set no result (none of the app's does), so it comes back canceled, without data.
-		internal void DispatchActivityResult(int requestCode)
+		// A finished activity of the app set no result (none does), so it comes back canceled, without data; another app's answer carries its own.
+		internal void DispatchActivityResult(int requestCode, Result resultCode = Result.Canceled, Intent data = null)
 		{
-			OnActivityResult(requestCode, Result.Canceled, null);
+			OnActivityResult(requestCode, resultCode, data);
 		}
 
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)

@@ -61,7 +61,7 @@ namespace Android.App
 			var type = Components.ResolveActivity(intent);
 			if (type == null)
 			{
-				Platform.RecordExternalIntent(intent);
+				Platform.RecordExternalIntent(intent, requestCode >= 0 ? caller : null, requestCode);
 				return;
 			}
 			Post(() => Launch(type, intent, requestCode >= 0 ? caller : null, requestCode));

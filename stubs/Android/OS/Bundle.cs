@@ -28,6 +28,12 @@ namespace Android.OS
 			return values.Count;
 		}
 
+		/// <summary>The value under the key, whatever its type, or null.</summary>
+		public object Get(string key)
+		{
+			return GetRaw(key);
+		}
+
 		internal object GetRaw(string key)
 		{
 			object value;

@@ -249,12 +249,22 @@ namespace Android.Runtime
 		/// <summary>An intent no activity of the app handles (a browser, share sheet, camera, file picker ...), as the app sent it.</summary>
 		public sealed class ExternalIntent
 		{
-			internal ExternalIntent(Intent intent)
+			internal ExternalIntent(Intent intent, Activity caller, int requestCode)
 			{
 				Intent = intent;
+				Caller = caller;
+				RequestCode = requestCode;
 			}
 
 			public Intent Intent { get; }
+
+			/// <summary>The activity that started it for a result (StartActivityForResult), or null.</summary>
+			public Activity Caller { get; }
+
+			public int RequestCode { get; }
+
+			/// <summary>True once the other app has answered (AnswerExternalIntent).</summary>
+			public bool Answered { get; internal set; }
 		}
 
 		/// <summary>The intents the app sent outside itself, oldest first.</summary>
@@ -267,10 +277,41 @@ namespace Android.Runtime
 			}
 		}
 
-		internal static void RecordExternalIntent(Intent intent)
+		internal static void RecordExternalIntent(Intent intent, Activity caller = null, int requestCode = -1)
 		{
 			lock (external)
-				external.Add(new ExternalIntent(intent));
+				external.Add(new ExternalIntent(intent, caller, requestCode));
+		}
+
+		/// <summary>The request for a result that the app sent outside itself last and that is not answered yet (its caller still alive), or null.</summary>
+		public static ExternalIntent PendingRequest
+		{
+			get
+			{
+				lock (external)
+					return external.LastOrDefault(e => e.Caller != null && !e.Answered && e.Caller.LifecycleState != Activity.State.Destroyed);
+			}
+		}
+
+		/// <summary>The other app's answer to a request for a result: the caller gets it (OnActivityResult) on the UI queue.</summary>
+		public static void AnswerExternalIntent(ExternalIntent request, Result resultCode, Intent data)
+		{
+			request.Answered = true;
+			new Handler(Looper.MainLooper).Post(() => request.Caller.DispatchActivityResult(request.RequestCode, resultCode, data));
+		}
+
+		/// <summary>A content:// URI, as a document provider of the phone gives, that opens the file at path.</summary>
+		public static Android.Net.Uri ContentUriForFile(string path)
+		{
+			var uri = Android.Net.Uri.Parse("content://com.android.externalstorage.documents/document/" + System.Uri.EscapeDataString(Path.GetFullPath(path)));
+			ContentResolver.MapContent(uri, Path.GetFullPath(path));
+			return uri;
+		}
+
+		/// <summary>The local file behind a file:// or a mapped content:// URI, or null.</summary>
+		public static string LocalPath(Android.Net.Uri uri)
+		{
+			return ContentResolver.LocalPath(uri);
 		}
 
 		/// <summary>Installs another app on the device (say the signing app): the app sees its package, and links of the given schemes open in it (they leave the app).</summary>
