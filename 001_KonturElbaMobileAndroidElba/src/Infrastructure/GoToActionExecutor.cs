@@ -35,12 +35,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
         public void Execute(GoToFullscreenActionResult actionResult)
         {
             applicationApiRestrictionsProvider.CheckModelApiRestriction(actionResult.TargetViewModel);
-            // Same as GoToActionResult except for workWithFullscreen.
+            // Same as GoToActionResult except for isFullscreen.
             screenNavigator.GoTo(
                 actionResult.TargetViewModel,
                 actionResult.ScreenHistory,
                 actionResult.Data,
-                workWithFullscreen: true,
+                isFullscreen: true,
                 forceScreenOpening: actionResult.ForceScreenOpening);
         }
 

@@ -16,6 +16,8 @@ using Kontur.Elba.Mobile.Core.ModelBinding.ViewModel;
 using SimpleContainer;
 using Kontur.Elba.Mobile.AndroidElba.Infrastructure.PinCode;
 using Kontur.Elba.Mobile.Core.Business;
+using Kontur.Elba.Mobile.AndroidElba.UI;
+using Kontur.Elba.Mobile.Core.Business.Requisites;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
 {
@@ -27,6 +29,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
     public class ScreenNavigator : IScreenNavigator
     {
         private readonly IDialogs dialogs;
+        private readonly AlertDialogHelper alertDialogHelper;
         public const string TargetModelTypeBundleKey = "TargetModelTypeBundleKey";
 
         /// <summary>
@@ -38,9 +41,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
 
         private readonly Stack<Action<object>> Continuations = new Stack<Action<object>>();
 
-        public ScreenNavigator(IDialogs dialogs)
+        public ScreenNavigator(IDialogs dialogs, AlertDialogHelper alertDialogHelper)
         {
             this.dialogs = dialogs;
+            this.alertDialogHelper = alertDialogHelper;
         }
 
         private Action ActualCallback { get; set; }
@@ -54,9 +58,15 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
             ActualCallback = null;
         }
 
-        public void GoTo(Type targetViewModelType, ScreenHistory screenHistory, object nextData,
-            Action<object> continuation = null, bool workWithFullscreen = false, bool firstStart = false,
-            bool forceScreenOpening = false, bool animation = true)
+        public void GoTo(Type targetViewModelType, ScreenHistory history, object dataSource)
+        {
+            GoTo(targetViewModelType, history, dataSource, callback: null);
+        }
+
+        public void GoTo(Type targetViewModelType, ScreenHistory historyAction = ScreenHistory.Push, object data = null,
+            Action<object> callback = null, bool isFullscreen = false, bool firstStart = false,
+            bool forceScreenOpening = false, bool animation = true, bool isModal = false, bool forBackPressed = false,
+            bool remainOverlays = false, bool hideAllNotFullscreenOverlays = false)
         {
             // For single-top screens, the current copy is closed first so that only one instance
             // stays on the back stack.
@@ -70,8 +80,17 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
                 }
             }
 
-            var intent = CreateIntent(targetViewModelType, screenHistory, nextData, continuation);
+            if (hideAllNotFullscreenOverlays)
+                alertDialogHelper.HideAll();
+            var pinOverlay = remainOverlays && ActivityKeeper.Instance.Activity is PinCodeEnterActivity;
+            // Closed as by the back button: the current screen's entry is popped and its callback runs.
+            if (forBackPressed)
+                SetActualCallback();
+
+            var intent = CreateIntent(targetViewModelType, historyAction, data, callback, isModal);
             StartActivityByIntent(intent);
+            if (pinOverlay)
+                GoTo(typeof(PinCodeEnterViewModel), data: new PinCodeEnterViewModel.InitData { AlreadyLogined = true });
         }
 
         private static void StartActivityByIntent(Intent intent)
@@ -171,7 +190,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
         }
 
         private Intent CreateIntent(Type targetViewModelType, ScreenHistory screenHistory, object nextData,
-            Action<object> continuation = null)
+            Action<object> continuation = null, bool isModal = false)
         {
             // The continuation for this type is registered before the view context is created, so
             // that pushing the model's entry below can find it.
@@ -187,7 +206,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
 
             var intent = new Intent(ContextKeeper.Instance.SafetyGet(ContextGet.NonUIAction), targetViewType);
             // Every intent pushes exactly one stack entry, even when no continuation was passed.
-            PushModalPageModelToStack(viewContext.Model);
+            PushModalPageModelToStack(viewContext.Model, isModal);
 
             switch (screenHistory)
             {
@@ -227,12 +246,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
         }
 
         /// <summary>
-        /// A continuation is attached only when the model is a modal page; for other pages the
+        /// A continuation is attached only when the model is a modal page or is opened as one; for other pages the
         /// registered continuation stays in the dictionary until the type is opened again.
         /// </summary>
-        private void PushModalPageModelToStack(ElbaViewModel model)
+        private void PushModalPageModelToStack(ElbaViewModel model, bool isModal)
         {
-            if (model is IModalPage && ContinuationFirstData.ContainsKey(model.GetType()))
+            if ((model is IModalPage || isModal) && ContinuationFirstData.ContainsKey(model.GetType()))
             {
                 var continuation = ContinuationFirstData[model.GetType()];
                 ContinuationFirstData.Remove(model.GetType());

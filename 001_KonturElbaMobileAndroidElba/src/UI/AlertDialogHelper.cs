@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Android.App;
 
 using Kontur.Elba.Mobile.Core.Logging;
@@ -7,6 +8,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
     public class AlertDialogHelper
     {
         private readonly ILog log;
+        private readonly List<AlertDialog> shown = new List<AlertDialog>();
 
         public AlertDialogHelper(ILog log)
         {
@@ -22,11 +24,24 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             try
             {
                 alertDialog.Show();
+                shown.RemoveAll(x => !x.IsShowing);
+                shown.Add(alertDialog);
             }
             catch (Java.Lang.RuntimeException rex)
             {
                 this.log.Warning("AlertDialogHelper -> ShowSafe()", rex);
             }
+        }
+
+        /// <summary>
+        /// Closes the dialogs shown here (alerts, wait windows, pickers) that are still open.
+        /// </summary>
+        public void HideAll()
+        {
+            foreach (var dialog in shown.ToArray())
+                if (dialog.IsShowing)
+                    dialog.Dismiss();
+            shown.Clear();
         }
     }
 }

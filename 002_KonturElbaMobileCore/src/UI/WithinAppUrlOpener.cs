@@ -35,8 +35,8 @@ namespace Kontur.Elba.Mobile.Core.UI
             if (ShouldOpenWithinApp(url))
             {
                 screenNavigator.GoTo(typeof(BrowserViewModel),
-                    screenHistory: skipCurrentScreen ? ScreenHistory.SkipCurrentScreen : ScreenHistory.Default,
-                    nextData: new BrowserViewModel.InitData(url, getUrlDelegate));
+                    history: skipCurrentScreen ? ScreenHistory.SkipCurrentScreen : ScreenHistory.Default,
+                    dataSource: new BrowserViewModel.InitData(url, getUrlDelegate));
                 return true;
             }
             return false;

@@ -65,7 +65,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure.PinCode
                 return false;
             }
 
-            screenNavigator.GoTo<PinCodeEnterViewModel>(data: new PinCodeEnterViewModel.InitData { AlreadyLogined = true });
+            screenNavigator.GoTo(typeof(PinCodeEnterViewModel), data: new PinCodeEnterViewModel.InitData { AlreadyLogined = true });
             return true;
         }
 

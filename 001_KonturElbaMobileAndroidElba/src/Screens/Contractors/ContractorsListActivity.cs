@@ -54,7 +54,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
         protected override void ClickOnFAB()
         {
             HideFloatMenu();
-            screenNavigator.GoTo(typeof(CreateContractorFromFocusViewModel), ScreenHistory.First, null);
+            screenNavigator.GoTo(typeof(CreateContractorFromFocusViewModel), ScreenHistory.First);
         }
 
         protected override void OnBind(ModelBinder binder)

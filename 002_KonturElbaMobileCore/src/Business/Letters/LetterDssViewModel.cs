@@ -196,7 +196,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Letters
         {
             StopPolling();
             await server.Pull();
-            screenNavigator.GoTo(typeof(LetterDetailViewModel), ScreenHistory.SkipMyself, currentLetterId);
+            screenNavigator.GoTo(typeof(LetterDetailViewModel), ScreenHistory.SkipMyself, currentLetterId, forBackPressed: true);
         }
 
         protected override async Task<MobileBeginDssOperationResult> RetryDssOperation()

@@ -598,7 +598,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
 					{
 						// Failed authentication after the pull means the account is gone. History
 						// is reset and the app returns to the pre-login screen.
-						screenNavigator.GoTo(PreloginScreenHelper.ModelType, ScreenHistory.Reset);
+						screenNavigator.GoTo(PreloginScreenHelper.ModelType, historyAction: ScreenHistory.Reset, remainOverlays: true, hideAllNotFullscreenOverlays: true);
 					}
 					catch (Exception exception)
 					{

@@ -28,7 +28,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Modals
         {
             // Goes to creation by tax number with ScreenHistory.Last, unlike the list screen,
             // which uses First.
-            screenNavigator.GoTo(typeof(CreateContractorFromFocusViewModel), ScreenHistory.Last, null);
+            screenNavigator.GoTo(typeof(CreateContractorFromFocusViewModel), ScreenHistory.Last);
         }
 
         protected override BaseAutocompleteListAdapter<ContractorAutocompleteItem> GetAdapter()

@@ -101,11 +101,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
                 });
 
             screenNavigator.GoTo(
-                actionResult.TargetViewModel, ScreenHistory.None, actionResult.Input,
-                continuation: data =>
+                actionResult.TargetViewModel,
+                callback: data =>
                 {
                     actionResult.Callback(data);
-                });
+                },
+                isModal: true);
         }
     }
 }
