@@ -1,4 +1,4 @@
-// Stand-in for the content service the app reads its articles and videos from (MarketingContent/ContentApi.cs): the feed of a small data file (content.json) and a blank placeholder for every picture it names.
+// Stand-in for the content service the app reads its articles and videos from (MarketingContent/ContentApi.cs): the feed of a small data file (content.json) and a blank placeholder (the printing's blank page) for every picture it names.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -22,14 +22,6 @@ namespace StubServer
 	{
 		private const string ContentFeedPath = "/mobile/content";
 		private const string ContentImagesPrefix = "/mobile/images/";
-		private static readonly Lazy<byte[]> ContentImage = new Lazy<byte[]>(() =>
-		{
-			using (var memory = new MemoryStream())
-			{
-				typeof(BackendServer).Assembly.GetManifestResourceStream("StubServer.content-image.png").CopyTo(memory);
-				return memory.ToArray();
-			}
-		});
 
 		/// <summary>
 		/// The outside services the stand-in also plays, before the mobile API: the chat service under /Chat/, and the
@@ -48,7 +40,7 @@ namespace StubServer
 				return WriteAnswerAsync(context, 200, System.Text.Encoding.UTF8.GetBytes(feed), "content");
 			}
 			if (path.StartsWith(ContentImagesPrefix, StringComparison.Ordinal) && context.Request.Method == "GET")
-				return WriteAnswerAsync(context, 200, ContentImage.Value, path);
+				return WriteAnswerAsync(context, 200, Printing.BlankPng(), path);
 			return next(context);
 		}
 	}
