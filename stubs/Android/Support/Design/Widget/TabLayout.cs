@@ -1,4 +1,4 @@
-// Stand-in for Android.Support.Design.Widget.TabLayout (Xamarin.Android.Support.Design): tabs with titles, one selected; selecting tells the listeners, and each tab has a view that a runner can tap.
+// Stand-in for Android.Support.Design.Widget.TabLayout and TabItem (Xamarin.Android.Support.Design): tabs with titles (a layout's TabItem children become tabs), one selected; selecting tells the listeners, and each tab has a view that a runner can tap.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -62,6 +62,19 @@ namespace Android.Support.Design.Widget
 			strip.AddView(tab.View, position, new LinearLayout.LayoutParams(0, LayoutParams.MatchParent, 1));
 			if (setSelected)
 				tab.Select();
+		}
+
+		/// <summary>A TabItem the layout puts in the tab layout becomes a tab with its text, as the real one does.</summary>
+		public override void AddView(View child, int index, ViewGroup.LayoutParams @params)
+		{
+			var item = child as TabItem;
+			if (item == null)
+			{
+				base.AddView(child, index, @params);
+				return;
+			}
+			var tab = NewTab().SetText(item.Text);
+			AddTab(tab);
 		}
 
 		public Tab GetTabAt(int index)
@@ -205,5 +218,17 @@ namespace Android.Support.Design.Widget
 				tab.Select();
 			}
 		}
+	}
+
+	/// <summary>A tab declared in a layout: its text (android:text).</summary>
+	public sealed class TabItem : View
+	{
+		public TabItem(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			string text;
+			Text = Android.Util.AttributeValues.Of(attrs).TryGetValue("text", out text) ? Android.Util.AttributeValues.ResolveString(context, text) : null;
+		}
+
+		internal string Text { get; }
 	}
 }
