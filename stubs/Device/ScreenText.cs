@@ -140,7 +140,15 @@ namespace DeviceRunner
 			if (recycler != null)
 				return recycler.GetAdapter() == null ? 0 : recycler.GetAdapter().ItemCount;
 			var adapterView = view as AdapterView;
-			return adapterView == null ? 0 : adapterView.Count;
+			try
+			{
+				return adapterView == null ? 0 : adapterView.Count;
+			}
+			catch (NullReferenceException)
+			{
+				// An adapter the app has not filled yet (a phone would not lay such a list out until it is).
+				return 0;
+			}
 		}
 
 		static string ButtonRole(View view)

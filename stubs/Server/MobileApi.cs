@@ -63,14 +63,10 @@ namespace StubServer
 				return null;
 			});
 
-			// The local database: nothing for the app to do; an uploaded file is taken and dropped.
-			Get("MobileDatabaseUpload/GetLocalDatabaseAction", c =>
-			{
-				c.RequireAccount();
-				return 0; // LocalDatabaseAction.None in the app
-			});
-			Post("MobileDatabaseUpload/ActionExecuted", c => Checked(c.RequireAccount()));
-			Post("MobileDatabaseUpload/UploadFile", c => Checked(c.RequireAccount()));
+			// The local database: what a test-only call asked of the user's app (none unless asked), done when the app says so or uploads it.
+			Get("MobileDatabaseUpload/GetLocalDatabaseAction", CommunicationsApi.GetLocalDatabaseAction);
+			Post("MobileDatabaseUpload/ActionExecuted", CommunicationsApi.DatabaseActionExecuted);
+			Post("MobileDatabaseUpload/UploadFile", CommunicationsApi.UploadDatabase);
 
 			// Organizations and their requisites.
 			Get("MobileOrganizations/List", OrganizationsList);

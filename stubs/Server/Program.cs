@@ -73,6 +73,8 @@ namespace StubServer
 			MobileApi.Map(routes);
 			CommunicationsApi.Map(routes);
 			adminRoutes["chat"] = ChatAdmin;
+			adminRoutes["letters"] = LettersAdmin;
+			adminRoutes["database"] = DatabaseAdmin;
 			PrintingApi.Map(routes);
 			ReportingApi.Map(routes);
 			adminRoutes["reporting"] = ReportingAdmin;
@@ -399,6 +401,9 @@ namespace StubServer
 		{
 			return context.Request.Query.Select(x => new KeyValuePair<string, string>(x.Key, x.Value.ToString()));
 		}
+
+		/// <summary>The request body as sent (a multipart upload's parts, say).</summary>
+		public byte[] Bytes => body;
 
 		public T Body<T>()
 		{

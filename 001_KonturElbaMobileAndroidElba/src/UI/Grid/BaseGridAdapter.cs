@@ -33,10 +33,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.Grid
         [CanBeNull]
         public Action<T> OnClick { protected get; set; }
         [NotNull]
-        public System.Collections.Generic.IList<T> Items { get; set; }
+        public System.Collections.Generic.IList<T> Items { get; set; } = new T[0];
 
         /// <summary>
-        /// Items must be set before the grid asks for Count.
+        /// Items is empty until set, so a grid given the adapter before its items counts none.
         /// </summary>
         public override int Count => Items.Count;
 
