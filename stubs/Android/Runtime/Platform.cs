@@ -23,6 +23,17 @@ namespace Android.Runtime
 		static readonly HashSet<string> granted = new HashSet<string>();
 		static readonly List<ExternalIntent> external = new List<ExternalIntent>();
 		static int backgroundWork;
+		static int process;
+		static readonly AsyncLocal<int> processOfWork = new AsyncLocal<int>();
+
+		/// <summary>
+		/// True for work that an app process started before the last Reset (it flows with the work, as the process would
+		/// own its threads): that process has ended, so its work sends nothing more.
+		/// </summary>
+		internal static bool FromEndedProcess
+		{
+			get { return processOfWork.Value != 0 && processOfWork.Value != Volatile.Read(ref process); }
+		}
 		static int httpRequests;
 
 		/// <summary>The app's private storage root (files, cache, shared_prefs, external-files below it). Settable by a runner before the app uses it; defaults to a folder under the temp folder.</summary>
@@ -46,6 +57,7 @@ namespace Android.Runtime
 		public static Application Start(Assembly appAssembly = null, Type applicationType = null)
 		{
 			Looper.PrepareMainLooper();
+			processOfWork.Value = Volatile.Read(ref process);
 			if (appAssembly != null)
 				ResourceReader.Initialize(appAssembly);
 			var application = applicationType == null ? new Application() : (Application)Activator.CreateInstance(applicationType);
@@ -61,6 +73,7 @@ namespace Android.Runtime
 		/// </summary>
 		public static void Reset()
 		{
+			Interlocked.Increment(ref process);
 			ActivityStack.Reset();
 			Dialog.Reset();
 			Android.Widget.Toast.TakeShown();

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Android.Net.AndroidClientHandler (Mono.Android): the platform HTTP handler; here .NET's own, with the requests in flight counted for a runner, and the device's host entries (Platform.Hosts) applied.
+// Stand-in for Xamarin.Android.Net.AndroidClientHandler (Mono.Android): the platform HTTP handler; here .NET's own, with the requests in flight counted for a runner, the device's host entries (Platform.MapHost) applied, and nothing sent for an app process that has ended.
 using System;
 using System.Net.Http;
 using System.Threading;
@@ -10,6 +10,9 @@ namespace Xamarin.Android.Net
 	{
 		protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
 		{
+			// Work of an app process that has ended (still running in this .NET process) sends nothing: it waits, as if gone.
+			if (global::Android.Runtime.Platform.FromEndedProcess)
+				await Task.Delay(Timeout.Infinite, cancellationToken).ConfigureAwait(false);
 			global::Android.Runtime.Platform.HttpRequestStarted();
 			try
 			{
