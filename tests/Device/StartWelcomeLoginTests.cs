@@ -122,9 +122,9 @@ namespace Tests.Device
             {
                 Assert.StartsWith("Screen: PreloginActivity\n", device.Screen);
                 Assert.Contains("  loginButton Button", device.Screen);
-                Assert.Contains("contentRecyclerView RecyclerView (2 items)", device.Screen);
+                Assert.Contains("contentRecyclerView RecyclerView (5 items)", device.Screen);
 
-                Assert.StartsWith("Screen: ElbaContentActivity \"Статьи и видео\"", device.Do("item contentRecyclerView 0"));
+                Assert.StartsWith("Screen: ElbaContentActivity \"Статьи и видео\"", device.Do("item contentRecyclerView 3"));
                 Assert.StartsWith("Screen: PreloginActivity", device.Do("back"));
                 Assert.StartsWith("Screen: RegistrationActivity \"Регистрация\"", device.Do("tap registrationButton"));
                 Assert.StartsWith("Screen: PreloginActivity", device.Do("back"));
