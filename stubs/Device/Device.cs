@@ -73,6 +73,12 @@ namespace DeviceRunner
 			"pick [PATH|cancel]   answer the app's request for a file or photo: pick the file at PATH (none: a blank photo), or cancel\n" +
 			"link URL             follow a link: the web page on the screen goes to URL (a redirect); else another app opens URL in the app\n" +
 			"install PACKAGE [SCHEME ...]  install another app on the phone (that opens links of these schemes)\n" +
+			"share FILE [TYPE]    another app shares FILE (a path on this machine) into the app (ACTION_SEND)\n" +
+			"alarm                the alarms the app set go off (as if their time had come)\n" +
+			"job                  the jobs the app scheduled run (as if their time had come)\n" +
+			"boot                 the phone restarts: the app's process ends, then BOOT_COMPLETED reaches its receivers\n" +
+			"network wifi|mobile  the phone moves to Wi-Fi or to mobile data\n" +
+			"token                the push service gives the app a new push token (the token refresh event)\n" +
 			"wait                 wait until the app is idle (UI queue, background work, HTTP calls), up to a minute\n" +
 			"quit                 stop the device\n";
 
@@ -165,10 +171,6 @@ namespace DeviceRunner
 
 		void Start(bool startServer, TextWriter serverLog)
 		{
-			var app = Assembly.Load(AppAssemblyName);
-			Platform.Reset();
-			Platform.DataDirectory = DataDirectory;
-
 			Endpoint = ResourceSettingsLoader.Instance.Get<ElbaEndpointSettings>();
 			int port = Endpoint.Port ?? (Endpoint.Protocol == "https" ? 443 : 80);
 			if (!startServer)
@@ -183,14 +185,24 @@ namespace DeviceRunner
 				ServerNote = "backend stand-in on " + Server.BaseUrl;
 			}
 
+			StartProcess();
+			OnUiThread(Platform.LaunchMainActivity);
+			Settle(CommandTimeout, TimeSpan.FromMilliseconds(150), 1000);
+			ThrowIfCrashed();
+		}
+
+		/// <summary>The app's process starts afresh: the platform forgets the one before, the app's static state is as a new process has it, and its Application is created.</summary>
+		void StartProcess()
+		{
+			var app = Assembly.Load(AppAssemblyName);
+			Platform.Reset();
+			Platform.DataDirectory = DataDirectory;
+			MapHosts();
 			var applicationType = app.GetTypes().FirstOrDefault(t => !t.IsAbstract && typeof(Application).IsAssignableFrom(t));
 			AppProcess.Restart(app);
 			var caller = SynchronizationContext.Current;
 			Platform.Start(app, applicationType);
 			SynchronizationContext.SetSynchronizationContext(caller);
-			OnUiThread(Platform.LaunchMainActivity);
-			Settle(CommandTimeout, TimeSpan.FromMilliseconds(150), 1000);
-			ThrowIfCrashed();
 		}
 
 		static bool ListeningWithoutUiContext(int port)
@@ -265,7 +277,7 @@ namespace DeviceRunner
 
 		/// <summary>
 		/// Runs the UI queue until the app is idle: no UI message due (nor one due within delayHorizonMillis), no background work
-		/// the platform started, no HTTP call in flight and no queued thread-pool work, for the quiet time in a row; false when the
+		/// the platform started, no HTTP call in flight (but those the backend stand-in holds for news) and no queued thread-pool work, for the quiet time in a row; false when the
 		/// timeout came first.
 		/// </summary>
 		public bool Settle(TimeSpan timeout, TimeSpan quiet, long delayHorizonMillis = 1000)
@@ -278,7 +290,7 @@ namespace DeviceRunner
 				CollectOutputs();
 				long next = Looper.MainLooper.NextDueIn;
 				bool soon = next >= 0 && next <= delayHorizonMillis;
-				bool busy = soon || Platform.BackgroundWorkCount > 0 || Platform.HttpRequestsInFlight > 0 || ThreadPool.PendingWorkItemCount > 0;
+				bool busy = soon || Platform.BackgroundWorkCount > 0 || Platform.HttpRequestsInFlight > CallsWaitingForNews || ThreadPool.PendingWorkItemCount > 0;
 				if (busy)
 					quietSince = -1;
 				else if (quietSince < 0)
@@ -463,6 +475,24 @@ namespace DeviceRunner
 					return true;
 				case "pick":
 					Pick(rest);
+					return true;
+				case "share":
+					Share(Required(rest, "share FILE [TYPE]"));
+					return true;
+				case "alarm":
+					FireAlarms(output);
+					return true;
+				case "job":
+					RunJobs(output);
+					return true;
+				case "boot":
+					Boot(output);
+					return true;
+				case "network":
+					SetNetwork(Required(rest, "network wifi|mobile"));
+					return true;
+				case "token":
+					RefreshPushToken();
 					return true;
 				case "link":
 					OpenLink(Required(rest, "link URL"));

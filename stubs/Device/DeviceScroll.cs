@@ -1,5 +1,6 @@
 // Stand-in for the phone that runs the app: the user's swipe through a list or a pager.
 using System.Globalization;
+using Android.Support.V4.View;
 using Android.Support.V7.Widget;
 
 namespace DeviceRunner
@@ -11,13 +12,19 @@ namespace DeviceRunner
 		{
 			string number;
 			var id = Split(argument, out number);
-			var recycler = FindView(id) as RecyclerView;
-			int n;
-			if (recycler == null)
+			var view = FindView(id);
+			var recycler = view as RecyclerView;
+			var pager = view as ViewPager;
+			if (recycler == null && pager == null)
 				throw new CommandException("'" + id + "' is not a list");
-			if (!int.TryParse(number, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) || recycler.GetAdapter() == null || n < 0 || n >= recycler.GetAdapter().ItemCount)
+			var count = recycler != null ? recycler.GetAdapter()?.ItemCount : pager.Adapter?.Count;
+			int n;
+			if (!int.TryParse(number, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) || count == null || n < 0 || n >= count)
 				throw new CommandException("'" + id + "' has no item " + number);
-			recycler.SmoothScrollToPosition(n);
+			if (recycler != null)
+				recycler.SmoothScrollToPosition(n);
+			else
+				pager.CurrentItem = n;
 		}
 	}
 }

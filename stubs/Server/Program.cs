@@ -84,9 +84,14 @@ namespace StubServer
 			adminRoutes["documents"] = DocumentsAdmin;
 			adminRoutes["dss-sagas"] = DssSagasAdmin;
 			adminRoutes["planned-payments"] = PlannedPaymentsAdmin;
+			CommunicationsApi.Map(routes);
+			adminRoutes["chat"] = ChatAdmin;
+			adminRoutes["letters"] = LettersAdmin;
+			adminRoutes["database"] = DatabaseAdmin;
 			var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.WebHost.UseKestrelCore().ConfigureKestrel(options => options.Listen(IPAddress.Loopback, port));
 			app = builder.Build();
+			app.Use(ServeOutsideServicesAsync);
 			app.Run(HandleAsync);
 		}
 

@@ -17,12 +17,23 @@ namespace Android.Runtime
 	/// press back, read the activity stack, dialogs, notifications and intents that left the app.
 	/// Views are read from each activity's <c>Window.DecorView</c> (and each dialog's).
 	/// </summary>
-	public static class Platform
+	public static partial class Platform
 	{
 		static string dataDirectory;
 		static readonly HashSet<string> granted = new HashSet<string>();
 		static readonly List<ExternalIntent> external = new List<ExternalIntent>();
 		static int backgroundWork;
+		static int process;
+		static readonly AsyncLocal<int> processOfWork = new AsyncLocal<int>();
+
+		/// <summary>
+		/// True for work that an app process started before the last Reset (it flows with the work, as the process would
+		/// own its threads): that process has ended, so its work sends nothing more.
+		/// </summary>
+		internal static bool FromEndedProcess
+		{
+			get { return processOfWork.Value != 0 && processOfWork.Value != Volatile.Read(ref process); }
+		}
 		static int httpRequests;
 
 		/// <summary>The app's private storage root (files, cache, shared_prefs, external-files below it). Settable by a runner before the app uses it; defaults to a folder under the temp folder.</summary>
@@ -46,6 +57,7 @@ namespace Android.Runtime
 		public static Application Start(Assembly appAssembly = null, Type applicationType = null)
 		{
 			Looper.PrepareMainLooper();
+			processOfWork.Value = Volatile.Read(ref process);
 			if (appAssembly != null)
 				ResourceReader.Initialize(appAssembly);
 			var application = applicationType == null ? new Application() : (Application)Activator.CreateInstance(applicationType);
@@ -56,11 +68,12 @@ namespace Android.Runtime
 
 		/// <summary>
 		/// Takes the app process down as if the device were restarted, before a new Start: activities, dialogs, toasts, the UI queue,
-		/// services, receivers, notifications, alarms, jobs, pending intents, open preferences, permissions, intents that left the app
+		/// services, receivers, notifications, alarms, jobs, pending intents, open preferences, permissions, the network (Wi-Fi again), intents that left the app
 		/// and the data folder setting are forgotten. Nothing of the app runs; files on disk stay.
 		/// </summary>
 		public static void Reset()
 		{
+			Interlocked.Increment(ref process);
 			ActivityStack.Reset();
 			Dialog.Reset();
 			Android.Views.ContextMenuBuilder.Shown = null;
@@ -85,6 +98,7 @@ namespace Android.Runtime
 			lock (external)
 				external.Clear();
 			GrantRequestedPermissions = true;
+			Android.Net.ConnectivityManager.Current = Android.Net.ConnectivityType.Wifi;
 			dataDirectory = null;
 		}
 
