@@ -79,7 +79,9 @@ namespace Tests.Device
                 Assert.DoesNotContain("ИП Лютиков", screen);
                 device.Do("back");
 
-                device.Do("menu filterItem");
+                screen = device.Do("menu filterItem");
+                Assert.DoesNotContain("money_form_chips", screen);
+                Assert.DoesNotContain("bank_account_chips", screen);
                 device.Do("tap счета");
                 device.Do("tap Выбрать...");
                 device.Do("item selectComboboxItemRecyclerView 1");
