@@ -12,8 +12,13 @@ namespace Kontur.Elba.Mobile.iOS.Storage.Lib.SQLite
     /// </summary>
     public class SQLiteConnection : global::SQLite.SQLiteConnection
     {
+        /// <summary>
+        /// Dates not stored as ticks are kept as SQLite's own date text, the form the core's SQL
+        /// compares them with: DATETIME('now','localtime') and a day's end 'yyyy-MM-dd 23:59:59'.
+        /// </summary>
         public SQLiteConnection(string databasePath, SQLiteOpenFlags openFlags, bool storeDateTimeAsTicks = true)
-            : base(databasePath, (global::SQLite.SQLiteOpenFlags)openFlags, storeDateTimeAsTicks)
+            : base(new global::SQLite.SQLiteConnectionString(databasePath, (global::SQLite.SQLiteOpenFlags)openFlags,
+                storeDateTimeAsTicks, dateTimeStringFormat: "yyyy'-'MM'-'dd' 'HH':'mm':'ss"))
         {
         }
 
