@@ -86,7 +86,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
                     }
                     
                     var context = ContextKeeper.Instance.SafetyGet(ContextGet.StartActivity);
-                    context.StartActivity(Intent.CreateChooser(intent, "Отправить"));
+                    context.StartActivity(Intent.CreateChooser(intent, actionResult.Title ?? "Отправить"));
                 });
         }
     }

@@ -97,7 +97,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 		private void BindDateBlock(ModelBinder binder)
 		{
 			binder.BindAction<Guid>(action => dateBlock.OnItemClick += t => action(Guid.Parse(t.ToString())),
-				id => Model.ChooseTimePeriod(id, false));
+				id => Model.ChooseTimePeriod(id));
 			binder.Bind(() => dateBlock.IsVisibleExtraChip, () => Model.ShowCustomChoosedPeriodFilter.ToVisible());
 			binder.Bind(
 				() => dateBlock.TextExtraChip,
@@ -121,7 +121,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 				}
 				else if (Model.GetMonths().ContainsValue(period) || Equals(period, Model.TodayPeriod))
 				{
-					Model.ChooseTimePeriod(Model.GetId(period), false);
+					Model.ChooseTimePeriod(Model.GetId(period));
 					dateBlock.SetCheckedChip(Model.GetId(period));
 				}
 			};

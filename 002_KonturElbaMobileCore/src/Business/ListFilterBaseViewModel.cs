@@ -74,7 +74,7 @@ namespace Kontur.Elba.Mobile.Core.Business
             return new NoActionResult();
         }
 
-        public IActionResult ChooseTimePeriod(Guid id, bool isCustomPeriodClicked)
+        public IActionResult ChooseTimePeriod(Guid id, bool isCustomPeriodClicked = false)
         {
             MobileNullablePeriod dictionaryValue = null;
             // An unknown id changes the period to null.

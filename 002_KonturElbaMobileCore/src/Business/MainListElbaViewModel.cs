@@ -202,6 +202,16 @@ namespace Kontur.Elba.Mobile.Core.Business
             AfterReload();
         }
 
+        /// <summary>
+        /// The screens' reload after an edit (force, forceReload): the lists are read again even
+        /// when loaded before; not forced, only lists never loaded are read. The awaiting screen
+        /// code goes on on its own context.
+        /// </summary>
+        public Task ReloadData(bool force = true, bool forceReload = true)
+        {
+            return force && forceReload || !Inited ? ReloadData(continueOnCapturedContext: true) : Task.CompletedTask;
+        }
+
         protected virtual void AfterReload()
         {
         }

@@ -31,9 +31,10 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// <summary>
         /// Opens the editor only if the line's operation type and document type are still in the
         /// reference lists for its form of money, direction and legal form. A blank document type
-        /// code is allowed. SingleOrDefault throws if two entries share a key.
+        /// code is allowed. SingleOrDefault throws if two entries share a key. rvoPlanInfo, a plan the
+        /// line pays, has no field in the editor: it opens the line alone.
         /// </summary>
-        public Task<IActionResult> GoToDetail(KdrLine kdrLine, KdrLineListFilterData filterData = null, System.Action<EditKdrLineViewModel> onModalResult = null)
+        public Task<IActionResult> GoToDetail(KdrLine kdrLine, KdrLineListFilterData filterData = null, System.Action<EditKdrLineViewModel> onModalResult = null, object rvoPlanInfo = null)
         {
             if (kdrLine == null)
                 return Task.FromResult((IActionResult) new NoActionResult());

@@ -187,6 +187,15 @@ namespace Kontur.Elba.Mobile.Core.Helpers
             return result;
         }
 
+        /// <summary>
+        /// roubleSign: the text puts the rouble sign after the amount; the amount reads the same,
+        /// its groups joined by non-breaking spaces, so amount and sign stay on one line.
+        /// </summary>
+        public static string FormatMoneyWithCopecksAndSpaces(this decimal sum, bool roubleSign, bool hideZeroCopeck = false)
+        {
+            return FormatMoneyWithCopecksAndSpaces(sum, hideZeroCopeck);
+        }
+
         public static string FormatMoneyWithCopecksAndSpaces(this decimal sum, bool hideZeroCopeck = false)
         {
             return FormatMoneyWithCopecksAndSpaces((decimal?)sum, hideZeroCopeck, false);

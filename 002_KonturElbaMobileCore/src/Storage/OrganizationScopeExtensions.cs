@@ -41,7 +41,10 @@ namespace Kontur.Elba.Mobile.Core.Storage
             return cout;
         }
 
-        public static decimal Sum<T>(this IOrganizationScope organizationScope, Expression<Func<T, bool>> predExpr, string fieldName)
+        /// <summary>
+        /// Without a field name, the entities' amount, their Sum column, is added up.
+        /// </summary>
+        public static decimal Sum<T>(this IOrganizationScope organizationScope, Expression<Func<T, bool>> predExpr, string fieldName = "Sum")
             where T : OrganizationEntity, new()
         {
             decimal res = organizationScope.Select<T>().Where(predExpr).Sum(fieldName);

@@ -218,12 +218,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
         }
 
         /// <summary>
-        /// true keeps the continuation on the captured context; the adapter cache is refreshed
-        /// before NotifyDataSetChanged so the rebound rows read fresh data.
+        /// forceReload skips any cached result; the adapter cache is refreshed before
+        /// NotifyDataSetChanged so the rebound rows read fresh data.
         /// </summary>
         private async Task RefreshListBody()
         {
-            await Model.ReloadData(true);
+            await Model.ReloadData(forceReload: true);
 
             this.adapter.OnCacheRefresh();
             adapter.NotifyDataSetChanged();

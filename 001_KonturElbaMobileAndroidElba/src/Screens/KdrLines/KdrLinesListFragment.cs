@@ -206,7 +206,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
         {
             // Back closes an open add-money menu and consumes the press. With the menu closed,
             // returning false leaves back handling to the caller.
-            fabAndSheetAnimator.HideMenu(animated: true);
+            fabAndSheetAnimator.HideMenu(generateClickTo: true);
         }
 
         public override bool OnBackPressed()
@@ -215,7 +215,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
             {
                 return false;
             }
-            fabAndSheetAnimator.HideMenu(animated: true);
+            fabAndSheetAnimator.HideMenu(generateClickTo: true);
             return true;
         }
 
@@ -332,9 +332,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
 
         private async Task refreshListBody()
         {
-            // Used after an edit has been detected; true keeps the continuation on the captured
-            // context.
-            await Model.ReloadData(true).ContinueWith(a =>
+            // force: true reloads even if the model thinks its data is current. It is used after
+            // an edit has been detected.
+            await Model.ReloadData(force: true).ContinueWith(a =>
             {
                 Model.UpdateTurnoversAndOtherDataIfNeed();
             });
@@ -353,9 +353,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
                 InitChips();
             }
 
-            // animated: false closes a menu left open when returning from a creation screen at
-            // once.
-            fabAndSheetAnimator?.HideMenu(animated: false);
+            // generateClickTo: false closes a menu left open when returning from a creation screen
+            // without triggering a click.
+            fabAndSheetAnimator?.HideMenu(generateClickTo: false);
 
             // The marker is set elsewhere when a payment changes. Without it, only the chips and
             // menu are refreshed.
@@ -436,7 +436,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
             // The callback closes the add-money sheet once the model has handled the action.
             return Model.CreateIncomingMoney(() =>
             {
-                fabAndSheetAnimator?.HideMenu(animated: false);
+                fabAndSheetAnimator?.HideMenu(generateClickTo: false);
             });
         }
 
@@ -444,7 +444,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
         {
             return Model.CreateOutcomingMoney(() =>
             {
-                fabAndSheetAnimator?.HideMenu(animated: false);
+                fabAndSheetAnimator?.HideMenu(generateClickTo: false);
             });
         }
 

@@ -225,15 +225,18 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines
 
         /// <summary>
         /// Does nothing when the menu is closed or an animation is running. With animated false it
-        /// snaps everything back at once, as OnResume and the create actions do.
+        /// snaps everything back at once, as OnResume and the create actions do; so it does with
+        /// generateClickTo false, a close that answers no click (a tap on the dimmed background,
+        /// back), which is animated as that click is.
         /// </summary>
-        public void HideMenu(bool animated = true)
+        public void HideMenu(bool animated = true, bool generateClickTo = true)
         {
             if (animationInProgress || !IsMenuOpened)
             {
                 return;
             }
             animationInProgress = true;
+            animated = animated && generateClickTo;
 
             IsMenuOpened = false;
             hideFabBackground(animated);

@@ -653,7 +653,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Contractors
             var sumKdrLinesWithoutCurrency = organizationScope.Sum<KdrLine>(
                 x => x.BankAccountId == null && x.IsCredit == isOutcoming
                      && x.ContractorId ==
-                     this.Contractor.Id, nameof(KdrLine.Sum));
+                     this.Contractor.Id);
 
             var sumListByCurrencyCharCode = new Dictionary<string, decimal>();
 
@@ -667,7 +667,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Contractors
                 var currencyCharCode = bankAccount.CurrencyCharCode;
                 var sum = organizationScope.Sum<KdrLine>(x => x.BankAccountId == bankAccount.Id
                                                               && x.IsCredit == isOutcoming
-                                                              && x.ContractorId == this.Contractor.Id, nameof(KdrLine.Sum));
+                                                              && x.ContractorId == this.Contractor.Id);
                 if (sum > 0)
                 {
                     // Several bank accounts can share a currency, so their totals are merged into

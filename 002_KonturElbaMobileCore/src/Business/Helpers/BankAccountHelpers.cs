@@ -156,7 +156,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
             return "р/с " + parts.FirstOrDefault() + "..." + parts.LastOrDefault() + " " + bankAccount.BankName;
         }
 
-        public static string AccountNumberSplit(string accountNumber)
+        public static string AccountNumberSplit(this string accountNumber)
         {
             return string.IsNullOrEmpty(accountNumber)
                 ? ""

@@ -35,5 +35,14 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
 			IsLockField = isLockField;
 			Sum = withSum;
 		}
+
+		/// <summary>
+		/// A new line offered the money a document still lacks of its linked payments
+		/// (relatedMoney) as its sum.
+		/// </summary>
+		public EditKdrLineViewModelInputData(bool isCredit, KdrLineListFilterData filterData, decimal relatedMoney)
+			: this(isCredit, filterData, null, false, relatedMoney)
+		{
+		}
 	}
 }

@@ -76,6 +76,15 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
         }
 
         /// <summary>
+        /// A self-insurance contribution paid is a write-off; the list's filter carries its tax
+        /// receiver and year to the editor.
+        /// </summary>
+        public IActionResult GoToCreateKdrLine(bool isSelfInsurancePayment, KdrLineListFilterData kdrLineFilterData)
+        {
+            return GoToCreateKdrLine(isCredit: isSelfInsurancePayment, filterData: kdrLineFilterData, onErrorCallback: null);
+        }
+
+        /// <summary>
         /// Demo mode wins over tariff: a demo install can create payments even with an unpaid
         /// organization.
         /// </summary>

@@ -40,6 +40,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
             return new KdrLineListFilterData(null, null, null, KdrLineIncomingFilterType.All, null, null);
         }
 
+        [Newtonsoft.Json.JsonConstructor]
         public KdrLineListFilterData(
             Contractor contractor,
             MobileFormOfMoney? formOfMoney,
@@ -57,6 +58,15 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
             BankAccount = bankAccount;
             SelfInsurancePayment = selfInsurancePayment;
             IsCustomChoosedPeriod = isCustomChoosedPeriod;
+        }
+
+        /// <summary>
+        /// A contractor's money of one direction (extraFilter: incoming or outgoing), nothing else
+        /// filtered.
+        /// </summary>
+        public KdrLineListFilterData(Contractor contractor, KdrLineIncomingFilterType? extraFilter)
+            : this(contractor, null, null, extraFilter, null, null)
+        {
         }
 
         public KdrLineListFilterData ChangeSelfInsuranceTaxReceiver(SelfInsurancePaymentFilter selfInsurancePayment)

@@ -184,7 +184,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
         {
             // Turnovers and the header are refreshed only after the reload finishes, in a
             // continuation that runs even if the reload fails.
-            return ReloadData(true)
+            return ReloadData()
                 .ContinueWith(a =>
                 {
                     UpdateTurnoversAndOtherDataIfNeed();
@@ -317,7 +317,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
 
         public override Task<IActionResult> GoToFilterScreen()
         {
-            return Task.FromResult<IActionResult>(GoToModalFullScreen<KdrLineListFilterViewModel, KdrLineListFilterData>(
+            return Task.FromResult(GoToModalFullScreen<KdrLineListFilterViewModel, KdrLineListFilterData>(
                 KdrLineViewBuilder.FilterData,
                 async data =>
                 {

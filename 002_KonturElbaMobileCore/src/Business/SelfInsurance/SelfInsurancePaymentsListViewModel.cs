@@ -67,7 +67,7 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
         /// The amount is formatted with spaces and a rouble sign, so this text reads right only
         /// while ShowOverpayments is true.
         /// </summary>
-        public string OverpaymentsTitle => "У вас переплата за этот год " + MoneyHelpers.FormatMoneyWithCopecksAndSpaces(Overpayments) + " ₽.";
+        public string OverpaymentsTitle => "У вас переплата за этот год " + MoneyHelpers.FormatMoneyWithCopecksAndSpaces(Overpayments, roubleSign: true) + " ₽.";
 
         /// <summary>
         /// Paid minus required for the chosen receiver only, e.g. 50 000 paid against 45 842
@@ -159,8 +159,8 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
             // receiver and year.
             var addResult =
                 kdrLineCreateService.GoToCreateKdrLine(
-                    isCredit: true,
-                    filterData: KdrLineViewBuilder.FilterData
+                    isSelfInsurancePayment: true,
+                    kdrLineFilterData: KdrLineViewBuilder.FilterData
                 );
             return Task.FromResult(addResult);
         }
@@ -211,7 +211,7 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
         {
             if (item.KdrLine != null)
             {
-                return goToMoneyHelpers.GoToDetail(item.KdrLine, KdrLineViewBuilder.FilterData);
+                return goToMoneyHelpers.GoToDetail(item.KdrLine, KdrLineViewBuilder.FilterData, rvoPlanInfo: null);
             }
             return Task.FromResult((IActionResult) new NoActionResult());
         }
@@ -295,8 +295,8 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
 
                             return ShareResult.ShareFile(
                                 filesService.GetFullName(savedFileNameWithFolder, FileStorageMode.AppPrivate),
-                                subject: "Шаблон заявления о переплате");
-                        }, title: "Скачиваем...");
+                                title: "Шаблон заявления о переплате");
+                        }, message: "Скачиваем...");
 
 
                     }

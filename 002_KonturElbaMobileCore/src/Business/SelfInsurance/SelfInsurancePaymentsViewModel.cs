@@ -52,7 +52,7 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
             // No warning when there is no overpayment.
             return overpayment <= 0
                 ? null
-                : "Переплата в этом году: " + overpayment.FormatMoneyWithCopecksAndSpaces() + " ₽";
+                : "Переплата в этом году: " + overpayment.FormatMoneyWithCopecksAndSpaces(roubleSign: true) + " ₽";
         }
 
         public object Output() => information;

@@ -103,11 +103,12 @@ namespace Kontur.Elba.Mobile.Core.ModelBinding.ViewModel
             return new PresentModalScreenActionResult(typeof(TViewModel), input, callback);
         }
 
-        public static GoToModalScreenActionResult
+        public static IActionResult
             GoToModalFullScreen<TViewModel, TInput>(TInput input, Action<object> callback)
             where TViewModel : ElbaViewModel, IInitableModel<TInput>, IModalPage
         {
-            // Builds a full-screen modal result but returns it as the base modal result type.
+            // Builds a full-screen modal result and returns it as a plain action result, so a caller
+            // can hand it to Task.FromResult as the Task<IActionResult> its screen returns.
             return new GoToModalFullScreenActionResult(typeof(TViewModel), input, callback);
         }
 

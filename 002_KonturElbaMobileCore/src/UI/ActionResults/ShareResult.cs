@@ -44,14 +44,20 @@ namespace Kontur.Elba.Mobile.Core.UI.ActionResults
         /// Single file wrapped into one-element arrays, so consumers always read arrays; Email
         /// stays null.
         /// </summary>
-        public static ShareResult ShareFile(string fileName, string subject)
+        public static ShareResult ShareFile(string fileName, string subject = null, string title = null)
         {
             return new ShareResult
             {
-                Subject = new []{ subject }, 
-                FilePath = new []{ fileName}
+                Subject = subject == null ? null : new []{ subject }, 
+                FilePath = new []{ fileName},
+                Title = title
             };
         }
+
+        /// <summary>
+        /// The title of the chooser the share opens; null leaves the usual one.
+        /// </summary>
+        public string Title { get; private set; }
 
         /// <summary>
         /// Returns the array it gets unchanged.

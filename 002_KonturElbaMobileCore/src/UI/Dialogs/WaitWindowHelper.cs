@@ -38,10 +38,10 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
             return await Wait(action, "Загружаем данные");
         }
 
-        public async Task<IActionResult> Wait(Func<Task<IActionResult>> action, String title)
+        public async Task<IActionResult> Wait(Func<Task<IActionResult>> action, String message)
         {
             return await dialogs.NewWaitWindow()
-                .SetWaitText(title)
+                .SetWaitText(message)
                 .SetUncancelable(true)
                 .SetAction(action)
                 .ShowAsync();

@@ -37,7 +37,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
                 // A filled comment goes on a second line under the bank name; otherwise nothing is
                 // appended.
                 var comment = data.BankAccount.Comment.IsFilled() ? string.Concat("\n", data.BankAccount.Comment) : "";
-                bankAccountTextView.Text = BankAccountHelpers.AccountNumberSplit(data.BankAccount.AccountNumber);
+                bankAccountTextView.Text = data.BankAccount.AccountNumber.AccountNumberSplit();
                 nameTextView.Text = data.BankAccount.BankName + comment;
                 nameTextView.Visibility = ViewStates.Visible;
                 iconImageView.Visibility = ViewStates.Visible;

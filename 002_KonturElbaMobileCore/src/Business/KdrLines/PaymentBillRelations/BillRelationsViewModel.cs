@@ -201,13 +201,13 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines.PaymentBillRelations
             var relatedMoney = Sum - RelatedMoney > 0 ? Sum - RelatedMoney : 0;
 
             var filter = new KdrLineListFilterData(
-                contractor, null, null,
-                isIncoming ? KdrLineIncomingFilterType.Incoming : KdrLineIncomingFilterType.Outgoing, null, null);
+                contractor,
+                extraFilter: isIncoming ? KdrLineIncomingFilterType.Incoming : KdrLineIncomingFilterType.Outgoing);
 
             var data = new EditKdrLineViewModelInputData(
                 isIncoming,
                 filter,
-                withSum: relatedMoney.GetValueOrDefault());
+                relatedMoney: relatedMoney.GetValueOrDefault());
             // UpdateData runs when the modal page closes and receives the edit view model.
             return new GoToModalFullScreenActionResult(typeof(EditKdrLineViewModel), data, UpdateData);
         }
