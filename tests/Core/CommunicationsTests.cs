@@ -225,9 +225,9 @@ namespace Tests.Core
                 this.record = record;
             }
 
-            public void OpenUrl(string url, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false) => record.Add("url " + url);
+            public void OpenUrl(string url, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false, bool removeAuthorizationPage = false) => record.Add("url " + url);
 
-            public Task OpenUrl(Func<Task<string>> getUrlDelegate, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false)
+            public Task OpenUrl(Func<Task<string>> getUrlDelegate, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false, bool removeAuthorizationPage = false)
             {
                 record.Add("url");
                 return Task.CompletedTask;

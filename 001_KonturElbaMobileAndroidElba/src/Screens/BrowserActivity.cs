@@ -37,6 +37,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
             // Subscribes with += so each Bind call adds another handler to the delegate.
             binder.BindAction(action => OpenInBrowser += action, Model.OpenUrlInBrowserAsync);
 
+            var authorizationUrl = Model.CurrentUrl;
             var webClient = new ElbaWebViewClient(
                 onLoaded: () => progressBar.Visibility = ViewStates.Gone,
                 onUrlChanged: url =>
@@ -44,6 +45,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
                     // Called from OnPageStarted, so the model holds the URL of every page the user
                     // navigates to, redirects included.
                     Model.CurrentUrl = url;
+                    if (Model.RemoveAuthorizationPage && url != authorizationUrl)
+                        webView.ClearHistory();
                 });
             webView.SetWebViewClient(webClient);
             

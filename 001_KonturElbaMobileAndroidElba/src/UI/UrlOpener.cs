@@ -38,14 +38,14 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
         /// Returns early with no connection. A non-network URL no activity can handle is only
         /// logged, since starting it would throw.
         /// </summary>
-        public void OpenUrl(string url, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false)
+        public void OpenUrl(string url, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false, bool removeAuthorizationPage = false)
         {
             if (withinAppUrlOpener.ShowErrorIfNotConnected())
                 return;
 
             if (openInApp)
             {
-                if (withinAppUrlOpener.TryOpenWithinApp(url, null, skipCurrentScreen))
+                if (withinAppUrlOpener.TryOpenWithinApp(url, null, skipCurrentScreen, removeAuthorizationPage))
                     return;
             }
 
@@ -74,7 +74,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
         /// opener can fetch it again. Unlike the string overload, no handler check is done before
         /// starting the intent.
         /// </summary>
-        public async Task OpenUrl(Func<Task<string>> getUrlDelegate, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false)
+        public async Task OpenUrl(Func<Task<string>> getUrlDelegate, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false, bool removeAuthorizationPage = false)
         {
             if (withinAppUrlOpener.ShowErrorIfNotConnected())
                 return;
@@ -83,7 +83,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
             if (openInApp)
             {
-                if (withinAppUrlOpener.TryOpenWithinApp(url, getUrlDelegate, skipCurrentScreen))
+                if (withinAppUrlOpener.TryOpenWithinApp(url, getUrlDelegate, skipCurrentScreen, removeAuthorizationPage))
                     return;
             }
 

@@ -16,6 +16,11 @@ namespace Kontur.Elba.Mobile.Core.Business
 
 		public string CurrentUrl { get; set; }
 
+		/// <summary>
+		/// The first page is a login to the web: once it has led on, it leaves the page's history.
+		/// </summary>
+		public bool RemoveAuthorizationPage { get; private set; }
+
 		public BrowserViewModel(IUrlOpener urlOpener)
 		{
 			this.urlOpener = urlOpener;
@@ -24,6 +29,7 @@ namespace Kontur.Elba.Mobile.Core.Business
 		public void Init(InitData data)
 		{
 			CurrentUrl = data.Url;
+			RemoveAuthorizationPage = data.RemoveAuthorizationPage;
 			getUrlDelegate = data.GetUrlDelegate;
 		}
 
@@ -49,6 +55,8 @@ namespace Kontur.Elba.Mobile.Core.Business
 			public string Url { get; }
 			
 			public Func<Task<string>> GetUrlDelegate { get; }
+
+			public bool RemoveAuthorizationPage { get; set; }
 
 			public InitData(string url, Func<Task<string>> getUrlDelegate = null)
 			{

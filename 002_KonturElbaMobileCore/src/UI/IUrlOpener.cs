@@ -8,8 +8,8 @@ namespace Kontur.Elba.Mobile.Core.UI
     /// </summary>
     public interface IUrlOpener
     {
-        void OpenUrl(string url, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false);
+        void OpenUrl(string url, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false, bool removeAuthorizationPage = false);
 
-        Task OpenUrl(Func<Task<string>> getUrlDelegate, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false);
+        Task OpenUrl(Func<Task<string>> getUrlDelegate, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false, bool removeAuthorizationPage = false);
     }
 }

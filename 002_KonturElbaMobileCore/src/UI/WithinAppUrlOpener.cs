@@ -30,13 +30,13 @@ namespace Kontur.Elba.Mobile.Core.UI
         /// Returns true only when the URL was routed to the in-app browser screen; on false nothing
         /// is opened here. getUrlDelegate is passed unchanged to the browser screen.
         /// </summary>
-        public bool TryOpenWithinApp(string url, Func<Task<string>> getUrlDelegate = null, bool skipCurrentScreen = false)
+        public bool TryOpenWithinApp(string url, Func<Task<string>> getUrlDelegate = null, bool skipCurrentScreen = false, bool removeAuthorizationPage = false)
         {
             if (ShouldOpenWithinApp(url))
             {
                 screenNavigator.GoTo(typeof(BrowserViewModel),
                     history: skipCurrentScreen ? ScreenHistory.SkipCurrentScreen : ScreenHistory.Default,
-                    dataSource: new BrowserViewModel.InitData(url, getUrlDelegate));
+                    dataSource: new BrowserViewModel.InitData(url, getUrlDelegate) { RemoveAuthorizationPage = removeAuthorizationPage });
                 return true;
             }
             return false;

@@ -87,6 +87,12 @@ namespace Android.Webkit
 			Load(url, null);
 		}
 
+		/// <summary>The pages before the current one are forgotten.</summary>
+		public void ClearHistory()
+		{
+			history.RemoveRange(0, Math.Max(0, history.Count - 1));
+		}
+
 		public void PostUrl(string url, byte[] postData)
 		{
 			Load(url, postData);

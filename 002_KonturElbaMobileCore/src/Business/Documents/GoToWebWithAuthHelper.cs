@@ -32,12 +32,12 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
             if(deviceInfo.IsOldUrlAndroid())
             {
                 string urlOld = $"{elbaEndpoint.GetBaseServerUrl()}/{url}";
-                return new GoToUrlActionResult(urlOld, openInApp: true, skipCurrentScreen: skipCurrentScreen);
+                return new GoToUrlActionResult(urlOld, shouldRemoveAuthorizationPage: true, skipCurrentScreen: skipCurrentScreen);
             }
             
             return new GoToUrlActionResult(
                 async () => $"{(await oneTimeTokenApi.GenerateToken()).LoginUrl}&{queryString}",
-                openInApp: true,
+                shouldRemoveAuthorizationPage: true,
                 skipCurrentScreen: skipCurrentScreen);
         }
     }

@@ -52,7 +52,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Szvm
                 case DssErrorState.Warning:
                     // Needs ReportingTask from Init; the task list stays in history so back from
                     // the browser task returns to it.
-                    return taskNavigator.GoToWebTask(ReportingTask, skipCurrentScreen: false);
+                    return taskNavigator.GoToWebTask(ReportingTask, discardOtherTasksOnBack: false);
                 case DssErrorState.RequisitesWarning:
                     return RequisitesHelpers.GoToConfigurationOfRequisites(elbaWebLinkHelper, deviceInfo, elbaEndpoint);
                 default:

@@ -125,7 +125,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
 					// saga lookup nor the employee list is reached.
 					if (dssTaskInfoResult.Status != MobileSzvmTaskInfoDss.TaskStatus.Ok)
 					{
-						return ViewModelsGotoHelpes.GoToFullscreen<SzvmDssErrorViewModel, SzvmDssErrorViewModel.InitData>(new SzvmDssErrorViewModel.InitData
+						return ViewModelsGotoHelpes.GoToFullscreen(new SzvmDssErrorViewModel.InitData
 						{
 							State = DssHelper.ConvertSzvmErrorStateToDSS(dssTaskInfoResult.Status),
 							Title = dssTaskInfoResult.Error.Title,
@@ -141,10 +141,10 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
 					// started over from the employee list.
 					if (startedSaga != null)
 					{
-						return ViewModelsGotoHelpes.GoToFullscreen<SzvmDssViewModel, SzvmDssViewModel.InitData>(new SzvmDssViewModel.InitData(startedSaga, reportingTask.Task, MobileDCType.Szvm), ScreenHistory.Push);
+						return ViewModelsGotoHelpes.GoToFullscreen(new SzvmDssViewModel.InitData(startedSaga, reportingTask.Task, MobileDCType.Szvm), ScreenHistory.Push);
 					}
 
-					return ViewModelsGotoHelpes.GoToFullscreen<SzvmListViewModel, SzvmListViewModel.InitData>(new SzvmListViewModel.InitData(reportingTask.Task,
+					return ViewModelsGotoHelpes.GoToFullscreen(new SzvmListViewModel.InitData(reportingTask.Task,
 							dssTaskInfoResult.Employees.Select(x => new SzvmListViewModel.InitData.Employee
 							{
 								Name = x.Fio,
@@ -218,7 +218,11 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
 			return GoToWebTask(reportingTask.Task);
 		}
 
-		public IActionResult GoToWebTask(ReportingTask reportingTask, bool skipCurrentScreen = false)
+		/// <summary>
+		/// discardOtherTasksOnBack: back from the web task does not come to the screen that opened
+		/// it, which the web task replaces, as with skipCurrentScreen.
+		/// </summary>
+		public IActionResult GoToWebTask(ReportingTask reportingTask, bool skipCurrentScreen = false, bool discardOtherTasksOnBack = false)
 		{
 			// On these devices the raw task URL is opened directly, without the link lookup and
 			// without the analytics event.
@@ -236,7 +240,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
 			}
 
 			// The URL is resolved lazily through GetTaskUrl when the result is executed.
-			return new GoToUrlActionResult(() => GetTaskUrl(reportingTask), true, skipCurrentScreen);
+			return new GoToUrlActionResult(() => GetTaskUrl(reportingTask), true, skipCurrentScreen || discardOtherTasksOnBack);
 		}
 
 		private async Task<string> GetTaskUrl(ReportingTask reportingTask)
@@ -293,7 +297,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
 						Title = "Страховые взносы"
 					}, screenHistory);
 				case MobileSelfInsuranceTaskInfo.TaskStatus.PATENTS:
-					return ViewModelsGotoHelpes.GoToFullscreen<SelfInsurancePatentsListViewModel, SelfInsurancePatentsListViewModel.InitData>(new SelfInsurancePatentsListViewModel.InitData(result, reportingTask, true), screenHistory);
+					return ViewModelsGotoHelpes.GoToFullscreen(new SelfInsurancePatentsListViewModel.InitData(result, reportingTask, true), screenHistory);
 				default:
 					return new AlertActionResult("Неизвестная ошибка");
 			}

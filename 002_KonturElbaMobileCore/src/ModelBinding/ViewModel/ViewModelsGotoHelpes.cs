@@ -36,5 +36,16 @@ namespace Kontur.Elba.Mobile.Core.ModelBinding.ViewModel
         {
             return new GoToFullscreenActionResult(typeof(TViewModel), screenHistory, data);
         }
+
+        /// <summary>
+        /// The screen is the view model that declares TData: each screen's InitData is nested in it.
+        /// </summary>
+        public static GoToFullscreenActionResult GoToFullscreen<TData>(
+            TData data,
+            ScreenHistory screenHistory = ScreenHistory.Push)
+            where TData : class
+        {
+            return new GoToFullscreenActionResult(typeof(TData).DeclaringType, screenHistory, data);
+        }
     }
 }

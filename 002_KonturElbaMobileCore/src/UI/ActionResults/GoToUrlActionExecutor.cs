@@ -21,11 +21,11 @@ namespace Kontur.Elba.Mobile.Core.UI.ActionResults
         {
             if (actionResult.GetUrlDelegate == null)
             {
-                urlOpener.OpenUrl(actionResult.Url, false, actionResult.OpenInApp, actionResult.SkipCurrentScreen);
+                urlOpener.OpenUrl(actionResult.Url, false, actionResult.OpenInApp, actionResult.SkipCurrentScreen, actionResult.ShouldRemoveAuthorizationPage);
             }
             else
             {
-                await urlOpener.OpenUrl(actionResult.GetUrlDelegate, false, actionResult.OpenInApp, actionResult.SkipCurrentScreen);
+                await urlOpener.OpenUrl(actionResult.GetUrlDelegate, false, actionResult.OpenInApp, actionResult.SkipCurrentScreen, actionResult.ShouldRemoveAuthorizationPage);
             }
         }
     }
