@@ -122,7 +122,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Chat
 				var goToAndReset = container?.Get<PreloginScreenHelper>();
 				if (goToAndReset != null)
 				{
-					container?.Get<GoToActionExecutor>()?.Execute(goToAndReset.GoToAndReset(null));
+					container?.Get<GoToActionExecutor>()?.Execute(goToAndReset.GoToAndReset());
 				}
 			}
 		}

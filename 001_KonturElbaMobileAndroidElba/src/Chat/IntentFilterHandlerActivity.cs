@@ -66,7 +66,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Chat
 				var goToAndReset = container?.Get<PreloginScreenHelper>();
 				if (goToAndReset != null)
 				{
-					goToAction?.Execute(goToAndReset.GoToAndReset(null));
+					goToAction?.Execute(goToAndReset.GoToAndReset());
 				}
 
 				return;

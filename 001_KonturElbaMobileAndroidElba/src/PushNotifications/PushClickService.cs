@@ -86,7 +86,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.PushNotifications
                 // Records the screen model currently shown so the processor can take it into
                 // account when handling the tap.
                 PushNotificationProcessor.CurrentViewModelType = (ActivityKeeper.Instance.Activity as IBaseElbaActivity)?.GetModel()?.GetType();
-                pushNotificationProcessor.OnClick(type, dataString, insideApplication: true);
+                pushNotificationProcessor.OnClick(type, dataString, inApplication: true);
             }
             else
             {

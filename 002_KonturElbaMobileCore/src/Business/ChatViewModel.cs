@@ -720,8 +720,8 @@ namespace Kontur.Elba.Mobile.Core.Business
                 return dialogs
                 .NewMenu()
                 .AddButtons(new MenuItem("Отправить снова", () => ResendMessage(chatMessage)),
-                    new MenuItem("Удалить", () => DeleteMessage(chatMessage.Id), isDestructive: true))
-                .SetCancelable(true)
+                    new MenuItem("Удалить", () => DeleteMessage(chatMessage.Id), highlightning: true))
+                .SetCancelable()
                 .ShowAsync();
             }
             return dialogs
@@ -778,7 +778,7 @@ namespace Kontur.Elba.Mobile.Core.Business
 
         private Stream CreateStream(Guid id, string fileName)
         {
-            return filesService.Create(ChatHelpers.GetFullFilePath(id, fileName), FileStorageMode.AppPrivate);
+            return filesService.Create(id.GetFullFilePath(fileName), FileStorageMode.AppPrivate);
         }
 
         private Stream OpenStream(ChatFileView fileMessage)

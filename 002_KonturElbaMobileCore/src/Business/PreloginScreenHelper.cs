@@ -28,7 +28,7 @@ namespace Kontur.Elba.Mobile.Core.Business
         /// <summary>
         /// Carries alert data to show on arrival, with history reset.
         /// </summary>
-        public GoToActionResult GoToAndReset(AlertData alertData)
+        public GoToActionResult GoToAndReset(AlertData alertData = null)
         {
             return new GoToActionResult(ModelType, ScreenHistory.Reset, alertData);
         }

@@ -289,7 +289,7 @@ namespace Kontur.Elba.Mobile.Core.Chat
             return GetFullFilePath(chatFileView.Id, chatFileView.ChatFile.OriginalFileName);
         }
 
-        public static string GetFullFilePath(Guid id, string fileName)
+        public static string GetFullFilePath(this Guid id, string fileName)
         {
             // The file name is cleared before it is put into the "chat/{id}/" path.
             return $"chat/{id}/{Files.FileHelpers.ClearFileName(fileName)}";

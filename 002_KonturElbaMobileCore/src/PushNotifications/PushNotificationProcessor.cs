@@ -82,7 +82,7 @@ namespace Kontur.Elba.Mobile.Core.PushNotifications
         /// clear CurrentViewModelType. Unauthenticated login pushes return early and skip that
         /// reset.
         /// </summary>
-        public void OnClick(MobilePushNotificationType type, string dataString, bool insideApplication)
+        public void OnClick(MobilePushNotificationType type, string dataString, bool inApplication)
         {
             SendAnalitics(type.GetFirstDeclaredName());
 
@@ -278,7 +278,7 @@ namespace Kontur.Elba.Mobile.Core.PushNotifications
             var newTaskCount = JToken.Parse(dataString).Value<int>("NewTaskCount");
             if (newTaskCount > 0)
                 badgeCounterRepository.Save(BadgeCounterType.ReportsBadgeCounter, newTaskCount);
-            taskListUpdateMarker.SetNeedUpdate(true);
+            taskListUpdateMarker.SetNeedUpdate();
         }
 
         public void SendAnalitics(string action)

@@ -6,6 +6,14 @@ namespace Kontur.Elba.Mobile.Core.UI
         {
         }
 
+        /// <summary>
+        /// An alert of one text with no title, as AlertActionResult(string) shows it.
+        /// </summary>
+        public AlertData(string message)
+        {
+            Message = message;
+        }
+
         public AlertData(string title, string message)
         {
             Title = title;

@@ -55,11 +55,14 @@ namespace Kontur.Elba.Mobile.Core.UI
             IsDestructive = isDestructive;
         }
 
-        public MenuItem(string name, Func<IActionResult> click, bool isDestructive = false)
+        /// <summary>
+        /// A highlighted item is shown as a destructive one, the one highlight a menu item has.
+        /// </summary>
+        public MenuItem(string name, Func<IActionResult> click, bool isDestructive = false, bool highlightning = false)
         {
             Name = name;
             Click = click;
-            IsDestructive = isDestructive;
+            IsDestructive = isDestructive || highlightning;
         }
     }
 }

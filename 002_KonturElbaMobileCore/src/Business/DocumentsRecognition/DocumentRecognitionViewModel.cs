@@ -193,8 +193,8 @@ namespace Kontur.Elba.Mobile.Core.Business.DocumentsRecognition
                 .SetTitle(platform == MobilePlatform.Android ? "Удалить сканы?" : null)
                 .SetMainButton(
                     new ButtonForAlert("Удалить", () => CancelOrDeleteRecognition()),
-                    isDestructive: platform == MobilePlatform.Ios)
-                .SetHideButton(new ButtonForAlert("Отменить"), isDestructive: false)
+                    asHideButton: platform == MobilePlatform.Ios)
+                .SetHideButton(new ButtonForAlert("Отменить"), asMainButton: false)
                 .AsMenuWhenIos(true, true)
                 .ShowAsync();
         }

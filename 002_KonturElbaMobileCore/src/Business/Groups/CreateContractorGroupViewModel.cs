@@ -44,7 +44,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Groups
 			var group = groupRepository.CreateContractorGroup(GroupName);
 			newContractorGroupItem = new ContractorGroupItem(group.Id, GroupName);
 			NeedSave = true;
-			return new CloseCurrentAndPreviosScreensActionResult(0);
+			return new CloseCurrentAndPreviosScreensActionResult();
 		}
 
 		/// <summary>

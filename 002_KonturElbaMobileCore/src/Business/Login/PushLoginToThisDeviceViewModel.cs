@@ -248,7 +248,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Login
             var result = await loginCompleter.Complete(SuccessResult.Authentication, Login);
             return result.Success
                 ? result.ActionResult
-                : new CloseScreenAndShowAlertResult(result.Error);
+                : new CloseScreenAndShowAlertResult(result.Error, buttonForClose: null, buttonForChat: null);
         }
 
         /// <summary>

@@ -100,7 +100,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Login
 
                 // Reset clears the screen history, so Back cannot return to the registration
                 // screens after sign-in.
-                return new GoToActionResult(typeof(PinCodeFirstSetViewModel), data: new FirstLoginCompleteViewModel.InitData(true, authenticationContext?.UserType), screenHistory: ScreenHistory.Reset);
+                return new GoToActionResult(typeof(PinCodeFirstSetViewModel), model: new FirstLoginCompleteViewModel.InitData(true, authenticationContext?.UserType), screenHistory: ScreenHistory.Reset);
             }
             finally
             {

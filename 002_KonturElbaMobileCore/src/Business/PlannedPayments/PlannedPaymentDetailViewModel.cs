@@ -236,7 +236,7 @@ namespace Kontur.Elba.Mobile.Core.Business.PlannedPayments
 			{
 				return await dialogs.NewAlert()
 					.SetMessage("С этой платёжкой связано списание")
-					.SetMainButton(new ButtonForAlert("Удалить списание", async () => await DoDelete(true)), isDestructive: true)
+					.SetMainButton(new ButtonForAlert("Удалить списание", async () => await DoDelete(true)), isCancel: true)
 					.SetSecondButton(new ButtonForAlert("Оставить списание", async () => await DoDelete(false)))
 					.ShowAsync();
 			}

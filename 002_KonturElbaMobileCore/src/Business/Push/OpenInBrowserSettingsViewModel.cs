@@ -95,7 +95,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Push
 		private Task<IActionResult> DisableTwoFactorAuthentication()
 		{
 			return this.dialogs.NewWaitWindow().SetWaitText("Включение входа по паролю")
-				.SetAction(async () =>
+				.SetAction<IActionResult>(async () =>
 				{
 					try
 					{

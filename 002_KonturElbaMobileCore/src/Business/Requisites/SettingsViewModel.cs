@@ -232,7 +232,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
 			{
 				if (InDemoMode)
 				{
-					alert.Show(new AlertData("Возможность недоступна в демоверсии", null), new ButtonForAlert("ОК"), false, onFinishWithResult: () => new NoActionResult());
+					alert.Show(new AlertData("Возможность недоступна в демоверсии"), new ButtonForAlert("ОК"), false, onFinishWithResult: () => new NoActionResult());
 					return;
 				}
 				SetSelectedMobilePushNotificationType(new[] { PushNotificationType.PaymentImported }, value);
@@ -253,7 +253,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
 			{
 				if (InDemoMode)
 				{
-					alert.Show(new AlertData("Возможность недоступна в демоверсии", null), new ButtonForAlert("ОК"), false, onFinishWithResult: () => new NoActionResult());
+					alert.Show(new AlertData("Возможность недоступна в демоверсии"), new ButtonForAlert("ОК"), false, onFinishWithResult: () => new NoActionResult());
 					return;
 				}
 				SetSelectedMobilePushNotificationType(new[] { PushNotificationType.Task, PushNotificationType.ReportStatusChanged, PushNotificationType.LetterReceived }, value);
@@ -267,7 +267,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
 			{
 				if (InDemoMode)
 				{
-					alert.Show(new AlertData("Возможность недоступна в демоверсии", null), new ButtonForAlert("ОК"), false, onFinishWithResult: () => new NoActionResult());
+					alert.Show(new AlertData("Возможность недоступна в демоверсии"), new ButtonForAlert("ОК"), false, onFinishWithResult: () => new NoActionResult());
 					return;
 				}
 				SetSelectedMobilePushNotificationType(new[] { PushNotificationType.SpecialOffers }, value);

@@ -10,7 +10,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Szvm
         {
             return Value;
         }
-        public void SetNeedUpdate(bool value)
+        public void SetNeedUpdate(bool value = true)
         {
             Value = value;
         }

@@ -12,7 +12,7 @@ namespace Kontur.Elba.Mobile.Core.UI.ActionResults
     {
         public int SkipScreens { get; private set; }
 
-        public CloseCurrentAndPreviosScreensActionResult(int skipScreens)
+        public CloseCurrentAndPreviosScreensActionResult(int skipScreens = 0)
         {
             SkipScreens = skipScreens;
         }

@@ -8,11 +8,14 @@ namespace Kontur.Elba.Mobile.Core.UI.ActionResults
     /// </summary>
     public class CloseScreenAndShowAlertResult : IActionResult
     {
-        public CloseScreenAndShowAlertResult(string message, ButtonForAlert mainButton = null, ButtonForAlert hideButton = null)
+        /// <summary>
+        /// The close button is the alert's main one, the button to the support chat its hide one.
+        /// </summary>
+        public CloseScreenAndShowAlertResult(string message, ButtonForAlert buttonForClose = null, ButtonForAlert buttonForChat = null)
         {
             AlertMessage = new AlertData {Message = message};
-            MainButton = mainButton;
-            HideButton = hideButton;
+            MainButton = buttonForClose;
+            HideButton = buttonForChat;
         }
 
         /// <summary>

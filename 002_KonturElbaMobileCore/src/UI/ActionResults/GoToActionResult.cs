@@ -16,6 +16,14 @@ namespace Kontur.Elba.Mobile.Core.UI.ActionResults
             TargetViewModel = targetViewModelType;
         }
 
+        /// <summary>
+        /// The data the target screen is initialized with, given as its model.
+        /// </summary>
+        public GoToActionResult(Type targetViewModelType, object model, ScreenHistory screenHistory = ScreenHistory.Push)
+            : this(targetViewModelType, screenHistory, model)
+        {
+        }
+
         public ScreenHistory ScreenHistory { get; set; }
 
         public object Data { get; private set; }

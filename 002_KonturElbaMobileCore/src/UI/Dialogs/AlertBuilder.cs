@@ -87,10 +87,14 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
         public AlertBuilder SetMainButton(Action onClick, bool isDestructive = false)
             => SetMainButton(new ButtonForAlert("ОК", onClick), isDestructive);
 
-        public AlertBuilder SetMainButton(ButtonForAlert button, bool isDestructive = false)
+        /// <summary>
+        /// isCancel and asHideButton give the main button the one mark it can carry besides its
+        /// place, as isDestructive does: red on Android, the destructive style in an iOS menu.
+        /// </summary>
+        public AlertBuilder SetMainButton(ButtonForAlert button, bool isDestructive = false, bool isCancel = false, bool asHideButton = false)
         {
             mainAlertButton = button;
-            mainButtonIsDestructive = isDestructive;
+            mainButtonIsDestructive = isDestructive || isCancel || asHideButton;
             return this;
         }
 
@@ -106,8 +110,13 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
             return this;
         }
 
-        public AlertBuilder SetHideButton(ButtonForAlert button, bool isDestructive = false)
+        /// <summary>
+        /// asMainButton sets the button in the main place instead.
+        /// </summary>
+        public AlertBuilder SetHideButton(ButtonForAlert button, bool isDestructive = false, bool asMainButton = false)
         {
+            if (asMainButton)
+                return SetMainButton(button, isDestructive);
             hideAlertButton = button;
             hideButtonIsDestructive = isDestructive;
             return this;

@@ -93,6 +93,16 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
             return this;
         }
 
+        /// <summary>
+        /// The same for an action whose result type is named: SetAction&lt;IActionResult&gt;(...).
+        /// </summary>
+        public WaitWindowBuilder SetAction<TResult>(Func<Task<TResult>> action) where TResult : IActionResult
+        {
+            actionCallback = async token => await action();
+
+            return this;
+        }
+
         public WaitWindowBuilder SetAction(Func<CancellationToken, Task<IActionResult>> action)
         {
             actionCallback = action;
