@@ -15,7 +15,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
     {
         private readonly ILog log;
 
-        public BaseLinearLayoutManager(Context context, bool horizontal, ILog log = null)
+        public BaseLinearLayoutManager(Context context, bool horizontal = false, ILog log = null)
             : base(context)
         {
             this.log = log;

@@ -10,7 +10,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
     /// </summary>
     public class PreloadLinearLayoutManager : BaseLinearLayoutManager
     {
-        public PreloadLinearLayoutManager(Context context, ILog log) : base(context, false, log)
+        public PreloadLinearLayoutManager(Context context, ILog log = null) : base(context, false, log)
         {
         }
 

@@ -56,6 +56,14 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         }
 
         /// <summary>
+        /// TrySingle over the elements that match the predicate.
+        /// </summary>
+        public static bool TrySingle<T>(this IEnumerable<T> source, Func<T, bool> predicate, out T item)
+        {
+            return source.Where(predicate).TrySingle(out item);
+        }
+
+        /// <summary>
         /// TrySingle that also takes null as a sequence without elements.
         /// </summary>
         public static bool SafeTrySingle<T>(this IEnumerable<T> source, out T item)

@@ -275,4 +275,19 @@ namespace Kontur.Elba.Mobile.Core.Helpers
             return string.Join("\n",typeof(T).GetProperties().Select(s => $"{s.Name} is null: {s.GetValue(item) == null}"));
         }
     }
+
+    /// <summary>
+    /// TryGetCustomAttribute for a value already held: it is replaced only when the type carries
+    /// the attribute, else it keeps what it held.
+    /// </summary>
+    public static class HeldAttributeHelpers
+    {
+        public static bool TryGetCustomAttribute<TAttribute>(this Type type, ref TAttribute result)
+        {
+            if (!type.TryGetCustomAttribute(out TAttribute found))
+                return false;
+            result = found;
+            return true;
+        }
+    }
 }

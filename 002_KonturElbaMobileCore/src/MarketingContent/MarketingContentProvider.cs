@@ -232,7 +232,7 @@ namespace Kontur.Elba.Mobile.Core.MarketingContent
         /// iOS skips small images. For videos the large ImageLink is loaded, since the code uses
         /// ImageLink there.
         /// </summary>
-        public async Task LoadSmallImages(CancellationToken? cancellation)
+        public async Task LoadSmallImages(CancellationToken? cancellation = null)
         {
             if (this.currentPlatform == MobilePlatform.Ios)
             {

@@ -99,7 +99,7 @@ namespace Kontur.Elba.Mobile.Core.Synchronization
                         await incomingChanges.Download(organizationId, progress);
 
                         await marketingContentProvider.ReloadDataIfNeed(true);
-                        await marketingContentProvider.LoadSmallImages(null);
+                        await marketingContentProvider.LoadSmallImages();
                     }
                 }
             }

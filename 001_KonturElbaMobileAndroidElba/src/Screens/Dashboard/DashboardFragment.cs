@@ -424,7 +424,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Dashboard
         {
             contentRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.elba_content);
             contentAdapter = new ElbaDashboardContentAdapter(LayoutInflater, internetImagesCache, uiThread);
-            BaseLinearLayoutManager layoutManager = new BaseLinearLayoutManager(supportActivity, false);
+            BaseLinearLayoutManager layoutManager = new BaseLinearLayoutManager(supportActivity);
             contentRecyclerView.SetLayoutManager(layoutManager);
             contentRecyclerView.SetAdapter(contentAdapter);
             contentRecyclerView.AddItemDecoration(new HorizontalSpaceItemDecoration(8));

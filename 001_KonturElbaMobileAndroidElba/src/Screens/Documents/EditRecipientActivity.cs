@@ -77,7 +77,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 
             // The adapter reads the model's list source, so Model must already be set, which means
             // this has to run in Bind and not in OnActivityCreate.
-            recyclerView.SetLayoutManager(new PreloadLinearLayoutManager(this, null));
+            recyclerView.SetLayoutManager(new PreloadLinearLayoutManager(this));
             recyclerView.SetAdapter(adapter);
             var dividerItemDecoration = new DividerItemDecoration(this, DividerItemDecoration.Vertical);
             dividerItemDecoration.SetDrawable(

@@ -42,7 +42,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.SelfInsurance
         {
             // The layout manager and adapter are attached before binding, so the first Items
             // assignment already has a list to refresh.
-            var baseLinearLayoutManager = new BaseLinearLayoutManager(this, false);
+            var baseLinearLayoutManager = new BaseLinearLayoutManager(this);
             recyclerView.SetLayoutManager(baseLinearLayoutManager);
             recyclerView.SetAdapter(adapter);
 

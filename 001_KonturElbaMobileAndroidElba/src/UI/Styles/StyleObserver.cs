@@ -74,7 +74,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.Styles
 
             public bool Accepts(Type type)
             {
-                return type.TryGetCustomAttribute(out attribute);
+                return type.TryGetCustomAttribute(ref attribute);
             }
 
             public void Apply(StyleContext context)

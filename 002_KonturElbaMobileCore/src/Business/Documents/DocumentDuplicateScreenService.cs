@@ -195,7 +195,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
                                     (x.LegalForm == null || x.LegalForm == organizationLegalForm))
                         .OrderBy(x => x.TemplateType)
                         .ThenBy(x => x.Name)
-                        .ToArray(), null, documentId: documentId);
+                        .ToArray(), baseDocumentId: documentId);
                     return baseOnDocument;
                 }
 

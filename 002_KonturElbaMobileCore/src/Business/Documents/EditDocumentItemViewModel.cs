@@ -508,7 +508,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
             if (editDocumentItemViewModelInputData.ControversialValues.Contains(nameof(DocumentItem.Discount)))
                 DiscountWarningText = discount != null ? "Ждёт проверки" : "Не распознано";
             if (editDocumentItemViewModelInputData.ControversialValues.Contains(
-                "DuplicatedNumber"))
+                nameof(DocumentItem.DuplicatedNumber)))
                 DuplicateWarning = true;
             if (editDocumentItemViewModelInputData.ControversialValues.Contains(
                 nameof(DocumentItem.ProductType)))

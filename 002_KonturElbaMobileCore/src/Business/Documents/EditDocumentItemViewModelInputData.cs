@@ -9,18 +9,24 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 	/// </summary>
 	public class EditDocumentItemViewModelInputData
 	{
-		public EditDocumentItemViewModelInputData(DocumentItem item, bool isPriceWithNds, bool isDocumentWithNds, bool isIncoming,
-			MobileNdsRate? ndsRate, string[] controversialValues, DateTime? documentDate, bool showProductType, bool withRnpt = false)
+		/// <summary>
+		/// The item of a document: its prices with or without NDS, its NDS, direction and the NDS
+		/// rate of its last item, the fields recognition was unsure of (recognitionInfo). Items of
+		/// the documents numbered in order, line by line (withNumberOrder: a UPD, a supplemental),
+		/// show their product type.
+		/// </summary>
+		public EditDocumentItemViewModelInputData(DocumentItem documentItem, bool documentIsPriceWithNds, bool documentWithNds, bool documentIsIncoming,
+			MobileNdsRate? documentLastNdsRate, string[] recognitionInfo, DateTime? documentDate, bool withNumberOrder, bool withRnpt = false)
 		{
-			ShowProductType = showProductType;
-			IsIncoming = isIncoming;
-			IsPriceWithNds = isPriceWithNds;
-			Item = item;
-			IsDocumentWithNds = isDocumentWithNds;
-			NdsRate = ndsRate;
+			ShowProductType = withNumberOrder;
+			IsIncoming = documentIsIncoming;
+			IsPriceWithNds = documentIsPriceWithNds;
+			Item = documentItem;
+			IsDocumentWithNds = documentWithNds;
+			NdsRate = documentLastNdsRate;
 			// A null array becomes an empty one, so consumers can enumerate ControversialValues
 			// without a null check; a passed array is kept as is, not copied.
-			ControversialValues = controversialValues ?? new string[0];
+			ControversialValues = recognitionInfo ?? new string[0];
 			DocumentDate = documentDate;
 			WithRnpt = withRnpt;
 		}

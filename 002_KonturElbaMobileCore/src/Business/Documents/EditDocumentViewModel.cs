@@ -1950,14 +1950,14 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 			}
 			return GoToModal<EditDocumentItemViewModel, EditDocumentItemViewModelInputData>(
 				new EditDocumentItemViewModelInputData(
-					item: documentItem,
-					isPriceWithNds: Document.IsPriceWithNds,
-					isDocumentWithNds: Document.WithNds,
-					isIncoming: IsIncoming,
-					ndsRate: Items.LastOrDefault()?.NdsRate,
-					controversialValues: documentItemRecognitionInfo,
+					documentItem: documentItem,
+					documentIsPriceWithNds: Document.IsPriceWithNds,
+					documentWithNds: Document.WithNds,
+					documentIsIncoming: IsIncoming,
+					documentLastNdsRate: Items.LastOrDefault()?.NdsRate,
+					recognitionInfo: documentItemRecognitionInfo,
 					documentDate: Document.Date,
-					showProductType: Document.Type == MobileDocumentType.InvoiceForPayment || Document.Type == MobileDocumentType.Supplemental,
+					withNumberOrder: Document.Type == MobileDocumentType.InvoiceForPayment || Document.Type == MobileDocumentType.Supplemental,
 					withRnpt: Document.WithRnpt && ShowWithRnpt),
 				(data) => { AddOrUpdateItem((EditDocumentItemViewModel)data); });
 		}

@@ -43,7 +43,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Groups
             return group;
         }
 
-        public void MapContractorToGroup(Contractor contractor, Guid? groupId)
+        public void MapContractorToGroup(Contractor contractor, Guid? groupId = null)
         {
             // A contractor should have at most one contractor-type mapping; more than one is
             // treated as corrupt and rebuilt below.

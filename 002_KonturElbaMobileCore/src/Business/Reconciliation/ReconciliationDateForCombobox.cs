@@ -12,7 +12,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Reconciliation
         
         public MobilePeriod Period { get; }
 
-        public ReconciliationDateForCombobox(string name, MobilePeriod period)
+        public ReconciliationDateForCombobox(string name, MobilePeriod period = null)
         {
             Name = name;
             Period = period;

@@ -231,7 +231,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Reconciliation
             var comboboxData = new ComboboxViewModelInputData<ReconciliationDateForCombobox>()
             {
                 Title = "Период сверки",
-                Items = this.GetDatesList(contractorId).WrapToComboboxDataWrapDictionary(null),
+                Items = this.GetDatesList(contractorId).WrapToComboboxDataWrapDictionary(),
                 SpecialReactionOnSelect = data =>
                 {
                     return this.CreatingReactionOnSelect(contractorId, data, fromDocumentsList);
@@ -424,7 +424,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Reconciliation
             }
 
             // выбрать период вручную
-            times.Add(new ReconciliationDateForCombobox($"Указать период", null));
+            times.Add(new ReconciliationDateForCombobox($"Указать период"));
 
             return times.ToArray();
         }

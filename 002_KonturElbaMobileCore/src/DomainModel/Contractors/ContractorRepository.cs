@@ -68,7 +68,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel.Contractors
             {
                 server.Push(new CreateContractorCommand(contractor.Id));
                 // Group mapping runs only on creation.
-                groupRepository.MapContractorToGroup(contractor, null);
+                groupRepository.MapContractorToGroup(contractor);
             }
                 
             contractorSearchIndexRepository.UpdateIndex(contractor);

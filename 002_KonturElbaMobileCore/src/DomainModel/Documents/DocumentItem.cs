@@ -34,6 +34,12 @@ namespace Kontur.Elba.Mobile.Core.DomainModel.Documents
         public string FakeFieldForUpdates5 { get; set; } = null;
 
         /// <summary>
+        /// Not stored: the name recognition gives an item whose number repeats another item's.
+        /// </summary>
+        [Ignore]
+        public bool DuplicatedNumber { get; set; }
+
+        /// <summary>
         /// Items are fetched by DocumentId, either inside an organization or without one.
         /// </summary>
         public void Define(IndexBuilder<DocumentItem> builder)

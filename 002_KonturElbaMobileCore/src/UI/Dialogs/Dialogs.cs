@@ -74,6 +74,12 @@ namespace Kontur.Elba.Mobile.Core.UI.Dialogs
         /// based on that one, and contractorId is ignored. An empty template array yields a menu
         /// with no items.
         /// </summary>
+        public static Task<IActionResult> CreateOtherDocument(this IDialogs dialogs, DocumentTemplate[] templates, Guid baseDocumentId)
+        {
+            // Each item opens a document based on this one; none is created, so no service is used.
+            return dialogs.CreateOtherDocument(templates, null, baseDocumentId);
+        }
+
         public static Task<IActionResult> CreateOtherDocument(this IDialogs dialogs, DocumentTemplate[] templates, CreateDocumentService createDocumentService, Guid? documentId = null, Guid? contractorId = null)
         {
             var menuItems = documentId == null

@@ -65,7 +65,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Business.Modals.Combobox
             var dataType = typeof(TData);
             // The full-screen route returns before the dialog built above is used, so that builder
             // is simply discarded.
-            if (fullScreenActivities.Where(IsInherited).TrySingle(out _))
+            if (fullScreenActivities.TrySingle(IsInherited, out _))
             {
                 return new GoToModalFullScreenActionResult(typeof(ComboboxViewModel<TData>), input,
                     data => { callback((ComboboxResult<TData>)data); });

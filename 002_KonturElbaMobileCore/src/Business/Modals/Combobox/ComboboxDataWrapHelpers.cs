@@ -10,7 +10,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Modals.Combobox
 		/// Puts all items under one group keyed by the empty string, for pickers that expect
 		/// grouped data.
 		/// </summary>
-		public static Dictionary<string, ComboboxDataWrap<TData>[]> WrapToComboboxDataWrapDictionary<TData>(this IEnumerable<TData> items, TData currentItem,
+		public static Dictionary<string, ComboboxDataWrap<TData>[]> WrapToComboboxDataWrapDictionary<TData>(this IEnumerable<TData> items, TData currentItem = default(TData),
 			Func<TData, TData, bool> equalityComparer = null)
 		{
 			// The projection is lazy; AddSelected sets Selected while ToArray enumerates.
