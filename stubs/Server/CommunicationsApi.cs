@@ -1,14 +1,11 @@
 // Stand-in for the app's backend server: letters from the tax office and funds (made by a test-only call, read, printed and decrypted by a DSS saga), the support chat's portal id, and the actions the server asks of the app's local database.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.DSS;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Letters;
-using Microsoft.AspNetCore.WebUtilities;
 
 namespace StubServer
 {
@@ -155,19 +152,8 @@ namespace StubServer
 		public static object UploadDatabase(Call c)
 		{
 			var account = c.RequireAccount();
-			var text = Encoding.UTF8.GetString(c.RawBody);
-			var boundary = text.Substring(2, text.IndexOf("\r\n", StringComparison.Ordinal) - 2);
-			var reader = new MultipartReader(boundary, new MemoryStream(c.RawBody));
-			MultipartSection section;
-			while ((section = reader.ReadNextSectionAsync().GetAwaiter().GetResult()) != null)
-			{
-				var name = section.GetContentDispositionHeader()?.FileName.Value?.Trim('"') ?? "";
-				using (var file = new MemoryStream())
-				{
-					section.Body.CopyTo(file);
-					c.State.UploadedDatabases.Add(new UploadedDatabase { UserId = account.UserId, Name = Encoding.UTF8.GetString(Convert.FromBase64String(name)), Bytes = file.ToArray() });
-				}
-			}
+			foreach (var file in DocumentsApi.Files(c))
+				c.State.UploadedDatabases.Add(new UploadedDatabase { UserId = account.UserId, Name = file.Name, Bytes = file.Bytes });
 			if (c.State.DatabaseActions.TryGetValue(account.UserId, out var action) && action != LocalDatabaseAction.DowngradeDatabase)
 				c.State.DatabaseActions.Remove(account.UserId);
 			return null;

@@ -372,7 +372,7 @@ namespace StubServer
 			return document != null && !document.Deleted ? document : throw new ApiException(400, "Документ удалён на сервере");
 		}
 
-		/// <summary>The files of a multipart body as the app sends them: every part named File, its file name the Base64 of the name.</summary>
+		/// <summary>The files of a multipart body as the app sends them (document images, photos to recognize, the database file): every part named File, its file name the Base64 of the name.</summary>
 		public static List<(string Name, byte[] Bytes)> Files(Call c)
 		{
 			var body = c.RawBody;
