@@ -76,8 +76,8 @@ namespace StubServer
 			// Letter attachments (#118-#121): the stored file, and its printout through the printing's calls.
 			Get("MobileLetterAttachment/GetFile", c => c.State.Printing.File(Attachment(c, c.QueryGuid("id")).Key) ?? throw new ApiException(404, null));
 			Post("MobileLetterAttachment/BeginPrint", c => c.State.Printing.Begin(Attachment(c, c.QueryGuid("attachmentId")).Value.Printout));
-			Get("MobileLetterAttachment/GetPrintResult", c => Checked(c).Printing.Result(c.Query("ticket")));
-			Get("MobileLetterAttachment/GetPrintedImage", c => Checked(c).Printing.Page(c.Query("ticket"), int.TryParse(c.Query("pageNumber"), out var page) ? page : -1));
+			Get("MobileLetterAttachment/GetPrintResult", PrintingApi.PrintResult);
+			Get("MobileLetterAttachment/GetPrintedImage", PrintingApi.PrintedImage);
 
 			// Decrypting letters (#122, #123): a DSS saga that decrypts the organization's encrypted letters once signed.
 			Post("MobileDssDecryptLetters/BeginDecryptLettersWithSameCertificate", BeginDecryptLetters);
@@ -87,12 +87,6 @@ namespace StubServer
 				Letter(c, c.QueryGuid("currentLetterId"));
 				return c.State.DssSagas.Find(organization.Id, c.QueryGuid("dssSagaId")).Status();
 			});
-		}
-
-		private static ServerState Checked(Call c)
-		{
-			c.Organization();
-			return c.State;
 		}
 
 		private static MobileLetter Letter(Call c, Guid id)

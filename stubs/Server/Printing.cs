@@ -215,11 +215,23 @@ namespace StubServer
 		public static void Map(Dictionary<string, Func<Call, object>> routes)
 		{
 			routes["POST MobilePrintDocument/BeginPrint"] = c => c.State.Printing.Begin(Printout(c, c.QueryGuid("documentId")));
-			routes["GET MobilePrintDocument/GetPrintResult"] = c => Checked(c).Printing.Result(c.Query("ticket"));
-			routes["GET MobilePrintDocument/GetPrintedImage"] = c => Checked(c).Printing.Page(c.Query("ticket"), int.TryParse(c.Query("pageNumber"), out var page) ? page : -1);
+			routes["GET MobilePrintDocument/GetPrintResult"] = PrintResult;
+			routes["GET MobilePrintDocument/GetPrintedImage"] = PrintedImage;
 			routes["GET MobilePrintDocument/PrintPdf"] = c => Printing.Pdf(Printout(c, c.QueryGuid("id")), c.QueryBool("withStampAndSign"), c.QueryBool("withQrCode"));
 			routes["GET MobilePrintDocument/PrintDocx"] = c => Printing.Docx(Printout(c, c.QueryGuid("id")), c.QueryBool("withStampAndSign"), c.QueryBool("withQrCode"));
 			routes["GET MobilePrintDocument/GetFile"] = c => Checked(c).Printing.File(c.QueryGuid("id")) ?? throw new ApiException(404, null);
+		}
+
+		/// <summary>The state of a print job (a document's, an act's or a letter attachment's) by its ticket.</summary>
+		public static object PrintResult(Call c)
+		{
+			return Checked(c).Printing.Result(c.Query("ticket"));
+		}
+
+		/// <summary>A page of a print job (a document's, an act's or a letter attachment's) by its ticket.</summary>
+		public static object PrintedImage(Call c)
+		{
+			return Checked(c).Printing.Page(c.Query("ticket"), int.TryParse(c.Query("pageNumber"), out var page) ? page : -1);
 		}
 
 		private static ServerState Checked(Call c)
