@@ -12,17 +12,10 @@ namespace DeviceRunner
 			var menu = Platform.ContextMenu as Android.Views.ContextMenuBuilder;
 			if (menu == null)
 				throw new CommandException("no context menu is open (a long press opens one: longtap ID)");
-			foreach (var item in menu.Items)
-			{
-				if (item.IsVisible && (ScreenText.IdName(item.ItemId) == idOrTitle || item.TitleFormatted?.ToString() == idOrTitle))
-				{
-					if (!item.IsEnabled)
-						throw new CommandException("context menu item '" + idOrTitle + "' is disabled");
-					menu.Pick(item);
-					return;
-				}
-			}
-			throw new CommandException("the context menu has no item '" + idOrTitle + "'");
+			var item = FindMenuItem(menu, idOrTitle) ?? throw new CommandException("the context menu has no item '" + idOrTitle + "'");
+			if (!item.IsEnabled)
+				throw new CommandException("context menu item '" + idOrTitle + "' is disabled");
+			menu.Pick(item);
 		}
 
 		/// <summary>The open context menu's line of the screen: its items' titles, or nothing.</summary>

@@ -684,22 +684,22 @@ namespace DeviceRunner
 			}
 			// An action mode's bar (a list's selection) stands over the toolbar: its items are the ones to press.
 			var menu = Android.Support.V7.View.StandaloneActionMode.Current?.Menu ?? Platform.GetOptionsMenu(activity);
-			if (menu != null)
+			var item = FindMenuItem(menu, idOrTitle) ?? throw new CommandException("no menu item '" + idOrTitle + "'");
+			if (!item.IsEnabled)
+				throw new CommandException("menu item '" + idOrTitle + "' is disabled");
+			Platform.SelectOptionsItem(activity, item);
+		}
+
+		/// <summary>The first shown item of the menu (an options or a context menu) with that id name or title, or null.</summary>
+		static IMenuItem FindMenuItem(IMenu menu, string idOrTitle)
+		{
+			for (int i = 0; menu != null && i < menu.Size(); i++)
 			{
-				for (int i = 0; i < menu.Size(); i++)
-				{
-					var item = menu.GetItem(i);
-					var title = item.TitleFormatted == null ? null : item.TitleFormatted.ToString();
-					if (item.IsVisible && (ScreenText.IdName(item.ItemId) == idOrTitle || title == idOrTitle))
-					{
-						if (!item.IsEnabled)
-							throw new CommandException("menu item '" + idOrTitle + "' is disabled");
-						Platform.SelectOptionsItem(activity, item);
-						return;
-					}
-				}
+				var item = menu.GetItem(i);
+				if (item.IsVisible && (ScreenText.IdName(item.ItemId) == idOrTitle || item.TitleFormatted?.ToString() == idOrTitle))
+					return item;
 			}
-			throw new CommandException("no menu item '" + idOrTitle + "'");
+			return null;
 		}
 
 		/// <summary>Presses a button of the top dialog: positive, negative, neutral, or a button's (or list row's) text; 'outside' touches outside it.</summary>
