@@ -51,9 +51,10 @@ namespace Tests.Core
         }
 
         /// <summary>
-        /// An account number against the bank's BIK, one account (…1234 at 044525187) already there: it must be given,
-        /// new, in roubles, of 20 digits and match the BIK's control key; a BIK with zeros in its 7th and 8th digits
-        /// (a settlement centre's) keys on its 1st, 5th and 6th digits. Without a BIK only its presence is checked.
+        /// An account number against the bank's BIK, of a contractor's account or an own one (J28) alike, with two accounts
+        /// (…1234 at 044525187, …0001 at 044525225) already there: it must be given, new, in roubles, of 20 digits and match
+        /// the BIK's control key; a BIK with zeros in its 7th and 8th digits (a settlement centre's) keys on its 1st, 5th
+        /// and 6th digits. Without a BIK only its presence is checked.
         /// </summary>
         [Theory]
         [InlineData("", "044525187", "Необходимо ввести номер счёта")]
@@ -65,10 +66,18 @@ namespace Tests.Core
         [InlineData("40702810100000001234", "045004001", "Некорректный номер счёта")]
         [InlineData("40702810800000001234", "045004001", null)]
         [InlineData("123", null, null)]
+        [InlineData("", "044525225", "Необходимо ввести номер счёта")]
+        [InlineData("40702810200000000001", "044525225", "Такой счёт уже создан")]
+        [InlineData("40702840200000000001", "044525225", "Из мобильного приложения можно заводить только рублёвые счета")]
+        [InlineData("4070281020", "044525225", "Номер расчётного счёта состоит из 20 цифр")]
+        [InlineData("40702810000000000002", "044525225", "Некорректный номер счёта")]
+        [InlineData("40702810500000000002", "044525225", null)]
+        [InlineData("40702810000000000002", "040002001", null)]
         public void AccountNumberIsChecked(string accountNumber, string bik, string expectedError)
         {
-            var result = new AccountNumberValidator(new[] { "40702810000000001234" }, matchBik: true).Validate(accountNumber, bik);
+            var result = new AccountNumberValidator(new[] { "40702810000000001234", "40702810200000000001" }, matchBik: true).Validate(accountNumber, bik);
 
+            Assert.Equal(expectedError != null, result.IsError);
             Assert.Equal(expectedError == null ? new string[0] : new[] { expectedError }, result.Descriptions ?? new string[0]);
         }
 

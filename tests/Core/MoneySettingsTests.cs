@@ -17,7 +17,6 @@ using Kontur.Elba.Mobile.Core.DomainModel.Organizations;
 using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using Kontur.Elba.Mobile.Core.Storage;
-using Kontur.Elba.Mobile.Core.UI.Validators;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
@@ -27,7 +26,7 @@ namespace Tests.Core
 {
     /// <summary>
     /// The rules money, requisites and bank accounts rest on: what a money line must have, how much of a payment can be
-    /// linked to bills, what own requisites and account numbers must look like.
+    /// linked to bills, what own requisites must look like (own account numbers: ContractorsTests.AccountNumberIsChecked).
     /// </summary>
     public class MoneySettingsTests
     {
@@ -138,29 +137,6 @@ namespace Tests.Core
             requisites.Init(new EditRequisitesViewModel.InputData(organization));
 
             Assert.Equal(error == null ? new string[0] : new[] { error }, Errors(requisites));
-        }
-
-        // ---- own bank accounts (J28) ----
-
-        /// <summary>
-        /// An account number is required, new, in roubles, of 20 digits, and (when asked) matches the bank's BIK by its
-        /// control key; a BIK with zeros in digits 7–8 keys on digits 1, 5 and 6.
-        /// </summary>
-        [Theory]
-        [InlineData("", "044525225", "Необходимо ввести номер счёта")]
-        [InlineData("40702810200000000001", "044525225", "Такой счёт уже создан")]
-        [InlineData("40702840200000000001", "044525225", "Из мобильного приложения можно заводить только рублёвые счета")]
-        [InlineData("4070281020", "044525225", "Номер расчётного счёта состоит из 20 цифр")]
-        [InlineData("40702810000000000002", "044525225", "Некорректный номер счёта")]
-        [InlineData("40702810500000000002", "044525225", null)]
-        [InlineData("40702810000000000002", "040002001", null)]
-        public void AccountNumbersAreChecked(string number, string bik, string error)
-        {
-            var validator = new AccountNumberValidator(new[] { "40702810200000000001" }, matchBik: true);
-
-            var result = validator.Validate(number, bik);
-
-            Assert.Equal(error, result.IsError ? result.Descriptions.Single() : null);
         }
 
         // ---- helpers ----
