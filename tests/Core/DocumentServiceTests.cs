@@ -10,7 +10,9 @@ namespace Tests.Core
         /// <summary>
         /// The licence check before a document is created: demo mode or a paid tariff above Free
         /// allow it; otherwise five created documents are the free limit, which stops only an
-        /// installation that has logged in.
+        /// installation that has logged in. It counts the larger of the documents this phone made and
+        /// the documents the server counted with the deleted ones, so documents made elsewhere or
+        /// deleted still use it up.
         /// </summary>
         [Theory]
         [InlineData(true, false, MobileTariffLevel.Free, 5, true, true)]
@@ -19,10 +21,15 @@ namespace Tests.Core
         [InlineData(false, false, MobileTariffLevel.Free, 4, true, true)]
         [InlineData(false, false, MobileTariffLevel.Business, 5, true, false)]
         [InlineData(false, false, MobileTariffLevel.Free, 5, false, true)]
+        [InlineData(false, false, MobileTariffLevel.Free, 4, true, true, 4)]
+        [InlineData(false, false, MobileTariffLevel.Free, 1, true, false, 5)]
         public void CanCreateDocumentWithoutPaid(bool demoMode, bool paid, MobileTariffLevel tariffLevel,
-            int createdDocuments, bool loggedIn, bool expected)
+            int createdDocuments, bool loggedIn, bool expected, int countedByServer = 0)
         {
             var account = new TestAccount(paid, tariffLevel).WithCreatedDocuments(createdDocuments);
+            var organization = account.OrganizationRepository.Get();
+            organization.DocumentsCountWithDeleted = countedByServer;
+            account.Database.Save(organization);
             if (demoMode)
                 account.InDemoMode();
             if (loggedIn)

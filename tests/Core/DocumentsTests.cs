@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.Core
 {
-    /// <summary>The rules the document jobs rest on: numbers, the free limit, item sums.</summary>
+    /// <summary>The rules the document jobs rest on: numbers and item sums (the free limit: DocumentServiceTests).</summary>
     public class DocumentsTests
     {
         private static readonly DateTime ThisYear = new DateTime(2025, 6, 10);
@@ -66,25 +66,6 @@ namespace Tests.Core
 
             Assert.Equal("А-13", generator.Generate(MobileDocumentType.Bill));
             Assert.Equal("1", generator.Generate(MobileDocumentType.Contract));
-        }
-
-        /// <summary>
-        /// The free limit counts the larger of the documents this phone made and the documents the server counted
-        /// with the deleted ones, so documents made elsewhere or deleted still use it up.
-        /// </summary>
-        [Theory]
-        [InlineData(4, 4, true)]
-        [InlineData(1, 5, false)]
-        [InlineData(5, 0, false)]
-        public void FreeLimitCountsTheServersDocumentsWithTheDeletedOnes(int madeHere, int countedByServer, bool allowed)
-        {
-            var account = new TestAccount(false, MobileTariffLevel.Free).WithCreatedDocuments(madeHere).LoggedIn();
-            var organization = account.OrganizationRepository.Get();
-            organization.DocumentsCountWithDeleted = countedByServer;
-            account.Database.Save(organization);
-            var documentService = new DocumentService(null, null, null, null, account.OrganizationRepository, account.InstallationHistory, null);
-
-            Assert.Equal(allowed, documentService.CanCreateDocumentWithoutPaid(MobileDocumentType.Act));
         }
 
         /// <summary>
