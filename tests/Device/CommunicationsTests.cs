@@ -32,7 +32,7 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var server = device.Server;
-                var organization = AddAccountWithOrganization(server, "letters@test.ru");
+                var organization = AddAccount(server, "letters@test.ru");
                 server.SetCertificate(organization, MobileCertificateType.Dss);
                 var demand = server.AddLetter(organization, new LetterSpec
                 {
@@ -43,7 +43,7 @@ namespace Tests.Device
                     Attachments = new[] { new LetterAttachmentSpec { Name = "Требование.pdf", Pages = 2 }, new LetterAttachmentSpec { Name = "Приложение.pdf" } }
                 });
                 server.AddLetter(organization, new LetterSpec { Subject = "Информационное письмо", Text = "Сообщаем о смене реквизитов", Date = DateTime.Today, Encrypted = true });
-                OpenMainScreen(device, "letters@test.ru");
+                LogInToMainScreen(device, "letters@test.ru");
                 device.Do("tap rlMorePagesFragment");
 
                 Assert.StartsWith("Screen: LetterInnFillmissingActivity", device.Do("tap LettersButton"));
@@ -98,9 +98,9 @@ namespace Tests.Device
                 var server = device.Server;
                 var image = Path.Combine(Path.GetTempPath(), "chat-" + Guid.NewGuid().ToString("N") + ".png");
                 File.WriteAllBytes(image, Printing.BlankPng());
-                AddAccountWithOrganization(server, "chat@test.ru");
+                AddAccount(server, "chat@test.ru");
                 server.AddTechnician("Мария", "Петрова");
-                OpenMainScreen(device, "chat@test.ru");
+                LogInToMainScreen(device, "chat@test.ru");
                 device.Do("tap rlMorePagesFragment");
 
                 Assert.Contains("start_chat_button Button disabled", device.Do("tap ChatButton"));
@@ -158,8 +158,8 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var server = device.Server;
-                AddAccountWithOrganization(server, "content@test.ru");
-                OpenMainScreen(device, "content@test.ru");
+                AddAccount(server, "content@test.ru");
+                LogInToMainScreen(device, "content@test.ru");
                 device.Do("tap rlMorePagesFragment");
 
                 Assert.Contains("MainRecyclerView RecyclerView (17 items)", device.Do("tap WhatsNewButton"));
@@ -196,9 +196,9 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var server = device.Server;
-                var organization = AddAccountWithOrganization(server, "push13@test.ru");
+                var organization = AddAccount(server, "push13@test.ru");
                 Assert.DoesNotContain("Notification", device.Do("push KdrLine {}"));
-                OpenMainScreen(device, "push13@test.ru");
+                LogInToMainScreen(device, "push13@test.ru");
 
                 Assert.StartsWith("Screen: TasksListActivity", Open(device, "NewReports {\"TaskName\":\"Usn\",\"Year\":2024,\"Month\":3,\"TaskKey\":\"usn\",\"NewTaskCount\":1}"));
                 Assert.StartsWith("Screen: MainPageTabbedActivity \"Деньги\"", Open(device, "KdrLine {}"));
@@ -229,8 +229,8 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var server = device.Server;
-                var organization = AddAccountWithOrganization(server, "background@test.ru");
-                OpenMainScreen(device, "background@test.ru");
+                var organization = AddAccount(server, "background@test.ru");
+                LogInToMainScreen(device, "background@test.ru");
                 device.Do("tap rlMorePagesFragment");
                 server.AddLetter(organization, new LetterSpec { Subject = "Письмо 1" });
 
@@ -266,21 +266,6 @@ namespace Tests.Device
         }
 
         // ---- helpers ----
-
-        private static Guid AddAccountWithOrganization(BackendServer server, string email)
-        {
-            AddAccount(server, email);
-            return server.GetAccount(email).Organizations.Single().Id;
-        }
-
-        /// <summary>Logs in, skips the first run's PIN and push offer, and stays on the main screen.</summary>
-        private static void OpenMainScreen(DeviceRunner.Device device, string email)
-        {
-            LogIn(device, email);
-            device.Do("tap skipStepButton");
-            device.Do("tap FirstLoginComplete_NextButton");
-            Assert.StartsWith("Screen: MainPageTabbedActivity", device.Do("tap skipTurnOnPushButton"));
-        }
 
         /// <summary>A push of the type and data arrives, its notification shows, and a tap on it opens the screen it returns.</summary>
         private static string Open(DeviceRunner.Device device, string push)

@@ -358,11 +358,7 @@ namespace Tests.Device
         /// <summary>Logs in, skips the first run's offers and opens More → Контрагенты; returns the list's screen.</summary>
         private static string OpenContractors(DeviceRunner.Device device, string email)
         {
-            LogIn(device, email);
-            device.Do("tap skipStepButton");
-            device.Do("tap FirstLoginComplete_NextButton");
-            device.Do("wait");
-            device.Do("tap skipTurnOnPushButton");
+            LogInToMainScreen(device, email);
             device.Do("tap rlMorePagesFragment");
             return device.Do("tap ContractorsButton");
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 using StubServer;
 using static Tests.Device.Steps;
@@ -12,12 +11,9 @@ namespace Tests.Device
         /// <summary>An account with one organization logs in and goes through the first run to the dashboard; returns the organization's id.</summary>
         public static Guid LogInToDashboard(DeviceRunner.Device device, string email)
         {
-            AddAccount(device.Server, email);
-            LogIn(device, email);
-            device.Do("tap skipStepButton");
-            device.Do("tap FirstLoginComplete_NextButton");
-            device.Do("tap skipTurnOnPushButton");
-            return device.Server.GetAccount(email).Organizations.Single().Id;
+            var organizationId = AddAccount(device.Server, email);
+            LogInToMainScreen(device, email);
+            return organizationId;
         }
 
         /// <summary>A contractor saved on the stand-in, as if made on the web; the app gets it by its next sync.</summary>

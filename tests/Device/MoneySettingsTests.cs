@@ -457,22 +457,10 @@ namespace Tests.Device
         /// <summary>An account with one ИП on the stand-in, paid on the Business tariff or not; its organization's id.</summary>
         private static Guid AddAccount(BackendServer server, string email, bool paid)
         {
-            Steps.AddAccount(server, email);
-            var organization = server.GetAccount(email).Organizations.Single().Id;
+            var organization = Steps.AddAccount(server, email);
             if (paid)
                 server.SetBilling(organization, true, MobileTariffLevel.Business);
             return organization;
-        }
-
-        /// <summary>Logs in and passes the first run (no PIN, no pushes) to the main screen.</summary>
-        private static string LogInToMainScreen(DeviceRunner.Device device, string email)
-        {
-            LogIn(device, email);
-            device.Do("tap skipStepButton");
-            device.Do("tap FirstLoginComplete_NextButton");
-            var screen = device.Do("tap skipTurnOnPushButton");
-            Assert.StartsWith("Screen: MainPageTabbedActivity", screen);
-            return screen;
         }
 
         private static Guid AddContractor(BackendServer server, Guid organization, string name)

@@ -197,15 +197,10 @@ namespace Tests.Device
         /// </summary>
         private static void RegisterAndOpenMainScreen(DeviceRunner.Device device, string email)
         {
-            device.Do("tap registrationButton");
-            device.Do("type SignInPage_LoginEdit " + email);
-            device.Do("type SignInPage_PasswordEdit " + Password);
-            device.Do("tap RegistrationPage_Registration_Button");
+            OpenLegalFormSelection(device, email);
             device.Do("tap LegalFormSelection_IpButton");
             device.Do("tap skipStepButton");
-            device.Do("tap FirstLoginComplete_NextButton");
-            var screen = device.Do("tap skipTurnOnPushButton");
-            Assert.StartsWith("Screen: MainPageTabbedActivity", screen);
+            Assert.StartsWith("Screen: MainPageTabbedActivity", FinishFirstRun(device));
         }
 
         /// <summary>

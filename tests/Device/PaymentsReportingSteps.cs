@@ -20,8 +20,7 @@ namespace Tests.Device
         {
             lock (server.State)
             {
-                var account = server.State.Accounts.Create(email, Password, demo: false);
-                var organization = server.State.Organizations.Create(account, MobileLegalFormType.IP).Data;
+                var organization = server.State.Organizations.Find(AddAccount(server, email)).Data;
                 organization.Surname = "Иванов";
                 organization.Name = "Иван";
                 organization.Patronymic = "Иванович";
@@ -118,15 +117,6 @@ namespace Tests.Device
         private static MobileAccountInfo Account(string number)
         {
             return new MobileAccountInfo { Account = number, BankInfo = new MobileBankInfo { Bik = "044525225", Name = "ПАО Сбербанк", CorrAccount = "30101810400000000225" } };
-        }
-
-        /// <summary>Logs in from the welcome screen and passes the first run (no PIN, no pushes); returns the main screen.</summary>
-        public static string LogInToMainScreen(DeviceRunner.Device device, string email)
-        {
-            LogIn(device, email);
-            device.Do("tap skipStepButton");
-            device.Do("tap FirstLoginComplete_NextButton");
-            return device.Do("tap skipTurnOnPushButton");
         }
     }
 }

@@ -173,14 +173,5 @@ namespace Tests.Device
                 Assert.StartsWith("Screen: FirstLoginCompleteActivity", screen);
             }
         }
-
-        /// <summary>Prelogin → registration form filled with the e-mail and a good password → the register button.</summary>
-        private static string OpenLegalFormSelection(DeviceRunner.Device device, string email)
-        {
-            device.Do("tap registrationButton");
-            device.Do("type SignInPage_LoginEdit " + email);
-            device.Do("type SignInPage_PasswordEdit " + Password);
-            return device.Do("tap RegistrationPage_Registration_Button");
-        }
     }
 }

@@ -57,9 +57,7 @@ namespace Tests.Device
                 AddAccount(server, "upgrade@test.ru");
                 using (var device = DeviceRunner.Device.Launch(data, startServer: false))
                 {
-                    LogIn(device, "upgrade@test.ru");
-                    device.Do("tap skipStepButton");
-                    Assert.StartsWith("Screen: MainPageTabbedActivity", FinishFirstRun(device));
+                    LogInToMainScreen(device, "upgrade@test.ru");
                 }
                 // The code's marker column that forces this table's rebuild on update is new to the older version.
                 AsAnOlderVersionLeftIt(data, "Contractor", "FakeFieldForUpdates5");
@@ -237,14 +235,6 @@ namespace Tests.Device
         }
 
         // ---- helpers ----
-
-        /// <summary>The welcome screen of the first run and the push offer; returns the screen after them.</summary>
-        private static string FinishFirstRun(DeviceRunner.Device device)
-        {
-            device.Do("tap FirstLoginComplete_NextButton");
-            device.Do("wait");
-            return device.Do("tap skipTurnOnPushButton");
-        }
 
         private static string FilesFolder(string data)
         {

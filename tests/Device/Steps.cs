@@ -2,24 +2,25 @@ using System;
 using System.IO;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using StubServer;
+using Xunit;
 
 namespace Tests.Device
 {
     /// <summary>
     /// What the device tests do again and again: an account on the backend stand-in, a data folder that outlives a
-    /// launch, and the user's steps to log in and to tap a PIN.
+    /// launch, and the user's steps to log in, register, pass the first run and tap a PIN.
     /// </summary>
     internal static class Steps
     {
         public const string Password = "secret123";
 
-        /// <summary>An account with one organization, as registration on the web would leave it.</summary>
-        public static void AddAccount(BackendServer server, string email)
+        /// <summary>An account with one organization, as registration on the web would leave it; returns the organization's id.</summary>
+        public static Guid AddAccount(BackendServer server, string email)
         {
             lock (server.State)
             {
                 var account = server.State.Accounts.Create(email, Password, demo: false);
-                server.State.Organizations.Create(account, MobileLegalFormType.IP);
+                return server.State.Organizations.Create(account, MobileLegalFormType.IP).Id;
             }
         }
 
@@ -35,6 +36,33 @@ namespace Tests.Device
             device.Do("type loginEditText " + email);
             device.Do("type passwordEditText " + Password);
             return device.Do("tap login");
+        }
+
+        /// <summary>Logs in from the welcome screen and passes the first run (no PIN, no pushes); returns the main screen.</summary>
+        public static string LogInToMainScreen(DeviceRunner.Device device, string email)
+        {
+            LogIn(device, email);
+            device.Do("tap skipStepButton");
+            var screen = FinishFirstRun(device);
+            Assert.StartsWith("Screen: MainPageTabbedActivity", screen);
+            return screen;
+        }
+
+        /// <summary>The welcome screen of the first run and the push offer; returns the screen after them.</summary>
+        public static string FinishFirstRun(DeviceRunner.Device device)
+        {
+            device.Do("tap FirstLoginComplete_NextButton");
+            device.Do("wait");
+            return device.Do("tap skipTurnOnPushButton");
+        }
+
+        /// <summary>Prelogin → registration form filled with the e-mail and a good password → the register button.</summary>
+        public static string OpenLegalFormSelection(DeviceRunner.Device device, string email)
+        {
+            device.Do("tap registrationButton");
+            device.Do("type SignInPage_LoginEdit " + email);
+            device.Do("type SignInPage_PasswordEdit " + Password);
+            return device.Do("tap RegistrationPage_Registration_Button");
         }
 
         /// <summary>Taps the PIN pad's digits; returns the screen after the last one.</summary>
