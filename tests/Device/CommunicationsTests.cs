@@ -1,9 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using StubServer;
@@ -79,7 +77,7 @@ namespace Tests.Device
                 device.Do("link konturelbadss://mydss_callback?mydss_result=success");
                 server.MoveDssSaga(saga);
 
-                screen = WaitFor(device, "Screen: LetterDetailActivity");
+                screen = WaitFor(device, "Screen: LetterDetailActivity", 30);
                 Assert.Contains("letterTextTextView SpecialTextView \"Сообщаем о смене реквизитов\"", screen);
             }
         }
@@ -119,7 +117,7 @@ namespace Tests.Device
                 device.Do("tap sendButton");
                 device.Do("wait");
                 server.AnswerChat("chat@test.ru", "Нажмите плюс на вкладке документов");
-                var screen = WaitFor(device, "\"Нажмите плюс на вкладке документов\"");
+                var screen = WaitFor(device, "\"Нажмите плюс на вкладке документов\"", 30);
                 Assert.Contains("\"В чат вошёл консультант Мария\"", screen);
                 var issue = server.GetChatIssues("chat@test.ru").Single();
                 Assert.Equal("Иван", issue.UserName);
@@ -127,7 +125,7 @@ namespace Tests.Device
                 Assert.Contains(issue.Messages, x => x.MessageType == "UserFile");
 
                 server.CloseChatIssue("chat@test.ru");
-                WaitFor(device, "fourthStarImageView");
+                WaitFor(device, "fourthStarImageView", 30);
                 device.Do("tap fourthStarImageView");
                 device.Do("wait");
                 Assert.Equal(new[] { 4 }, server.GetChatIssues("chat@test.ru").Single().Ratings);
@@ -141,7 +139,7 @@ namespace Tests.Device
                 device.Do("home");
                 Assert.StartsWith("Job: ", device.Do("job"));
                 server.AnswerChat("chat@test.ru", "Фото получили");
-                screen = WaitFor(device, "Notification 5678:");
+                screen = WaitFor(device, "Notification 5678:", 30);
                 Assert.Matches("Notification 5678: \"Чат с поддержкой\" \"[^\"]*Фото получили\"", screen);
                 Assert.StartsWith("Screen: ChatActivity", device.Do("notification 5678"));
                 File.Delete(image);
@@ -284,20 +282,6 @@ namespace Tests.Device
             device.Do("tap background_loading_mode_arrow_button");
             Assert.Contains("captionTextView TextView \"" + title + "\"", device.Do("dialog " + title));
             device.Do("back");
-        }
-
-        /// <summary>Looks at the screen until it shows the text (the app polls and waits on timers of a few seconds).</summary>
-        private static string WaitFor(DeviceRunner.Device device, string text, int seconds = 30)
-        {
-            var clock = Stopwatch.StartNew();
-            var screen = device.Do("show");
-            while (!screen.Contains(text) && clock.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                Thread.Sleep(300);
-                screen = device.Do("show");
-            }
-            Assert.True(screen.Contains(text), "the screen never showed '" + text + "':\n" + screen);
-            return screen;
         }
     }
 }

@@ -101,19 +101,6 @@ namespace Tests.Device
                 }).Id;
         }
 
-        /// <summary>Looks at the screen again and again (the app polls in the background) until it shows the text, for up to 20 seconds.</summary>
-        public static string WaitFor(DeviceRunner.Device device, string text)
-        {
-            var screen = device.Screen;
-            for (var i = 0; i < 40 && !screen.Contains(text); i++)
-            {
-                System.Threading.Thread.Sleep(500);
-                screen = device.Do("show");
-            }
-            Xunit.Assert.Contains(text, screen);
-            return screen;
-        }
-
         private static MobileAccountInfo Account(string number)
         {
             return new MobileAccountInfo { Account = number, BankInfo = new MobileBankInfo { Bik = "044525225", Name = "ПАО Сбербанк", CorrAccount = "30101810400000000225" } };

@@ -1,7 +1,4 @@
-using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using StubServer;
 using Xunit;
@@ -184,22 +181,6 @@ namespace Tests.Device
                 Assert.StartsWith("Screen: BrowserActivity", screen);
                 Assert.DoesNotContain("OnlyCancelPushLoginActivity", screen);
             }
-        }
-
-        // ---- helpers ----
-
-        /// <summary>Looks at the screen until it shows the text (the app polls and waits on timers of a few seconds).</summary>
-        private static string WaitFor(DeviceRunner.Device device, string text, int seconds = 20)
-        {
-            var clock = Stopwatch.StartNew();
-            var screen = device.Do("show");
-            while (!screen.Contains(text) && clock.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                Thread.Sleep(300);
-                screen = device.Do("show");
-            }
-            Assert.True(screen.Contains(text), "the screen never showed '" + text + "':\n" + screen);
-            return screen;
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using StubServer;
 using Xunit;
@@ -8,7 +10,7 @@ namespace Tests.Device
 {
     /// <summary>
     /// What the device tests do again and again: an account on the backend stand-in, a data folder that outlives a
-    /// launch, and the user's steps to log in, register, pass the first run and tap a PIN.
+    /// launch, the user's steps to log in, register, pass the first run and tap a PIN, and waiting for a text on the screen.
     /// </summary>
     internal static class Steps
     {
@@ -63,6 +65,20 @@ namespace Tests.Device
             device.Do("type SignInPage_LoginEdit " + email);
             device.Do("type SignInPage_PasswordEdit " + Password);
             return device.Do("tap RegistrationPage_Registration_Button");
+        }
+
+        /// <summary>Looks at the screen until it shows the text (the app polls and waits on timers of a few seconds).</summary>
+        public static string WaitFor(DeviceRunner.Device device, string text, int seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            var screen = device.Do("show");
+            while (!screen.Contains(text) && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                Thread.Sleep(300);
+                screen = device.Do("show");
+            }
+            Assert.True(screen.Contains(text), "the screen never showed '" + text + "':\n" + screen);
+            return screen;
         }
 
         /// <summary>Taps the PIN pad's digits; returns the screen after the last one.</summary>
