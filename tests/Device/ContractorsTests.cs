@@ -31,24 +31,24 @@ namespace Tests.Device
                 AddAccountWithContractors(device.Server, "j19@test.ru", withLinks: false);
 
                 var screen = OpenContractors(device, "j19@test.ru");
-                Shows(screen, "RecyclerView RecyclerView (3 items)");
+                Shows("RecyclerView RecyclerView (3 items)", screen);
 
                 device.Do("menu search");
                 device.Do("type search лют");
                 screen = device.Do("wait");
-                Shows(screen, "RecyclerView RecyclerView (1 items)\n    #0 - LinearLayout\n      contractorName TextView \"ООО Лютик\"");
+                Shows("RecyclerView RecyclerView (1 items)\n    #0 - LinearLayout\n      contractorName TextView \"ООО Лютик\"", screen);
                 device.Do("type search 667012345670");
                 screen = device.Do("wait");
-                Shows(screen, "RecyclerView RecyclerView (1 items)\n    #0 - LinearLayout\n      contractorName TextView \"ИП Петров П. П.\"");
+                Shows("RecyclerView RecyclerView (1 items)\n    #0 - LinearLayout\n      contractorName TextView \"ИП Петров П. П.\"", screen);
 
                 device.Do("back");
-                Shows(device.Do("tap Группы"), "\"Поставщики\"");
+                Shows("\"Поставщики\"", device.Do("tap Группы"));
                 screen = device.Do("item listViewMain 3");
 
-                Shows(screen, "filterTextView TextView \"Группа: Поставщики\"");
-                Shows(screen, "RecyclerView RecyclerView (2 items)");
-                Shows(screen, "\"ООО Ромашка\"");
-                Shows(screen, "\"ИП Петров П. П.\"");
+                Shows("filterTextView TextView \"Группа: Поставщики\"", screen);
+                Shows("RecyclerView RecyclerView (2 items)", screen);
+                Shows("\"ООО Ромашка\"", screen);
+                Shows("\"ИП Петров П. П.\"", screen);
             }
         }
 
@@ -74,38 +74,38 @@ namespace Tests.Device
 
                 device.Do("tap FloatActionButton");
                 device.Do("type inn_edit_text 6670123457");
-                Shows(device.Do("tap save_button"), "\"Мы не нашли контрагента\"");
+                Shows("\"Мы не нашли контрагента\"", device.Do("tap save_button"));
                 device.Do("dialog positive");
                 device.Do("type inn_edit_text 7707083893");
                 var screen = device.Do("tap save_button");
-                Shows(screen, "Screen: EditContractorActivity \"Новый контрагент\"");
-                Shows(screen, "- SpecialEditText \"Публичное акционерное общество «Сбербанк России»\"");
-                Shows(screen, "- NumberEditText \"773601001\"");
-                Shows(screen, "- SpecialEditText \"Греф Герман Оскарович\"");
-                Shows(device.Do("menu save"), "Screen: DetailContractorActivity \"ПАО Сбербанк\"");
+                Shows("Screen: EditContractorActivity \"Новый контрагент\"", screen);
+                Shows("- SpecialEditText \"Публичное акционерное общество «Сбербанк России»\"", screen);
+                Shows("- NumberEditText \"773601001\"", screen);
+                Shows("- SpecialEditText \"Греф Герман Оскарович\"", screen);
+                Shows("Screen: DetailContractorActivity \"ПАО Сбербанк\"", device.Do("menu save"));
                 device.Do("back");
 
                 device.Do("tap FloatActionButton");
                 device.Do("tap create_manually_button");
                 device.Do("type nameLabeledEditText ИП Петров Пётр Петрович");
                 device.Do("type innLabeledEditText 12345");
-                Shows(device.Do("menu save"), "\"ИНН должен состоять из 10 или 12 цифр\"");
+                Shows("\"ИНН должен состоять из 10 или 12 цифр\"", device.Do("menu save"));
                 device.Do("type innLabeledEditText 667012345671");
-                Shows(device.Do("menu save"), "\"ИНН указан неверно, исправьте его\"");
+                Shows("\"ИНН указан неверно, исправьте его\"", device.Do("menu save"));
                 device.Do("type innLabeledEditText 667012345670");
-                Shows(device.Do("menu save"), "Screen: DetailContractorActivity \"ИП Петров Пётр Петрович\"");
+                Shows("Screen: DetailContractorActivity \"ИП Петров Пётр Петрович\"", device.Do("menu save"));
 
                 device.Do("menu editContractorButton");
                 device.Do("type kppLabeledEditText 667001001");
-                Shows(device.Do("menu save"), "\"Указан ИНН физического лица из 12 цифр, поэтому КПП не должен быть заполнен\"");
+                Shows("\"Указан ИНН физического лица из 12 цифр, поэтому КПП не должен быть заполнен\"", device.Do("menu save"));
                 device.Do("type kppLabeledEditText");
                 device.Do("type addressLabeledEditText г. Екатеринбург, ул. Ленина, д. 1");
-                Shows(device.Do("menu save"), "\"г. Екатеринбург, ул. Ленина, д. 1\"");
-                Shows(device.Do("back"), "RecyclerView RecyclerView (2 items)");
+                Shows("\"г. Екатеринбург, ул. Ленина, д. 1\"", device.Do("menu save"));
+                Shows("RecyclerView RecyclerView (2 items)", device.Do("back"));
 
                 device.Do("tap FloatActionButton");
                 device.Do("type inn_edit_text 667012345670");
-                Shows(device.Do("tap save_button"), "\"Контрагент с таким ИНН уже есть в Эльбе\"");
+                Shows("\"Контрагент с таким ИНН уже есть в Эльбе\"", device.Do("tap save_button"));
 
                 device.Do("wait");
                 lock (server.State)
@@ -135,48 +135,48 @@ namespace Tests.Device
                 device.Do("tap contractor_add_contact_button");
                 device.Do("type nameLabeledEditText Иванов Иван");
                 device.Do("type emailLabeledEditText ivanov@romashka");
-                Shows(device.Do("menu menuSave"), "Проверьте, что ввели почту правильно");
+                Shows("Проверьте, что ввели почту правильно", device.Do("menu menuSave"));
                 device.Do("type emailLabeledEditText ivanov@romashka.ru");
                 var screen = device.Do("menu menuSave");
-                Shows(screen, "ContractorContactListItemMail TextView \"ivanov@romashka.ru\"");
+                Shows("ContractorContactListItemMail TextView \"ivanov@romashka.ru\"", screen);
                 device.Do("item contractor_contacts_list 0");
                 device.Do("menu menuEdit");
                 device.Do("type phoneLabeledEditText +7 900 000-00-00");
                 device.Do("menu menuSave");
-                Shows(device.Do("back"), "ContractorContactListItemPhone TextView \"+7 900 000-00-00\"");
+                Shows("ContractorContactListItemPhone TextView \"+7 900 000-00-00\"", device.Do("back"));
 
                 device.Do("tap contractor_group_textview");
                 device.Do("tap StaticFab");
                 device.Do("type \"Название новой группы\" Поставщики");
-                Shows(device.Do("dialog positive"), "\"Группа с таким названием уже существует\"");
+                Shows("\"Группа с таким названием уже существует\"", device.Do("dialog positive"));
                 device.Do("dialog positive");
                 device.Do("tap StaticFab");
                 device.Do("type \"Название новой группы\" Партнёры");
-                Shows(device.Do("dialog positive"), "text_button_title_text SpecialTextView \"Партнёры\"");
+                Shows("text_button_title_text SpecialTextView \"Партнёры\"", device.Do("dialog positive"));
 
-                Shows(device.Do("tap contractor_documents_focus_button"), "\"Оплатите тариф «Бизнес» или «Премиум», чтобы проверить контрагента.\"");
+                Shows("\"Оплатите тариф «Бизнес» или «Премиум», чтобы проверить контрагента.\"", device.Do("tap contractor_documents_focus_button"));
                 device.Do("dialog positive");
                 server.SetBilling(organizationId, true, MobileTariffLevel.Business);
                 // The comment's save syncs, and the app learns of the paid tariff.
                 device.Do("tap contractor_add_comment_button");
                 device.Do("type input_management_comment_text Звонить после обеда");
-                Shows(device.Do("menu action_save"), "ContractorCommentsText TextView \"Звонить после обеда\"");
+                Shows("ContractorCommentsText TextView \"Звонить после обеда\"", device.Do("menu action_save"));
                 device.Do("wait");
-                Shows(device.Do("tap contractor_documents_focus_button"), "Screen: BrowserActivity");
-                Shows(device.Do("menu view_in_browser"), "Left the app: android.intent.action.VIEW " + server.BaseUrl + "/stub/registry/6670123457");
+                Shows("Screen: BrowserActivity", device.Do("tap contractor_documents_focus_button"));
+                Shows("Left the app: android.intent.action.VIEW " + server.BaseUrl + "/stub/registry/6670123457", device.Do("menu view_in_browser"));
 
-                Shows(device.Do("tap contractor_delete_button"), "\"У вас многое связано с этим контрагентом. Чтобы удалить его, перейдите в веб-версию Эльбы.\"");
+                Shows("\"У вас многое связано с этим контрагентом. Чтобы удалить его, перейдите в веб-версию Эльбы.\"", device.Do("tap contractor_delete_button"));
                 device.Do("dialog positive");
                 screen = device.Do("tap contractor_outcoming_documents_list_button");
-                Shows(screen, "- Chip \"ООО Ромашка\"");
-                Shows(screen, "descriptionTextView TextView \"Консультация\"");
+                Shows("- Chip \"ООО Ромашка\"", screen);
+                Shows("descriptionTextView TextView \"Консультация\"", screen);
                 device.Do("back");
                 device.Do("back");
                 device.Do("back");
 
                 device.Do("item RecyclerView 1");
-                Shows(device.Do("tap contractor_delete_button"), "\"Удалить контрагента?\"");
-                Shows(device.Do("dialog Удалить"), "RecyclerView RecyclerView (2 items)");
+                Shows("\"Удалить контрагента?\"", device.Do("tap contractor_delete_button"));
+                Shows("RecyclerView RecyclerView (2 items)", device.Do("dialog Удалить"));
                 device.Do("wait");
                 lock (server.State)
                 {
@@ -205,22 +205,22 @@ namespace Tests.Device
                 device.Do("item RecyclerView 2");
 
                 device.Do("tap contractor_add_bank_account_button");
-                Shows(device.Do("menu action_save_bank_account"), "\"1. Необходимо ввести номер счёта\\n2. Выберите банк\"");
+                Shows("\"1. Необходимо ввести номер счёта\\n2. Выберите банк\"", device.Do("menu action_save_bank_account"));
                 device.Do("tap bankQuasiEditLabeledArrowButton");
                 device.Do("type \"Название или БИК банка\" сбер");
-                Shows(device.Do("wait"), "selectComboboxItemRecyclerView RecyclerView (4 items)");
+                Shows("selectComboboxItemRecyclerView RecyclerView (4 items)", device.Do("wait"));
                 device.Do("type \"Название или БИК банка\" 0445251");
-                Shows(device.Do("wait"), "SimpleAutocompleteListItemTextView TextView \"Банк ВТБ (ПАО)\"");
+                Shows("SimpleAutocompleteListItemTextView TextView \"Банк ВТБ (ПАО)\"", device.Do("wait"));
                 device.Do("item selectComboboxItemRecyclerView 0");
                 device.Do("type accountNumber 40702840000000001234");
-                Shows(device.Do("menu action_save_bank_account"), "\"Из мобильного приложения можно заводить только рублёвые счета\"");
+                Shows("\"Из мобильного приложения можно заводить только рублёвые счета\"", device.Do("menu action_save_bank_account"));
                 device.Do("type accountNumber 4070281000000000123");
-                Shows(device.Do("menu action_save_bank_account"), "\"Номер расчётного счёта состоит из 20 цифр\"");
+                Shows("\"Номер расчётного счёта состоит из 20 цифр\"", device.Do("menu action_save_bank_account"));
                 device.Do("type accountNumber 40702810100000001234");
-                Shows(device.Do("menu action_save_bank_account"), "\"Расчетный счёт не соответствует БИК банка. Вы уверены, что хотите сохранить его?\"");
+                Shows("\"Расчетный счёт не соответствует БИК банка. Вы уверены, что хотите сохранить его?\"", device.Do("menu action_save_bank_account"));
                 device.Do("dialog negative");
                 device.Do("type accountNumber 40702810000000001234");
-                Shows(device.Do("menu action_save_bank_account"), "BankAccountsListAccountNumber TextView \"₽ 4070 2810 0000 0000 1234\"");
+                Shows("BankAccountsListAccountNumber TextView \"₽ 4070 2810 0000 0000 1234\"", device.Do("menu action_save_bank_account"));
 
                 device.Do("tap contractor_add_bank_account_button");
                 device.Do("tap bankQuasiEditLabeledArrowButton");
@@ -228,20 +228,20 @@ namespace Tests.Device
                 device.Do("wait");
                 device.Do("item selectComboboxItemRecyclerView 0");
                 device.Do("type accountNumber 40702810000000001234");
-                Shows(device.Do("menu action_save_bank_account"), "\"Такой счёт уже создан\"");
+                Shows("\"Такой счёт уже создан\"", device.Do("menu action_save_bank_account"));
                 device.Do("type accountNumber 40702810400000005678");
                 var screen = device.Do("menu action_save_bank_account");
-                Shows(screen, "BankAccountsListAccountNumber TextView \"₽ 4070 2810 4000 0000 5678\"");
+                Shows("BankAccountsListAccountNumber TextView \"₽ 4070 2810 4000 0000 5678\"", screen);
 
                 device.Do("item contractor_bankaccounts_list 1");
                 device.Do("type commentInput Для оплаты актов");
-                Shows(device.Do("menu action_save_bank_account"), "Для оплаты актов\\n\"");
+                Shows("Для оплаты актов\\n\"", device.Do("menu action_save_bank_account"));
                 // The account just saved is the default one and comes first.
                 device.Do("item contractor_bankaccounts_list 1");
-                Shows(device.Do("tap deleteButton"), "\"Удалить счёт?\"");
+                Shows("\"Удалить счёт?\"", device.Do("tap deleteButton"));
                 screen = device.Do("dialog Удалить");
                 Assert.DoesNotContain("5678", screen);
-                Shows(screen, "\"₽ 4070 2810 0000 0000 1234\"");
+                Shows("\"₽ 4070 2810 0000 0000 1234\"", screen);
 
                 device.Do("wait");
                 lock (server.State)
@@ -270,24 +270,24 @@ namespace Tests.Device
 
                 device.Do("tap contractor_documents_reconciliation_act_button");
                 var screen = device.Do("item listViewMain 1");
-                Shows(screen, "completeButton Button disabled");
-                Shows(screen, "noItemsTextView TextView");
+                Shows("completeButton Button disabled", screen);
+                Shows("noItemsTextView TextView", screen);
                 device.Do("tap dateLabeledEditText");
                 screen = device.Do("item listViewMain 0");
-                Shows(screen, "totalIncomeTextButtonWithSumAndArrow TextButtonWithSumAndArrow\n    text_button_title_text SpecialTextView\n    sum_text MoneyTextView \"5 000,00 ₽\"");
-                Shows(screen, "sum_text MoneyTextView \"12 000,00 ₽\"");
-                Shows(screen, "text_button_title_text SpecialTextView \"Вам должны\"\n    bottom_additional_text SpecialTextView\n    sum_text MoneyTextView \"7 000,00 ₽\"");
+                Shows("totalIncomeTextButtonWithSumAndArrow TextButtonWithSumAndArrow\n    text_button_title_text SpecialTextView\n    sum_text MoneyTextView \"5 000,00 ₽\"", screen);
+                Shows("sum_text MoneyTextView \"12 000,00 ₽\"", screen);
+                Shows("text_button_title_text SpecialTextView \"Вам должны\"\n    bottom_additional_text SpecialTextView\n    sum_text MoneyTextView \"7 000,00 ₽\"", screen);
 
                 device.Do("tap initialSumTextButtonWithSumAndArrow");
                 device.Do("tap modeQuasiEditLabeledArrowButton");
                 device.Do("item listViewMain 0");
                 device.Do("type sumDecimalEditText 1500");
-                Shows(device.Do("menu save"), "sum_text MoneyTextView \"5 500,00 ₽\"");
+                Shows("sum_text MoneyTextView \"5 500,00 ₽\"", device.Do("menu save"));
                 screen = device.Do("tap completeButton");
-                Shows(screen, "Screen: DetailReconciliationActsActivity");
-                Shows(screen, "stateTextView SpecialTextView \"Вам должны\"\n  sumTextView SpecialTextView \"5 500 ₽\"");
-                Shows(device.Do("tap docPreviewImageSwitcher"), "Screen: ReconciliationPreviewViewModelActivity \"Акт сверки\"");
-                Shows(device.Do("wait"), "touchImageView TouchImageView");
+                Shows("Screen: DetailReconciliationActsActivity", screen);
+                Shows("stateTextView SpecialTextView \"Вам должны\"\n  sumTextView SpecialTextView \"5 500 ₽\"", screen);
+                Shows("Screen: ReconciliationPreviewViewModelActivity \"Акт сверки\"", device.Do("tap docPreviewImageSwitcher"));
+                Shows("touchImageView TouchImageView", device.Do("wait"));
                 device.Do("back");
                 device.Do("back");
 
@@ -296,12 +296,12 @@ namespace Tests.Device
                 device.Do("tap completeButton");
                 device.Do("back");
                 screen = device.Do("tap contractor_documents_button_all_reconciliation");
-                Shows(screen, "RecyclerView RecyclerView (2 items)");
-                Shows(screen, "sumTextView MoneyTextView \"7 000,00 ₽\"");
+                Shows("RecyclerView RecyclerView (2 items)", screen);
+                Shows("sumTextView MoneyTextView \"7 000,00 ₽\"", screen);
                 device.Do("item RecyclerView 0");
                 device.Do("tap deleteButton");
                 screen = device.Do("dialog Удалить");
-                Shows(screen, "RecyclerView RecyclerView (1 items)");
+                Shows("RecyclerView RecyclerView (1 items)", screen);
 
                 device.Do("wait");
                 lock (server.State)
@@ -346,13 +346,6 @@ namespace Tests.Device
                 }
                 return id;
             }
-        }
-
-        /// <summary>Fails with the whole screen when it does not show the text.</summary>
-        private static void Shows(string screen, string text)
-        {
-            // Sums are written with thin or non-breaking spaces between thousands and before the currency.
-            Assert.True(screen.Replace('\u2009', ' ').Replace('\u00A0', ' ').Contains(text), "Not on the screen: " + text + "\n" + screen);
         }
 
         /// <summary>Logs in, skips the first run's offers and opens More → Контрагенты; returns the list's screen.</summary>

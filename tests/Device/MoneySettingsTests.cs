@@ -420,40 +420,6 @@ namespace Tests.Device
 
         // ---- helpers ----
 
-        /// <summary>Assert.Contains that prints the whole screen when the text is not on it.</summary>
-        private static void Shows(string expected, string screen)
-        {
-            if (!Spaced(screen).Contains(expected))
-                throw new Xunit.Sdk.XunitException("Not on the screen: " + expected + "\n" + screen);
-        }
-
-        private static void NotShown(string unexpected, string screen)
-        {
-            if (Spaced(screen).Contains(unexpected))
-                throw new Xunit.Sdk.XunitException("On the screen: " + unexpected + "\n" + screen);
-        }
-
-        /// <summary>The screen with the money amounts' non-breaking and thin spaces as plain ones.</summary>
-        private static string Spaced(string screen)
-        {
-            return screen.Replace('\u00A0', ' ').Replace('\u2009', ' ');
-        }
-
-        /// <summary>The number of the first list item (as numbered on the screen) that shows the text.</summary>
-        private static int ItemWith(string screen, string text)
-        {
-            var item = -1;
-            foreach (var line in Spaced(screen).Split('\n'))
-            {
-                var trimmed = line.TrimStart();
-                if (trimmed.StartsWith("#"))
-                    item = int.Parse(trimmed.Substring(1, trimmed.IndexOf(' ') - 1));
-                else if (line.Contains(text) && item >= 0)
-                    return item;
-            }
-            throw new Xunit.Sdk.XunitException("No item shows " + text + "\n" + screen);
-        }
-
         /// <summary>An account with one ИП on the stand-in, paid on the Business tariff or not; its organization's id.</summary>
         private static Guid AddAccount(BackendServer server, string email, bool paid)
         {

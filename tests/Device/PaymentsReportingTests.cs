@@ -453,9 +453,7 @@ namespace Tests.Device
         /// <summary>Touches the item of the list (RecyclerView) that shows the text; returns the screen after it.</summary>
         private static string OpenItem(DeviceRunner.Device device, string screen, string text)
         {
-            var items = System.Text.RegularExpressions.Regex.Matches(screen, "\n    #([0-9]+) [^\n]*((\n      [^\n]*)*)");
-            var item = items.Cast<System.Text.RegularExpressions.Match>().First(x => x.Groups[2].Value.Contains(text));
-            return device.Do("item RecyclerView " + item.Groups[1].Value);
+            return device.Do("item RecyclerView " + ItemWith(screen, text));
         }
 
         /// <summary>Opens the date field's picker and types the date over the one it shows.</summary>

@@ -10,7 +10,8 @@ namespace Tests.Device
 {
     /// <summary>
     /// What the device tests do again and again: an account on the backend stand-in, a data folder that outlives a
-    /// launch, the user's steps to log in, register, pass the first run and tap a PIN, and waiting for a text on the screen.
+    /// launch, the user's steps to log in, register, pass the first run and tap a PIN, and reading the screen (waiting for
+    /// a text, finding it, the list item that shows it).
     /// </summary>
     internal static class Steps
     {
@@ -79,6 +80,40 @@ namespace Tests.Device
             }
             Assert.True(screen.Contains(text), "the screen never showed '" + text + "':\n" + screen);
             return screen;
+        }
+
+        /// <summary>Assert.Contains that prints the whole screen when the text is not on it.</summary>
+        public static void Shows(string expected, string screen)
+        {
+            if (!Spaced(screen).Contains(expected))
+                throw new Xunit.Sdk.XunitException("Not on the screen: " + expected + "\n" + screen);
+        }
+
+        public static void NotShown(string unexpected, string screen)
+        {
+            if (Spaced(screen).Contains(unexpected))
+                throw new Xunit.Sdk.XunitException("On the screen: " + unexpected + "\n" + screen);
+        }
+
+        /// <summary>The screen with the money amounts' non-breaking and thin spaces as plain ones.</summary>
+        public static string Spaced(string screen)
+        {
+            return screen.Replace('\u00A0', ' ').Replace('\u2009', ' ');
+        }
+
+        /// <summary>The number of the first list item (as numbered on the screen) that shows the text.</summary>
+        public static int ItemWith(string screen, string text)
+        {
+            var item = -1;
+            foreach (var line in Spaced(screen).Split('\n'))
+            {
+                var trimmed = line.TrimStart();
+                if (trimmed.StartsWith("#"))
+                    item = int.Parse(trimmed.Substring(1, trimmed.IndexOf(' ') - 1));
+                else if (line.Contains(text) && item >= 0)
+                    return item;
+            }
+            throw new Xunit.Sdk.XunitException("No item shows " + text + "\n" + screen);
         }
 
         /// <summary>Taps the PIN pad's digits; returns the screen after the last one.</summary>
