@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
 using StubServer;
@@ -35,8 +34,8 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var organization = AddAccount(device.Server, "money-list@test.ru", paid: false);
-                var contractor = AddContractor(device.Server, organization, "ООО Ромашка");
-                var account = AddBankAccount(device.Server, organization, GoodAccount);
+                var contractor = DocumentsSteps.AddContractor(device.Server, organization, "ООО Ромашка");
+                var account = PaymentsReportingSteps.AddBankAccount(device.Server, organization, GoodAccount, false);
                 AddPayment(device.Server, organization, MobileFormOfMoney.Cash, false, 2500, "к_оплатаКлиентами", contractor);
                 AddPayment(device.Server, organization, MobileFormOfMoney.Cash, false, 300, "к_оплатаКлиентами", null);
                 AddPayment(device.Server, organization, MobileFormOfMoney.Bank, false, 10000, "б_ОплатаКлиентамиТоваров", contractor, account);
@@ -381,7 +380,7 @@ namespace Tests.Device
             {
                 var server = device.Server;
                 var organization = AddAccount(server, "relations@test.ru", paid: true);
-                var contractor = AddContractor(server, organization, "ООО Ромашка");
+                var contractor = DocumentsSteps.AddContractor(server, organization, "ООО Ромашка");
                 AddBill(server, organization, contractor, "11", 1000, DateTime.Now.AddMinutes(-1));
                 AddBill(server, organization, contractor, "12", 600, DateTime.Now);
                 var payment = AddPayment(server, organization, MobileFormOfMoney.Cash, false, 1500, "к_оплатаКлиентами", contractor);
@@ -427,30 +426,6 @@ namespace Tests.Device
             if (paid)
                 server.SetBilling(organization, true, MobileTariffLevel.Business);
             return organization;
-        }
-
-        private static Guid AddContractor(BackendServer server, Guid organization, string name)
-        {
-            lock (server.State)
-                return server.State.Entities.Contractors.Save(organization, new MobileContractor
-                {
-                    Id = Guid.NewGuid(), OrganizationId = organization, Name = name,
-                    Comments = new MobileContractorComment[0], Contacts = new MobileContractorContact[0]
-                }).Id;
-        }
-
-        private static Guid AddBankAccount(BackendServer server, Guid organization, string number)
-        {
-            lock (server.State)
-                return server.State.Entities.BankAccounts.Save(organization, new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankAccount
-                {
-                    Id = Guid.NewGuid(), OrganizationId = organization, CurrencyCharCode = "RUB",
-                    Account = new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileAccountInfo
-                    {
-                        Account = number,
-                        BankInfo = new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankInfo { Bik = Sberbank, Name = "ПАО Сбербанк" }
-                    }
-                }).Id;
         }
 
         /// <summary>A bill to the contractor with one item of that sum, as the server holds it.</summary>
