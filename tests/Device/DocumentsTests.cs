@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.Sync;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
@@ -267,11 +266,7 @@ namespace Tests.Device
                     organization.Surname = "Петров";
                     organization.Name = "Пётр";
                     organization.Patronymic = "Петрович";
-                    device.Server.State.Entities.BankAccounts.Save(organizationId, new MobileBankAccount
-                    {
-                        Id = Guid.NewGuid(), OrganizationId = organizationId, IsDefault = true, CurrencyCharCode = "RUB",
-                        Account = new MobileAccountInfo { Account = "40802810900000000001", BankInfo = new MobileBankInfo { Bik = "044525225", Name = "Банк" } }
-                    });
+                    PaymentsReportingSteps.AddBankAccount(device.Server, organizationId);
                 }
                 device.Server.SetStampAndSignature(organizationId, true);
                 device.Do("pull have_not_anything_arrow");
@@ -411,15 +406,10 @@ namespace Tests.Device
             lock (server.State)
             {
                 var entities = server.State.Entities;
-                var account = new MobileBankAccount
-                {
-                    Id = Guid.NewGuid(), OrganizationId = organizationId, IsDefault = true, CurrencyCharCode = "RUB",
-                    Account = new MobileAccountInfo { Account = "40802810900000000001", BankInfo = new MobileBankInfo { Bik = "044525225", Name = "Банк" } }
-                };
-                entities.BankAccounts.Save(organizationId, account);
+                var account = PaymentsReportingSteps.AddBankAccount(server, organizationId);
                 entities.KdrLines.Save(organizationId, new MobilePayment
                 {
-                    Id = Guid.NewGuid(), OrganizationId = organizationId, BankAccountId = account.Id, FormOfMoney = MobileFormOfMoney.Bank,
+                    Id = Guid.NewGuid(), OrganizationId = organizationId, BankAccountId = account, FormOfMoney = MobileFormOfMoney.Bank,
                     IsCredit = false, Date = DateTime.Today.AddDays(-1), Sum = 12500, Description = "Оплата по счёту"
                 });
                 foreach (var number in new[] { "15", "16" })
