@@ -81,7 +81,7 @@ namespace DeviceRunner
 		internal static string Describe(Intent intent)
 		{
 			if (intent.Action == Intent.ActionChooser)
-				return "chooser " + Quoted(intent.GetStringExtra(Intent.ExtraTitle) ?? "") + ": " + Describe(Target(intent));
+				return "chooser " + ScreenText.Quote(intent.GetStringExtra(Intent.ExtraTitle) ?? "") + ": " + Describe(Target(intent));
 			var text = intent.Action ?? "(no action)";
 			if (intent.Data != null)
 				text += " " + intent.Data;
@@ -92,7 +92,7 @@ namespace DeviceRunner
 			{
 				var value = extras?.Get(pair.Item2);
 				if (value != null)
-					text += " " + pair.Item1 + "=" + Quoted(value is string[] values ? string.Join(", ", values) : value.ToString());
+					text += " " + pair.Item1 + "=" + ScreenText.Quote(value is string[] values ? string.Join(", ", values) : value.ToString());
 			}
 			var stream = extras?.Get(Intent.ExtraStream);
 			var uris = stream as IEnumerable != null && !(stream is string) ? ((IEnumerable)stream).OfType<Android.Net.Uri>() : new[] { stream as Android.Net.Uri };
@@ -100,7 +100,7 @@ namespace DeviceRunner
 			{
 				var path = Platform.LocalPath(uri);
 				text += path != null && File.Exists(path)
-					? " file " + Quoted(System.IO.Path.GetFileName(path)) + " (" + new FileInfo(path).Length.ToString(CultureInfo.InvariantCulture) + " bytes)"
+					? " file " + ScreenText.Quote(System.IO.Path.GetFileName(path)) + " (" + new FileInfo(path).Length.ToString(CultureInfo.InvariantCulture) + " bytes)"
 					: " file " + uri;
 			}
 			return text;
@@ -111,11 +111,6 @@ namespace DeviceRunner
 		{
 			var request = Platform.PendingRequest;
 			return request == null ? null : Describe(request.Intent) + " (pick PATH, pick for a blank photo, or pick cancel)";
-		}
-
-		static string Quoted(string text)
-		{
-			return "\"" + text.Replace("\"", "\\\"").Replace("\n", "\\n") + "\"";
 		}
 	}
 }

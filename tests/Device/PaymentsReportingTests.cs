@@ -187,7 +187,8 @@ namespace Tests.Device
                 device.Do("tap firstButton");
                 device.Do("item RecyclerView 1");
                 Assert.Contains("NumberEditText \"2\"", device.Do("tap PlannedPaymentPaymentDetailBlueButtonPayment"));
-                Assert.Contains("error=\"Вы уже создавали в текущем году списание с номером 1\"", device.Do("type numberEditText 1"));
+                device.Do("type numberEditText 1");
+                WaitFor(device, "error=\"Вы уже создавали в текущем году списание с номером 1\"");
                 device.Do("type numberEditText 2");
                 device.Do("tap downloadButton");
                 screen = device.Do("dialog Файл для интернет-банка");
