@@ -1,14 +1,11 @@
 // Stand-in for the app's backend server: letters from the tax office and funds (made by a test-only call, read, printed and decrypted by a DSS saga), the support chat's portal id, and the actions the server asks of the app's local database.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.DSS;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Letters;
-using Microsoft.AspNetCore.WebUtilities;
 
 namespace StubServer
 {
@@ -79,8 +76,8 @@ namespace StubServer
 			// Letter attachments (#118-#121): the stored file, and its printout through the printing's calls.
 			Get("MobileLetterAttachment/GetFile", c => c.State.Printing.File(Attachment(c, c.QueryGuid("id")).Key) ?? throw new ApiException(404, null));
 			Post("MobileLetterAttachment/BeginPrint", c => c.State.Printing.Begin(Attachment(c, c.QueryGuid("attachmentId")).Value.Printout));
-			Get("MobileLetterAttachment/GetPrintResult", c => Checked(c).Printing.Result(c.Query("ticket")));
-			Get("MobileLetterAttachment/GetPrintedImage", c => Checked(c).Printing.Page(c.Query("ticket"), int.TryParse(c.Query("pageNumber"), out var page) ? page : -1));
+			Get("MobileLetterAttachment/GetPrintResult", PrintingApi.PrintResult);
+			Get("MobileLetterAttachment/GetPrintedImage", PrintingApi.PrintedImage);
 
 			// Decrypting letters (#122, #123): a DSS saga that decrypts the organization's encrypted letters once signed.
 			Post("MobileDssDecryptLetters/BeginDecryptLettersWithSameCertificate", BeginDecryptLetters);
@@ -90,12 +87,6 @@ namespace StubServer
 				Letter(c, c.QueryGuid("currentLetterId"));
 				return c.State.DssSagas.Find(organization.Id, c.QueryGuid("dssSagaId")).Status();
 			});
-		}
-
-		private static ServerState Checked(Call c)
-		{
-			c.Organization();
-			return c.State;
 		}
 
 		private static MobileLetter Letter(Call c, Guid id)
@@ -155,19 +146,8 @@ namespace StubServer
 		public static object UploadDatabase(Call c)
 		{
 			var account = c.RequireAccount();
-			var text = Encoding.UTF8.GetString(c.RawBody);
-			var boundary = text.Substring(2, text.IndexOf("\r\n", StringComparison.Ordinal) - 2);
-			var reader = new MultipartReader(boundary, new MemoryStream(c.RawBody));
-			MultipartSection section;
-			while ((section = reader.ReadNextSectionAsync().GetAwaiter().GetResult()) != null)
-			{
-				var name = section.GetContentDispositionHeader()?.FileName.Value?.Trim('"') ?? "";
-				using (var file = new MemoryStream())
-				{
-					section.Body.CopyTo(file);
-					c.State.UploadedDatabases.Add(new UploadedDatabase { UserId = account.UserId, Name = Encoding.UTF8.GetString(Convert.FromBase64String(name)), Bytes = file.ToArray() });
-				}
-			}
+			foreach (var file in DocumentsApi.Files(c))
+				c.State.UploadedDatabases.Add(new UploadedDatabase { UserId = account.UserId, Name = file.Name, Bytes = file.Bytes });
 			if (c.State.DatabaseActions.TryGetValue(account.UserId, out var action) && action != LocalDatabaseAction.DowngradeDatabase)
 				c.State.DatabaseActions.Remove(account.UserId);
 			return null;

@@ -1,9 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
 using StubServer;
@@ -32,7 +30,7 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var server = device.Server;
-                var organization = AddAccountWithOrganization(server, "letters@test.ru");
+                var organization = AddAccount(server, "letters@test.ru");
                 server.SetCertificate(organization, MobileCertificateType.Dss);
                 var demand = server.AddLetter(organization, new LetterSpec
                 {
@@ -43,7 +41,7 @@ namespace Tests.Device
                     Attachments = new[] { new LetterAttachmentSpec { Name = "Требование.pdf", Pages = 2 }, new LetterAttachmentSpec { Name = "Приложение.pdf" } }
                 });
                 server.AddLetter(organization, new LetterSpec { Subject = "Информационное письмо", Text = "Сообщаем о смене реквизитов", Date = DateTime.Today, Encrypted = true });
-                OpenMainScreen(device, "letters@test.ru");
+                LogInToMainScreen(device, "letters@test.ru");
                 device.Do("tap rlMorePagesFragment");
 
                 Assert.StartsWith("Screen: LetterInnFillmissingActivity", device.Do("tap LettersButton"));
@@ -79,7 +77,7 @@ namespace Tests.Device
                 device.Do("link konturelbadss://mydss_callback?mydss_result=success");
                 server.MoveDssSaga(saga);
 
-                screen = WaitFor(device, "Screen: LetterDetailActivity");
+                screen = WaitFor(device, "Screen: LetterDetailActivity", 30);
                 Assert.Contains("letterTextTextView SpecialTextView \"Сообщаем о смене реквизитов\"", screen);
             }
         }
@@ -98,9 +96,9 @@ namespace Tests.Device
                 var server = device.Server;
                 var image = Path.Combine(Path.GetTempPath(), "chat-" + Guid.NewGuid().ToString("N") + ".png");
                 File.WriteAllBytes(image, Printing.BlankPng());
-                AddAccountWithOrganization(server, "chat@test.ru");
+                AddAccount(server, "chat@test.ru");
                 server.AddTechnician("Мария", "Петрова");
-                OpenMainScreen(device, "chat@test.ru");
+                LogInToMainScreen(device, "chat@test.ru");
                 device.Do("tap rlMorePagesFragment");
 
                 Assert.Contains("start_chat_button Button disabled", device.Do("tap ChatButton"));
@@ -119,7 +117,7 @@ namespace Tests.Device
                 device.Do("tap sendButton");
                 device.Do("wait");
                 server.AnswerChat("chat@test.ru", "Нажмите плюс на вкладке документов");
-                var screen = WaitFor(device, "\"Нажмите плюс на вкладке документов\"");
+                var screen = WaitFor(device, "\"Нажмите плюс на вкладке документов\"", 30);
                 Assert.Contains("\"В чат вошёл консультант Мария\"", screen);
                 var issue = server.GetChatIssues("chat@test.ru").Single();
                 Assert.Equal("Иван", issue.UserName);
@@ -127,7 +125,7 @@ namespace Tests.Device
                 Assert.Contains(issue.Messages, x => x.MessageType == "UserFile");
 
                 server.CloseChatIssue("chat@test.ru");
-                WaitFor(device, "fourthStarImageView");
+                WaitFor(device, "fourthStarImageView", 30);
                 device.Do("tap fourthStarImageView");
                 device.Do("wait");
                 Assert.Equal(new[] { 4 }, server.GetChatIssues("chat@test.ru").Single().Ratings);
@@ -141,7 +139,7 @@ namespace Tests.Device
                 device.Do("home");
                 Assert.StartsWith("Job: ", device.Do("job"));
                 server.AnswerChat("chat@test.ru", "Фото получили");
-                screen = WaitFor(device, "Notification 5678:");
+                screen = WaitFor(device, "Notification 5678:", 30);
                 Assert.Matches("Notification 5678: \"Чат с поддержкой\" \"[^\"]*Фото получили\"", screen);
                 Assert.StartsWith("Screen: ChatActivity", device.Do("notification 5678"));
                 File.Delete(image);
@@ -158,8 +156,8 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var server = device.Server;
-                AddAccountWithOrganization(server, "content@test.ru");
-                OpenMainScreen(device, "content@test.ru");
+                AddAccount(server, "content@test.ru");
+                LogInToMainScreen(device, "content@test.ru");
                 device.Do("tap rlMorePagesFragment");
 
                 Assert.Contains("MainRecyclerView RecyclerView (17 items)", device.Do("tap WhatsNewButton"));
@@ -196,9 +194,9 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var server = device.Server;
-                var organization = AddAccountWithOrganization(server, "push13@test.ru");
+                var organization = AddAccount(server, "push13@test.ru");
                 Assert.DoesNotContain("Notification", device.Do("push KdrLine {}"));
-                OpenMainScreen(device, "push13@test.ru");
+                LogInToMainScreen(device, "push13@test.ru");
 
                 Assert.StartsWith("Screen: TasksListActivity", Open(device, "NewReports {\"TaskName\":\"Usn\",\"Year\":2024,\"Month\":3,\"TaskKey\":\"usn\",\"NewTaskCount\":1}"));
                 Assert.StartsWith("Screen: MainPageTabbedActivity \"Деньги\"", Open(device, "KdrLine {}"));
@@ -229,8 +227,8 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var server = device.Server;
-                var organization = AddAccountWithOrganization(server, "background@test.ru");
-                OpenMainScreen(device, "background@test.ru");
+                var organization = AddAccount(server, "background@test.ru");
+                LogInToMainScreen(device, "background@test.ru");
                 device.Do("tap rlMorePagesFragment");
                 server.AddLetter(organization, new LetterSpec { Subject = "Письмо 1" });
 
@@ -267,21 +265,6 @@ namespace Tests.Device
 
         // ---- helpers ----
 
-        private static Guid AddAccountWithOrganization(BackendServer server, string email)
-        {
-            AddAccount(server, email);
-            return server.GetAccount(email).Organizations.Single().Id;
-        }
-
-        /// <summary>Logs in, skips the first run's PIN and push offer, and stays on the main screen.</summary>
-        private static void OpenMainScreen(DeviceRunner.Device device, string email)
-        {
-            LogIn(device, email);
-            device.Do("tap skipStepButton");
-            device.Do("tap FirstLoginComplete_NextButton");
-            Assert.StartsWith("Screen: MainPageTabbedActivity", device.Do("tap skipTurnOnPushButton"));
-        }
-
         /// <summary>A push of the type and data arrives, its notification shows, and a tap on it opens the screen it returns.</summary>
         private static string Open(DeviceRunner.Device device, string push)
         {
@@ -299,20 +282,6 @@ namespace Tests.Device
             device.Do("tap background_loading_mode_arrow_button");
             Assert.Contains("captionTextView TextView \"" + title + "\"", device.Do("dialog " + title));
             device.Do("back");
-        }
-
-        /// <summary>Looks at the screen until it shows the text (the app polls and waits on timers of a few seconds).</summary>
-        private static string WaitFor(DeviceRunner.Device device, string text, int seconds = 30)
-        {
-            var clock = Stopwatch.StartNew();
-            var screen = device.Do("show");
-            while (!screen.Contains(text) && clock.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                Thread.Sleep(300);
-                screen = device.Do("show");
-            }
-            Assert.True(screen.Contains(text), "the screen never showed '" + text + "':\n" + screen);
-            return screen;
         }
     }
 }

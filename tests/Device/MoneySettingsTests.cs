@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
-using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
 using StubServer;
@@ -35,8 +34,8 @@ namespace Tests.Device
             using (var device = DeviceRunner.Device.Launch())
             {
                 var organization = AddAccount(device.Server, "money-list@test.ru", paid: false);
-                var contractor = AddContractor(device.Server, organization, "ООО Ромашка");
-                var account = AddBankAccount(device.Server, organization, GoodAccount);
+                var contractor = DocumentsSteps.AddContractor(device.Server, organization, "ООО Ромашка");
+                var account = PaymentsReportingSteps.AddBankAccount(device.Server, organization, GoodAccount, false);
                 AddPayment(device.Server, organization, MobileFormOfMoney.Cash, false, 2500, "к_оплатаКлиентами", contractor);
                 AddPayment(device.Server, organization, MobileFormOfMoney.Cash, false, 300, "к_оплатаКлиентами", null);
                 AddPayment(device.Server, organization, MobileFormOfMoney.Bank, false, 10000, "б_ОплатаКлиентамиТоваров", contractor, account);
@@ -381,7 +380,7 @@ namespace Tests.Device
             {
                 var server = device.Server;
                 var organization = AddAccount(server, "relations@test.ru", paid: true);
-                var contractor = AddContractor(server, organization, "ООО Ромашка");
+                var contractor = DocumentsSteps.AddContractor(server, organization, "ООО Ромашка");
                 AddBill(server, organization, contractor, "11", 1000, DateTime.Now.AddMinutes(-1));
                 AddBill(server, organization, contractor, "12", 600, DateTime.Now);
                 var payment = AddPayment(server, organization, MobileFormOfMoney.Cash, false, 1500, "к_оплатаКлиентами", contractor);
@@ -420,83 +419,13 @@ namespace Tests.Device
 
         // ---- helpers ----
 
-        /// <summary>Assert.Contains that prints the whole screen when the text is not on it.</summary>
-        private static void Shows(string expected, string screen)
-        {
-            if (!Spaced(screen).Contains(expected))
-                throw new Xunit.Sdk.XunitException("Not on the screen: " + expected + "\n" + screen);
-        }
-
-        private static void NotShown(string unexpected, string screen)
-        {
-            if (Spaced(screen).Contains(unexpected))
-                throw new Xunit.Sdk.XunitException("On the screen: " + unexpected + "\n" + screen);
-        }
-
-        /// <summary>The screen with the money amounts' non-breaking and thin spaces as plain ones.</summary>
-        private static string Spaced(string screen)
-        {
-            return screen.Replace('\u00A0', ' ').Replace('\u2009', ' ');
-        }
-
-        /// <summary>The number of the first list item (as numbered on the screen) that shows the text.</summary>
-        private static int ItemWith(string screen, string text)
-        {
-            var item = -1;
-            foreach (var line in Spaced(screen).Split('\n'))
-            {
-                var trimmed = line.TrimStart();
-                if (trimmed.StartsWith("#"))
-                    item = int.Parse(trimmed.Substring(1, trimmed.IndexOf(' ') - 1));
-                else if (line.Contains(text) && item >= 0)
-                    return item;
-            }
-            throw new Xunit.Sdk.XunitException("No item shows " + text + "\n" + screen);
-        }
-
         /// <summary>An account with one ИП on the stand-in, paid on the Business tariff or not; its organization's id.</summary>
         private static Guid AddAccount(BackendServer server, string email, bool paid)
         {
-            Steps.AddAccount(server, email);
-            var organization = server.GetAccount(email).Organizations.Single().Id;
+            var organization = Steps.AddAccount(server, email);
             if (paid)
                 server.SetBilling(organization, true, MobileTariffLevel.Business);
             return organization;
-        }
-
-        /// <summary>Logs in and passes the first run (no PIN, no pushes) to the main screen.</summary>
-        private static string LogInToMainScreen(DeviceRunner.Device device, string email)
-        {
-            LogIn(device, email);
-            device.Do("tap skipStepButton");
-            device.Do("tap FirstLoginComplete_NextButton");
-            var screen = device.Do("tap skipTurnOnPushButton");
-            Assert.StartsWith("Screen: MainPageTabbedActivity", screen);
-            return screen;
-        }
-
-        private static Guid AddContractor(BackendServer server, Guid organization, string name)
-        {
-            lock (server.State)
-                return server.State.Entities.Contractors.Save(organization, new MobileContractor
-                {
-                    Id = Guid.NewGuid(), OrganizationId = organization, Name = name,
-                    Comments = new MobileContractorComment[0], Contacts = new MobileContractorContact[0]
-                }).Id;
-        }
-
-        private static Guid AddBankAccount(BackendServer server, Guid organization, string number)
-        {
-            lock (server.State)
-                return server.State.Entities.BankAccounts.Save(organization, new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankAccount
-                {
-                    Id = Guid.NewGuid(), OrganizationId = organization, CurrencyCharCode = "RUB",
-                    Account = new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileAccountInfo
-                    {
-                        Account = number,
-                        BankInfo = new Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts.MobileBankInfo { Bik = Sberbank, Name = "ПАО Сбербанк" }
-                    }
-                }).Id;
         }
 
         /// <summary>A bill to the contractor with one item of that sum, as the server holds it.</summary>

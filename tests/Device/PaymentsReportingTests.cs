@@ -187,7 +187,8 @@ namespace Tests.Device
                 device.Do("tap firstButton");
                 device.Do("item RecyclerView 1");
                 Assert.Contains("NumberEditText \"2\"", device.Do("tap PlannedPaymentPaymentDetailBlueButtonPayment"));
-                Assert.Contains("error=\"Вы уже создавали в текущем году списание с номером 1\"", device.Do("type numberEditText 1"));
+                device.Do("type numberEditText 1");
+                WaitFor(device, "error=\"Вы уже создавали в текущем году списание с номером 1\"");
                 device.Do("type numberEditText 2");
                 device.Do("tap downloadButton");
                 screen = device.Do("dialog Файл для интернет-банка");
@@ -453,9 +454,7 @@ namespace Tests.Device
         /// <summary>Touches the item of the list (RecyclerView) that shows the text; returns the screen after it.</summary>
         private static string OpenItem(DeviceRunner.Device device, string screen, string text)
         {
-            var items = System.Text.RegularExpressions.Regex.Matches(screen, "\n    #([0-9]+) [^\n]*((\n      [^\n]*)*)");
-            var item = items.Cast<System.Text.RegularExpressions.Match>().First(x => x.Groups[2].Value.Contains(text));
-            return device.Do("item RecyclerView " + item.Groups[1].Value);
+            return device.Do("item RecyclerView " + ItemWith(screen, text));
         }
 
         /// <summary>Opens the date field's picker and types the date over the one it shows.</summary>
