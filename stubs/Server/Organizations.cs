@@ -65,7 +65,8 @@ namespace StubServer
 
 		/// <summary>
 		/// Takes the requisites the app sent; the identity, owner and legal form stay as the server
-		/// has them.
+		/// has them, and so does what only the web sets and the app does not send (the tax office,
+		/// the region, the registration certificate, the closing date).
 		/// </summary>
 		public void SaveRequisites(OrganizationRecord record, MobileOrganization sent, bool hasEmployees)
 		{
@@ -77,6 +78,10 @@ namespace StubServer
 			sent.LegalForm = kept.LegalForm;
 			if (sent.TaxScheme == null)
 				sent.TaxScheme = kept.TaxScheme;
+			sent.IfnsCode = kept.IfnsCode;
+			sent.RegionAssigned = kept.RegionAssigned;
+			sent.IpCertificateOfStateRegistration = kept.IpCertificateOfStateRegistration;
+			sent.ClosingDate = kept.ClosingDate;
 			sent.Updated = DateTime.Now.Ticks;
 			sent.Revision = ++revision;
 			record.Data = sent;

@@ -326,6 +326,34 @@ namespace Tests.Device
         }
 
         /// <summary>
+        /// J35: once the own requisites are saved in the app (a phone added), the tax office the web set stays, and the
+        /// self-insurance task still opens its calculation instead of sending the user to the web for the requisites.
+        /// </summary>
+        [Fact]
+        public void SelfInsuranceTaskStillOpensAfterTheRequisitesAreSavedInTheApp()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddEntrepreneur(server, "ifns@test.ru");
+                server.AddReportingTask(organizationId, SelfInsuranceTask(MobileSelfInsuranceTaskInfo.TaskStatus.NORMAL));
+                LogInToMainScreen(device, "ifns@test.ru");
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap RequisitesButton");
+                device.Do("menu EditRequisites");
+                device.Do("type phoneEditText +7 900 000-00-00");
+                Assert.StartsWith("Screen: RequisitesActivity", device.Do("menu actionSave"));
+                device.Do("wait");
+                device.Do("back");
+                device.Do("tap TasksButton");
+
+                var screen = device.Do("item RecyclerView 0");
+                Assert.StartsWith("Screen: SelfInsuranceActivity \"Страховые взносы\"", screen);
+                Assert.Contains("sumTextView MoneyTextView \"51\u2009842,00\u2009₽\"", screen);
+            }
+        }
+
+        /// <summary>
         /// J36: from the contributions' income screen the entrepreneur adds a patent (a tax base above 60 000 000 is
         /// refused), edits its tax base and deletes it; the stand-in keeps each change and the income follows it.
         /// </summary>
