@@ -387,6 +387,50 @@ namespace Tests.Device
             }
         }
 
+        /// <summary>
+        /// J18: the incoming tab's act entry opens the recognition offer (not the outgoing act's editor); a photo sent
+        /// from it is recognized as an incoming act, which opens in the editor as one and is saved as one.
+        /// </summary>
+        [Fact]
+        public void IncomingActEntryRecognizesAPhotoIntoAnIncomingAct()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var organizationId = LogInToDashboard(device, "scan-act@test.ru");
+                device.Do("tap rlListDocumentsFragment");
+                device.Do("tap Входящие");
+                device.Do("tap FloatActionButton");
+                Assert.StartsWith("Screen: DocumentRecognitionOfferActivity", device.Do("tap ActClickableBlock"));
+                device.Do("tap SelectFilesButton");
+                device.Do("tap gallery_button");
+                device.Do("pick");
+                device.Do("menu recognize");
+                device.Do("dialog Закрыть");
+                var recognition = Assert.Single(device.Server.GetRecognitions(organizationId));
+                Assert.Equal(MobileDocumentType.IncomingAct, recognition.DocumentType);
+
+                Assert.True(device.Server.RecognizeDocument(recognition.Id, new RecognizedData
+                {
+                    Document = new MobileDocument { Number = "В-5", Date = DateTime.Today.AddDays(-1) },
+                    Items = new[] { new MobileDocumentItem { ProductName = "Уборка", UnitName = "усл", Quantity = 1, Price = 2500 } }
+                }));
+                device.Do("pull baseListView");
+                var screen = device.Do("item baseListView 0");
+                Assert.StartsWith("Screen: EditDocumentActivity \"Входящий акт\"", screen);
+                Assert.Contains("Caption TextView \"Уборка\"", screen);
+                screen = device.Do("menu menu_save");
+                Assert.Contains("nameTextView TextView \"Входящий акт\"", screen);
+                device.Do("wait");
+
+                lock (device.Server.State)
+                {
+                    var act = Assert.Single(device.Server.State.Entities.Documents.All(organizationId));
+                    Assert.Equal(MobileDocumentType.IncomingAct, act.Type);
+                    Assert.Equal("В-5", act.Number);
+                }
+            }
+        }
+
         private static void StartRecognition(DeviceRunner.Device device)
         {
             device.Do("tap rlListDocumentsFragment");

@@ -363,7 +363,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
                 Model.GoToCreateDocument(MobileDocumentType.IncomingBill,
                     () => FabAndSheetAnimatorIncoming?.HideMenu(false)));
             binder.BindAction(action => actIncomingClickableBlock.Click += (_, __) => action(), () =>
-                Model.GoToCreateDocument(MobileDocumentType.Act,
+                Model.GoToCreateDocument(MobileDocumentType.IncomingAct,
                     () => FabAndSheetAnimatorIncoming?.HideMenu(false)));
             binder.BindAction(action => deliveryNoteIncomingClickableBlock.Click += (_, __) => action(), () =>
                 Model.GoToCreateDocument(MobileDocumentType.IncomingDeliveryNote,
