@@ -118,6 +118,38 @@ namespace Tests.Device
         }
 
         /// <summary>
+        /// J20: an entrepreneur added by hand, with no KPP, cannot be added by hand a second time with the same INN.
+        /// </summary>
+        [Fact]
+        public void EntrepreneursInnTypedByHandTwiceIsRefused()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                var organizationId = AddAccountWithContractors(server, "j20-twice@test.ru", withLinks: false, withContractors: false);
+                OpenContractors(device, "j20-twice@test.ru");
+                device.Do("tap FloatActionButton");
+                device.Do("tap create_manually_button");
+                device.Do("type nameLabeledEditText ИП Кузнецова Ольга Игоревна");
+                device.Do("type innLabeledEditText 540612345667");
+                Shows("Screen: DetailContractorActivity \"ИП Кузнецова Ольга Игоревна\"", device.Do("menu save"));
+                device.Do("back");
+
+                device.Do("tap FloatActionButton");
+                device.Do("tap create_manually_button");
+                device.Do("type nameLabeledEditText ИП Кузнецова О. И.");
+                device.Do("type innLabeledEditText 540612345667");
+                var screen = device.Do("menu save");
+                Shows("Screen: EditContractorActivity \"Новый контрагент\"", screen);
+                Shows("\"Контрагент с таким ИНН уже есть в Эльбе\"", screen);
+
+                device.Do("wait");
+                lock (server.State)
+                    Assert.Single(server.State.Entities.Contractors.All(organizationId));
+            }
+        }
+
+        /// <summary>
         /// J21: the card of a contractor with a document and money gets a contact (after a wrong e-mail) and a
         /// comment, goes into a new group (after a taken name), opens its documents; its registry check is refused
         /// while unpaid and links to the registry once paid; it cannot be deleted, the contractor without links can.
