@@ -24,9 +24,10 @@ namespace Tests.Core
         private readonly OrganizationScope organizationScope = new OrganizationScope(new InMemoryDatabase(), new FixedOrganizationContext(Guid.NewGuid()));
 
         /// <summary>
-        /// The editor's checks of a new contractor, an existing ООО «Ромашка» (6670123457 / 667001001) beside it: the
-        /// INN's length and checksum, no KPP for an entrepreneur's 12-digit INN, the KPP's and OGRN's lengths, and an
-        /// INN and KPP pair that is taken. A null error means the contractor can be saved.
+        /// The editor's checks of a new contractor, an existing ООО «Ромашка» (6670123457 / 667001001) and an entrepreneur
+        /// (540612345667, no KPP) beside it: the INN's length and checksum, no KPP for an entrepreneur's 12-digit INN, the
+        /// KPP's and OGRN's lengths, an INN and KPP pair that is taken, and an entrepreneur's INN that is taken. A null error
+        /// means the contractor can be saved.
         /// </summary>
         [Theory]
         [InlineData("12345", "", "", "ИНН должен состоять из 10 или 12 цифр")]
@@ -36,9 +37,11 @@ namespace Tests.Core
         [InlineData("6671987650", "", "10277001321", "ОГРН должен состоять из 13 или 15 цифр")]
         [InlineData("6670123457", "667001001", "", "Контрагент с такой парой ИНН и КПП уже есть в Эльбе")]
         [InlineData("6670123457", "667002002", "1027700132195", null)]
+        [InlineData("540612345667", null, "", "Контрагент с таким ИНН уже есть в Эльбе")]
         public void EditorChecksInnKppAndOgrn(string inn, string kpp, string ogrn, string expectedError)
         {
             organizationScope.Save(new Contractor { Id = Guid.NewGuid(), Name = "ООО «Ромашка»", Inn = "6670123457", Kpp = "667001001" });
+            organizationScope.Save(new Contractor { Id = Guid.NewGuid(), Name = "ИП Кузнецова Ольга Игоревна", Inn = "540612345667" });
             var model = new EditContractorViewModel(organizationScope, null);
             model.Init(new EditContractorViewModel.InputData(null, EditContractorViewModel.ScreenMode.Default,
                 new Contractor { Name = "Новый контрагент", Inn = inn, Kpp = kpp, Ogrn = ogrn }));
