@@ -3,6 +3,7 @@ using System.Linq;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.DSS;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api.SelfInsurance;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using StubServer;
 using Xunit;
 using static Tests.Device.PaymentsReportingSteps;
@@ -77,6 +78,44 @@ namespace Tests.Device
                 var payments = server.State.Entities.PlannedPayments.All(organizationId).OrderBy(x => x.Sum).ToArray();
                 Assert.Equal(new[] { 4800m, 16000m }, payments.Select(x => x.Sum));
                 Assert.All(payments, x => Assert.Equal(contractorId, x.ContractorId));
+            }
+        }
+
+        /// <summary>
+        /// J31: on «Платёжка на основе счёта» a new incoming bill is typed by hand (the recognition offer's manual way)
+        /// and saved; the payment order made from it is saved with the bill's contractor and sum.
+        /// </summary>
+        [Fact]
+        public void PaymentOrderIsMadeFromANewIncomingBill()
+        {
+            using (var server = BackendServer.Start(StubServer.Program.DefaultPort))
+            {
+                var organizationId = AddEntrepreneur(server, "bill-order@test.ru");
+                var contractorId = AddContractor(server, organizationId, "ООО Гербера", "5406123450");
+                server.SetBilling(organizationId, true, MobileTariffLevel.Profi, tariffName: "Бизнес");
+                using (var device = DeviceRunner.Device.Launch(startServer: false))
+                {
+                    LogInToMainScreen(device, "bill-order@test.ru");
+                    device.Do("tap rlMorePagesFragment");
+                    device.Do("tap PlannedPaymentsButton");
+                    device.Do("tap FloatActionButton");
+                    device.Do("tap PlannedPaymentCreatingOfferButtonSelect");
+                    device.Do("tap createDocumentButton");
+                    Assert.StartsWith("Screen: EditDocumentActivity \"Новый счёт\"", device.Do("tap manualCreating"));
+                    device.Do("type edit_document_number ВС-7");
+                    device.Do("tap edit_document_contractor");
+                    device.Do("item selectComboboxItemRecyclerView 1");
+                    DocumentsSteps.AddItem(device, "Ремонт кровли", "3", "шт", "2450");
+                    var screen = device.Do("menu menu_save");
+                    Assert.StartsWith("Screen: EditPlannedPaymentActivity", screen);
+                    Shows("\"Оплата по счёту №ВС-7", screen);
+                    Assert.StartsWith("Screen: PlannedPaymentDetailActivity", device.Do("menu Menu_Main_Save"));
+                }
+                var bill = Assert.Single(server.State.Entities.Documents.All(organizationId));
+                Assert.Equal(MobileDocumentType.IncomingBill, bill.Type);
+                var payment = Assert.Single(server.State.Entities.PlannedPayments.All(organizationId));
+                Assert.Equal(7350m, payment.Sum);
+                Assert.Equal(contractorId, payment.ContractorId);
             }
         }
 
