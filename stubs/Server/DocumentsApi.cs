@@ -137,7 +137,7 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// The recognition in progress reads the data: the document of the recognition's type (its id the recognition's),
+		/// The recognition in progress reads the data: the document of the recognition's type (its id the recognition's; its placeholder values an empty list when none are given),
 		/// the items, the contractor, and the sum of the items; the app gets it by sync. False when it is not in progress.
 		/// </summary>
 		public bool RecognizeDocument(Guid recognitionId, RecognizedData data)
@@ -151,6 +151,7 @@ namespace StubServer
 				document.Id = recognitionId;
 				document.OrganizationId = recognition.OrganizationId;
 				document.Type = recognition.Info.DocumentType;
+				document.CustomPlaceholders = document.CustomPlaceholders ?? new MobileCustomPlaceholder[0];
 				var items = (data.Items ?? new MobileDocumentItem[0]).Select(Json.Copy).ToArray();
 				foreach (var item in items)
 				{

@@ -389,7 +389,7 @@ namespace Tests.Device
 
         /// <summary>
         /// J18: the incoming tab's act entry opens the recognition offer (not the outgoing act's editor); a photo sent
-        /// from it is recognized as an incoming act, which opens in the editor as one and is saved as one.
+        /// from it is recognized as an incoming act, which opens in the editor as one and is saved as one; its detail opens.
         /// </summary>
         [Fact]
         public void IncomingActEntryRecognizesAPhotoIntoAnIncomingAct()
@@ -421,6 +421,9 @@ namespace Tests.Device
                 screen = device.Do("menu menu_save");
                 Assert.Contains("nameTextView TextView \"Входящий акт\"", screen);
                 device.Do("wait");
+                screen = device.Do("item baseListView 0");
+                Assert.StartsWith("Screen: DetailDocumentActivity", screen);
+                Assert.Contains("title TextView \"Входящий акт №В-5\"", screen);
 
                 lock (device.Server.State)
                 {
