@@ -199,6 +199,40 @@ namespace Tests.Device
         }
 
         /// <summary>
+        /// J14: a contractor made by hand from the bill editor's contractor picker (its card opens on saving) is found
+        /// back on the picker and picked into the bill, which reaches the stand-in with it.
+        /// </summary>
+        [Fact]
+        public void ContractorMadeFromThePickerIsPickedIntoTheBill()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var organizationId = LogInToDashboard(device, "picker@test.ru");
+                device.Do("tap FloatActionButton2");
+                device.Do("tap bill_clickable_fab");
+                device.Do("tap edit_document_contractor");
+                device.Do("tap StaticFab");
+                device.Do("tap create_manually_button");
+                device.Do("type nameLabeledEditText ООО Гербера");
+                Assert.StartsWith("Screen: DetailContractorActivity \"ООО Гербера\"", device.Do("menu save"));
+                device.Do("back");
+                device.Do("type \"Название или ИНН\" Гербера");
+                device.Do("wait");
+                var screen = device.Do("item selectComboboxItemRecyclerView 0");
+                Assert.Contains("- SpecialEditText \"ООО Гербера\"", screen);
+                AddItem(device, "Ремонт кровли", "3", "шт", "2450");
+                Assert.Contains("captionTextView TextView \"ООО Гербера\"", device.Do("menu menu_save"));
+                device.Do("wait");
+
+                lock (device.Server.State)
+                {
+                    var contractor = device.Server.State.Entities.Contractors.All(organizationId).Single();
+                    Assert.Equal(contractor.Id, device.Server.State.Entities.Documents.All(organizationId).Single().ContractorId);
+                }
+            }
+        }
+
+        /// <summary>
         /// J15: a bill's detail changes its status, previews its page and has an act made on it with its items; the act
         /// is duplicated (the copy takes the next number; the act's own is refused) and the copy is deleted; the stand-in holds each change.
         /// </summary>

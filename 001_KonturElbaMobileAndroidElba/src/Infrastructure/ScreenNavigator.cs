@@ -86,6 +86,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
             // Closed as by the back button: the current screen's entry is popped and its callback runs.
             if (forBackPressed)
                 SetActualCallback();
+            // Finished by RemoveLast below: the current screen's entry goes with it.
+            else if (historyAction == ScreenHistory.RemoveLast && !Continuations.IsEmpty())
+                Continuations.Pop();
 
             var intent = CreateIntent(targetViewModelType, historyAction, data, callback, isModal);
             StartActivityByIntent(intent);
