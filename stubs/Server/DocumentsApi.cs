@@ -137,8 +137,9 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// The recognition in progress reads the data: the document of the recognition's type (its id the recognition's; its placeholder values an empty list when none are given),
-		/// the items, the contractor, and the sum of the items; the app gets it by sync. False when it is not in progress.
+		/// The recognition in progress reads the data: the document of the recognition's type (its id the recognition's;
+		/// its placeholder values an empty list when none are given), the items, the contractor, and the sum of the items;
+		/// the app gets it by sync. False when it is not in progress.
 		/// </summary>
 		public bool RecognizeDocument(Guid recognitionId, RecognizedData data)
 		{

@@ -107,12 +107,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
             // value instead of every keystroke.
             binder.BindAction(shortNameFullNameLabeledEditText.OnAfterLostFocus(), Model.OnAfterShortTextLostFocus);
             binder.BindAction(action => { OnSaveClick += action; }, () => Model.Save());
-            // Each new error list is shown, then all bindings are scattered again, once the action
-            // that validated is over: scattered inside Save, each empty field's text ("") went back
-            // into the contractor over the null TrimAllTextFields left, before it was stored and
-            // before a failed save was validated again. On any error the scroll view jumps to the
-            // top where the error view is. An empty list clears the errors and leaves the scroll
-            // position as it is.
+            // Each new error list is shown, then all bindings are scattered again once the action
+            // that validated is over, so Save stores and validates the contractor as it trimmed it.
+            // On any error the scroll view jumps to the top where the error view is. An empty list
+            // clears the errors and leaves the scroll position as it is.
             Model.validation.@updateErrorList += (List<string> list) =>
             {
                 errorView.Errors = list;
