@@ -88,6 +88,24 @@ namespace StubServer
 			record.HasEmployees = hasEmployees;
 		}
 
+		/// <summary>
+		/// Sets what the web fills and the app only reads (the address, OKVED, the tax office, the
+		/// region, the registration certificate, the closing date), those given only; the app's next
+		/// sync brings them.
+		/// </summary>
+		public void SetWebRequisites(OrganizationRecord record, MobileOrganization given)
+		{
+			var data = record.Data;
+			data.AddressInfo = given.AddressInfo ?? data.AddressInfo;
+			data.Okved = given.Okved ?? data.Okved;
+			data.IfnsCode = given.IfnsCode ?? data.IfnsCode;
+			data.RegionAssigned |= given.RegionAssigned;
+			data.IpCertificateOfStateRegistration = given.IpCertificateOfStateRegistration ?? data.IpCertificateOfStateRegistration;
+			data.ClosingDate = given.ClosingDate ?? data.ClosingDate;
+			data.Updated = DateTime.Now.Ticks;
+			data.Revision = ++revision;
+		}
+
 		public void SetBilling(OrganizationRecord record, bool paid, MobileTariffLevel tariffLevel, DateTime? paidTill, string tariffName)
 		{
 			record.Paid = paid;

@@ -267,6 +267,16 @@ namespace StubServer
 			}
 		}
 
+		/// <summary>Sets what the web fills in the organization's requisites (address, OKVED, tax office, ...), those given only.</summary>
+		public void SetRequisites(Guid organizationId, MobileOrganization requisites)
+		{
+			lock (State)
+			{
+				var organization = State.Organizations.Find(organizationId) ?? throw new ApiException(404, null);
+				State.Organizations.SetWebRequisites(organization, requisites);
+			}
+		}
+
 		/// <summary>Adds one more organization of the given legal form to the account.</summary>
 		public Guid AddOrganization(string email, MobileLegalFormType legalForm)
 		{
@@ -357,6 +367,11 @@ namespace StubServer
 				SetBilling(organizationId, paid,
 					tariff == null ? default(MobileTariffLevel) : Parse<MobileTariffLevel>(tariff),
 					paidTill == default(DateTime) ? (DateTime?)null : paidTill, call.Query("name"));
+				return null;
+			}
+			if (segments[0] == "organizations" && count == 3 && post && segments[2] == "requisites" && Guid.TryParse(segments[1], out organizationId))
+			{
+				SetRequisites(organizationId, call.Body<MobileOrganization>() ?? new MobileOrganization());
 				return null;
 			}
 			if (adminRoutes.TryGetValue(segments[0], out var admin))

@@ -27,10 +27,13 @@ namespace Tests.Device
                 organization.OrganizationShortName = "ИП Иванов И. И.";
                 organization.Inn = Inn;
                 organization.RegistrationDate = new DateTime(2019, 3, 1);
-                organization.Okved = "62.01";
-                organization.IfnsCode = "5001";
-                organization.AddressInfo = new MobileAddressInfo { LocationInfo = new MobileLocationInfo { Name = "Москва" } };
                 organization.TaxScheme = new MobileTaxData { Usn6 = true, UsnTaxRate = 6 };
+                server.SetRequisites(organization.Id, new MobileOrganization
+                {
+                    Okved = "62.01",
+                    IfnsCode = "5001",
+                    AddressInfo = new MobileAddressInfo { LocationInfo = new MobileLocationInfo { Name = "Москва" } }
+                });
                 return organization.Id;
             }
         }
