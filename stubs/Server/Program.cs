@@ -359,20 +359,23 @@ namespace StubServer
 				if (count == 3 && post && segments[2] == "answer")
 					return AnswerPushSaga(segments[1], call.QueryBool("accessGranted"));
 			}
-			if (segments[0] == "organizations" && count == 3 && post && segments[2] == "billing" && Guid.TryParse(segments[1], out var organizationId))
+			if (segments[0] == "organizations" && count == 3 && post && Guid.TryParse(segments[1], out var organizationId))
 			{
-				var paid = call.QueryBool("paid");
-				var tariff = call.Query("tariff");
-				DateTime.TryParse(call.Query("paidTill"), out var paidTill);
-				SetBilling(organizationId, paid,
-					tariff == null ? default(MobileTariffLevel) : Parse<MobileTariffLevel>(tariff),
-					paidTill == default(DateTime) ? (DateTime?)null : paidTill, call.Query("name"));
-				return null;
-			}
-			if (segments[0] == "organizations" && count == 3 && post && segments[2] == "requisites" && Guid.TryParse(segments[1], out organizationId))
-			{
-				SetRequisites(organizationId, call.Body<MobileOrganization>() ?? new MobileOrganization());
-				return null;
+				if (segments[2] == "billing")
+				{
+					var paid = call.QueryBool("paid");
+					var tariff = call.Query("tariff");
+					DateTime.TryParse(call.Query("paidTill"), out var paidTill);
+					SetBilling(organizationId, paid,
+						tariff == null ? default(MobileTariffLevel) : Parse<MobileTariffLevel>(tariff),
+						paidTill == default(DateTime) ? (DateTime?)null : paidTill, call.Query("name"));
+					return null;
+				}
+				if (segments[2] == "requisites")
+				{
+					SetRequisites(organizationId, call.Body<MobileOrganization>() ?? new MobileOrganization());
+					return null;
+				}
 			}
 			if (adminRoutes.TryGetValue(segments[0], out var admin))
 				return admin(method, segments, call);
