@@ -20,6 +20,9 @@ namespace DeviceRunner
 		{
 			Console.OutputEncoding = new UTF8Encoding(false);
 			Console.InputEncoding = new UTF8Encoding(false);
+			// The phone is in Moscow time, the zone the app's own dates are in.
+			Environment.SetEnvironmentVariable("TZ", "Europe/Moscow");
+			TimeZoneInfo.ClearCachedData();
 			string data = null;
 			bool server = true;
 			TextWriter serverLog = null;
