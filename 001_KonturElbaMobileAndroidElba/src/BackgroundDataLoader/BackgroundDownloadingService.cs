@@ -21,7 +21,7 @@ public class BackgroundDownloadingService : IntentService
 {
     private bool inProgress;
 
-    protected override async void OnHandleIntent(Intent intent)
+    protected override void OnHandleIntent(Intent intent)
     {
         // This flag is per instance, so it only blocks overlapping runs within one service object.
         if (inProgress)
@@ -82,7 +82,7 @@ public class BackgroundDownloadingService : IntentService
             Console.WriteLine("!!!!!! DOWNLOAD START");
             session.TryRestore();
             // Pull failures are only logged; the alarm keeps firing on schedule.
-            await container.Get<Server>().Pull();
+            container.Get<Server>().Pull().GetAwaiter().GetResult();
             Console.WriteLine("!!!!!! DOWNLOAD COMPLETE");
         }
         catch (Exception e)
