@@ -65,11 +65,17 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
         /// </summary>
         public static Bitmap ToCircle(this Bitmap bitmap)
         {
-            using (var squareBitmap = bitmap.SquareByCenter())
+            var squareBitmap = bitmap.SquareByCenter();
+            try
             {
                 var squareMidl = squareBitmap.Width / 2.0;
-                // The intermediate square is disposed; only the rounded copy is returned.
+                // The intermediate square is disposed unless it is the input itself; only the rounded copy is returned.
                 return squareBitmap.Round((int)squareMidl);
+            }
+            finally
+            {
+                if (!ReferenceEquals(squareBitmap, bitmap))
+                    squareBitmap.Dispose();
             }
         }
 
