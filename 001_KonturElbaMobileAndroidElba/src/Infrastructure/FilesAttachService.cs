@@ -167,12 +167,26 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
 		{
 			await Task.Run(() =>
 				{
-					switch (requestCode)
+					try
 					{
-						case PICK_FILE_REQUEST_CODE: SetAttachFileResult(data); break;
-						case PICK_IMAGE_REQUEST_CODE: SetAttachImageResult(data); break;
-						case TAKE_PHOTO_REQUEST_CODE: SetTakePhotoResult(); break;
-					};
+						switch (requestCode)
+						{
+							case PICK_FILE_REQUEST_CODE: SetAttachFileResult(data); break;
+							case PICK_IMAGE_REQUEST_CODE: SetAttachImageResult(data); break;
+							case TAKE_PHOTO_REQUEST_CODE: SetTakePhotoResult(); break;
+						};
+					}
+					catch (Exception)
+					{
+						if (requestCode == TAKE_PHOTO_REQUEST_CODE)
+						{
+							takePhotoTaskCompletionSource?.TrySetResult(FileAttachResult.Fail("Не удалось сделать фото"));
+						}
+						else if (requestCode == PICK_FILE_REQUEST_CODE || requestCode == PICK_IMAGE_REQUEST_CODE)
+						{
+							fileAttachTaskCompletionSource?.TrySetResult(FileAttachResult.Fail("Файл не загружен"));
+						}
+					}
 				}
 			);
 		}
