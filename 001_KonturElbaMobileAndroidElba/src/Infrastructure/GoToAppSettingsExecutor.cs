@@ -73,7 +73,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
 					return null;
 
 				case GoToAppSettingsActionResult.SettingsScreen.Biometric:
-					return Settings.ActionFingerprintEnroll;
+					return Build.VERSION.SdkInt >= BuildVersionCodes.P ? Settings.ActionFingerprintEnroll : null;
 
 				default:
 					return null;
