@@ -189,12 +189,17 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure.PinCode
             // The 100 ms delay lets the fourth dot draw before the handler runs; the code is then
             // cleared for the next attempt.
             if (pinCode.Length == 4)
+            {
+                var enteredCode = pinCode;
                 resetPasswordButton.PostDelayed(() =>
                 {
-                    OnPinCodeEntered(pinCode);
+                    if (pinCode != enteredCode)
+                        return;
+                    OnPinCodeEntered(enteredCode);
                     pinCode = "";
                     RedrawPinPoints();
                 }, 100);
+            }
         }
 
         private void RedrawPinPoints()
