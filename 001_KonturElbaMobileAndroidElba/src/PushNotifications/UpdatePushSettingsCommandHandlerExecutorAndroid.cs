@@ -78,7 +78,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.PushNotifications
             if (pushPreconfigurator == null)
                 pushPreconfigurator = pushPreconfiguratorGetter.Invoke();
             // Marked as saved before any attempt is made, regardless of the result.
-            pushPreconfigurator.SetDeviceInfoSavedToServer();
+            pushPreconfigurator?.SetDeviceInfoSavedToServer();
             // Each attempt fetches a fresh token and sends it; between failed attempts there is a
             // 2-second pause, so at most about 8 seconds of waits.
             for (int i = 0; i < 5; i++)
