@@ -59,6 +59,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
         protected ExceptionsHandler exceptionsHandler { get; set; }
 
         private bool firstTimeResumed;
+        private bool eventsPrepared;
         [Inject] protected IScreenNavigator screenNavigator;
         [Inject] private readonly FileSharingPermissionChecker fileSharingPermissionChecker;
         [Inject] private readonly CloseScreenAndShowAlertResultDataProvider closeScreenAndShowAlertResultDataProvider;
@@ -112,9 +113,13 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
             // scatter run from ViewConstructed.
             OnFragmentCreate(fragmentView);
 
-            // Wires the handlers once per view creation, so each OnCreateView call adds another
-            // set of handlers to the same events.
-            PrepareEvents(viewContext);
+            // Wires the handlers once per fragment instance, so a recreated view reuses the same
+            // set of handlers.
+            if (!eventsPrepared)
+            {
+                eventsPrepared = true;
+                PrepareEvents(viewContext);
+            }
 
             ViewConstructed?.Invoke();
 
