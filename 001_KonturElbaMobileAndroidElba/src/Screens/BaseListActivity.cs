@@ -169,7 +169,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
                 {
                     var start = result.ToString().Length;
                     result.Append(formattedFilterTextValue);
-                    result.SetSpan(new BulletSpan(15), start + 1, start + formattedFilterTextValue.Length,
+                    result.SetSpan(new BulletSpan(15), start, start + formattedFilterTextValue.Length,
                         SpanTypes.ExclusiveExclusive);
                 }
                 else
@@ -574,27 +574,32 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
             if (pullToRefreshDataLoadingInProgress.IsInProgress())
                 return;
 
-            // The marker is cleared only after the edited list is updated, so a failed update is
-            // retried on the next resume.
-            if (uiUpdatedMarker.IsNeedToUpdate(updateMarkerId))
+            try
             {
-                pullToRefreshDataLoadingInProgress.Start();
-                await Model.UpdateListIfEdited();
-                uiUpdatedMarker.SetNotNeedToUpdate(updateMarkerId);
-                viewContext?.Binder?.Scatter();
-            }
+                // The marker is cleared only after the edited list is updated, so a failed update is
+                // retried on the next resume.
+                if (uiUpdatedMarker.IsNeedToUpdate(updateMarkerId))
+                {
+                    pullToRefreshDataLoadingInProgress.Start();
+                    await Model.UpdateListIfEdited();
+                    uiUpdatedMarker.SetNotNeedToUpdate(updateMarkerId);
+                    viewContext?.Binder?.Scatter();
+                }
 
-            // A sync is not started during search. Both refresh layouts show the spinner, because
-            // either may be the visible one.
-            if (!InSearchMode && synchronizationTimestamp.NeedToSynchronize())
+                // A sync is not started during search. Both refresh layouts show the spinner, because
+                // either may be the visible one.
+                if (!InSearchMode && synchronizationTimestamp.NeedToSynchronize())
+                {
+                    pullToRefreshDataLoadingInProgress.Start();
+                    swipeRefreshLayout.Refreshing = true;
+                    noMoneyBlockSwipeRefreshLayout.Refreshing = true;
+                    await OnPullToRefresh();
+                }
+            }
+            finally
             {
-                pullToRefreshDataLoadingInProgress.Start();
-                swipeRefreshLayout.Refreshing = true;
-                noMoneyBlockSwipeRefreshLayout.Refreshing = true;
-                await OnPullToRefresh();
+                pullToRefreshDataLoadingInProgress.Stop();
             }
-
-            pullToRefreshDataLoadingInProgress.Stop();
         }
 
         protected abstract Task OnPullToRefresh();
