@@ -499,31 +499,36 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
                 return;
             }
 
-            // The per-fragment marker is checked before the sync timestamp. Local edits are
-            // therefore applied before a sync triggered on the same selection.
-            if (uiUpdatedMarker.IsNeedToUpdate(updateMarkerId))
+            try
             {
-                // Start may run twice in one pass, here and before the sync below. Only the one
-                // Stop at the end clears it.
-                pullToRefreshDataLoadingInProgress.Start();
-                await Model.UpdateListIfEdited();
-                uiUpdatedMarker.SetNotNeedToUpdate(updateMarkerId);
-                viewContext?.Binder?.Scatter();
-            }
+                // The per-fragment marker is checked before the sync timestamp. Local edits are
+                // therefore applied before a sync triggered on the same selection.
+                if (uiUpdatedMarker.IsNeedToUpdate(updateMarkerId))
+                {
+                    // Start may run twice in one pass, here and before the sync below. Only the one
+                    // Stop at the end clears it.
+                    pullToRefreshDataLoadingInProgress.Start();
+                    await Model.UpdateListIfEdited();
+                    uiUpdatedMarker.SetNotNeedToUpdate(updateMarkerId);
+                    viewContext?.Binder?.Scatter();
+                }
 
-            // No background sync runs during search, so the search results are left as they are.
-            if (!InSearchMode && synchronizationTimestamp.NeedToSynchronize())
+                // No background sync runs during search, so the search results are left as they are.
+                if (!InSearchMode && synchronizationTimestamp.NeedToSynchronize())
+                {
+                    pullToRefreshDataLoadingInProgress.Start();
+
+                    swipeRefreshLayout.Refreshing = true;
+                    noMoneyBlockSwipeRefreshLayout.Refreshing = true;
+                    await OnPullToRefresh();
+                }
+            }
+            finally
             {
-                pullToRefreshDataLoadingInProgress.Start();
-
-                swipeRefreshLayout.Refreshing = true;
-                noMoneyBlockSwipeRefreshLayout.Refreshing = true;
-                await OnPullToRefresh();
+                pullToRefreshDataLoadingInProgress.Stop();
+                swipeRefreshLayout.Refreshing = false;
+                noMoneyBlockSwipeRefreshLayout.Refreshing = false;
             }
-
-            pullToRefreshDataLoadingInProgress.Stop();
-            swipeRefreshLayout.Refreshing = false;
-            noMoneyBlockSwipeRefreshLayout.Refreshing = false;
         }
 
         public void OnTextChangedAction(string text)
