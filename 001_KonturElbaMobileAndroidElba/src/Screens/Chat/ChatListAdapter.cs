@@ -274,7 +274,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Chat
                     // index is the old loader position, which equals RealItemCount. On insertion
                     // it is the new last position.
                     if (value == null && oldLoaderData != null)
-                        NotifyItemRemoved(ItemCount - 1);
+                        NotifyItemRemoved(RealItemCount);
 
                     if (value != null && oldLoaderData == null)
                         NotifyItemInserted(ItemCount - 1);
@@ -398,10 +398,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Chat
 
                 if (newMessages.Any())
                 {
-                    // This is ItemCount plus one, so when the loader row is present the start is
-                    // two past the old real count. For example, with 5 messages and a loader,
-                    // ItemCount is 6 and the insert is reported from 7.
-                    var updatePositionStart = ItemCount + 1;
+                    // New messages are reported right after the old real messages, ahead of the
+                    // loader row when one is shown.
+                    var updatePositionStart = RealItemCount;
                     var preItemCount = ItemCount;
                     Items.AddRange(newMessages);
 
@@ -480,9 +479,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Chat
                     Items.RemoveAt(index);
 
                     var lastIndex = Items.Count - 1;
-                    // lastIndex is the last position after removal, yet it is passed as the item
-                    // count, so the range covers from index to index plus lastIndex.
-                    context.RunOnUiThread(() => { NotifyItemRangeChanged(index, lastIndex); });
+                    // The removal is reported, then every item from index to lastIndex is refreshed.
+                    context.RunOnUiThread(() => { NotifyItemRemoved(index); NotifyItemRangeChanged(index, lastIndex - index + 1); });
                 }
             }
             finally
