@@ -116,6 +116,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Chat.Holders
             
             handler.Post(() =>
             {
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
                 imageView.SetImageBitmap(rounded);    
             });
         }
