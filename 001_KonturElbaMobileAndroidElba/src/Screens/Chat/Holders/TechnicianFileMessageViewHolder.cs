@@ -57,10 +57,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Chat.Holders
 		{
 			base.SetStickingType(stickingType);
 			messageWrapper?.SetBackgroundResource(StickingTypeToDrawableIdForTechnician(stickingType));
-			// Avatar and name show for Top and Middle rows; other rows keep the avatar's space
+			// Avatar and name show for Top and standalone rows; other rows keep the avatar's space
 			// with Invisible so bubbles stay aligned.
-			var isTop = stickingType == ChatMessageStickingType.Top ||
-						stickingType == ChatMessageStickingType.Middle;
+			var isTop = stickingType != ChatMessageStickingType.Middle &&
+						stickingType != ChatMessageStickingType.Bottom;
 			avatar.Visibility = isTop ? ViewStates.Visible : ViewStates.Invisible;
 			name.Visibility = isTop.ToVisible();
 		}
