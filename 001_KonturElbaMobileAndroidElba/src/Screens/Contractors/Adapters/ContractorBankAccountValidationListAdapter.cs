@@ -41,12 +41,14 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters
             private readonly SpecialTextView descriptionTextView;
             private readonly SpecialTextView validationTextView;
             private readonly View divider;
+            private ContractorBankAccountValidationCellViewData currentItem;
 
             public ContractorBankAccountValidationListCellViewHolder(View view, Action<ContractorBankAccountValidationCellViewData> onClick) : base(view)
             {
                 OnClick = onClick;
                 contractorNameLabeledTextView = view.FindViewById<LabeledTextView>(Resource.Id.contractor_name_labeled_text_view);
                 bankAccountLabeledArrowButton = view.FindViewById<LabeledArrowButton>(Resource.Id.contractor_bank_account_labeled_text_view);
+                bankAccountLabeledArrowButton.Click += (_, __) => OnClick?.Invoke(currentItem);
                 descriptionTextView = view.FindViewById<SpecialTextView>(Resource.Id.contractor_bank_account_name_text_view_desc);
                 descriptionTextView.FontBold = true;
                 validationTextView = view.FindViewById<SpecialTextView>(Resource.Id.contractor_bank_account_validation_text_view);
@@ -65,9 +67,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors.Adapters
                 item.OnUpdateView = () => UpdateView(item);
                 UpdateView(item);
 
-                // A new handler is added on every bind and none is removed, so a recycled row
-                // carries handlers for every item it has shown.
-                bankAccountLabeledArrowButton.Click += (_, __) => OnClick?.Invoke(item);
+                // The click handler is attached once per holder and reports the item bound last.
+                currentItem = item;
             }
 
             private void UpdateView(ContractorBankAccountValidationCellViewData item)
