@@ -39,15 +39,20 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
         /// </summary>
         public event Action OnSaveClick = delegate { };
         private IMenuItem saveMenu;
+        private bool saveButtonEnabled;
 
         /// <summary>
         /// The menu is created separately from binding, so saveMenu may still be null. Until then
-        /// the getter reports enabled and any value that is set is dropped.
+        /// the last value that is set is kept and applied when the menu is created.
         /// </summary>
         private bool SaveButtonIsEnabled
         {
-            get { return saveMenu == null || saveMenu.IsEnabled; }
-            set { saveMenu?.SetEnabled(value); }
+            get { return saveMenu?.IsEnabled ?? saveButtonEnabled; }
+            set
+            {
+                saveButtonEnabled = value;
+                saveMenu?.SetEnabled(value);
+            }
         }
 
         public override void Bind(ModelBinder binder)
@@ -78,8 +83,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
         {
             MenuInflater.Inflate(Resource.Menu.contractor_edit, menu);
             saveMenu = menu.FindItem(Resource.Id.save);
-            // The save item starts disabled until the SaveButtonEnabled binding turns it on.
-            saveMenu.SetEnabled(false);
+            // The save item takes the last value from the SaveButtonEnabled binding, disabled until one is set.
+            saveMenu.SetEnabled(saveButtonEnabled);
             return true;
         }
 
