@@ -131,17 +131,26 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
 
             pullToRefreshDataLoadingInProgress.Start();
             
-            await Model.UpdateListIfEdited();
-            // The marker is cleared only after the update finishes; if the update throws, it stays
-            // set and the next resume retries.
-            contractorUpdatedMarker.SetNotUpdated();
-            // Scatter pushes the refreshed model values into the bound views; the null checks
-            // cover a missing context or binder.
-            viewContext?.Binder?.Scatter();
-        
-            pullToRefreshDataLoadingInProgress.Stop();
-            swipeRefreshLayout.Refreshing = false;
-            noMoneyBlockSwipeRefreshLayout.Refreshing = false;
+            try
+            {
+                await Model.UpdateListIfEdited();
+                // The marker is cleared only after the update finishes; if the update throws, it stays
+                // set and the next resume retries.
+                contractorUpdatedMarker.SetNotUpdated();
+                // Scatter pushes the refreshed model values into the bound views; the null checks
+                // cover a missing context or binder.
+                viewContext?.Binder?.Scatter();
+            }
+            catch (System.Exception ex)
+            {
+                exceptionsHandler.Handle(ex);
+            }
+            finally
+            {
+                pullToRefreshDataLoadingInProgress.Stop();
+                swipeRefreshLayout.Refreshing = false;
+                noMoneyBlockSwipeRefreshLayout.Refreshing = false;
+            }
         }
     }
 }
