@@ -118,18 +118,18 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents.Adapters
                 }
 
                 checkBox.Visibility = this.isActiveMultiselectMode ? ViewStates.Visible : ViewStates.Gone;
-                // The checked state is restored before the CheckedChange handler below is attached
-                // on this bind.
+                // The earlier handler is removed and the checked state is restored before the
+                // handler below is attached on this bind.
+                checkBox.SetOnCheckedChangeListener(null);
                 checkBox.Checked = this.Items[viewHolder.AdapterPosition].IsSelected;
-                // A new handler is added on every bind and earlier ones stay attached, so a
-                // recycled row can fire several handlers per change. The handler also calls the
+                // The handler replaces any earlier one on this checkbox. The handler also calls the
                 // receiver without a null check, so a receiver must be set before any checkbox can
                 // change.
-                checkBox.CheckedChange += (_, __) =>
+                checkBox.SetOnCheckedChangeListener(new CheckedChangeListener(_ =>
                 {
                     this.Items[viewHolder.AdapterPosition].IsSelected = checkBox.Checked;
                     this.receiver.OnClickSelectItem();
-                };
+                }));
             }
 
             base.OnBindViewHolder(viewHolder, position);
