@@ -174,6 +174,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents
 	            // before the slide.
 	            scrollView.Visibility = ViewStates.Gone;
 	            scrollView.Visibility = ViewStates.Visible;
+	            autocompleteView.SetVisible(false);
             }
 
             OnFocusAutocomplete();
