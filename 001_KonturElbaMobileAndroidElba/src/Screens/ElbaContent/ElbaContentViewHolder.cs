@@ -39,6 +39,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.ElbaContent
             // A local image wins and the image link is never loaded.
             if (localImageName.IsFilled())
             {
+                lock (BindSync)
+                {
+                    TokenSource?.Cancel();
+                }
                 var imageId = ImageView.Context.Resources.GetIdentifier(localImageName, "drawable", ImageView.Context.PackageName);
                 ImageView.SetImageResource(imageId);
                 return;
