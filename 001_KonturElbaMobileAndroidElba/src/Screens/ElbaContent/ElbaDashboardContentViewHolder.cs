@@ -43,6 +43,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.ElbaContent
                     _ => ((string)null, (string)null, ViewStates.Gone),
                 };
 
+            lock (BindSync)
+            {
+                TokenSource?.Cancel();
+            }
+
             // The two navigation pseudo-items use local drawables and never start a download.
             if (item is ElbaContentShowAllItem)
             {
@@ -57,7 +62,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.ElbaContent
             }
 
             var imageLink = item.ImageLinkSmall ?? item.ImageLink;
-            // With no image link, no load starts, and the previous load is not cancelled.
+            // With no image link, no load starts and the previous image is cleared.
             if (imageLink.IsFilled())
             {
                 // The lock makes cancelling the old source and creating the new one a single step,
@@ -69,6 +74,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.ElbaContent
                     TokenSource = new CancellationTokenSource();
                     _ = Task.Run(async () => await BindImage(imageLink, TokenSource.Token));
                 }
+            }
+            else
+            {
+                ImageView.SetImageDrawable(null);
             }
         }
     }
