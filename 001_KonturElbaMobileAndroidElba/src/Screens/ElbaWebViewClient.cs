@@ -50,7 +50,14 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
             // Note that a null URL is not a network URL and would reach StartsWith.
             if (url.StartsWith("intent://", StringComparison.OrdinalIgnoreCase))
             {
-                intent = Intent.ParseUri(url, IntentUriType.Scheme);
+                try
+                {
+                    intent = Intent.ParseUri(url, IntentUriType.Scheme);
+                }
+                catch (Java.Net.URISyntaxException)
+                {
+                    return true;
+                }
                 intent.AddCategory(Intent.CategoryBrowsable);
                 // Clearing component and selector restricts the parsed intent to browsable
                 // activities instead of a specific class named by the page.

@@ -254,7 +254,7 @@ namespace Android.Content
 						continue;
 					int eq = part.IndexOf('=');
 					if (eq < 0)
-						continue;
+						throw new Java.Net.URISyntaxException(uri, "unknown EXTRA type");
 					var key = part.Substring(0, eq);
 					var value = System.Uri.UnescapeDataString(part.Substring(eq + 1));
 					switch (key)
