@@ -69,6 +69,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
 
             iconImage.SetImageResource(drawableResourceId);
             captionTextView.Text = bankAccount.BankName;
+            captionTextView.Visibility = ViewStates.Visible;
             numberTextView.Text = MoneyHelpers.GetCurrencySymbol(bankAccount.CurrencyCharCode) + " "
                                   + BankAccountHelpers.AccountNumberSplit(bankAccount.AccountNumber);
 
