@@ -78,7 +78,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
             {
                 return Items.Length == 0 ? "EMPTY" : Items[position].Data.GroupOfOperationType.ToString();
             }
-            catch (ArgumentOutOfRangeException)
+            catch (IndexOutOfRangeException)
             {
                 return "";
             }
