@@ -128,9 +128,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.PaymentBillRelations
             var holder = (RelatedDocsAndMoneyViewHolder) viewHolder;
 
             // The selection cache mirrors the switch state so the CheckedChange handler can tell a
-            // user toggle from the programmatic SetStatusRelationSwitch below; a null sum compares
-            // as false, so an unlinked row starts unselected.
-            selectedItems.Put(viewHolder.AdapterPosition, item.ConnectedSumToCurrentDoc >= 0);
+            // user toggle from the programmatic SetStatusRelationSwitch below; it takes the same
+            // relation flag that the switch is set from.
+            selectedItems.Put(viewHolder.AdapterPosition, item.HasRelationWithCurrentDoc);
             holder.SetStatusRelationSwitch(item.HasRelationWithCurrentDoc);
             holder.SetInputSum(item.ConnectedSumToCurrentDoc);
 
