@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Android.Graphics;
 using Android.Text;
@@ -21,6 +22,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Letters.Adapters
     public class LetterAttachmentsGridAdapter : BaseGridAdapter<LetterAttachmentViewData>
     {
         private readonly IUiThread uiThread;
+        private readonly Dictionary<View, LetterAttachmentViewData> boundItems = new Dictionary<View, LetterAttachmentViewData>();
 
         public LetterAttachmentsGridAdapter(LayoutInflater layoutInflater, IUiThread uiThread) : base(layoutInflater)
         {
@@ -36,18 +38,15 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Letters.Adapters
             attachmentFileNameTextView.SingleLine = true;
             attachmentFileNameTextView.Text = item.FileName;
 
-            // The status callback is attached only once per item, so a rebind does not add more
-            // callbacks. The callback keeps the first view it was given, so if that view is later
-            // reused for another item, updates go to it.
-            if (item.OnStatusChanged == null)
-            {
-                item.OnStatusChanged = () =>
-                    {
-                        UpdateView(view, item);
-                    };
+            // The status callback is replaced on each bind, so a rebind does not add more
+            // callbacks. Updates for an item are dropped once its view is bound to another item.
+            boundItems[view] = item;
+            item.OnStatusChanged = () =>
+                {
+                    UpdateView(view, item);
+                };
 
-                UpdateView(view, item);
-            }
+            UpdateView(view, item);
         }
 
         private void UpdateView(View view, LetterAttachmentViewData item)
@@ -57,6 +56,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Letters.Adapters
             uiThread.Invoke(
                 () =>
                 {
+                    LetterAttachmentViewData boundItem;
+                    if (boundItems.TryGetValue(view, out boundItem) && !ReferenceEquals(boundItem, item))
+                    {
+                        return;
+                    }
+
                     var attachmentBoxView = view.FindViewById<ViewGroup>(Resource.Id.attachmentBoxView);
                     var attachmentInnerBoxView = view.FindViewById<ViewGroup>(Resource.Id.attachmentInnerBoxView);
                     var progressBarView = view.FindViewById<ProgressBar>(Resource.Id.progressBarView);
