@@ -115,7 +115,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
                 if (ActivityInRestoreProcess)
                 {
                     var intent = new Intent(this, typeof(StartSplashActivity));
-                    intent.SetFlags(ActivityFlags.ClearTask | ActivityFlags.NoAnimation);
+                    intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask | ActivityFlags.NoAnimation);
                     StartActivity(intent);
                     Finish();
                     return;
