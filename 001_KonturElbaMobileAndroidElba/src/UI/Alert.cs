@@ -192,9 +192,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 			}
 			catch (Exception e)
 			{
-				// A failing handler leaves the task unfinished unless a dismiss or cancel listener
-				// later completes it.
+				// A failing handler completes the task with NoActionResult unless a listener has
+				// already completed it.
 				exceptionHandler.Value.Handle(e);
+				completionSource.TrySetResult(new NoActionResult());
 			}
 		}
 
