@@ -26,6 +26,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
         private Chip extraChip;
         private Chip selectChip;
         private Chip oldCheckedChip;
+        private Action extraChipClick;
+        private Action selectChipClick;
+        private Action defaultChipClick;
 
         public int ChipsCount => chipGroup.ChildCount;
 
@@ -68,16 +71,37 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
         public event Action OnClickExtraChip
         {
-            add => extraChip.Click += (_, __) => value?.Invoke();
-            // Removing builds a new lambda, so it never matches the one added and the handler
-            // stays attached.
-            remove => extraChip.Click -= (_, __) => value?.Invoke();
+            // Handlers are kept in a delegate field that a single Click handler invokes. That
+            // handler is hooked at the first add, so they keep their place among the chip's other
+            // Click handlers (OnItemClick's).
+            add
+            {
+                if (extraChipClick == null)
+                    extraChip.Click += OnExtraChipClick;
+                extraChipClick += value;
+            }
+            remove
+            {
+                extraChipClick -= value;
+                if (extraChipClick == null)
+                    extraChip.Click -= OnExtraChipClick;
+            }
         }
 
         public event Action OnClickSelectChip
         {
-            add => selectChip.Click += (_, __) => value?.Invoke();
-            remove => selectChip.Click -= (_, __) => value?.Invoke();
+            add
+            {
+                if (selectChipClick == null)
+                    selectChip.Click += OnSelectChipClick;
+                selectChipClick += value;
+            }
+            remove
+            {
+                selectChipClick -= value;
+                if (selectChipClick == null)
+                    selectChip.Click -= OnSelectChipClick;
+            }
         }
 
         public string TextDefaultChip
@@ -88,9 +112,25 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
         public event Action OnClickDefaultChip
         {
-            add => defaultChip.Click += (_, __) => value?.Invoke();
-            remove => defaultChip.Click -= (_, __) => value?.Invoke();
+            add
+            {
+                if (defaultChipClick == null)
+                    defaultChip.Click += OnDefaultChipClick;
+                defaultChipClick += value;
+            }
+            remove
+            {
+                defaultChipClick -= value;
+                if (defaultChipClick == null)
+                    defaultChip.Click -= OnDefaultChipClick;
+            }
         }
+
+        private void OnExtraChipClick(object sender, EventArgs e) => extraChipClick?.Invoke();
+
+        private void OnSelectChipClick(object sender, EventArgs e) => selectChipClick?.Invoke();
+
+        private void OnDefaultChipClick(object sender, EventArgs e) => defaultChipClick?.Invoke();
 
         public Action<object> OnItemClick
         {
