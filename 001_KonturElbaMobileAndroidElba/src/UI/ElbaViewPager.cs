@@ -32,5 +32,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             // When disabled, touches are never intercepted, so child views still receive them.
             return ScrollEnabled && base.OnInterceptTouchEvent(ev);
         } 
+
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            return ScrollEnabled && base.OnTouchEvent(e);
+        }
 	}
 }
