@@ -64,9 +64,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.Grid
                 convertView = layoutInflater.Inflate(GetItemLayoutId(), parent, false);
                 convertView.Click += (_, __) =>
                 {
-                    OnClick?.Invoke(Items[position]);
+                    OnClick?.Invoke(Items[((Integer)convertView.Tag).IntValue()]);
                 };
             }
+            convertView.Tag = new Integer(position);
             // A position past the end of Items leaves the view unfilled instead of throwing.
             if (position < Items.Count)
             {
