@@ -111,9 +111,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
                     }
                     catch (Exception e)
                     {
-                        // A null stored here stays cached under this key, so later calls for the
-                        // same uri also get null.
-                        return null;
+                        // Logged and rethrown, so nothing is cached under this key and a later
+                        // call for the same uri tries again.
+                        log.Warning("ImagesCache failed to read uri stream", e);
+                        throw;
                     }
                 });
         }
