@@ -113,7 +113,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             get => linkList;
             set
             {
-                if (linkList == null || !linkList.SequenceEqual(value))
+                if (value == null ? linkList != null : (linkList == null || !linkList.SequenceEqual(value)))
                 {
                     linkList = value;
                     SetLinkList();
@@ -125,7 +125,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
         private void SetLinkList()
         {
             var builder = new SpannableStringBuilder();
-            foreach (var link in linkList)
+            foreach (var link in linkList ?? Array.Empty<ClickableString>())
             {
                 // Clickable parts become coloured link spans that report their text; empty
                 // non-clickable parts are skipped.
