@@ -35,11 +35,13 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
                 {
                     if (attributSet.GetAttributeName(i) == "text")
                     {
-                        valueTextView.Text = attributSet.GetAttributeValue(i);
+                        var textResId = attributSet.GetAttributeResourceValue(i, 0);
+                        valueTextView.Text = textResId != 0 ? Context.GetString(textResId) : attributSet.GetAttributeValue(i);
                     }
                     if (attributSet.GetAttributeName(i) == "hint")
                     {
-                        labelTextView.Text = attributSet.GetAttributeValue(i);
+                        var hintResId = attributSet.GetAttributeResourceValue(i, 0);
+                        labelTextView.Text = hintResId != 0 ? Context.GetString(hintResId) : attributSet.GetAttributeValue(i);
                     }
                     // Link mode applies only when the attribute is true and cannot be turned off
                     // later.

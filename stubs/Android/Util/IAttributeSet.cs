@@ -14,6 +14,8 @@ namespace Android.Util
 
 		bool GetAttributeBooleanValue(int index, bool defaultValue);
 
+		int GetAttributeResourceValue(int index, int defaultValue);
+
 		string ClassAttribute { get; }
 
 		string PositionDescription { get; }
@@ -69,6 +71,14 @@ namespace Android.Util
 		public bool GetAttributeBooleanValue(int index, bool defaultValue)
 		{
 			return AttributeValues.ParseBoolean(attributes[index].Value, defaultValue);
+		}
+
+		// A reference ("@string/name", "@123") as its resource id; else the default.
+		public int GetAttributeResourceValue(int index, int defaultValue)
+		{
+			var value = attributes[index].Value;
+			int id = value != null && value.StartsWith("@") ? Android.Runtime.ResourceReader.ResolveReference(value) : 0;
+			return id != 0 ? id : defaultValue;
 		}
 
 		public string ClassAttribute
