@@ -52,10 +52,19 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.List
             loading = true;
             new Thread(async () =>
             {
-                await OnLoadAction();
-                // Runs only on success; if the load throws, the flag stays set and no more loads
-                // start.
-                loading = false;
+                try
+                {
+                    await OnLoadAction();
+                }
+                catch (Exception)
+                {
+                    // A failed load is dropped; the next scroll near the end tries again.
+                }
+                finally
+                {
+                    // Runs whether or not the load succeeds, so later loads can start.
+                    loading = false;
+                }
             }).Start();
         }
     }
