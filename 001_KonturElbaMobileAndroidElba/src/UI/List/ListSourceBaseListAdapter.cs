@@ -25,18 +25,19 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.List
                 switch (args.Action)
                 {
                     case NotifyCollectionChangedAction.Add:
+                        var insertStart = ItemCount;
                         Items.AddRange(args.NewItems.Cast<T>().ToList());
-                        // ItemCount is read when the UI action runs, after AddRange, so the insert
-                        // start is already past the new items.
+                        // ItemCount is read before AddRange, so the insert start is the first
+                        // new item.
                         activity.RunOnUiThread(() =>
-                            NotifyItemRangeInserted(ItemCount, args.NewItems.Count));
+                            NotifyItemRangeInserted(insertStart, args.NewItems.Count));
                         break;
                     case NotifyCollectionChangedAction.Remove:
                         needRefreshCash = false;
                         OnCacheRefresh();
-                        // Remove takes the item from NewItems, not OldItems; a missing item gives
+                        // Remove takes the item from OldItems; a missing item gives
                         // index -1, which RemoveAt rejects, and that is only logged.
-                        var index = Items.IndexOf(args.NewItems.Cast<T>().First());
+                        var index = Items.IndexOf(args.OldItems.Cast<T>().First());
                         try
                         {
                             Items.RemoveAt(index);
