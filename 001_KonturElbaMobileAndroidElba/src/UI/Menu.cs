@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
+using Android.Content;
 using Kontur.Elba.Mobile.AndroidElba.Keepers;
 using Kontur.Elba.Mobile.Core.Exceptions;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
@@ -73,6 +74,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             {
                 dialogBuilder.SetSingleChoiceItems(buttons, selectedButtonIndex, async (sender, args) =>
                 {
+                    (sender as IDialogInterface)?.Dismiss();
                     // Indexing uses the extended array, so the cancel row maps to its own item.
                     await InvokeButtonForAlert(items[args.Which], completionSource);
                 });

@@ -6,6 +6,7 @@ namespace Android.Content
 {
 	public interface IDialogInterface : IJavaObject
 	{
+		void Dismiss();
 	}
 
 	public interface IDialogInterfaceOnCancelListener : IJavaObject
