@@ -101,7 +101,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
                     // The token is read here, under the lock, so the task gets the source created
                     // just above rather than a later one.
-                    Task.Run(async () => await BindAsync(imagePath, cancellationTokenSource.Token));
+                    var token = cancellationTokenSource.Token;
+                    Task.Run(async () => await BindAsync(imagePath, token));
                     SetCrossValue(crossCount);
                 }
             }
