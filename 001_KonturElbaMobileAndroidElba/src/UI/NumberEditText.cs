@@ -98,6 +98,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             if (!focusChangeEventArgs.HasFocus)
             {
                 // On focus loss, dots are shown as commas.
+                notNeedToChange = true;
                 Text = Text.Replace(".", ",");
             }
         }
