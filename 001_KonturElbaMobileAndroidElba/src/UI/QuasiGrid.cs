@@ -29,6 +29,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
         public QuasiGrid(Context context) : base(context)
         {
+            Orientation = Orientation.Vertical;
         }
 
         public QuasiGrid(Context context, IAttributeSet attrs) : base(context, attrs)
