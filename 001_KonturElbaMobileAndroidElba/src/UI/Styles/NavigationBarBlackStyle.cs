@@ -33,7 +33,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.Styles
             if ((int) Build.VERSION.SdkInt >= 21)
             {
                 activity.GetWindow().SetStatusBarColor(Color.Black);
-                activity.GetWindow().DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
+                activity.GetWindow().DecorView.SystemUiVisibility = (StatusBarVisibility)((SystemUiFlags)activity.GetWindow().DecorView.SystemUiVisibility & ~SystemUiFlags.LightStatusBar);
             }
         }
     }
