@@ -54,9 +54,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.TouchImageView
 
         public TouchImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
-            // The context field is still null at this point, so the scale detector for this
-            // constructor gets a null context.
-            SharedConstructing(context);
+            // The context field is still null at this point, so the view's own Context is used.
+            SharedConstructing(Context);
         }
 
         public TouchImageView(Context context) : base(context)
@@ -85,6 +84,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.TouchImageView
                 // memory but drops alpha.
                 var decodeStream = BitmapFactory.DecodeStream(stream.SeekStartIfCan(), ClipBounds, new BitmapFactory.Options { InPreferredConfig = Bitmap.Config.Rgb565 });
                 SetImageBitmap(decodeStream.CompressImage());
+                CenterImage();
         }
 
         private bool OnDoubleTap(MotionEvent e)
