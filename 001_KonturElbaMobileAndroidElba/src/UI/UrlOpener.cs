@@ -71,8 +71,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
         /// <summary>
         /// Resolves the URL behind a wait window first; getUrlDelegate is passed on so the in-app
-        /// opener can fetch it again. Unlike the string overload, no handler check is done before
-        /// starting the intent.
+        /// opener can fetch it again. As in the string overload, a non-network URL no activity can
+        /// handle is only logged.
         /// </summary>
         public async Task OpenUrl(Func<Task<string>> getUrlDelegate, bool clearTask = false, bool openInApp = true, bool skipCurrentScreen = false, bool removeAuthorizationPage = false)
         {
@@ -88,6 +88,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             }
 
             var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url).NormalizeScheme());
+            if (!URLUtil.IsNetworkUrl(url) && Application.Context.PackageManager.QueryIntentActivities(intent, 0).Count == 0)
+            {
+                log.Warning("Trying to open incorrect URL: " + url, null);
+                return;
+            }
             if (clearTask)
                 intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
 
