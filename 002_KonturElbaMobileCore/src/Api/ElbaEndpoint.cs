@@ -24,10 +24,10 @@ namespace Kontur.Elba.Mobile.Core.Api
   public class ElbaEndpoint : IElbaEndpoint, IHttpRequestExecutor
   {
     /// <summary>
-    /// Static, so it is shared by every instance and every concurrent request. Each retry attempt
-    /// resets it to 0.
+    /// Redirect count of the current attempt. It flows with the async call, so concurrent requests
+    /// do not share it. Each retry attempt resets it to 0.
     /// </summary>
-    private static int RedirectCounter;
+    private static readonly AsyncLocal<int> AttemptRedirectCounter = new AsyncLocal<int>();
     private readonly IHttpTransport transport;
     private readonly MobileApiVersion apiVersion;
     private readonly IApiContext apiContext;
@@ -95,7 +95,7 @@ namespace Kontur.Elba.Mobile.Core.Api
                             .WithMaxRetryCount(5)
                             .AsyncAction(() =>
                             {
-                              RedirectCounter = 0;
+                              AttemptRedirectCounter.Value = 0;
                               return SendRequest(request, cancellationToken);
                             });
     }
@@ -125,10 +125,10 @@ namespace Kontur.Elba.Mobile.Core.Api
         if (response.StatusCode == HttpStatusCode.Found || response.StatusCode == HttpStatusCode.RedirectMethod ||
             response.StatusCode == HttpStatusCode.RedirectKeepVerb || response.StatusCode == HttpStatusCode.TemporaryRedirect)
         {
-          RedirectCounter++;
+          AttemptRedirectCounter.Value++;
           // The fifth redirect within one attempt is turned into a retry, which resets the
           // counter. This bounds redirect loops.
-          if (RedirectCounter == 5)
+          if (AttemptRedirectCounter.Value == 5)
             throw new RetryRequestException("HttpStatusCode.Redirect");
           // Reduces Location to a path relative to the API base, without the query string or
           // surrounding slashes. For example, "/PublicInterface/Mobile/Foo/Bar?x=1" becomes
