@@ -558,12 +558,11 @@ namespace Kontur.Elba.Mobile.Core.Business
                 var before = searchTechnician;
                 if (chatClient.ChatInfo.IsInTechnicianSearching() && !before)
                 {
-                    var delay = new Task(async () =>
+                    var delay = Task.Run(async () =>
                     {
                         await Task.Delay(500);
                         await chatClient.CheckTechniciansAvailable();
                     });
-                    delay.Start();
                     delay.FireAndForget();
                 }
             }
