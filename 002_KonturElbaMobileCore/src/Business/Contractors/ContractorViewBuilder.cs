@@ -93,10 +93,12 @@ namespace Kontur.Elba.Mobile.Core.Business.Contractors
                         .ToArray();
                 }
 
-                // This second query does not keep the SQL ordering; results come in the store's
-                // order.
+                // This second query does not keep the SQL ordering, so results are put back in
+                // the order of the id page.
                 var result = organizationScope.Select<Contractor>()
                     .Where(x => contractorIds.Contains(x.Id))
+                    .ToArray()
+                    .OrderBy(x => Array.IndexOf(contractorIds, x.Id))
                     .ToArray();
 
                 return BuildViews(result);
