@@ -105,7 +105,7 @@ namespace Kontur.Elba.Mobile.Core.Business
             // Templates are filtered by the organisation's legal form.
             var organizationLegalForm = organizationRepository.Get().LegalForm;
             var templates = documentTemplateIndex.Select()
-                .Where(x => !x.Hidden && (int)x.DocumentType == (int)MobileDocumentType.Other && x.LegalForm == null || (int?)x.LegalForm == (int?)organizationLegalForm)
+                .Where(x => !x.Hidden && (int)x.DocumentType == (int)MobileDocumentType.Other && (x.LegalForm == null || (int?)x.LegalForm == (int?)organizationLegalForm))
                 .ToArray()
                 .OrderBy(x => x.TemplateType)
                 .ThenBy(x => x.Name, StringComparer.CurrentCultureIgnoreCase)
