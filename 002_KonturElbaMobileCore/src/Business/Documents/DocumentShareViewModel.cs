@@ -125,7 +125,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
                 WithQrCodeName = IsSingleItem ? "С QR-кодом" : docCount > 1 ? "Счета с QR-кодом" : "Счёт с QR-кодом";
                 // The QR checkbox starts from the organization's saved preference; the following
                 // call may switch it off again.
-                WithQrCode = organization.SendBillsWithQrCode;
+                WithQrCode = organization?.SendBillsWithQrCode == true;
 
                 UpdateWithQrCodeBlock(organization);
             }
@@ -169,8 +169,8 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 
             var isIp = organization?.IsIp() ?? true;
 
-            var fioFilled = organization != null && isIp
-                ? organization.FullFioIsFilled()
+            var fioFilled = isIp
+                ? organization?.FullFioIsFilled() == true
                 : organization.OrganizationFullName.IsFilled();
             // Only bank accounts that are not closed are counted.
             var hasBankAccounts = organizationScope.GetCount<BankAccount>(x => !x.Closed) > 0;
