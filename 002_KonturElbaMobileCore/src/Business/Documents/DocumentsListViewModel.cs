@@ -374,10 +374,10 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
             {
                 if (item.Document.DealId != null)
                 {
-                    // Throws when the deal id is not found or the search text is null; the event
-                    // fires only when the deal name contains the search text.
-                    var deal = organizationScope.GetByIdOrDefault<Deal>((Guid)item.Document.DealId).Name;
-                    if (deal.Contains(SearchText))
+                    // The event fires only when the deal is found and its name contains the search
+                    // text.
+                    var deal = organizationScope.GetByIdOrDefault<Deal>((Guid)item.Document.DealId)?.Name;
+                    if (deal != null && SearchText != null && deal.Contains(SearchText))
                     {
                         analytics.SendEvent("FoundDeal", "Deal Name: " + deal, "Search text: " + SearchText);
                     }
