@@ -709,13 +709,13 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 					return null;
 				}
 
-				// The null check must come before the id check, which would throw on null.
-				// GetByIdOrDefault can still return null here for a removed consignee.
+				// GetByIdOrDefault returns null for a removed consignee; the id check skips a null one,
+				// so no consignee is shown.
 				if(currentConsignee == null)
 				{
 					currentConsignee = organizationScope.GetByIdOrDefault<Contractor>(Document.ConsigneeId.Value);
 				}
-				if(currentConsignee.Id != Document.ConsigneeId.Value)
+				if(currentConsignee != null && currentConsignee.Id != Document.ConsigneeId.Value)
 				{
 					currentConsignee = organizationScope.GetByIdOrDefault<Contractor>(Document.ConsigneeId.Value);
 				}
