@@ -57,9 +57,12 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
 
         public void DeleteIndex(string name)
         {
-            // The name argument is not used here; the key passed to storage is the fixed literal
-            // shown.
-            applicationKeyValueStorage.Delete("Name");
+            // The given name is removed from the stored array; with nothing stored, the standard
+            // units are the starting list.
+            var unitNamesString = applicationKeyValueStorage.GetStringOrNull(UnitNameIndexRepositoryKey);
+            var unitNamesArray = unitNamesString == null ? standardUnits : unitNamesString.Deserialize<string[]>();
+            var remaining = unitNamesArray.Where(x => !string.Equals(x, name, StringComparison.InvariantCultureIgnoreCase)).ToArray();
+            applicationKeyValueStorage.Save(UnitNameIndexRepositoryKey, remaining.SerializeToString());
         }
 
         public void UpdateIndex(ChangedDataAdaptedToFTS changedDataAdaptedToFts)
