@@ -368,7 +368,8 @@ namespace Kontur.Elba.Mobile.Core.Business.DocumentsRecognition
         {
             // Also runs for a successful result, so finished documents show their server images
             // even when Init did not set the flag.
-            if (LoadingOldImagesInProgress || recognitionResult == MobileDocumentRecognitionResultState.Success)
+            if ((LoadingOldImagesInProgress || recognitionResult == MobileDocumentRecognitionResultState.Success) &&
+                recognizedDocument?.Info?.Images != null)
             {
                 LoadingOldImagesInProgress = true; 
                 var ct = cancelation ?? CancellationToken.None;
