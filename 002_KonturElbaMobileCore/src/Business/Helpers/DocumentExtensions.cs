@@ -275,7 +275,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Helpers
                 case MobileDocumentType.RetailReport:
                     return "Новый отчёт о рознице";
                 case MobileDocumentType.PriceRevaluation:
-                    return "Новая инвентаризация";
+                    return "Новая переоценка";
                 case MobileDocumentType.OperationInventory:
                     return "Новая инвентаризация";
                 case MobileDocumentType.Other:
