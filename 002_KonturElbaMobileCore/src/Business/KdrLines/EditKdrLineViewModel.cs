@@ -1615,8 +1615,16 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
                     .SetData("Изменения не сохранены", "Сохраните изменения, прежде чем закрыть документ")
                     .SetMainButton(new ButtonForAlert("Сохранить", () =>
                     {
-                        screenNavigator.Close();
-                        return Save();
+                        // The screen closes only once Save went through; a failed check keeps it
+                        // open with the edits and its errors shown.
+                        try
+                        {
+                            if (!(Save() is NoActionResult))
+                                screenNavigator.Close();
+                        }
+                        catch (ValidationException)
+                        {
+                        }
                     }))
                     .SetHideButton(new ButtonForAlert("Не сохранять", () =>
                     {
