@@ -88,7 +88,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
         private List<CalendarMonth> GenerateMonths(DateTime startDate, DateTime endMonthYear)
         {
             var result = new List<CalendarMonth>();
-            for (var currentDate = startDate; currentDate <= endMonthYear; currentDate = currentDate.AddMonths(1))
+            for (var currentDate = startDate; currentDate.Year * 12 + currentDate.Month <= endMonthYear.Year * 12 + endMonthYear.Month; currentDate = currentDate.AddMonths(1))
             {
                 // Days before startDate are created in a disabled state.
                 var weeks = GenerateWeekDays(currentDate, startDate);
