@@ -78,10 +78,10 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines
                     bool firstData = skip == 0;
                     if(skip != 0)
                     {
-                        // Unlike GetItems, take is not raised here, so later search pages yield
-                        // one entry fewer than take; with skip 20 and take 20, ids 19..38 are read
-                        // and id 19 is dropped.
+                        // As in GetItems, take is raised by one; with skip 20 and take 20, ids
+                        // 19..39 are read and id 19 is dropped.
                         skip--;
+                        take++;
                     }
 
                     Guid[] kdrLinesIds = kdrLineSearchIndexRepository.GetKdrLineIds(skip, take, searchText).ToArray();
