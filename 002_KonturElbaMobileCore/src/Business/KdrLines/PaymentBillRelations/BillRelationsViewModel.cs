@@ -226,8 +226,7 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines.PaymentBillRelations
             SendAnalyticsAboutChangeRelations("AddNewMoney");
 
             var result = new List<PaymentBillRelationViewData>();
-            // Can be negative if the document is already overpaid, and then the new row gets that
-            // negative value as its linked sum.
+            // Negative if the document is already overpaid; the new row is then left unlinked.
             var leftSum = Sum - RelatedMoney;
 
             result.Add(new PaymentBillRelationViewData
@@ -237,10 +236,10 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines.PaymentBillRelations
                 DocumentViewData = documentData,
                 DocumentName = KdrLineHelpers.GetDocumentName(kdrLineViewModel.KdrLine),
                 DateOfDocument = "от " + DateTimeHelpers.FormatDayMonthGenitiveForOnlyCurrentYear(kdrLineViewModel.KdrLine.Date, false, null),
-                ConnectedSumToCurrentDoc = leftSum <= kdrLineViewModel.KdrLine.Sum ? leftSum : kdrLineViewModel.KdrLine.Sum,
+                ConnectedSumToCurrentDoc = leftSum < 0 ? null : leftSum <= kdrLineViewModel.KdrLine.Sum ? leftSum : kdrLineViewModel.KdrLine.Sum,
                 AllConnectedMoney = kdrLineViewModel.KdrLine.Sum,
                 AllAmountMoney = kdrLineViewModel.KdrLine.Sum,
-                HasRelationWithCurrentDoc = true
+                HasRelationWithCurrentDoc = leftSum >= 0
             });
 
             result = ListDataSource.Concat(result).ToList();
@@ -299,9 +298,9 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines.PaymentBillRelations
 
         protected override long GetRemoteRevisionOfRelation(PaymentBillRelationViewData relation)
         {
-            // SingleOrDefault returns 0 for a relation that was never saved and throws if there
-            // are two links between the same payment and document.
-            return paymentBillRelations.Where(x => x.PaymentId == relation.KdrLine.Id && x.BillId == documentData.Document.Id).Select(x => x.RemoteRevision).SingleOrDefault();
+            // FirstOrDefault returns 0 for a relation that was never saved and takes the first
+            // link, as the loader does, if there are two between the same payment and document.
+            return paymentBillRelations.Where(x => x.PaymentId == relation.KdrLine.Id && x.BillId == documentData.Document.Id).Select(x => x.RemoteRevision).FirstOrDefault();
         }
 
         protected override ValidationResult IsValidRelatedMoney(decimal relatedMoney)
