@@ -148,15 +148,15 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines.PaymentBillRelations
                 CalculateConnectedSum(item);
                 var sumToChange = sign * item.ConnectedSumToCurrentDoc;
                 ChangeRelatedMoney(sumToChange ?? 0);
-                // Lifted arithmetic: a null ConnectedSumToCurrentDoc makes the whole expression
-                // null, and ?? then stores 0 rather than the previous AllConnectedMoney.
-                ChangeAllConnectedMoneyOfItem(item, item.AllConnectedMoney + item.ConnectedSumToCurrentDoc ?? 0);
+                // A null ConnectedSumToCurrentDoc adds nothing, so the previous AllConnectedMoney
+                // is kept.
+                ChangeAllConnectedMoneyOfItem(item, item.AllConnectedMoney + (item.ConnectedSumToCurrentDoc ?? 0));
                 return;
             }
 
             SendAnalyticsAboutChangeRelations("RelationTurnOff");
             ChangeRelatedMoney(item.ConnectedSumToCurrentDoc ?? 0);
-            ChangeAllConnectedMoneyOfItem(item, item.AllConnectedMoney - item.ConnectedSumToCurrentDoc ?? 0);
+            ChangeAllConnectedMoneyOfItem(item, item.AllConnectedMoney - (item.ConnectedSumToCurrentDoc ?? 0));
             // Cleared after the totals are adjusted, so the next turn-on recomputes a default
             // through CalculateConnectedSum.
             item.ConnectedSumToCurrentDoc = null;
