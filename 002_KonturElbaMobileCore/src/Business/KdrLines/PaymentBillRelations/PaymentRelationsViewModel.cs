@@ -232,12 +232,12 @@ namespace Kontur.Elba.Mobile.Core.Business.KdrLines.PaymentBillRelations
         }
 
         /// <summary>
-        /// Returns 0 when this line has no relation to the document. It throws if there is more
-        /// than one.
+        /// Returns 0 when this line has no relation to the document. If there is more than one, it
+        /// takes the first, the same one whose Id the row uses.
         /// </summary>
         protected override long GetRemoteRevisionOfRelation(PaymentBillRelationViewData relation)
         {
-            return paymentBillRelations.Where(x => x.PaymentId == kdrLine.Id && x.BillId == relation.DocumentViewData.Document.Id).Select(y=>y.RemoteRevision).SingleOrDefault();
+            return paymentBillRelations.Where(x => x.PaymentId == kdrLine.Id && x.BillId == relation.DocumentViewData.Document.Id).Select(y=>y.RemoteRevision).FirstOrDefault();
         }
 
         /// <summary>
