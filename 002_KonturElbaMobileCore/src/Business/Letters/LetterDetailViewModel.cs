@@ -35,7 +35,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Letters
         private readonly ShareLetterAttachmentService shareLetterAttachmentService;
         private readonly ILog log;
         private readonly AnalyticsSender analyticsSender;
-        private readonly CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
 
         public override string Title => IsIncoming ? "Входящее письмо" : "Исходящее письмо";
         public bool IsIncoming { get; private set; }
@@ -227,6 +227,11 @@ namespace Kontur.Elba.Mobile.Core.Business.Letters
                 return;
             }
 
+            if (cancellationTokenSource.IsCancellationRequested)
+            {
+                cancellationTokenSource = new CancellationTokenSource();
+            }
+
             if (attachment.PreviewsAvailable == false)
             {
                 await DownloadAttachment(attachment, cancellationTokenSource.Token);
@@ -286,8 +291,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Letters
             catch (NetworkUnavailableException)
             {
                 // The first network failure cancels all remaining downloads for this screen. The
-                // source is never reset, so later RetryCacheAttachment downloads also see
-                // cancellation.
+                // source is replaced by RetryCacheAttachment when the network is available again.
                 if (cancellationTokenSource.Token.CanBeCanceled)
                 {
                     cancellationTokenSource.Cancel();
