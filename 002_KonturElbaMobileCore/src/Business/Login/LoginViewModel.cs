@@ -156,18 +156,28 @@ namespace Kontur.Elba.Mobile.Core.Business.Login
             }
             if (result.Result == MobileLoginResponse.Result.Success)
             {
-                var completionResult = await loginCompleter.Complete(result.Authentication, Login);
-                if (completionResult.Success)
+                try
                 {
-                    // After a successful login, a pending push from the input data is shown before
-                    // anything else.
-                    if (initInputData?.PushInputData != null)
+                    var completionResult = await loginCompleter.Complete(result.Authentication, Login);
+                    if (!completionResult.Success)
+                        LoginInProgress = false;
+                    if (completionResult.Success)
                     {
-                        return GoToFullscreen<PushLoginViewModel, PushLoginViewModel.InputData>(initInputData.PushInputData,
-                            ScreenHistory.Reset);
+                        // After a successful login, a pending push from the input data is shown before
+                        // anything else.
+                        if (initInputData?.PushInputData != null)
+                        {
+                            return GoToFullscreen<PushLoginViewModel, PushLoginViewModel.InputData>(initInputData.PushInputData,
+                                ScreenHistory.Reset);
+                        }
                     }
+                    return completionResult.Success ? completionResult.ActionResult : new AlertActionResult(completionResult.Error);
                 }
-                return completionResult.Success ? completionResult.ActionResult : new AlertActionResult(completionResult.Error);
+                catch (Exception)
+                {
+                    LoginInProgress = false;
+                    throw;
+                }
             }
             // A plain Failure shows a generic wrong credentials text; any other result shows the
             // server message on both fields.
