@@ -300,10 +300,9 @@ namespace Kontur.Elba.Mobile.Core.Business.MainScreen
 
             var balanceData = paymentBalanceCalculatorCache.GetBalanceData(null);
             // Groups bank balances by currency code and drops currencies whose total is zero.
-            // Every balance is summed again for each entry, so a code that appears on several
-            // accounts yields duplicate rows with the same total. For example, two RUB accounts of
-            // 100 and 50 give two entries of 150 each.
-            var banks = balanceData.BanksBalances.Select(x => x.CurrencyCharCode).ToArray().Select(charCode => new
+            // Each code yields one entry with the total of all its accounts. For example, two RUB
+            // accounts of 100 and 50 give one entry of 150.
+            var banks = balanceData.BanksBalances.Select(x => x.CurrencyCharCode).Distinct().ToArray().Select(charCode => new
                 { charCode, s = balanceData.BanksBalances.Where(x => x.CurrencyCharCode == charCode).Sum(x => x.Sum) }).Where(x => x.s != 0).ToArray();
             // Text rounds the total to kopecks and formats it with two decimals and the currency
             // symbol. Sum keeps the unrounded total for the platform views.
