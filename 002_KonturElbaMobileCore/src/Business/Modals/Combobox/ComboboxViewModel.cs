@@ -49,6 +49,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Modals.Combobox
         public void Init(ComboboxViewModelInputData<TData> inputData)
         {
             specialReactionOnSelect = inputData.SpecialReactionOnSelect;
+            Grouped.Clear();
             // One key means no grouping. An empty dictionary takes the grouped branch and yields
             // no items, and Output then throws on Items.First().
             if (inputData.Items.Keys.Count == 1)
