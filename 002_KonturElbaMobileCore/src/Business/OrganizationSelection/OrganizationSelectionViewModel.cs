@@ -154,8 +154,16 @@ namespace Kontur.Elba.Mobile.Core.Business.OrganizationSelection
 			{
 				this.LoadingInProgress = true;
 				this.SetLoaderVisibility(true);
-				this.organizationSelectionService.Change(item.Data.Id);
-				await server.Pull(null);
+				try
+				{
+					this.organizationSelectionService.Change(item.Data.Id);
+					await server.Pull(null);
+				}
+				finally
+				{
+					this.LoadingInProgress = false;
+					this.SetLoaderVisibility(false);
+				}
 				
 			}
 			else
