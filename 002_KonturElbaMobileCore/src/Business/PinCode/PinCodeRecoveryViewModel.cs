@@ -85,7 +85,16 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
                 return new NoActionResult();
             }
 
-            var loginResult = await authenticationApi.Login(this.Login.Replace(" ", ""), Password);
+            AuthenticationResult loginResult;
+            try
+            {
+                loginResult = await authenticationApi.Login(this.Login.Replace(" ", ""), Password);
+            }
+            catch
+            {
+                InRecoveringProgress = false;
+                throw;
+            }
             // NoAccess is accepted as well as Success. The credentials are valid, so the PIN may
             // still be reset.
             if (loginResult.Result != MobileLoginResponse.Result.Success && loginResult.Result != MobileLoginResponse.Result.NoAccess)
