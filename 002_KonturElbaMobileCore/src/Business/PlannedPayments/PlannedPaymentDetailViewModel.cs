@@ -164,11 +164,11 @@ namespace Kontur.Elba.Mobile.Core.Business.PlannedPayments
 		{
 			var payment = organizationScope.GetByIdOrDefault<PlannedPayment>(id);	
 			PlannedPayment = payment ?? throw new Exceptions.EntityNotFoundException("Платёжка была удалена на сервере");
+			ContractorName = null;
 			if (PlannedPayment.ContractorId.HasValue)
 			{
 				var contractor = organizationScope.GetByIdOrDefault<DomainModel.Contractors.Contractor>(PlannedPayment.ContractorId.Value);
-				// A missing contractor leaves the previous ContractorName, so a reload never
-				// clears it.
+				// A missing contractor leaves ContractorName cleared.
 				if (contractor != null)
 					ContractorName = contractor.GetShortName();
 			}
