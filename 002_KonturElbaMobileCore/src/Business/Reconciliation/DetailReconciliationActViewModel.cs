@@ -212,7 +212,10 @@ namespace Kontur.Elba.Mobile.Core.Business.Reconciliation
                 await server.WaitPullEnds();
                 // Re-read after the pull; the statement may have been removed on the server,
                 // giving null.
-                reconciliationAct = organizationScope.GetByIdOrDefault<ReconciliationAct>(reconciliationAct.Id);
+                var refreshedAct = organizationScope.GetByIdOrDefault<ReconciliationAct>(reconciliationAct.Id);
+                if (refreshedAct == null)
+                    return new NoActionResult();
+                reconciliationAct = refreshedAct;
 
                 // The old view data is kept when the statement is gone.
                 if (reconciliationAct != null)
