@@ -91,15 +91,15 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
 
         /// <summary>
         /// Order matters: a filled INN with organization errors always reports "partially filled",
-        /// even when bank accounts fail too. Only an empty INN lets both failures report "not
-        /// filled".
+        /// even when bank accounts fail too. Only an empty INN or a missing organization lets both
+        /// failures report "not filled".
         /// </summary>
         public DocumentMissingRequisitesDescriptor Get(DocumentMissingRequisitesModel model)
         {
             var bankAccountsValidationResult = ValidateBankAccounts(model);
             var organizationValidationResult = ValidateOrganization(model);
 
-            if (!model.Organization.Inn.IsEmpty() && organizationValidationResult.IsError)
+            if (model.Organization != null && !model.Organization.Inn.IsEmpty() && organizationValidationResult.IsError)
                 return new DocumentMissingRequisitesDescriptor(FillMissingRequisitesStatus.PartiallyFilled, "Реквизиты заполнены не полностью");
 
             if (bankAccountsValidationResult.IsError && organizationValidationResult.IsError)
