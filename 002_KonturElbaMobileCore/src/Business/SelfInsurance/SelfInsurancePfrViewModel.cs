@@ -167,11 +167,11 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
         public IActionResult ChangeUsn()
         {
             var filter = KdrLineListFilterData.CreateEmpty();
-            // For organizations registered in December 2017 or later, the period starts on the
-            // registration day of the previous December. For example, registration on 15 Dec with
-            // task year 2018 gives 15 Dec 2017 to 31 Dec 2018. Everyone else gets the calendar
-            // year.
-            if (organization.RegistrationDate.HasValue && organization.RegistrationDate.Value.Month == 12 && organization.RegistrationDate.Value.Year >= 2017)
+            // For organizations registered in December 2017 or later, in the year before the task
+            // year, the period starts on the registration day of the previous December. For
+            // example, registration on 15 Dec 2017 with task year 2018 gives 15 Dec 2017 to 31 Dec
+            // 2018. Everyone else gets the calendar year.
+            if (organization.RegistrationDate.HasValue && organization.RegistrationDate.Value.Month == 12 && organization.RegistrationDate.Value.Year >= 2017 && organization.RegistrationDate.Value.Year == taskIdentity.Year - 1)
                 filter = filter.ChangePeriod(new MobileNullablePeriod(
                     new DateTime(taskIdentity.Year - 1, 12, organization.RegistrationDate.Value.Day),
                     new DateTime(taskIdentity.Year, 12, 31)), false);
