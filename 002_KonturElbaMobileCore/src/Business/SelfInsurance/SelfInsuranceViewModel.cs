@@ -284,11 +284,11 @@ namespace Kontur.Elba.Mobile.Core.Business.SelfInsurance
 						async () =>
 						{
 							var newManualSum = resultData.ManualYearIncome;
-							// This compares the stored info, not resultData, so the null reset
-							// only applies when the current saved income already equals the
-							// automatic one.
-							if (data.Information.ManualYearIncome ==
-							    data.Information.AutoYearIncome) // Если вдруг он вернул эту же сумму, то мы ничего не сохраняем (передавая null)
+							// This compares the income and the automatic income returned by the
+							// modal, so the null reset applies when the newly entered income
+							// equals the automatic one.
+							if (newManualSum ==
+							    resultData.AutoYearIncome) // Если вдруг он вернул эту же сумму, то мы ничего не сохраняем (передавая null)
 								newManualSum = null;
 
 							await selfInsuranceApi.SaveManualYearIncome(data.Task.Identity, newManualSum);
