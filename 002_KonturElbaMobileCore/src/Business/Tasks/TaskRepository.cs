@@ -65,9 +65,9 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
             // The null-conditional covers a null result, and EmptyIfNull then yields an empty
             // sequence, so callers get empty lists rather than null. Conversion is deferred until
             // the sequence is enumerated.
-            var localActualTasks = remoteResult?.ActualTasks.Select(x => x.ToLocal()).EmptyIfNull();
-            var localExpiredTasks = remoteResult?.ExpiredTasks.Select(x => x.ToLocal()).EmptyIfNull();
-            var localFutureTasks = remoteResult?.FutureTasks.Select(x => x.ToLocal()).EmptyIfNull();
+            var localActualTasks = (remoteResult?.ActualTasks.Select(x => x.ToLocal())).EmptyIfNull();
+            var localExpiredTasks = (remoteResult?.ExpiredTasks.Select(x => x.ToLocal())).EmptyIfNull();
+            var localFutureTasks = (remoteResult?.FutureTasks.Select(x => x.ToLocal())).EmptyIfNull();
 
             return new CurrentReportingTaskCollection
             {
