@@ -747,7 +747,10 @@ namespace Kontur.Elba.Mobile.Core.Business.Tasks
                     // and the user's choice has to be applied after that.
                     var isUsn6 = data.SelectedValue.Value == UsnType.Usn6;
                     Usn = true;
-                    Usn6 = isUsn6;
+                    if (isUsn6)
+                        Usn6 = true;
+                    else
+                        Usn15 = true;
                     OnClearValidation?.Invoke();
                 }
             });
