@@ -620,9 +620,26 @@ namespace Kontur.Elba.Mobile.Core.Chat
             catch (RestartChatException ex)
             {
                 log.Warning("RestartChatException", ex);
-                ChatInfo = null;
-                await RestartChat();
-                await action();
+                try
+                {
+                    ChatInfo = null;
+                    await RestartChat();
+                    await action();
+                }
+                catch (Exception retryEx)
+                {
+                    Exception handled = retryEx;
+                    if (!networkIsAvailable())
+                        handled = new NetworkUnavailableException();
+                    if (!(handled is WebException))
+                        handled = new InvalidHttpStatusCodeException(handled.Message, handled);
+
+                    log.Warning("Chat lock", handled);
+                    if (exceptionHandler?.Invoke(handled) != false)
+                        return;
+
+                    throw;
+                }
             }
             catch (Exception ex)
             {
