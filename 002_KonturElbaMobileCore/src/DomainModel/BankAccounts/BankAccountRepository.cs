@@ -62,7 +62,14 @@ namespace Kontur.Elba.Mobile.Core.DomainModel.BankAccounts
 
             if (changed.Closed)
             {
-                // A closed account always gives up default status.
+                // A closed account always gives up default status; a successor is elected only when
+                // no other account holds it.
+                if (activeAccounts.Any(x => x.IsDefault && x.Id != changed.Id))
+                {
+                    changed.IsDefault = false;
+                    return null;
+                }
+
                 return Reelect(activeAccounts, changed);
             }
 
