@@ -58,10 +58,12 @@ namespace Kontur.Elba.Mobile.Core.DomainModel.Contractors
                     return null;
                 return Reelect(currentDefaultsAccounts, changed);
             }
-            // A closed account loses default status. Reelect gives it to another open account, if
-            // one exists.
+            // A closed account loses default status. Unless another open account is already the
+            // default, Reelect gives it to another open account, if one exists.
             if (changed.Closed)
-                return Reelect(currentDefaultsAccounts, changed);
+                return !changed.IsDefault && currentDefaultsAccounts.Any(x => x.IsDefault && x.Id != changed.Id)
+                    ? null
+                    : Reelect(currentDefaultsAccounts, changed);
 
             if (changed.IsDefault)
             {
