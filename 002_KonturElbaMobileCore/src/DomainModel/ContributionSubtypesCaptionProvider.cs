@@ -15,13 +15,13 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         public static Dictionary<MobileContributionPaymentSubtype, string> Captions { get; } = new Dictionary
             <MobileContributionPaymentSubtype, string>()
             {
-                { MobileContributionPaymentSubtype.FundedPension, "Страховая часть пенсии" },
+                { MobileContributionPaymentSubtype.FundedPension, "Накопительная часть пенсии (за 2013 г. и ранее)" },
                 { MobileContributionPaymentSubtype.IncomeHigher300kContribution, "1% от дохода свыше 300 000 р. (за 2014-2016 годы)" },
                 { MobileContributionPaymentSubtype.MedicalInsurance, "Медицинское страхование" },
                 { MobileContributionPaymentSubtype.OccupationalInjuryInsurance, "Травматизм" },
                 { MobileContributionPaymentSubtype.SocialSecurityDisabilityBenefits, "Компенсация пособий по нетрудоспособности из ФСС" },
                 { MobileContributionPaymentSubtype.TemporaryDisabilityInsurance, "Временная нетрудоспособность" },
-                { MobileContributionPaymentSubtype.UnfundedPension, "Накопительная часть пенсии (за 2013 г. и ранее)" },
+                { MobileContributionPaymentSubtype.UnfundedPension, "Страховая часть пенсии" },
                 { MobileContributionPaymentSubtype.TFOMS, "ТФОМС (за 2011 г. и ранее)" },
             };
     }
