@@ -266,6 +266,11 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
         {
             return new MobileDeal
             {
+                Id = deal.Id,
+                Deleted = deal.Deleted,
+                Revision = deal.RemoteRevision,
+                Created = deal.Created,
+                OrganizationId = deal.OrganizationId,
                 Name = deal.Name,
                 Comment = deal.Comment,
                 ContractorId = deal.ContractorId,
