@@ -74,9 +74,9 @@ namespace Kontur.Elba.Mobile.Core.DomainModel.ElbaContent
 			var ids = new List<Guid>();
 			foreach (var id in content.Select(x => x.Id))
 			{
-				// SingleOrDefault throws if one item has more than one stored state, unlike
-				// MarkAsRead which takes the newest.
-				var state = readedItems.SingleOrDefault(x => x.WhatsNewId == id) ?? new WhatsNewItemState { WhatsNewId = id};
+				// When one item has more than one stored state, the one with the highest
+				// RemoteRevision wins, as in MarkAsRead.
+				var state = readedItems.OrderByDescending(x => x.RemoteRevision).FirstOrDefault(x => x.WhatsNewId == id) ?? new WhatsNewItemState { WhatsNewId = id};
 
 				if (!state.IsRead)
 				{
