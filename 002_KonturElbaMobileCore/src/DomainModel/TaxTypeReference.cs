@@ -31,7 +31,7 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
             {
                 TaxType = MobileTaxType.Patent,
                 Caption = "Патент",
-                ExactLegalForm = MobileLegalFormType.LegalEntity,
+                ExactLegalForm = MobileLegalFormType.Entrepreneur,
                 UseInTax = false
             },
             new TaxTypeItem
