@@ -72,8 +72,8 @@ namespace Kontur.Elba.Mobile.Core.Files
             {
                 if (IsFileCacheTimeExpired(fileCache))
                 {
-                    // fileCache.Id is passed where DeleteFromCache looks up by FileId.
-                    DeleteFromCache(fileCache.Id);
+                    // fileCache.FileId is passed, as DeleteFromCache looks up by FileId.
+                    DeleteFromCache(fileCache.FileId);
                 }
             }
         }
