@@ -258,7 +258,7 @@ namespace Kontur.Elba.Mobile.Core.Files
             for (var i = 0; i < docImgCache.PageCount; i++)
             {
                 OrganizationScope.Delete(docImgCache);
-                var filePath = string.Format("{0}_{1}", docImgCache.Id, i);
+                var filePath = string.Format("{0}_{1}", docImgCache.FileId, i);
                 if (FilesService.Exist(filePath, FileStorageMode.AppPrivate))
                     FilesService.Delete(filePath, FileStorageMode.AppPrivate);
             }
@@ -275,7 +275,7 @@ namespace Kontur.Elba.Mobile.Core.Files
             {
                 if (IsFileCacheTimeExpired(docImgCache))
                 {
-                    DeleteFileImageCache(docImgCache.Id);
+                    DeleteFileImageCache(docImgCache.FileId);
                     ClearPagesCache(docImgCache);
                 }
             }
