@@ -34,8 +34,9 @@ namespace Kontur.Elba.Mobile.Core.Helpers
             if (TryMatch(nameWithoutRequisites, out var matchedFilter))
             {
                 // Replaces the matched legal-form text with its short key followed by a space.
-                // Replace acts on every occurrence of that text, not only the match.
-                nameWithoutRequisites = nameWithoutRequisites.Replace(matchedFilter.Value.Match(nameWithoutRequisites).Groups[1].Value, matchedFilter.Key + " ");
+                // Only the matched occurrence is replaced, not other occurrences of that text.
+                var matchedGroup = matchedFilter.Value.Match(nameWithoutRequisites).Groups[1];
+                nameWithoutRequisites = nameWithoutRequisites.Remove(matchedGroup.Index, matchedGroup.Length).Insert(matchedGroup.Index, matchedFilter.Key + " ");
             }
 
             return ClearName(nameWithoutRequisites);
