@@ -64,7 +64,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
 				// Example: 1–31 March of this year gives "Март", while 1–30 March fails because
 				// the next day is still March.
 				if (start.Day == 1 && start.Month == end.Month)
-					if (end.AddDays(1).Month == end.Month + 1 && start.Year == end.Year)
+					if (end.AddDays(1).Day == 1 && start.Year == end.Year)
 					{
 						if (start.Year == Now.Year)
 						{
@@ -199,14 +199,14 @@ namespace Kontur.Elba.Mobile.Core.Helpers
 			if (StringHelpers.IsNotFilled(period))
 				return null;
 
-			// A string without '^' makes index 1 throw, and DateTime.Parse throws on an empty or
-			// unparsable part.
+			// A string without '^' makes index 1 throw, and DateTime.Parse throws on an
+			// unparsable part; an empty part gives a missing date.
 			var start = period.Split('^')[0].TrimSafe();
 			var end = period.Split('^')[1].TrimSafe();
 			return new MobileNullablePeriod
 			{
-				StartDate = DateTime.Parse(start),
-				EndDate = DateTime.Parse(end),
+				StartDate = StringHelpers.IsNotFilled(start) ? (DateTime?) null : DateTime.Parse(start),
+				EndDate = StringHelpers.IsNotFilled(end) ? (DateTime?) null : DateTime.Parse(end),
 			};
 		}
 
@@ -304,9 +304,8 @@ namespace Kontur.Elba.Mobile.Core.Helpers
 
 		public static string GetDMMMMYYYY(this DateTime? dateTime)
 		{
-			// The trailing " MM" adds the month number after the year, e.g. "5 мая 2024 05". A
-			// null input gives an empty string, not null.
-			return String.Format(CoreHelpers.russianCulture, "{0:d MMMM yyyy MM}", dateTime);
+			// A null input gives an empty string, not null.
+			return String.Format(CoreHelpers.russianCulture, "{0:d MMMM yyyy}", dateTime);
 		}
 
 		public static string GetDDMMYYYY(this DateTime dateTime)
@@ -456,9 +455,8 @@ namespace Kontur.Elba.Mobile.Core.Helpers
 					else
 						return dateTime.FormatAsDateAndMonthAndOptionalYear();
 				case DateFormat.Actual:
-					// Compares with now itself, not now.Date, so "сегодня" appears only when now
-					// is exactly midnight.
-					if (dateTime.Date == now)
+					// Compares the calendar days, so "сегодня" appears for any time on today.
+					if (dateTime.Date == now.Date)
 						return "сегодня";
 					else
 						return dateTime.FormatAsDateAndMonthAndOptionalYear();
