@@ -19,7 +19,7 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         // Документация по стандарту: https://tools.ietf.org/html/rfc822#section-6
         // Пример: "^(([\w_\-\.]+)@([\w_\-\.]+)\.([a-zа-яё]{2,5}){1,25})+(([;, .]*)(([\w_\-\.]+)@([\w_\-\.]+)\.([a-zа-яё]{2,5}){1,25})+)*$"
         // Так как это клиентская валидация, паттерн нужно делать как можно шире.
-        private static readonly Regex emailListValidationRegex = new Regex(@"^(([\w_\-\.]+)@([\w_\-\.]+)\.([a-zа-яё]{2,5}){1,25})+(([;, .]*)(([\w_\-\.]+)@([\w_\-\.]+)\.([a-zа-яё]{2,5}){1,25})+)*$", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+        private static readonly Regex emailListValidationRegex = new Regex(@"^[\w_\-\.]+(?>@[\w_\-\.]+\.[a-zа-яё]{2,125}[;, .]*[\w_\-\.]+(?=@))*@[\w_\-\.]+\.[a-zа-яё]{2,125}$", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Null or empty input is false without running the regex. The last domain label must be
