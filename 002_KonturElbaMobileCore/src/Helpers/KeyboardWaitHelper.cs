@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core.ModelBinding.ActionResults;
 using Kontur.Elba.Mobile.Core.UI.ActionResults;
@@ -9,7 +10,8 @@ namespace Kontur.Elba.Mobile.Core.Helpers
     {
         private readonly object lockObject = new object();
         private DateTime lastMomentOfTextChange;
-        private DateTime pressTime;
+        // Each call of Do and the action it runs see their own press time.
+        private readonly AsyncLocal<DateTime> pressTime = new AsyncLocal<DateTime>();
 
         /// <summary>
         /// Waits millisecondsDelay, then runs the action. If Timeout reports true after the wait,
@@ -17,9 +19,9 @@ namespace Kontur.Elba.Mobile.Core.Helpers
         /// </summary>
         public async Task<IActionResult> Do(int millisecondsDelay, Func<Task<IActionResult>> action)
         {
-            pressTime = DateTimeHelpers.Now;
+            pressTime.Value = DateTimeHelpers.Now;
             lock (lockObject)
-                lastMomentOfTextChange = pressTime;
+                lastMomentOfTextChange = pressTime.Value;
             await Task.Delay(millisecondsDelay);
             if (Timeout())
                 return new NoActionResult();
@@ -27,9 +29,12 @@ namespace Kontur.Elba.Mobile.Core.Helpers
             return await action();
         }
 
+        /// <summary>
+        /// True when a later call of Do started after the one this code runs in.
+        /// </summary>
         public bool Timeout()
         {
-            return lastMomentOfTextChange > pressTime;
+            return lastMomentOfTextChange > pressTime.Value;
         }
     }
 }
