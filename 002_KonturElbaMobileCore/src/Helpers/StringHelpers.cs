@@ -112,12 +112,12 @@ namespace Kontur.Elba.Mobile.Core.Helpers
             var links = new List<HyperlinkLabelLink>();
 
             var matches = AHyperlinkRegex.Matches(text);
-            var hrefMatches = AHrefHyperlinkRegex.Matches(text);
 
             for (var i = 0; i < matches.Count; i++)
             {
                 var atag = matches[i].Groups[0].Value;
-                var link = hrefMatches[i].Groups[1].Value;
+                var hrefMatch = AHrefHyperlinkRegex.Match(matches[i].Groups[1].Value);
+                var link = hrefMatch.Groups[1].Success ? hrefMatch.Groups[1].Value : hrefMatch.Groups[2].Value;
                 var linkText = matches[i].Groups[2].Value;
 
                 // Earlier tags have already been replaced by their text, so this index is a
@@ -421,17 +421,44 @@ namespace Kontur.Elba.Mobile.Core.Helpers
             if (sub.Replace(UTFThinsp, "").Replace(" ", "").Replace(UTFNbsp, "")
                    .Contains(highLightText))
             {
-                var selectionStart = sub.Replace(UTFThinsp, "").Replace(" ", "").Replace(UTFNbsp, "")
-                                        .IndexOf(highLightText);
+                var selectionStart = OriginalIndex(sub, sub.Replace(UTFThinsp, "").Replace(" ", "").Replace(UTFNbsp, "")
+                                                           .IndexOf(highLightText));
                 sub = textViewText.Substring(selectionStart, highLightText.Length);
                 thisSpaceCount = sub.Count(x => x == ' ' || x == '\u00A0' || x == '\u2009');
 
                 return highLightText.Length + thisSpaceCount;
             }
 
+            if (highlightLength >= textViewText.Length)
+            {
+                return highLightText.Length;
+            }
+
             highlightLength++;
 
             return SearchSpaces(textViewText, highLightText, highlightLength, thisSpaceCount);
+        }
+
+        private static int OriginalIndex(string text, int strippedIndex)
+        {
+            var count = 0;
+            for (var index = 0; index < text.Length; index++)
+            {
+                var c = text[index];
+                if (c == ' ' || c == '\u00A0' || c == '\u2009')
+                {
+                    continue;
+                }
+
+                if (count == strippedIndex)
+                {
+                    return index;
+                }
+
+                count++;
+            }
+
+            return text.Length;
         }
 
         /// <summary>
