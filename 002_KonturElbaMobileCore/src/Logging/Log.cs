@@ -63,7 +63,7 @@ namespace Kontur.Elba.Mobile.Core.Logging
 
             if (exception == null)
             {
-                this.sentryAppender.SendWarning(message);
+                this.sentryAppender.Send(message, null, true);
                 return;
             }
 
