@@ -79,9 +79,12 @@ namespace Kontur.Elba.Mobile.Core.MarketingContent
                     {
                         linkedToken = timeoutTokenSource.Token;
                     }
-                    // The HTTP status is not checked, so the body is written out whatever the
-                    // status.
+                    // Only a successful response is written out.
                     var response = await this.httpClient.GetAsync(url, linkedToken);
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        return;
+                    }
                     var httpContentStream = await response.Content.ReadAsStreamAsync();
                     // The file is created only after the response arrives. A cancellation before
                     // then leaves no file behind.
