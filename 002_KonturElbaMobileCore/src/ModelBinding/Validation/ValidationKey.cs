@@ -67,7 +67,13 @@ namespace Kontur.Elba.Mobile.Core.ModelBinding.Validation
 
         public override int GetHashCode()
         {
-            return membersPath.GetHashCode();
+            unchecked
+            {
+                var hash = 17;
+                foreach (var member in membersPath.Where(m => !IsModelAccess(m)))
+                    hash = hash * 31 + member.GetHashCode();
+                return hash;
+            }
         }
 
         public static bool operator ==(ValidationKey left, ValidationKey right)
