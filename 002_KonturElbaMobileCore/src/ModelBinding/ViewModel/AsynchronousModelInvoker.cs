@@ -34,8 +34,8 @@ namespace Kontur.Elba.Mobile.Core.ModelBinding.ViewModel
 
         public void OnViewWillAppear(ViewContext context)
         {
-            // Loading starts only on the first appearance of a context. Later appearances return
-            // early and keep the id stored the first time.
+            // Loading starts on the first appearance of a context, and again after a disappearance
+            // cancelled a running load. Other appearances return early and keep the stored id.
             if (context.Properties.GetOrDefault(sawIt) != null)
                 return;
 
@@ -102,6 +102,7 @@ namespace Kontur.Elba.Mobile.Core.ModelBinding.ViewModel
             // removed its own entry.
             pendingOperations[id].Cancel();
             pendingOperations.Remove(id);
+            context.Properties[sawIt] = null;
         }
     }
 }
