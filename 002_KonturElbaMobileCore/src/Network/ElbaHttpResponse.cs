@@ -37,7 +37,8 @@ namespace Kontur.Elba.Mobile.Core.Network
             };
             foreach (var key in webResponse.Headers.AllKeys)
             {
-                httpResponseMessage.Headers.Add(key, webResponse.Headers[key]);
+                if (!httpResponseMessage.Headers.TryAddWithoutValidation(key, webResponse.Headers[key]))
+                    httpResponseMessage.Content.Headers.TryAddWithoutValidation(key, webResponse.Headers[key]);
             }
             this.cookieContainer = cookieContainer;
         }
