@@ -54,7 +54,8 @@ namespace Kontur.Elba.Mobile.Core.Network
             // returned stream stays readable afterwards.
             using (var response = await GetResponseAsync(cancellationToken))
             {
-
+                if (response == null)
+                    return null;
                 var ms = new MemoryStream();
                 var contentStream = await response.ReadContentAsStreamAsync();
                 await contentStream.CopyToAsync(ms, 10240);
