@@ -23,7 +23,7 @@ namespace Kontur.Elba.Mobile.Core.Profiler
             var timing = StoreTiming(format, args);
             return new ActionDisposable(() =>
             {
-                timing.Complete();
+                Debug.WriteLine(timing.Complete().ToString());
                 // Makes the parent current again. Steps must be disposed innermost first, or the
                 // context points at the wrong timing.
                 callContext.Set(contextKey, timing.IsRoot ? null : timing.Parent);
