@@ -31,7 +31,7 @@ namespace Kontur.Elba.Mobile.Core.Storage.ApplicationStorage
 			// nullable Save overloads store "" instead.
 			if(value == null) throw new InvalidOperationException();
 			
-			// Only Save locks, so the read-then-insert below cannot create duplicate rows from two
+			// The lock keeps the read-then-insert below from creating duplicate rows from two
 			// concurrent saves.
 			lock (lockObject)
 			{
@@ -58,27 +58,33 @@ namespace Kontur.Elba.Mobile.Core.Storage.ApplicationStorage
 		{
 			value = null;
 			
-			var organizationContext = GetOrganizationIdOrCurrent(customOrganization);
-			selectedOrganizationScopeSingleton.ChangeOrganization(organizationContext);
-			
-			var withValueKey = GetSingleItem(key);
-			if(withValueKey == null)
-				return false;
-			
-			value = withValueKey.Value;
-			return true;
+			lock (lockObject)
+			{
+				var organizationContext = GetOrganizationIdOrCurrent(customOrganization);
+				selectedOrganizationScopeSingleton.ChangeOrganization(organizationContext);
+				
+				var withValueKey = GetSingleItem(key);
+				if(withValueKey == null)
+					return false;
+				
+				value = withValueKey.Value;
+				return true;
+			}
 		}
 
 		public void Delete(string key, Guid? customOrganization = null)
 		{
-			var organizationContext = GetOrganizationIdOrCurrent(customOrganization);
-			selectedOrganizationScopeSingleton.ChangeOrganization(organizationContext);
-			
-			var withValueKey = GetSingleItem(key);
-			if (withValueKey == null)
-				return;
+			lock (lockObject)
+			{
+				var organizationContext = GetOrganizationIdOrCurrent(customOrganization);
+				selectedOrganizationScopeSingleton.ChangeOrganization(organizationContext);
+				
+				var withValueKey = GetSingleItem(key);
+				if (withValueKey == null)
+					return;
 
-			selectedOrganizationScopeSingleton.Delete(withValueKey);
+				selectedOrganizationScopeSingleton.Delete(withValueKey);
+			}
 		}
 
 		private OrganizationStateItem GetSingleItem(string key)
