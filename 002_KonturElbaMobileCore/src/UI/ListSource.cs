@@ -67,9 +67,9 @@ namespace Kontur.Elba.Mobile.Core.UI
             try
             {
                 loadNextInProgress = true;
-                // The delegate runs off the calling thread; with ConfigureAwait(false), onLoad may
-                // also run off it.
-                var page = await Task.Run(() => getNextPageDelegate(skip, PageSize).ToArray()).ConfigureAwait(false);
+                // The delegate runs off the calling thread; onLoad runs back on the calling
+                // context.
+                var page = await Task.Run(() => getNextPageDelegate(skip, PageSize).ToArray());
 
 
                 // A short page, e.g. 30 of 50, marks the list complete; a full page of exactly 50
