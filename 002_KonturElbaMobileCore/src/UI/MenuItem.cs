@@ -24,12 +24,12 @@ namespace Kontur.Elba.Mobile.Core.UI
         public MenuItem(string name, Func<Task> clickAsync, bool isDestructive = false)
         {
             Name = name;
-            // The wrapped task is not awaited: the result completes at once and exceptions from
-            // clickAsync are not observed here.
-            ClickAsync = () =>
+            // The wrapped task is awaited: the result completes when clickAsync completes and its
+            // exceptions propagate to the caller.
+            ClickAsync = async () =>
             {
-                clickAsync();
-                return Task.FromResult((IActionResult)new NoActionResult());
+                await clickAsync();
+                return (IActionResult)new NoActionResult();
             };
             IsDestructive = isDestructive;
         }
