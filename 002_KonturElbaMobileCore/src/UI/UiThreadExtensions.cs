@@ -13,7 +13,17 @@ namespace Kontur.Elba.Mobile.Core.UI
         public static Task<T> InvokeAsync<T>(this IUiThread uiThread, System.Func<T> action)
         {
             var tcs = new TaskCompletionSource<T>();
-            uiThread.Invoke(() => { tcs.SetResult(action()); });
+            uiThread.Invoke(() =>
+            {
+                try
+                {
+                    tcs.SetResult(action());
+                }
+                catch (System.Exception e)
+                {
+                    tcs.SetException(e);
+                }
+            });
             return tcs.Task;
         }
 
@@ -22,8 +32,15 @@ namespace Kontur.Elba.Mobile.Core.UI
             var tcs = new TaskCompletionSource<bool>();
             uiThread.Invoke(() =>
             {
-                action();
-                tcs.SetResult(true);
+                try
+                {
+                    action();
+                    tcs.SetResult(true);
+                }
+                catch (System.Exception e)
+                {
+                    tcs.SetException(e);
+                }
             });
             return tcs.Task;
         }
