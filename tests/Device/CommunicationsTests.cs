@@ -148,7 +148,8 @@ namespace Tests.Device
 
         /// <summary>
         /// J41: opening what's new marks every item read on the server; a text, a picture and a picture collection open;
-        /// the articles and videos lists show the content service's feed and an article opens in the browser.
+        /// the articles and videos lists show the content service's feed and an article opens in the browser, where a malformed
+        /// intent link is ignored.
         /// </summary>
         [Fact]
         public void WhatsNewIsMarkedReadItsDetailsOpenAndAnArticleOpensFromTheContentLists()
@@ -180,6 +181,9 @@ namespace Tests.Device
                 Assert.Contains("\"Какие взносы платит ИП за себя\"", screen);
                 screen = device.Do("item act_elba_content_texts 0");
                 Assert.StartsWith("Screen: BrowserActivity", screen);
+                Assert.Contains("url=\"https://accounting-service.example/enquiry/contributions\"", screen);
+
+                screen = device.Do("link intent://enquiry#Intent;scheme=https;contributions;end");
                 Assert.Contains("url=\"https://accounting-service.example/enquiry/contributions\"", screen);
             }
         }
