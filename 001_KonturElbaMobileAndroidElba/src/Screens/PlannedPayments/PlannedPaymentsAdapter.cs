@@ -73,18 +73,18 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.PlannedPayments
                             ItemView.Foreground = null;
 
                         CheckBox.Visibility = IsActiveMultiselectMode ? ViewStates.Visible : ViewStates.Gone;
-                        // The checked state is set before the handler below is added, so restoring
-                        // it does not raise a change. Each bind adds one more CheckedChange
-                        // handler to a reused checkbox, so a single toggle can run several
-                        // handlers.
+                        // The earlier handler is removed and the checked state is set before the
+                        // handler below replaces it, so restoring it does not raise a change and
+                        // a toggle runs one handler.
+                        CheckBox.SetOnCheckedChangeListener(null);
                         CheckBox.Checked = Items[viewHolder.AdapterPosition].IsSelected;
-                        CheckBox.CheckedChange += (_, __) =>
+                        CheckBox.SetOnCheckedChangeListener(new CheckedChangeListener(_ =>
                         {
                             // The position is read when the event fires, so the flag goes to the
                             // item the holder shows at that moment.
                             Items[viewHolder.AdapterPosition].IsSelected = CheckBox.Checked;
                             receiver.OnClickSelectItem();
-                        };
+                        }));
                     }
 
                     viewHolderPayment.UpdateData(item);
