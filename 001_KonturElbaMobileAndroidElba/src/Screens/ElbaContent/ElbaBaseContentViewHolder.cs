@@ -59,7 +59,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.ElbaContent
         
         /// <summary>
         /// This polls the cache every 500 ms until the image bytes appear, so it waits indefinitely
-        /// unless the token is cancelled. The bitmap is decoded off the UI thread and set on it.
+        /// unless the token is cancelled. The bitmap is decoded off the UI thread and set on it,
+        /// unless the token was cancelled by then.
         /// </summary>
         protected async Task BindImage(string url, CancellationToken tokenSourceToken)
         {
@@ -78,6 +79,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.ElbaContent
 
                 UiThread.Invoke(() =>
                 {
+                    if (tokenSourceToken.IsCancellationRequested)
+                    {
+                        return;
+                    }
                     ImageView.SetImageBitmap(bitmap);
                 });
             }
