@@ -30,6 +30,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
         private LabeledEditText emailLabeledEditText;
 
         private IMenuItem saveMenu;
+        private bool saveButtonEnabled;
 
         public event Action OnSaveClick = delegate { };
 
@@ -73,14 +74,15 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
         }
 
         /// <summary>
-        /// Before the menu exists the getter reports enabled and the setter does nothing; the menu
-        /// then starts disabled in OnCreateOptionsMenu.
+        /// Before the menu exists the last value that is set is kept, and OnCreateOptionsMenu
+        /// applies it.
         /// </summary>
         private bool SaveButtonIsEnabled
         {
-            get { return this.saveMenu == null || this.saveMenu.IsEnabled; }
+            get { return this.saveMenu?.IsEnabled ?? this.saveButtonEnabled; }
             set
             {
+                this.saveButtonEnabled = value;
                 if (this.saveMenu != null)
                 {
                     this.saveMenu.SetEnabled(value);
@@ -93,8 +95,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Contractors
             this.MenuInflater.Inflate(Resource.Menu.SaveMenu, menu);
             this.saveMenu = menu.FindItem(Resource.Id.menuSave);
             this.saveMenu.SetTitle(this.Model.SaveButtonText);
-            // Starts disabled. Whether a later binding update re-enables it is left to the binder.
-            this.saveMenu.SetEnabled(false);
+            // Takes the last value from the binding, disabled until one is set.
+            this.saveMenu.SetEnabled(this.saveButtonEnabled);
             return true;
         }
 
