@@ -32,6 +32,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.SelfInsurance
         private SpecialTextView periodSpecialTextView;
         private NestedScrollView mainScrollView;
         private IMenuItem saveMenu;
+        private bool saveButtonIsEnabled;
 
         protected override int GetLayoutId() => Resource.Layout.activity_patent_editing;
 
@@ -141,9 +142,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.SelfInsurance
             MenuInflater.Inflate(Resource.Menu.menu_save_button, menu);
             saveMenu = menu.FindItem(Resource.Id.menu_save);
             saveMenu.SetTitle(Model.SaveButtonTitle);
-            // Starts disabled; the bound SaveButtonIsEnabled value enables it once the binder
-            // scatters again after the menu exists.
-            saveMenu.SetEnabled(false);
+            // Takes the last bound SaveButtonIsEnabled value, disabled until one is set.
+            saveMenu.SetEnabled(saveButtonIsEnabled);
             return true;
         }
 
@@ -151,11 +151,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.SelfInsurance
         {
             set
             {
+                saveButtonIsEnabled = value;
                 saveMenu?.SetEnabled(value);
             }
-            // Reports enabled while the menu is absent, so a binder comparing values does not
-            // treat the missing item as disabled.
-            get => saveMenu == null || saveMenu.IsEnabled;
+            // While the menu is absent, reports the last value set, which the menu applies once
+            // it is created.
+            get => saveMenu?.IsEnabled ?? saveButtonIsEnabled;
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
