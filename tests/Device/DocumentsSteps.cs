@@ -1,6 +1,7 @@
 using System;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Contractors;
 using StubServer;
+using Xunit;
 using static Tests.Device.Steps;
 
 namespace Tests.Device
@@ -37,7 +38,7 @@ namespace Tests.Device
             device.Do("type edit_document_item_count_input " + quantity);
             device.Do("type edit_document_item_units " + unit);
             device.Do("type control_autocomplete_editText " + unit);
-            device.Do("menu menu_select");
+            Assert.DoesNotContain("edit_document_item_autocomplete", device.Do("menu menu_select"));
             device.Do("type edit_document_item_price_input " + price);
             return device.Do("menu menu_save");
         }
