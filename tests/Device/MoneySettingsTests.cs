@@ -371,7 +371,8 @@ namespace Tests.Device
         /// <summary>
         /// J26: an income of 1 500 ₽ from a contractor is linked to the contractor's two bills (1 000 and 600 ₽): more
         /// than a bill's sum is refused, 1 000 and 500 are linked; then the second link is changed and the first removed,
-        /// and the stand-in holds what is left.
+        /// and the stand-in holds what is left. Leaving the editor then asks to save: with the sum cleared it stays open
+        /// with the error, with the sum back it closes.
         /// </summary>
         [Fact]
         public void PaymentIsLinkedToTwoBillsThenChangedAndUnlinked()
@@ -414,6 +415,14 @@ namespace Tests.Device
                 device.Do("wait");
                 Assert.Equal(new[] { "12 400" }, Relations(server, organization, payment));
 
+                device.Do("type sum ");
+                Shows("\"Изменения не сохранены\"", device.Do("back"));
+                screen = device.Do("dialog Сохранить");
+                Assert.StartsWith("Screen: EditKdrLineActivity", screen);
+                Shows("errorlist_error_text TextView \"Укажите сумму поступления\"", screen);
+                device.Do("type sum 1500");
+                device.Do("back");
+                Assert.StartsWith("Screen: MainPageTabbedActivity", device.Do("dialog Сохранить"));
             }
         }
 
