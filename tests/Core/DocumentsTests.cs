@@ -88,6 +88,25 @@ namespace Tests.Core
             Assert.Equal(Parse(expected), DocumentExtensions.CalcSum(rate, documentWithNds, priceWithNds, Parse(price), Parse(quantity), Parse(discount)));
         }
 
+        /// <summary>
+        /// Offline unit suggestions hold the units of saved items beside the standard ones; a unit the user hides is
+        /// no longer offered.
+        /// </summary>
+        [Fact]
+        public void HiddenUnitIsNoLongerSuggestedOffline()
+        {
+            var units = new UnitNameIndexRepository(new DictionaryKeyValueStorage(), null);
+            units.CreateIndex(new ChangedDataAdaptedToFTS
+            {
+                DocumentItems = new[] { new DocumentItem { UnitName = "Упак.", UnitNameSearchIndex = "упак." } }
+            });
+
+            units.DeleteIndex("шт.");
+
+            Assert.Contains("упак.", units.GetUnitNames(""));
+            Assert.DoesNotContain("шт.", units.GetUnitNames(""));
+        }
+
         private static OrganizationScope Scope()
         {
             return new OrganizationScope(new InMemoryDatabase(), new FixedOrganizationContext(Guid.NewGuid()));
