@@ -10,6 +10,7 @@ using Kontur.Elba.Mobile.Core.ModelBinding.Validation;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.Validators;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Documents;
 using Xunit;
 
@@ -100,6 +101,41 @@ namespace Tests.Core
             Assert.True(service.CantDelete(payer));
             Assert.True(service.CantDelete(free));
             Assert.False(service.CantDelete(Guid.NewGuid()));
+        }
+
+        /// <summary>
+        /// The short name the editor makes of a contractor's name shortens the legal form alone, also where the name goes
+        /// on with the same letters (ИП ИПАТОВ).
+        /// </summary>
+        [Fact]
+        public void ShortNameShortensOnlyTheLegalForm()
+        {
+            var model = new EditContractorViewModel(organizationScope, null);
+            model.Init(new EditContractorViewModel.InputData(null, EditContractorViewModel.ScreenMode.Default, new Contractor()));
+
+            model.Name = "ИП ИПАТОВ ИВАН ПЕТРОВИЧ";
+
+            Assert.Equal("ИП Ипатов Иван Петрович", model.Contractor.ShortName);
+        }
+
+        /// <summary>
+        /// Closing a contractor's account that is not its default (J22) leaves the one default where it is, also when
+        /// another open account would come first as a successor.
+        /// </summary>
+        [Fact]
+        public void ClosingAnotherAccountKeepsTheDefault()
+        {
+            var contractorId = Guid.NewGuid();
+            var main = new ContractorBankAccount { Id = Guid.NewGuid(), ContractorId = contractorId, Type = MobileBankAccountType.General, IsDefault = true };
+            var other = new ContractorBankAccount { Id = Guid.NewGuid(), ContractorId = contractorId, Type = MobileBankAccountType.Ruble };
+            var closing = new ContractorBankAccount { Id = Guid.NewGuid(), ContractorId = contractorId, Type = MobileBankAccountType.Ruble };
+            foreach (var account in new[] { main, other, closing })
+                organizationScope.Save(account);
+
+            new ContractorBankAccountRepository(organizationScope, new IgnoringServer())
+                .Save(new ContractorBankAccount { Id = closing.Id, ContractorId = contractorId, Type = MobileBankAccountType.Ruble, Closed = true });
+
+            Assert.Equal(new[] { main.Id }, organizationScope.Select<ContractorBankAccount>().ToArray().Where(x => x.IsDefault).Select(x => x.Id));
         }
 
         /// <summary>

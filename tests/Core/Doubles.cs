@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using Kontur.Elba.Mobile.Core;
+using Kontur.Elba.Mobile.Core.Api.Updates;
 using Kontur.Elba.Mobile.Core.ApplicationState;
 using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using Kontur.Elba.Mobile.Core.Storage.ApplicationStorage;
+using Kontur.Elba.Mobile.Core.Synchronization;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.InformationLogging;
 
 namespace Tests.Core
@@ -54,5 +58,21 @@ namespace Tests.Core
         }
 
         public MobilePlatform GetPlatform() => platform;
+    }
+
+    /// <summary>
+    /// The sync queue of a test: what is pushed is dropped.
+    /// </summary>
+    public class IgnoringServer : IServer
+    {
+        public void Push(ISynchronizationCommand command)
+        {
+        }
+
+        public Task Pull(ProgressPublisher progress = null) => Task.CompletedTask;
+
+        public Task WaitForCompletion(ISynchronizationCommand command, CancellationToken cancelation) => Task.CompletedTask;
+
+        public Task WaitPullEnds() => Task.CompletedTask;
     }
 }

@@ -19,6 +19,7 @@ using Kontur.Elba.Mobile.Core.PlatformDetecting;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities;
+using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.BankAccounts;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.DomainEntities.Payments;
 using Xunit;
 
@@ -54,6 +55,24 @@ namespace Tests.Core
             Assert.Empty(Errors(linked));
             linked.Sum = 800;
             Assert.Equal(new[] { "Сумма поступления меньше суммы связанных документов" }, Errors(linked));
+        }
+
+        /// <summary>
+        /// A tax payment of an ИП offers the patent among its taxes, and a pension contribution names its part: the funded
+        /// one (накопительная, of 2013 and before) or the insurance one (страховая).
+        /// </summary>
+        [Fact]
+        public async Task TaxLineOffersThePatentAndNamesPensionParts()
+        {
+            var money = await MoneyEditor.Create();
+
+            var expense = money.Open(new EditKdrLineViewModelInputData(true, null));
+
+            Assert.Contains("Патент", expense.taxTypeItems.Select(x => x.Caption));
+            expense.KdrLine.ContributionSubtype = MobileContributionPaymentSubtype.FundedPension;
+            Assert.Equal("Накопительная часть пенсии (за 2013 г. и ранее)", expense.ContributionSubtypeName);
+            expense.KdrLine.ContributionSubtype = MobileContributionPaymentSubtype.UnfundedPension;
+            Assert.Equal("Страховая часть пенсии", expense.ContributionSubtypeName);
         }
 
         // ---- links of a payment to bills (J26) ----
@@ -139,6 +158,28 @@ namespace Tests.Core
             Assert.Equal(error == null ? new string[0] : new[] { error }, Errors(requisites));
         }
 
+        // ---- own bank accounts (J28) ----
+
+        /// <summary>
+        /// Closing an account that is not the default leaves the one default where it is, also when another open account
+        /// would come first as a successor.
+        /// </summary>
+        [Fact]
+        public void ClosingAnotherAccountKeepsTheDefault()
+        {
+            var scope = new OrganizationScope(new InMemoryDatabase(), new FixedOrganizationContext(Guid.NewGuid()));
+            var main = new BankAccount { Id = Guid.NewGuid(), CurrencyCharCode = "RUB", Type = MobileBankAccountType.General, IsDefault = true };
+            var other = new BankAccount { Id = Guid.NewGuid(), CurrencyCharCode = "RUB", Type = MobileBankAccountType.Ruble };
+            var closing = new BankAccount { Id = Guid.NewGuid(), CurrencyCharCode = "RUB", Type = MobileBankAccountType.Ruble };
+            foreach (var account in new[] { main, other, closing })
+                scope.Save(account);
+
+            new BankAccountRepository(scope, new IgnoringServer())
+                .Save(new BankAccount { Id = closing.Id, CurrencyCharCode = "RUB", Type = MobileBankAccountType.Ruble, Closed = true });
+
+            Assert.Equal(new[] { main.Id }, scope.Select<BankAccount>().ToArray().Where(x => x.IsDefault).Select(x => x.Id));
+        }
+
         // ---- helpers ----
 
         private static string[] Errors(IDefineValidation model)
@@ -174,7 +215,7 @@ namespace Tests.Core
                 var model = new EditKdrLineViewModel(scope, references, account.OrganizationRepository, null, null, null, null, null,
                     new PaymentNumberGenerator(scope, new NumberGenerator(this)),
                     new KdrLineOperationTypeToDocumentTypeDefaultsProvider(new DictionaryKeyValueStorage(), account.OrganizationRepository),
-                    null, null, null, null, null, null, this, null);
+                    new TaxTypeReference(account.OrganizationRepository), null, null, null, null, null, this, null);
                 model.Init(data);
                 return model;
             }
