@@ -119,8 +119,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             }
             catch (Exception e)
             {
-                // On failure the task is never completed, so awaiting callers keep waiting.
+                // A failing handler completes the task with NoActionResult unless it is already
+                // completed.
                 exceptionsHandler.Value.Handle(e);
+                completionSource.TrySetResult(new NoActionResult());
             }
         }
 
