@@ -66,10 +66,11 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             {
                 for (int i = 0; i < attributSet.AttributeCount; i++)
                 {
-                    // Only the raw "hint" attribute is read, matched by its unqualified name.
+                    // Only the "hint" attribute is read, matched by its unqualified name.
                     if (attributSet.GetAttributeName(i) == "hint")
                     {
-                        labelTextView.Text = attributSet.GetAttributeValue(i);
+                        var hintResId = attributSet.GetAttributeResourceValue(i, 0);
+                        labelTextView.Text = hintResId != 0 ? Context.GetString(hintResId) : attributSet.GetAttributeValue(i);
                     }
                 }
             }
