@@ -126,6 +126,12 @@ namespace Tests.Core
             var other = relations.Bill(2000);
             relations.ChangeSum(other, 900);
             Assert.True(relations.IsRelatedMoneyMoreSum);
+
+            // Turned on with nothing of the payment left, a bill links no sum yet but keeps what others linked.
+            var third = relations.Bill(800, linkedByOthers: 300);
+            relations.ChangeRelation(third, true);
+            relations.ChangeSum(third, 600);
+            Assert.Equal("Можно связать не больше 500 ₽", relations.ValidationInput(third));
         }
 
         // ---- own requisites (J27) ----
