@@ -234,6 +234,26 @@ namespace Tests.Device
             }
         }
 
+        /// <summary>
+        /// An account without an organization gets past the password but is told it has none, and the login form is
+        /// usable again.
+        /// </summary>
+        [Fact]
+        public void AccountWithoutOrganizationIsToldSoAndTheFormStaysUsable()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                lock (device.Server.State)
+                    device.Server.State.Accounts.Create("none@test.ru", Password, demo: false);
+
+                Assert.Contains("Вы ещё не создали ни одной организации", LogIn(device, "none@test.ru"));
+
+                var screen = device.Do("dialog positive");
+                Assert.StartsWith("Screen: LoginActivity", screen);
+                Assert.Contains("login Button", screen);
+            }
+        }
+
         // ---- helpers ----
 
         private static string FilesFolder(string data)
