@@ -67,16 +67,16 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 			}
         }
 
-		protected override int GetLayoutId() => 2131427461;
+		protected override int GetLayoutId() => Resource.Layout.activity_images_paging;
 		protected override void OnActivityCreate()
 		{
-			viewPager = FindViewById<ElbaViewPager>(2131231851);
+			viewPager = FindViewById<ElbaViewPager>(Resource.Id.viewPager);
 			viewPager.SetBackgroundColor(Color.Black);
-			progressBar = FindViewById(2131231485);
-			invalidateHackView = FindViewById<TextView>(2131231234);
+			progressBar = FindViewById(Resource.Id.progressBar);
+			invalidateHackView = FindViewById<TextView>(Resource.Id.invalidateHackView);
 
-			Toolbar.SetBackgroundColor(this.GetColorObjectCrossplatform(2131034152));
-			Toolbar.SetTitleTextColor((int)this.GetColorObjectCrossplatform(2131034374));
+			Toolbar.SetBackgroundColor(this.GetColorObjectCrossplatform(Resource.Color.black));
+			Toolbar.SetTitleTextColor((int)this.GetColorObjectCrossplatform(Resource.Color.white));
 		}
 
 		/// <summary>

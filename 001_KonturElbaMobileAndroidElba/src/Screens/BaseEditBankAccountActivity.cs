@@ -30,7 +30,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 		protected View integratedBlock;
 		protected View canBeIntegratedBlock;
 
-		protected override int GetLayoutId() => 2131427362;
+		protected override int GetLayoutId() => Resource.Layout.activity_edit_bank_account;
 
 		public override void Bind(ModelBinder binder)
 		{
@@ -64,35 +64,35 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 		/// </summary>
 		protected override void OnActivityCreate()
 		{
-			deleteBlock = FindViewById(2131231027);
-			errorView = FindViewById<ErrorView>(2131231110);
-			cantDeleteBankAccountTextView = FindViewById<SpecialTextView>(2131230894);
-			deleteButton = FindViewById<Button>(2131231028);
-			closedSwitch = FindViewById<SwitchCompat>(2131230920);
-			defaultSwitch = FindViewById<SwitchCompat>(2131231025);
-			bankQuasiEditLabeledArrowButton = FindViewById<QuasiEditLabeledArrowButton>(2131230824);
-			commentInput = FindViewById<LabeledEditText>(2131230928);
-			accountNumber = FindViewById<BankAccountNumberEditText>(2131230729);
-			taxSchemeQuasiEditLabeledArrowButton = FindViewById<QuasiEditLabeledArrowButton>(2131231728);
-			canBeIntegratedLink = FindViewById<SpecialTextView>(2131230887);
-			integratedBlock = FindViewById(2131231233);
+			deleteBlock = FindViewById(Resource.Id.deleteBlock);
+			errorView = FindViewById<ErrorView>(Resource.Id.errorView);
+			cantDeleteBankAccountTextView = FindViewById<SpecialTextView>(Resource.Id.cantDeleteBankAccountTextView);
+			deleteButton = FindViewById<Button>(Resource.Id.deleteButton);
+			closedSwitch = FindViewById<SwitchCompat>(Resource.Id.closedSwitch);
+			defaultSwitch = FindViewById<SwitchCompat>(Resource.Id.defaultSwitch);
+			bankQuasiEditLabeledArrowButton = FindViewById<QuasiEditLabeledArrowButton>(Resource.Id.bankQuasiEditLabeledArrowButton);
+			commentInput = FindViewById<LabeledEditText>(Resource.Id.commentInput);
+			accountNumber = FindViewById<BankAccountNumberEditText>(Resource.Id.accountNumber);
+			taxSchemeQuasiEditLabeledArrowButton = FindViewById<QuasiEditLabeledArrowButton>(Resource.Id.taxSchemeQuasiEditLabeledArrowButton);
+			canBeIntegratedLink = FindViewById<SpecialTextView>(Resource.Id.canBeIntegratedLink);
+			integratedBlock = FindViewById(Resource.Id.integratedBlock);
 			integratedBlock.SetVisibility(ViewStates.Gone);
-			canBeIntegratedBlock = FindViewById(2131230886);
+			canBeIntegratedBlock = FindViewById(Resource.Id.canBeIntegratedBlock);
 			canBeIntegratedBlock.SetVisibility(ViewStates.Gone);
 		}
 
 		public override bool OnCreateOptionsMenu(IMenu menu)
 		{
-			MenuInflater.Inflate(2131492872, menu);
+			MenuInflater.Inflate(Resource.Menu.bank_account_menu, menu);
 			// The same menu item reads "Добавить" for a new account and "Сохранить" for an
 			// existing one.
-			menu.FindItem(2131230764).SetTitle(Model.IsNewAccount ? "Добавить" : "Сохранить");
+			menu.FindItem(Resource.Id.action_save_bank_account).SetTitle(Model.IsNewAccount ? "Добавить" : "Сохранить");
 			return true;
 		}
 
 		public override bool OnOptionsItemSelected(IMenuItem item)
 		{
-			if (item.ItemId == 2131230764)
+			if (item.ItemId == Resource.Id.action_save_bank_account)
 			{
 				OnSaveClick();
 				return true;

@@ -33,8 +33,8 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 			if (views.ContainsKey(position))
 				return views[position];
 
-			var newView = layoutInflater.Inflate(2131427462, null, false);
-			var touchImageView = newView.FindViewById<TouchImageView>(2131231796);
+			var newView = layoutInflater.Inflate(Resource.Layout.item_image_preview, null, false);
+			var touchImageView = newView.FindViewById<TouchImageView>(Resource.Id.touchImageView);
 			touchImageView.SetImageStream(items[position]);
 			touchImageView.canSlide = offOnPublisher;
 			container.AddView(newView);

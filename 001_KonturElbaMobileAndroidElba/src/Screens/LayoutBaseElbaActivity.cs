@@ -35,18 +35,18 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
         protected override void OnCreate(Bundle bundle)
 		{
 			base.OnCreate(bundle);
-			SetContentView(2131427365);
+			SetContentView(Resource.Layout.base_elba_activity);
 
-			MainContent = FindViewById<FrameLayout>(2131231300);
-			AppBarLayout = FindViewById<AppBarLayout>(2131230798);
-			TopScreenHeaderView = FindViewById<RelativeLayout>(2131231790);
-			AppBarLayoutBox = FindViewById<LinearLayout>(2131230800);
-			Toolbar = FindViewById<Toolbar>(2131231783);
-			AppBarLayoutBottomContainer = FindViewById<LinearLayout>(2131230799);
-			CoordinatorLayout = FindViewById<CoordinatorLayout>(2131230970);
-			CoordinatorLayoutWrapper = FindViewById<LinearLayout>(2131230971);
-			RootView = FindViewById<FrameLayout>(2131231558);
-			SheetsLayout = FindViewById<RelativeLayout>(2131231614);
+			MainContent = FindViewById<FrameLayout>(Resource.Id.MainContent);
+			AppBarLayout = FindViewById<AppBarLayout>(Resource.Id.AppBarLayout);
+			TopScreenHeaderView = FindViewById<RelativeLayout>(Resource.Id.TopScreenHeaderView);
+			AppBarLayoutBox = FindViewById<LinearLayout>(Resource.Id.AppBarLayoutBox);
+			Toolbar = FindViewById<Toolbar>(Resource.Id.Toolbar);
+			AppBarLayoutBottomContainer = FindViewById<LinearLayout>(Resource.Id.AppBarLayoutBottomContainer);
+			CoordinatorLayout = FindViewById<CoordinatorLayout>(Resource.Id.CoordinatorLayout);
+			CoordinatorLayoutWrapper = FindViewById<LinearLayout>(Resource.Id.CoordinatorLayoutWrapper);
+			RootView = FindViewById<FrameLayout>(Resource.Id.RootView);
+			SheetsLayout = FindViewById<RelativeLayout>(Resource.Id.SheetsLayout);
 		}
     }
 }

@@ -127,21 +127,21 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
 
             // Both colours must be loaded before any ShowFabBackground or HideFabBackground call,
             // which the click handlers below can trigger.
-            statusBarColorDim = this.GetColorObjectCrossplatform(2131034219);
-            statusBarColorNormal = this.GetColorObjectCrossplatform(2131034345);
+            statusBarColorDim = this.GetColorObjectCrossplatform(Resource.Color.statusBarColorDim);
+            statusBarColorNormal = this.GetColorObjectCrossplatform(Resource.Color.statusBarColorNormal);
 
-            FloatButtonsFadeBackgroundView = FindViewById(2131231158);
+            FloatButtonsFadeBackgroundView = FindViewById(Resource.Id.FloatButtonsFadeBackgroundView);
             FloatButtonsFadeBackgroundView.Click += (sender, args) => ClickOnFABBackground();
 
-            FloatActionButton = FindViewById<FloatingActionButton>(2131231156);
+            FloatActionButton = FindViewById<FloatingActionButton>(Resource.Id.FloatActionButton);
             FloatActionButton.Visibility = IsShowFAB.ToVisible();
             FloatActionButton.Click += (_, __) => ClickOnFAB();
 
-            FloatActionButton2 = FindViewById<FloatingActionButton>(2131231157);
+            FloatActionButton2 = FindViewById<FloatingActionButton>(Resource.Id.FloatActionButton2);
             FloatActionButton2.Visibility = IsShowFAB2.ToVisible();
             FloatActionButton2.Click += (_, __) => ClickOnFAB2();
 
-            StaticFab = FindViewById<FloatingActionButton>(2131231668);
+            StaticFab = FindViewById<FloatingActionButton>(Resource.Id.StaticFab);
             StaticFab.Visibility = IsShowStaticFab.ToVisible();
             StaticFab.Click += (_, __) => ClickOnStaticFAB();
 

@@ -19,10 +19,10 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.Styles
             // Back arrow is shown before the bar is tinted, so the up indicator set below replaces
             // the default arrow drawable.
             actionBar.SetBackgroundDrawable(
-                UIHelpersAndroid.GetColorDrawableCrossplatform(androidContext, 2131034152));
+                UIHelpersAndroid.GetColorDrawableCrossplatform(androidContext, Resource.Color.black));
 
-            var drawable = UIHelpersAndroid.GetDrawableCrossplatform(androidContext, 2131165209);
-            var color = UIHelpersAndroid.GetColorObjectCrossplatform(androidContext, 2131034374); 
+            var drawable = UIHelpersAndroid.GetDrawableCrossplatform(androidContext, Resource.Drawable.ic_arrow_back);
+            var color = UIHelpersAndroid.GetColorObjectCrossplatform(androidContext, Resource.Color.white); 
             // SrcAtop keeps the arrow's shape and repaints only its opaque pixels with the chosen
             // colour.
             drawable.SetColorFilter(color, PorterDuff.Mode.SrcAtop);

@@ -17,12 +17,12 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI.Styles
 
             var androidContext = context.Native.GetContext();
             actionBar.SetBackgroundDrawable(
-                UIHelpersAndroid.GetColorDrawableCrossplatform(androidContext, 2131034374));
+                UIHelpersAndroid.GetColorDrawableCrossplatform(androidContext, Resource.Color.white));
 
-            var drawable = UIHelpersAndroid.GetDrawableCrossplatform(androidContext, 2131165209);
+            var drawable = UIHelpersAndroid.GetDrawableCrossplatform(androidContext, Resource.Drawable.ic_arrow_back);
             // Same steps as the black style with the colours swapped, so the two should be changed
             // together.
-            var color = UIHelpersAndroid.GetColorObjectCrossplatform(androidContext, 2131034165); 
+            var color = UIHelpersAndroid.GetColorObjectCrossplatform(androidContext, Resource.Color.toolbarIconDark); 
             drawable.SetColorFilter(color, PorterDuff.Mode.SrcAtop);
             actionBar.SetHomeAsUpIndicator(drawable);
 
