@@ -33,8 +33,8 @@ using Xunit;
 namespace Tests.Core
 {
     /// <summary>
-    /// The rules under the communication jobs: where a tapped push leads (J42), when the chat's background check
-    /// notifies (J40), and what the app does with its local database when the server asks (J43).
+    /// The rules under the communication jobs: where a tapped push leads, when the chat's background check
+    /// notifies, and what the app does with its local database when the server asks.
     /// </summary>
     public class CommunicationsTests
     {
@@ -106,7 +106,7 @@ namespace Tests.Core
         }
 
         /// <summary>
-        /// The chat's check in the background (J40): a technician's answer to a signed-in user shows a notification
+        /// The chat's check in the background: a technician's answer to a signed-in user shows a notification
         /// with its text and a direct reply; when the PIN is due and the app is not in front it hides the text and offers
         /// no reply; while the PIN is being entered it shows nothing; a closed chat or a signed-out user stops the
         /// checks, an open one keeps them frequent.

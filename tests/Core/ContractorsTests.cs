@@ -55,7 +55,7 @@ namespace Tests.Core
         }
 
         /// <summary>
-        /// An account number against the bank's BIK, of a contractor's account or an own one (J28) alike, with two accounts
+        /// An account number against the bank's BIK, of a contractor's account or an own one alike, with two accounts
         /// (…1234 at 044525187, …0001 at 044525225) already there: it must be given, new, in roubles, of 20 digits and match
         /// the BIK's control key; a BIK with zeros in its 7th and 8th digits (a settlement centre's) keys on its 1st, 5th
         /// and 6th digits. Without a BIK only its presence is checked.

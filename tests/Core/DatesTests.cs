@@ -22,7 +22,7 @@ namespace Tests.Core
     public class DatesTests
     {
         /// <summary>
-        /// Money of today counts in the bank and cash balances (J24, the dashboard's money card of J12) and in a period
+        /// Money of today counts in the bank and cash balances (the money list's and the dashboard's money card) and in a period
         /// that ends today, with yesterday's; money dated tomorrow stays out.
         /// </summary>
         [Fact]

@@ -31,7 +31,7 @@ namespace Tests.Core
     /// </summary>
     public class MoneySettingsTests
     {
-        // ---- money lines (J25) ----
+        // ---- money lines ----
 
         /// <summary>
         /// A bank line needs a sum and an account, a cash line only a sum; a line linked to documents may not be lowered
@@ -75,7 +75,7 @@ namespace Tests.Core
             Assert.Equal("Страховая часть пенсии", expense.ContributionSubtypeName);
         }
 
-        // ---- links of a payment to bills (J26) ----
+        // ---- links of a payment to bills ----
 
         /// <summary>
         /// Turning links on offers each bill's unlinked rest, at most what is left of the payment; turning one off gives
@@ -134,7 +134,7 @@ namespace Tests.Core
             Assert.Equal("Можно связать не больше 500 ₽", relations.ValidationInput(third));
         }
 
-        // ---- own requisites (J27) ----
+        // ---- own requisites ----
 
         /// <summary>
         /// The INN is checked by the legal form's length before its check digits, names must be Cyrillic, and the OGRN's

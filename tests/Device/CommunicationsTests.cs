@@ -11,8 +11,8 @@ using static Tests.Device.Steps;
 namespace Tests.Device
 {
     /// <summary>
-    /// Letters from the tax office (J39), the support chat (J40), what's new and the articles (J41), push notifications
-    /// (J42) and the sync in the background (J43), each from the program's start.
+    /// Letters from the tax office, the support chat, what's new and the articles, push notifications
+    /// and the sync in the background, each from the program's start.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class CommunicationsTests
@@ -20,7 +20,7 @@ namespace Tests.Device
         private const string Inn = "667102007972";
 
         /// <summary>
-        /// J39: letters ask for the INN first (a short one is refused); two letters come, the plain one opens (read on the
+        /// Letters ask for the INN first (a short one is refused); two letters come, the plain one opens (read on the
         /// server) with its attachments, an attachment is previewed page by page and shared; the encrypted one is
         /// decrypted by the myDSS confirmation and opens with its text.
         /// </summary>
@@ -83,7 +83,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J40: the chat asks the name first (an empty one is refused when it is changed), sends a message and a picked
+        /// The chat asks the name first (an empty one is refused when it is changed), sends a message and a picked
         /// image, shows the technician's answer and takes a rating; an image shared from another app opens the chat with
         /// it attached; an answer that comes while the app is in the background shows its notification, which opens
         /// the chat.
@@ -147,9 +147,9 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J41: opening what's new marks every item read on the server; a text, a picture and a picture collection open;
-        /// the articles and videos lists show the content service's feed and an article opens in the browser, where a malformed
-        /// intent link is ignored.
+        /// Opening what's new marks every item read on the server; a text, a picture and a picture collection open;
+        /// the articles and videos lists show the content service's feed and an article opens in the browser,
+        /// where a malformed intent link is ignored.
         /// </summary>
         [Fact]
         public void WhatsNewIsMarkedReadItsDetailsOpenAndAnArticleOpensFromTheContentLists()
@@ -189,7 +189,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J42: before login a push shows nothing; after it each type the app routes shows its notification and opens its
+        /// Before login a push shows nothing; after it each type the app routes shows its notification and opens its
         /// screen; a new push token is saved with the device's push settings.
         /// </summary>
         [Fact]
@@ -221,7 +221,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J43: the alarm syncs on Wi-Fi in the Wi-Fi mode and skips mobile data, syncs on mobile data when always on,
+        /// The alarm syncs on Wi-Fi in the Wi-Fi mode and skips mobile data, syncs on mobile data when always on,
         /// and is gone when the sync is off; after a restart the boot broadcast sets it again and its sync uploads the
         /// database the server asked for; a downgrade drops the data and reloads it through the upgrade screen.
         /// </summary>

@@ -11,7 +11,7 @@ using static Tests.Device.Steps;
 namespace Tests.Device
 {
     /// <summary>
-    /// Contractors (J19–J22) and reconciliation acts (J23), each from the program's start through the runner, against
+    /// Contractors and reconciliation acts, each from the program's start through the runner, against
     /// what the backend stand-in holds: contractors saved earlier, the registry and the bank directory.
     /// </summary>
     [Collection(DeviceCollection.Name)]
@@ -20,7 +20,7 @@ namespace Tests.Device
         private static readonly Guid Romashka = Guid.NewGuid(), Lyutik = Guid.NewGuid(), Petrov = Guid.NewGuid();
 
         /// <summary>
-        /// J19: three contractors are listed; the search finds one by a part of its name and one by its INN; the
+        /// Three contractors are listed; the search finds one by a part of its name and one by its INN; the
         /// group filter leaves the two suppliers.
         /// </summary>
         [Fact]
@@ -53,7 +53,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J20: an INN the registry does not know is not found; a known one fills the editor and saves; a contractor
+        /// An INN the registry does not know is not found; a known one fills the editor and saves; a contractor
         /// added by hand goes through the INN's length and checksum, then its edit through the KPP an entrepreneur
         /// must not have; its INN cannot be added twice.
         /// </summary>
@@ -118,7 +118,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J20: an entrepreneur added by hand, with no KPP, cannot be added by hand a second time with the same INN.
+        /// An entrepreneur added by hand, with no KPP, cannot be added by hand a second time with the same INN.
         /// </summary>
         [Fact]
         public void EntrepreneursInnTypedByHandTwiceIsRefused()
@@ -150,7 +150,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J21: the card of a contractor with a document and money gets a contact (after a wrong e-mail) and a
+        /// The card of a contractor with a document and money gets a contact (after a wrong e-mail) and a
         /// comment, goes into a new group (after a taken name), opens its documents; its registry check is refused
         /// while unpaid and links to the registry once paid; it cannot be deleted, the contractor without links can.
         /// </summary>
@@ -222,7 +222,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J22: a bank account is added with a bank found by name, then by BIK, after the account number's mistakes
+        /// A bank account is added with a bank found by name, then by BIK, after the account number's mistakes
         /// (empty, not in roubles, not 20 digits, not matching the BIK, a second time); another is added, one is
         /// edited and one deleted.
         /// </summary>
@@ -286,7 +286,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J23: last year holds nothing to reconcile, so no act can be made for it; for all time the act sums the
+        /// Last year holds nothing to reconcile, so no act can be made for it; for all time the act sums the
         /// contractor's act and payment, takes an opening balance typed in, and is saved, opened and previewed; a
         /// second act without it is made, and of the two listed one is deleted.
         /// </summary>

@@ -12,14 +12,14 @@ using static Tests.Device.DocumentsSteps;
 namespace Tests.Device
 {
     /// <summary>
-    /// The dashboard and the documents (J12–J18), from the program's start through the runner against the backend
+    /// The dashboard and the documents, from the program's start through the runner against the backend
     /// stand-in: the lists, the editor, the detail, sharing, e-mail and recognition.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class DocumentsTests
     {
         /// <summary>
-        /// J12: the dashboard of a new organization is empty; documents, money and a reporting task made on the web reach it
+        /// The dashboard of a new organization is empty; documents, money and a reporting task made on the web reach it
         /// by a pull-to-refresh, and the + menu's entries open their screens (a bill's editor, the other document's
         /// templates).
         /// </summary>
@@ -50,7 +50,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J13: documents made on the web come by sync into the outgoing and incoming tabs; a search by the contractor's
+        /// Documents made on the web come by sync into the outgoing and incoming tabs; a search by the contractor's
         /// name and the filter screen (type, contractor, period) narrow the list; in the selection two documents of
         /// different contractors cannot be shared together, two of one contractor are shared, then deleted (the
         /// stand-in marks them deleted).
@@ -115,7 +115,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J14: a bill with two items, a deadline and a photo, an act, a contract, an other document from a template and a
+        /// A bill with two items, a deadline and a photo, an act, a contract, an other document from a template and a
         /// UPD are created and reach the stand-in; the mistakes the editor checks (no deadline days, no number) are shown;
         /// unpaid, a sixth document is refused, and once billing is paid it is made, where a used number is refused; the
         /// first bill is edited.
@@ -199,7 +199,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J14: a contractor made by hand from the bill editor's contractor picker (its card opens on saving) is found
+        /// A contractor made by hand from the bill editor's contractor picker (its card opens on saving) is found
         /// back on the picker and picked into the bill, which reaches the stand-in with it.
         /// </summary>
         [Fact]
@@ -233,7 +233,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J15: a bill's detail changes its status, previews its page and has an act made on it with its items; the act
+        /// A bill's detail changes its status, previews its page and has an act made on it with its items; the act
         /// is duplicated (the copy takes the next number; the act's own is refused) and the copy is deleted; the stand-in holds each change.
         /// </summary>
         [Fact]
@@ -286,7 +286,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J16: a bill of an organization with its name, a bank account and an uploaded stamp is shared as a link without
+        /// A bill of an organization with its name, a bank account and an uploaded stamp is shared as a link without
         /// and with a QR code, as a PDF without the stamp and as a DOCX with it: each leaves the app in a chooser, the link
         /// names what the stand-in keeps, the DOCX handed over is the one printed with the stamp.
         /// </summary>
@@ -334,7 +334,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J17: a bill is e-mailed from its share screen: the recipient editor refuses a bad address, the letter without a
+        /// A bill is e-mailed from its share screen: the recipient editor refuses a bad address, the letter without a
         /// subject is not sent, then it goes; the stand-in holds the letter with the bill printed as its attachment.
         /// </summary>
         [Fact]
@@ -373,7 +373,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J18: an incoming bill from two photos (one from the gallery, one from the camera) is recognized while the
+        /// An incoming bill from two photos (one from the gallery, one from the camera) is recognized while the
         /// incoming tab shows it in progress; its result comes by sync, opens in the editor and is saved (the
         /// recognition completes on the stand-in); another recognition is cancelled from the list.
         /// </summary>
@@ -422,7 +422,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J18: the incoming tab's act entry opens the recognition offer (not the outgoing act's editor); a photo sent
+        /// The incoming tab's act entry opens the recognition offer (not the outgoing act's editor); a photo sent
         /// from it is recognized as an incoming act, which opens in the editor as one and is saved as one; its detail opens.
         /// </summary>
         [Fact]

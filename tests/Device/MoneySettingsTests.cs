@@ -11,7 +11,7 @@ using static Tests.Device.Steps;
 namespace Tests.Device
 {
     /// <summary>
-    /// Money (J24–J26), own requisites and bank accounts (J27, J28), settings and the tariff (J29, J30), each from the
+    /// Money, own requisites and bank accounts, settings and the tariff, each from the
     /// program's start through the runner against the backend stand-in.
     /// </summary>
     [Collection(DeviceCollection.Name)]
@@ -25,7 +25,7 @@ namespace Tests.Device
         private const string IpInn = "770708389324";
 
         /// <summary>
-        /// J24: the lines the server holds show in the money tab; the filter by direction and form of money leaves the
+        /// The lines the server holds show in the money tab; the filter by direction and form of money leaves the
         /// cash incomes and shows their turnover, the filter by contractor the lines without one.
         /// </summary>
         [Fact]
@@ -70,7 +70,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J25: while unpaid a new income is refused; once paid (the next start syncs the tariff), an income without a sum
+        /// While unpaid a new income is refused; once paid (the next start syncs the tariff), an income without a sum
         /// on the bank without an account says both, the cash income and a bank expense on a new account are saved, the
         /// income is edited and copied, the expense deleted: the stand-in holds what the app sent.
         /// </summary>
@@ -143,7 +143,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J29: push types on and off reach the stand-in for this device; the background mode is changed; the browser
+        /// Push types on and off reach the stand-in for this device; the background mode is changed; the browser
         /// login's SMS second factor (set on the web) is turned off through the app; "delete account" opens the one-time
         /// web link, and once the account is gone the return to the settings ends on the pre-login screen.
         /// </summary>
@@ -196,7 +196,7 @@ namespace Tests.Device
             }
         }
 
-        /// <summary>J29: in demo the PIN and background settings say they are not there.</summary>
+        /// <summary>In demo the PIN and background settings say they are not there.</summary>
         [Fact]
         public void DemoSettingsSayTheyAreBlocked()
         {
@@ -215,7 +215,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J30: an unpaid organization reads "free mode" and its pay link opens the one-time web link to the tariff
+        /// An unpaid organization reads "free mode" and its pay link opens the one-time web link to the tariff
         /// choice, which the browser menu hands on to another app; once paid (the next start syncs it) the tariff and
         /// its end date show, and the pay link is gone.
         /// </summary>
@@ -251,7 +251,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J27: a wrong INN says so, the right one fills the requisites from the registry; a name in Latin letters is
+        /// A wrong INN says so, the right one fills the requisites from the registry; a name in Latin letters is
         /// refused, the fixed one with USN 6% and a phone typed by hand is saved to the stand-in; the INN is copied from
         /// its context menu and the requisites card's link is shared to another app.
         /// </summary>
@@ -310,7 +310,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J28: on the requisites screen an empty account says what is missing, a number that does not match the bank's
+        /// On the requisites screen an empty account says what is missing, a number that does not match the bank's
         /// BIK asks first, two accounts are added, one gets a comment and the other is deleted.
         /// </summary>
         [Fact]
@@ -369,7 +369,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J26: an income of 1 500 ₽ from a contractor is linked to the contractor's two bills (1 000 and 600 ₽): more
+        /// An income of 1 500 ₽ from a contractor is linked to the contractor's two bills (1 000 and 600 ₽): more
         /// than a bill's sum is refused, 1 000 and 500 are linked; then the second link is changed and the first removed,
         /// and the stand-in holds what is left. Leaving the editor then asks to save: with the sum cleared it stays open
         /// with the error, with the sum back it closes.

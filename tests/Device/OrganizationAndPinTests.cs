@@ -6,7 +6,7 @@ using static Tests.Device.Steps;
 namespace Tests.Device
 {
     /// <summary>
-    /// Choosing and switching the organization (J10) and locking the app with a PIN (J11), from the program's start, then
+    /// Choosing and switching the organization and locking the app with a PIN, from the program's start, then
     /// the rules the PIN lock rests on.
     /// </summary>
     [Collection(DeviceCollection.Name)]
@@ -15,7 +15,7 @@ namespace Tests.Device
         private const string Pin = "1234";
 
         /// <summary>
-        /// J10: an account with two organizations logs in, picks the first on the selection screen and goes through the
+        /// An account with two organizations logs in, picks the first on the selection screen and goes through the
         /// first run to its dashboard; from the More tab it then switches to the second, which the app had not downloaded
         /// yet: the switch downloads it and the main screen shows it.
         /// </summary>
@@ -60,7 +60,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J11: a PIN set in Settings → "Код на вход" is asked for when the app comes back from the background, and the
+        /// A PIN set in Settings → "Код на вход" is asked for when the app comes back from the background, and the
         /// right PIN returns to the screen the user left; on the next start of the app it is asked for once, before the
         /// main screen.
         /// </summary>

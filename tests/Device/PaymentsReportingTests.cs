@@ -12,14 +12,14 @@ using static Tests.Device.Steps;
 namespace Tests.Device
 {
     /// <summary>
-    /// Payment orders and reporting (J31–J38) from the program's start, through the runner, against the backend stand-in:
+    /// Payment orders and reporting from the program's start, through the runner, against the backend stand-in:
     /// the reporting tasks, self-insurance contributions, patents and the SZV-M report by SMS and by the cloud signature.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class PaymentsReportingTests
     {
         /// <summary>
-        /// J31: while the tariff is unpaid the dashboard's + refuses a payment order; after a test's SetBilling at the
+        /// While the tariff is unpaid the dashboard's + refuses a payment order; after a test's SetBilling at the
         /// «Бизнес» tariff (Profi) a fresh login makes one by hand (the mistakes: no contractor, no sum, a past date)
         /// and one from an incoming bill, and edits one; the stand-in holds each.
         /// </summary>
@@ -82,7 +82,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J31: on «Платёжка на основе счёта» a new incoming bill is typed by hand (the recognition offer's manual way)
+        /// On «Платёжка на основе счёта» a new incoming bill is typed by hand (the recognition offer's manual way)
         /// and saved; the payment order made from it is saved with the bill's contractor and sum.
         /// </summary>
         [Fact]
@@ -120,7 +120,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J32: the unpaid payment orders are listed and filtered by contractor; one is marked paid with a money line
+        /// The unpaid payment orders are listed and filtered by contractor; one is marked paid with a money line
         /// (the detail shows the write-off), then unpaid with the line deleted; another is marked paid without a line,
         /// and a third is deleted. The stand-in holds each change.
         /// </summary>
@@ -187,7 +187,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J33: payment orders are paid from the organization's accounts: through the integrated bank, signed on its page
+        /// Payment orders are paid from the organization's accounts: through the integrated bank, signed on its page
         /// in the app's browser (the runner plays its redirect back); a taken order number is warned of and the orders go
         /// down as a file for the internet bank; from the account whose bank takes no signature they are added to the
         /// internet bank.
@@ -244,7 +244,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J34: an entrepreneur without requisites sees the inline requisites block; a wrong INN is refused, the right
+        /// An entrepreneur without requisites sees the inline requisites block; a wrong INN is refused, the right
         /// one with USN and a registration date is saved, and the tasks the server then has appear: the current ones
         /// (a task the app can't do opens its own screen, a future one does not open), the completed one in its tab.
         /// </summary>
@@ -289,7 +289,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J35: a self-insurance task asks the COVID question first (its button stays disabled without an answer), then
+        /// A self-insurance task asks the COVID question first (its button stays disabled without an answer), then
         /// shows the fixed sums and 1% of the income; the manual income, an overpayment and the USN excess each change
         /// the sum on the stand-in. Unpaid, the task can't be paid; once billing is paid it is paid by receipts and
         /// completed, and leaves the current tasks. The year before asks for the contributions promised: without their
@@ -365,7 +365,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J35: once the own requisites are saved in the app (a phone added), the tax office the web set stays, and the
+        /// Once the own requisites are saved in the app (a phone added), the tax office the web set stays, and the
         /// self-insurance task still opens its calculation instead of sending the user to the web for the requisites.
         /// </summary>
         [Fact]
@@ -393,7 +393,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J36: from the contributions' income screen the entrepreneur adds a patent (a tax base above 60 000 000 is
+        /// From the contributions' income screen the entrepreneur adds a patent (a tax base above 60 000 000 is
         /// refused), edits its tax base and deletes it; the stand-in keeps each change and the income follows it.
         /// </summary>
         [Fact]
@@ -437,7 +437,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J37: the SZV-M report lists the employees and is sent with the code the SMS brings: a wrong code shows the
+        /// The SZV-M report lists the employees and is sent with the code the SMS brings: a wrong code shows the
         /// error, the right one sends it; the sent report opens in the app's browser and the task is completed.
         /// </summary>
         [Fact]
@@ -469,7 +469,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J38: with the cloud signature the SZV-M lists the employees (one without SNILS), starts the sending and asks
+        /// With the cloud signature the SZV-M lists the employees (one without SNILS), starts the sending and asks
         /// for the myDSS app: not installed, the app says so and its help screens tell what to do; installed, the app
         /// opens it, its answer link comes back, and the status moves to sent as the signature goes on. Another
         /// report's sending is cancelled.

@@ -6,14 +6,14 @@ using static Tests.Device.Steps;
 namespace Tests.Device
 {
     /// <summary>
-    /// Registration (J7), the demo (J8) and the first run after login or registration (J9), from the program's start, then
+    /// Registration, the demo and the first run after login or registration, from the program's start, then
     /// the rules they rest on.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class RegistrationDemoFirstRunTests
     {
         /// <summary>
-        /// J7: a new user registers an ИП; the stand-in then holds a real (not demo) account with one organization of that
+        /// A new user registers an ИП; the stand-in then holds a real (not demo) account with one organization of that
         /// legal form, and the app goes on to set the PIN.
         /// </summary>
         [Fact]
@@ -35,7 +35,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J8: the demo of an ООО makes a demo account with an ООО organization and, after the welcome screen, opens the
+        /// The demo of an ООО makes a demo account with an ООО organization and, after the welcome screen, opens the
         /// dashboard in demo mode.
         /// </summary>
         [Fact]
@@ -61,7 +61,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J9: the first login on this phone sets the PIN, shows the welcome screen, waits on the first full download while
+        /// The first login on this phone sets the PIN, shows the welcome screen, waits on the first full download while
         /// the network is slow, and ends on the dashboard of the organization that download brought.
         /// </summary>
         [Fact]

@@ -7,15 +7,15 @@ using static Tests.Device.Steps;
 namespace Tests.Device
 {
     /// <summary>
-    /// The second factor of a login (J4: SMS code, push to a trusted phone), answering a login made on another device
-    /// (J5) and recovering a forgotten password (J6), from the program's start; then the rules of a wrong SMS code and a
+    /// The second factor of a login (SMS code, push to a trusted phone), answering a login made on another device
+    /// and recovering a forgotten password, from the program's start; then the rules of a wrong SMS code and a
     /// rejected push.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class SecondFactorPushRecoveryTests
     {
         /// <summary>
-        /// J4 by SMS: the login asks for the code the server sent, and the right code finishes the login (first-run PIN).
+        /// The second factor by SMS: the login asks for the code the server sent, and the right code finishes the login (first-run PIN).
         /// </summary>
         [Fact]
         public void SmsCodeFinishesTheLogin()
@@ -35,7 +35,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J4 by push: the phone waits for the trusted phone, the user says the push did not come, the trusted phone
+        /// The second factor by push: the phone waits for the trusted phone, the user says the push did not come, the trusted phone
         /// approves meanwhile; both waiting screens see it, the phone offers to take the pushes itself, and once the first
         /// run is through the backend counts this phone among those that confirm logins.
         /// </summary>
@@ -68,7 +68,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J5: a logged-in phone gets the push of a login on another device, the user opens it and approves; the backend
+        /// A logged-in phone gets the push of a login on another device, the user opens it and approves; the backend
         /// sees the approval and the screen closes.
         /// </summary>
         [Fact]
@@ -92,7 +92,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J6: from the login form to password recovery, the e-mail carried over; the backend takes it and the screen
+        /// From the login form to password recovery, the e-mail carried over; the backend takes it and the screen
         /// says where the letter went.
         /// </summary>
         [Fact]

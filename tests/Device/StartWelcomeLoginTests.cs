@@ -8,14 +8,14 @@ using static Tests.Device.Steps;
 namespace Tests.Device
 {
     /// <summary>
-    /// The start and its routing (J1), the welcome screen (J2), and logging in and out (J3), from the program's start, then
+    /// The start and its routing, the welcome screen, and logging in and out, from the program's start, then
     /// the rules of the login form.
     /// </summary>
     [Collection(DeviceCollection.Name)]
     public class StartWelcomeLoginTests
     {
         /// <summary>
-        /// J1: a phone that is logged in and has a PIN starts on the PIN screen, not on the welcome screen. The backend
+        /// A phone that is logged in and has a PIN starts on the PIN screen, not on the welcome screen. The backend
         /// stand-in outlives the app here, as a real server outlives a phone's restart.
         /// </summary>
         [Fact]
@@ -44,7 +44,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J1: after an update whose code has a column the stored schema lacks (the snapshot and the table as the older
+        /// After an update whose code has a column the stored schema lacks (the snapshot and the table as the older
         /// version left them in the data folder), the start opens the database upgrade screen, which rebuilds the table,
         /// downloads everything again, records the new schema and goes on to the main tabs.
         /// </summary>
@@ -79,7 +79,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J1: a build whose settings name a profile other than Production starts on the server picker, filled from the
+        /// A build whose settings name a profile other than Production starts on the server picker, filled from the
         /// settings; the scheme, host and port typed there are the server the app then talks to.
         /// </summary>
         [Fact]
@@ -109,7 +109,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J2: a fresh install starts on the welcome (prelogin) screen; its content tiles and buttons each open their
+        /// A fresh install starts on the welcome (prelogin) screen; its content tiles and buttons each open their
         /// screen, and back returns to the welcome screen (the login screen opens over it); the first start is reported
         /// to the server once.
         /// </summary>
@@ -138,7 +138,7 @@ namespace Tests.Device
         }
 
         /// <summary>
-        /// J3: a user of an account the server holds logs in (this phone has none of its data yet, so the first-run
+        /// A user of an account the server holds logs in (this phone has none of its data yet, so the first-run
         /// setup comes next) and logs out from the More tab back to the welcome screen; the next start stays there, and
         /// logging in again, the login kept in the form, goes straight to the main tabs.
         /// </summary>
