@@ -92,7 +92,7 @@ namespace StubServer
 		public Dictionary<string, ChatFile> Files { get; } = new Dictionary<string, ChatFile>();
 		public List<ChatTechnician> OnDuty { get; } = new List<ChatTechnician>();
 
-		/// <summary>The chat access token of the user (#1 MobileGetPortalId/Get hands it to the app); the same for every call.</summary>
+		/// <summary>The chat access token of the user (MobileGetPortalId/Get hands it to the app); the same for every call.</summary>
 		public string TokenOf(Guid userId)
 		{
 			var token = UsersByToken.FirstOrDefault(x => x.Value == userId).Key;

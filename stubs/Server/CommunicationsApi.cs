@@ -66,20 +66,20 @@ namespace StubServer
 			void Get(string path, Func<Call, object> handler) => routes["GET " + path] = handler;
 			void Post(string path, Func<Call, object> handler) => routes["POST " + path] = handler;
 
-			// The chat service's access token of the user (#1).
+			// The chat service's access token of the user.
 			Get("MobileGetPortalId/Get", c =>
 			{
 				var account = c.RequireAccount();
 				return new MobileGetPortalIdResult { AccessToken = c.State.Chat.TokenOf(account.UserId), AuthSid = account.UserId.ToString("N") };
 			});
 
-			// Letter attachments (#118-#121): the stored file, and its printout through the printing's calls.
+			// Letter attachments: the stored file, and its printout through the printing's calls.
 			Get("MobileLetterAttachment/GetFile", c => c.State.Printing.File(Attachment(c, c.QueryGuid("id")).Key) ?? throw new ApiException(404, null));
 			Post("MobileLetterAttachment/BeginPrint", c => c.State.Printing.Begin(Attachment(c, c.QueryGuid("attachmentId")).Value.Printout));
 			Get("MobileLetterAttachment/GetPrintResult", PrintingApi.PrintResult);
 			Get("MobileLetterAttachment/GetPrintedImage", PrintingApi.PrintedImage);
 
-			// Decrypting letters (#122, #123): a DSS saga that decrypts the organization's encrypted letters once signed.
+			// Decrypting letters: a DSS saga that decrypts the organization's encrypted letters once signed.
 			Post("MobileDssDecryptLetters/BeginDecryptLettersWithSameCertificate", BeginDecryptLetters);
 			Get("MobileDssDecryptLetters/GetDecryptionStatus", c =>
 			{
@@ -129,20 +129,20 @@ namespace StubServer
 			return saga.BeginResult();
 		}
 
-		/// <summary>The action asked of the caller's local database (#7).</summary>
+		/// <summary>The action asked of the caller's local database.</summary>
 		public static object GetLocalDatabaseAction(Call c)
 		{
 			return c.State.DatabaseActions.TryGetValue(c.RequireAccount().UserId, out var action) ? action : LocalDatabaseAction.None;
 		}
 
-		/// <summary>The app dropped its database as asked (#6): nothing more is asked.</summary>
+		/// <summary>The app dropped its database as asked: nothing more is asked.</summary>
 		public static object DatabaseActionExecuted(Call c)
 		{
 			c.State.DatabaseActions.Remove(c.RequireAccount().UserId);
 			return null;
 		}
 
-		/// <summary>The app's database file (#5, multipart, its name in Base64) is kept; the action that asked for it is done.</summary>
+		/// <summary>The app's database file (multipart, its name in Base64) is kept; the action that asked for it is done.</summary>
 		public static object UploadDatabase(Call c)
 		{
 			var account = c.RequireAccount();

@@ -25,13 +25,13 @@ namespace StubServer
 			void Get(string path, Func<Call, object> handler) => routes["GET " + path] = handler;
 			void Post(string path, Func<Call, object> handler) => routes["POST " + path] = handler;
 
-			// The registry's requisites for the INN, as contractors not saved yet (#126).
+			// The registry's requisites for the INN, as contractors not saved yet.
 			Post("MobileFindOrganizationRequisites/FindContractor", c =>
 			{
 				c.RequireAccount();
 				return c.State.Registry.FindByInn(c.Query("inn")).Select(x => x.ToContractor()).ToArray();
 			});
-			// The bank directory by BIK or name (#114).
+			// The bank directory by BIK or name.
 			Post("MobileReference/FindBankAccounts", c =>
 			{
 				c.RequireAccount();
@@ -43,7 +43,7 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// Deletes the contractor (#112); false, and the contractor stays, while a document or a payment
+		/// Deletes the contractor; false, and the contractor stays, while a document or a payment
 		/// that is not deleted names it.
 		/// </summary>
 		public static object Delete(Call c)
@@ -60,7 +60,7 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// The link to the registry's page of the contractor's INN (#113), for the Business tariff and
+		/// The link to the registry's page of the contractor's INN, for the Business tariff and
 		/// above only.
 		/// </summary>
 		private static object GetRegistryUrl(Call c)
@@ -75,7 +75,7 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// The act's rows for the period (#26): the contractor's documents that hand something over and
+		/// The act's rows for the period: the contractor's documents that hand something over and
 		/// its payments, dated within the period; the sums before it make the opening balance.
 		/// </summary>
 		private static object Calculate(Call c)
@@ -103,7 +103,7 @@ namespace StubServer
 		}
 
 		/// <summary>
-		/// Saves the act (#27) with its closing balance: the app gets it back by MobileGetUpdates, and
+		/// Saves the act with its closing balance: the app gets it back by MobileGetUpdates, and
 		/// the print calls render it.
 		/// </summary>
 		private static object SaveAct(Call c)

@@ -1,4 +1,4 @@
-// Stand-in for the app's backend server: money lines (#56, #57), their links to bills (#99) and own bank accounts (#107, #108), answered from what it holds.
+// Stand-in for the app's backend server: money lines, their links to bills and own bank accounts, answered from what it holds.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the app's backend server: the one-time web login link (#44) that every "open in the web" of the app asks for.
+// Stand-in for the app's backend server: the one-time web login link that every "open in the web" of the app asks for.
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for the app's backend server: the payment reference lists (#115), read from the data file PaymentReferences.json.
+// Stand-in for the app's backend server: the payment reference lists, read from the data file PaymentReferences.json.
 using System.IO;
 using System.Reflection;
 using Kontur.Elba.Xamarin.DataContracts.PublicInterface.Mobile.Api;

@@ -1,4 +1,4 @@
-// Stand-in for the app's backend server: own requisites (#125 lookup by INN in the registry).
+// Stand-in for the app's backend server: own requisites (lookup by INN in the registry).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,13 +10,13 @@ namespace StubServer
 	{
 		public static void Map(Dictionary<string, Func<Call, object>> routes)
 		{
-			// The registry's requisites for the INN, as the caller's organization would take them (#125).
+			// The registry's requisites for the INN, as the caller's organization would take them.
 			routes["POST MobileFindOrganizationRequisites/FindOrganization"] = c =>
 			{
 				c.RequireAccount();
 				return c.State.Registry.FindByInn(c.Query("inn")).Select(ToOrganization).ToArray();
 			};
-			// The code of the organization's public requisites card (#106); the app puts it after {server}/card/.
+			// The code of the organization's public requisites card; the app puts it after {server}/card/.
 			routes["GET MobileEditOrganization/GetRequisitesLink"] = c =>
 			{
 				var links = c.State.RequisitesLinks;
