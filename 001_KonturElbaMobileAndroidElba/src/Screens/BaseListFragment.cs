@@ -210,7 +210,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens
                 {
                     supportActivity.SupportActionBar.SetDisplayShowTitleEnabled(false);
                     supportActivity.SupportActionBar.SetDisplayShowCustomEnabled(true);
-                    dashboardTitleTextView.Text = ((Core.ModelBinding.ViewModel.ElbaViewModel)Model).Title;
+                    dashboardTitleTextView.Text = Model.Title;
                 }
             }
             catch (Exception e)

@@ -173,7 +173,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 		{
 			dialog.ShowEvent += (_, __) =>
 			{
-				var button = (Button)dialog.GetButton((int)buttonType);
+				var button = dialog.GetButton((int)buttonType);
 				button?.SetTextColor(color);
 			};
 		}

@@ -24,7 +24,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Documents.Adapters
 			// The extra object is unboxed straight to bool, so callers opening this screen must
 			// put a bool there; anything else throws InvalidCastException.
 			return new MobileDocumentStatusForComboboxFullscreenAdapter(LayoutInflater, Model.Items,
-				(bool) (object) Model.AnyAdditionalObject);
+				(bool) Model.AnyAdditionalObject);
 		}
 	}
 }

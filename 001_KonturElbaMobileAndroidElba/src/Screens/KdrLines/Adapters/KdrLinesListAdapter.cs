@@ -16,7 +16,6 @@ using Kontur.Elba.Mobile.Core.Helpers;
 using Kontur.Elba.Mobile.Core.Logging;
 using Kontur.Elba.Mobile.Core.UI;
 using System.Linq;
-using Object = Java.Lang.Object;
 
 namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
 {
@@ -220,7 +219,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.KdrLines.Adapters
                 {
                     var spannable = new SpannableStringBuilder(DescriptionTextView.Text + "\u00A0\u00A0");
                     spannable.SetSpan(
-                        HaveConnectionImage as Object,
+                        HaveConnectionImage,
                         spannable.Length() - 1,
                         spannable.Length(),
                         0);
