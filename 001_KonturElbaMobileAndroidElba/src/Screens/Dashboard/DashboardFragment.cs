@@ -266,8 +266,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Dashboard
             binder.Bind(() => this.Title, () => Model.Title);
             // Pull-to-refresh is wired on both layouts because the empty and the filled dashboard
             // each have their own.
-            SwipeRefreshLayout[] array = new SwipeRefreshLayout[2] { noDataSwipeRefreshLayout, dataSwipeRefreshLayout };
-            foreach (SwipeRefreshLayout swipeRefresh in array)
+            foreach (SwipeRefreshLayout swipeRefresh in new[] { noDataSwipeRefreshLayout, dataSwipeRefreshLayout })
                 binder.BindAction(delegate (Action action)
                 {
                     swipeRefresh.Refresh += delegate
@@ -489,8 +488,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Screens.Dashboard
         {
             dataSwipeRefreshLayout = view.FindViewById<SwipeRefreshLayout>(Resource.Id.main_data_swipe_refresh);
             noDataSwipeRefreshLayout = view.FindViewById<SwipeRefreshLayout>(Resource.Id.main_no_data_swipe_refresh);
-            SwipeRefreshLayout[] array = new SwipeRefreshLayout[2] { noDataSwipeRefreshLayout, dataSwipeRefreshLayout };
-            foreach (SwipeRefreshLayout swipeRefresh in array)
+            foreach (SwipeRefreshLayout swipeRefresh in new[] { noDataSwipeRefreshLayout, dataSwipeRefreshLayout })
                 swipeRefresh.SetLoaderColors(base.Activity);
         }
 
