@@ -30,15 +30,15 @@ namespace Kontur.Elba.Mobile.Core.Storage
 
         public static long GetCount<T>(this IOrganizationScope organizationScope) where T : OrganizationEntity, new()
         {
-            var cout = organizationScope.Select<T>().Count();
-            return cout;
+            var count = organizationScope.Select<T>().Count();
+            return count;
         }
 
         public static long GetCount<T>(this IOrganizationScope organizationScope, Expression<Func<T, bool>> predExpr)
             where T : OrganizationEntity, new()
         {
-            var cout = organizationScope.Select<T>().Count(predExpr);
-            return cout;
+            var count = organizationScope.Select<T>().Count(predExpr);
+            return count;
         }
 
         /// <summary>

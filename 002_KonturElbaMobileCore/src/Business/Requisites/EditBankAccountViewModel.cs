@@ -213,7 +213,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
         {
             organization = organizationRepository.Get();
             IsNewAccount = !bankAccountId.HasValue;
-            bool needShit = !bankAccountId.HasValue;
+            bool needTaxScheme = !bankAccountId.HasValue;
             BankAccount = bankAccountId.HasValue
                 ? organizationScope.GetByIdOrDefault<BankAccount>(bankAccountId.Value)
                 : new BankAccount()
@@ -227,7 +227,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Requisites
 
             // New accounts get a tax scheme from the organization: UsnOnly for USN with patent,
             // Patent for patent only, otherwise UsnOnly.
-            if (needShit)
+            if (needTaxScheme)
             {
                 if (OrganizationHelpers.IsUsnWithPatent(organization))
                     BankAccount.PaymentsTaxScheme = PaymentTaxScheme.UsnOnly;
