@@ -119,7 +119,7 @@ namespace Tests.Core
         }
 
         /// <summary>
-        /// Closing a contractor's account that is not its default (J22) leaves the one default where it is, also when
+        /// Closing a contractor's account that is not its default leaves the one default where it is, also when
         /// another open account would come first as a successor.
         /// </summary>
         [Fact]

@@ -164,7 +164,7 @@ namespace Tests.Core
             Assert.Equal(error == null ? new string[0] : new[] { error }, Errors(requisites));
         }
 
-        // ---- own bank accounts (J28) ----
+        // ---- own bank accounts ----
 
         /// <summary>
         /// Closing an account that is not the default leaves the one default where it is, also when another open account
