@@ -26,9 +26,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
         private Chip extraChip;
         private Chip selectChip;
         private Chip oldCheckedChip;
-        private Action extraChipClick;
-        private Action selectChipClick;
-        private Action defaultChipClick;
+        private readonly ChipClickHandlers extraChipClick = new ChipClickHandlers();
+        private readonly ChipClickHandlers selectChipClick = new ChipClickHandlers();
+        private readonly ChipClickHandlers defaultChipClick = new ChipClickHandlers();
 
         public int ChipsCount => chipGroup.ChildCount;
 
@@ -71,37 +71,16 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
         public event Action OnClickExtraChip
         {
-            // Handlers are kept in a delegate field that a single Click handler invokes. That
-            // handler is hooked at the first add, so they keep their place among the chip's other
-            // Click handlers (OnItemClick's).
-            add
-            {
-                if (extraChipClick == null)
-                    extraChip.Click += OnExtraChipClick;
-                extraChipClick += value;
-            }
-            remove
-            {
-                extraChipClick -= value;
-                if (extraChipClick == null)
-                    extraChip.Click -= OnExtraChipClick;
-            }
+            // The handlers are invoked by a single Click handler, hooked at the first add, so they
+            // keep their place among the chip's other Click handlers (OnItemClick's).
+            add => extraChipClick.Add(extraChip, value);
+            remove => extraChipClick.Remove(extraChip, value);
         }
 
         public event Action OnClickSelectChip
         {
-            add
-            {
-                if (selectChipClick == null)
-                    selectChip.Click += OnSelectChipClick;
-                selectChipClick += value;
-            }
-            remove
-            {
-                selectChipClick -= value;
-                if (selectChipClick == null)
-                    selectChip.Click -= OnSelectChipClick;
-            }
+            add => selectChipClick.Add(selectChip, value);
+            remove => selectChipClick.Remove(selectChip, value);
         }
 
         public string TextDefaultChip
@@ -112,25 +91,9 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
 
         public event Action OnClickDefaultChip
         {
-            add
-            {
-                if (defaultChipClick == null)
-                    defaultChip.Click += OnDefaultChipClick;
-                defaultChipClick += value;
-            }
-            remove
-            {
-                defaultChipClick -= value;
-                if (defaultChipClick == null)
-                    defaultChip.Click -= OnDefaultChipClick;
-            }
+            add => defaultChipClick.Add(defaultChip, value);
+            remove => defaultChipClick.Remove(defaultChip, value);
         }
-
-        private void OnExtraChipClick(object sender, EventArgs e) => extraChipClick?.Invoke();
-
-        private void OnSelectChipClick(object sender, EventArgs e) => selectChipClick?.Invoke();
-
-        private void OnDefaultChipClick(object sender, EventArgs e) => defaultChipClick?.Invoke();
 
         public Action<object> OnItemClick
         {
@@ -311,6 +274,31 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             }
             chipGroup.AddView(extraChip);
             chipGroup.AddView(selectChip);
+        }
+
+        /// <summary>
+        /// The Action handlers of one chip's click, invoked by a single Click handler that is
+        /// hooked while any are added, so a removed handler is really gone.
+        /// </summary>
+        private class ChipClickHandlers
+        {
+            private Action handlers;
+
+            public void Add(Chip chip, Action value)
+            {
+                if (handlers == null)
+                    chip.Click += OnClick;
+                handlers += value;
+            }
+
+            public void Remove(Chip chip, Action value)
+            {
+                handlers -= value;
+                if (handlers == null)
+                    chip.Click -= OnClick;
+            }
+
+            private void OnClick(object sender, EventArgs e) => handlers?.Invoke();
         }
     }
 }
