@@ -59,9 +59,7 @@ namespace Kontur.Elba.Mobile.Core.Business.Documents
         {
             // The given name is removed from the stored array; with nothing stored, the standard
             // units are the starting list.
-            var unitNamesString = applicationKeyValueStorage.GetStringOrNull(UnitNameIndexRepositoryKey);
-            var unitNamesArray = unitNamesString == null ? standardUnits : unitNamesString.Deserialize<string[]>();
-            var remaining = unitNamesArray.Where(x => !string.Equals(x, name, StringComparison.InvariantCultureIgnoreCase)).ToArray();
+            var remaining = GetUnitNames("").Where(x => !string.Equals(x, name, StringComparison.InvariantCultureIgnoreCase)).ToArray();
             applicationKeyValueStorage.Save(UnitNameIndexRepositoryKey, remaining.SerializeToString());
         }
 
