@@ -61,8 +61,8 @@ namespace Kontur.Elba.Mobile.Core.Business.Letters
 
 			// A null result becomes an empty array, so callers never receive null.
 			return results
-						.Select(p => p.Stream)
 						.EmptyIfNull()
+						.Select(p => p.Stream)
 						.ToArray();
 		}
 	}
