@@ -3,6 +3,7 @@ using Kontur.Elba.Mobile.Core.Business;
 using Kontur.Elba.Mobile.Core.Business.Documents;
 using Kontur.Elba.Mobile.Core.Business.Helpers;
 using Kontur.Elba.Mobile.Core.Common;
+using Kontur.Elba.Mobile.Core.DomainModel;
 using Kontur.Elba.Mobile.Core.DomainModel.Documents;
 using Kontur.Elba.Mobile.Core.Storage;
 using Kontur.Elba.Mobile.Core.UI.Validators;
@@ -105,6 +106,23 @@ namespace Tests.Core
 
             Assert.Contains("упак.", units.GetUnitNames(""));
             Assert.DoesNotContain("шт.", units.GetUnitNames(""));
+        }
+
+        /// <summary>
+        /// A documents filter saved before any list has loaded the filters (the dashboard's "bills needing
+        /// attention") is the one the list then reads.
+        /// </summary>
+        [Fact]
+        public void FilterSavedBeforeTheListLoadsItIsKept()
+        {
+            var context = new FixedOrganizationContext(Guid.NewGuid());
+            var scope = new OrganizationScope(new InMemoryDatabase(), context);
+
+            new FilterRepository(scope, context, null).Save(DocumentListFilterData.CreateEmpty(DocumentsQuerieMode.Outcoming).ChangeAttention(true));
+
+            var list = new FilterRepository(scope, context, null);
+            list.InitFilterData();
+            Assert.True(list.GetDocumentsFilters(DocumentsQuerieMode.Outcoming).NeedAttention);
         }
 
         private static OrganizationScope Scope()

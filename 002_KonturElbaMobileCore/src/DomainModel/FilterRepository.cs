@@ -49,14 +49,14 @@ namespace Kontur.Elba.Mobile.Core.DomainModel
 
         public void Save(DocumentListFilterData filterData)
         {
-            // The mode entry is written before InitFilterData, which replaces the dictionary, so
-            // on a first save the new value is lost and the stored filters are saved unchanged.
-            this.documentsFilter[filterData.Mode] = filterData;
             if (this.filter == null)
             {
                 this.InitFilterData();
             }
 
+            // Written after InitFilterData, which replaces the dictionary, so a first save keeps
+            // the new value.
+            this.documentsFilter[filterData.Mode] = filterData;
             this.filter.DocumentsFilter = this.documentsFilter;
             this.organizationScope.Save(filter);
         }
