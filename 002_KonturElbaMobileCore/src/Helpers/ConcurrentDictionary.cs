@@ -56,17 +56,23 @@ namespace Kontur.Elba.Mobile.Core.Helpers
                 throw new ArgumentNullException(nameof(key));
             }
             locker.EnterWriteLock();
-            if (impl.TryGetValue(key, out TValue value))
+            try
             {
-                // The update delegate runs while the write lock is held, so it must not call back
-                // into this dictionary.
-                impl[key] = update(key, value);
+                if (impl.TryGetValue(key, out TValue value))
+                {
+                    // The update delegate runs while the write lock is held, so it must not call back
+                    // into this dictionary.
+                    impl[key] = update(key, value);
+                }
+                else
+                {
+                    impl[key] = addValue;
+                }
             }
-            else
+            finally
             {
-                impl[key] = addValue;
+                locker.ExitWriteLock();
             }
-            locker.ExitWriteLock();
         }
 
         public bool ContainsKey(TKey key)
