@@ -13,7 +13,7 @@ namespace Kontur.Elba.Mobile.Core.Storage
         protected Guid OrganizationId;
         readonly IDatabase database;
 
-        private readonly object lockObject = new object();
+        protected readonly object lockObject = new object();
 
         public SelectedOrganizationScope(IDatabase database)
         {

@@ -14,8 +14,11 @@ namespace Kontur.Elba.Mobile.Core.Storage
 
         public void ChangeOrganization(Guid organizationId)
         {
-            // Assigned without taking the lock the base methods use.
-            OrganizationId = organizationId;
+            // Assigned under the lock the base methods use.
+            lock (lockObject)
+            {
+                OrganizationId = organizationId;
+            }
         }
 
     }
