@@ -41,8 +41,7 @@ namespace Kontur.Elba.Mobile.AndroidElba.Infrastructure
 			}
 			if (HideButton != null)
 			{
-				// The hide button also goes through SetMainButton.
-				alert.SetMainButton(HideButton, false);
+				alert.SetHideButton(HideButton, false);
 			}
 			alert.Show();
 
