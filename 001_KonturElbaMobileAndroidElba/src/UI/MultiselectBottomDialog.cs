@@ -19,8 +19,8 @@ using static System.Linq.Enumerable;
 namespace Kontur.Elba.Mobile.AndroidElba.UI
 {
     /// <summary>
-    /// Bottom sheet with recent images, camera, gallery and file actions; every path ends in
-    /// Dismiss followed by one call to the attach listener.
+    /// Bottom sheet with recent images, camera, gallery and file actions; every path the user takes
+    /// ends in Dismiss followed by one call to the attach listener.
     /// </summary>
     public class MultiselectBottomDialog: DialogFragment
     {
@@ -57,10 +57,20 @@ namespace Kontur.Elba.Mobile.AndroidElba.UI
             this.cache = cache;
         }
 
+        /// <summary>
+        /// Used by the system when it re-creates the sheet with its activity; such a sheet has no services
+        /// or listener, so it closes itself in OnCreate.
+        /// </summary>
+        public MultiselectBottomDialog()
+        {
+        }
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
             SetStyle(StyleNoTitle, Resource.Style.MultiselectBottomDialog);
+            if (options == null)
+                Dismiss();
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
