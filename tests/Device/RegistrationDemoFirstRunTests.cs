@@ -61,6 +61,34 @@ namespace Tests.Device
         }
 
         /// <summary>
+        /// The demo works as the user the server made for it: a what's-new item the server holds as read for that user
+        /// comes in the first download and counts as read on the "Ещё" tab.
+        /// </summary>
+        [Fact]
+        public void DemoKeepsWhatTheFirstDownloadBringsForItsUser()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                var server = device.Server;
+                server.HoldCalls("MobileGetUpdates");
+                device.CommandTimeout = TimeSpan.FromMilliseconds(500);
+                device.Do("tap registrationDemoButton");
+                device.Do("tap ip_button");
+                lock (server.State)
+                    server.State.Entities.SaveWhatsNewItemState(Assert.Single(server.State.Accounts.All).UserId,
+                        new MobileWhatsNewItemState { WhatsNewId = new Guid("56c17bab-ce7a-4d48-9579-0d118fe93356"), IsRead = true });
+                server.ReleaseCalls("MobileGetUpdates");
+                device.CommandTimeout = TimeSpan.FromSeconds(15);
+                device.Do("wait");
+                Assert.StartsWith("Screen: MainPageTabbedActivity", device.Do("tap FirstLoginComplete_NextButton"));
+
+                var screen = device.Do("tap rlMorePagesFragment");
+
+                Assert.Contains("counter TextView \"16\"", screen);
+            }
+        }
+
+        /// <summary>
         /// The first login on this phone sets the PIN, shows the welcome screen, waits on the first full download while
         /// the network is slow, and ends on the dashboard of the organization that download brought.
         /// </summary>

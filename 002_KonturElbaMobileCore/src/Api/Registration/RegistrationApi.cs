@@ -45,9 +45,8 @@ namespace Kontur.Elba.Mobile.Core.Api.Registration
 
             var session = await request.ExecuteAsync<MobileSession>();
 
-            // The user id is always Guid.Empty here, whatever the session holds. The user type is
-            // Standard, the same as for a normal registration.
-            return new AuthenticationContext(session.AbonentId, session.OrganizationId.GetValueOrDie(), System.Guid.Empty, new RememberToken(session.RememberToken), MobileUserType.Standard) ;
+            // The user type is Standard, the same as for a normal registration.
+            return new AuthenticationContext(session.AbonentId, session.OrganizationId.GetValueOrDie(), session.UserId, new RememberToken(session.RememberToken), MobileUserType.Standard) ;
         }
     }
 }
