@@ -468,6 +468,41 @@ namespace Tests.Device
             }
         }
 
+        /// <summary>
+        /// The notice of the first recognition is the account's own: after another account logs in on the same phone
+        /// and sees its notice, the first account, logged in again, is not shown it a second time.
+        /// </summary>
+        [Fact]
+        public void RecognitionNoticeSeenByOneAccountIsNotShownAgainAfterAnotherAccountSawIt()
+        {
+            using (var device = DeviceRunner.Device.Launch())
+            {
+                LogInToDashboard(device, "scan-first@test.ru");
+                StartRecognition(device);
+                device.Do("dialog Закрыть");
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap ExitButton");
+
+                Steps.AddAccount(device.Server, "scan-second@test.ru");
+                Steps.LogIn(device, "scan-second@test.ru");
+                device.Do("tap skipStepButton");
+                device.Do("tap FirstLoginComplete_NextButton");
+                device.Do("wait");
+                StartRecognition(device);
+                Assert.Contains("\"Документ распознаётся\"", device.Screen);
+                device.Do("dialog Закрыть");
+                device.Do("tap rlMorePagesFragment");
+                device.Do("tap ExitButton");
+
+                Assert.StartsWith("Screen: MainPageTabbedActivity", Steps.LogIn(device, "scan-first@test.ru"));
+                device.Do("wait");
+                StartRecognition(device);
+
+                Assert.StartsWith("Screen: MainPageTabbedActivity \"Документы\"", device.Screen);
+                Assert.DoesNotContain("Документ распознаётся", device.Screen);
+            }
+        }
+
         private static void StartRecognition(DeviceRunner.Device device)
         {
             device.Do("tap rlListDocumentsFragment");

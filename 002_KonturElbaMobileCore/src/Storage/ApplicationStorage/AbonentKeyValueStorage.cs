@@ -27,7 +27,7 @@ namespace Kontur.Elba.Mobile.Core.Storage.ApplicationStorage
             if (value == null)
                 throw new InvalidOperationException();
             // The lock keeps two concurrent saves of the same key from both inserting, which would
-            // break the unique Key constraint.
+            // leave the abonent two rows for the key.
             lock (lockObject)
             {
                 var abonentId = abonentContext.GetOrDefault();

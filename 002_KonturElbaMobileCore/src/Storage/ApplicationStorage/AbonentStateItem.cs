@@ -1,13 +1,11 @@
 namespace Kontur.Elba.Mobile.Core.Storage.ApplicationStorage
 {
     /// <summary>
-    /// Key is unique across the whole table, not per abonent, even though lookups filter by
-    /// AbonentId.
+    /// Each abonent keeps its own row for a key; lookups filter by AbonentId and Key.
     /// </summary>
     [Table("AbonentState")]
     public class AbonentStateItem : AbonentEntity
     {
-        [Unique]
         public string Key
         { get; set; }
 
